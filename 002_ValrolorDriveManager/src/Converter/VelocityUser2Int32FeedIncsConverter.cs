@@ -1,0 +1,95 @@
+/*
+ * Scales a whole-number velocity from the model to the user's unit and turns typed whole numbers
+ * back. It reads VelocityIncs2User_trdVel and VelocityUser2Incs_trdVel from the active axis
+ * through the static TreeViewManager at each call. Convert rounds to two decimals; ConvertBack
+ * returns an unrounded double. Both return null while no axis is active.
+ */
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using System.Windows.Markup;
+
+using Valrolor.DriveManager.ViewModel;
+
+namespace Valrolor.DriveManager.Converter
+{
+    /// <summary>
+    /// Converter from/to incremantal int32 to double with unit in user defence
+    /// </summary>
+    public class VelocityUser2Int32FeedIncsConverter : MarkupExtension, IValueConverter
+    {
+        #region ctor
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="VelocityUser2Int32FeedIncsConverter"/> class.
+        /// </summary>
+        public VelocityUser2Int32FeedIncsConverter() { }
+
+        #endregion ctor
+        #region method
+
+        /// <summary>
+        /// Converts a int32 value to string value
+        /// </summary>
+        /// <param name="value">The int32 from controller/model.</param>
+        /// <param name="targetType">Not used</param>
+        /// <param name="parameter">Not used</param>
+        /// <param name="culture">Not used</param>
+        /// <returns>At error a zero string value will return, otherwise the double string for view.</returns>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (null == TreeViewManager.ActiveAxis) return null;
+
+            UnitConversion.FactorGroup FactorGroup =
+                TreeViewManager.ActiveAxis.FactorGroup;
+
+            // The value must be a boxed int; with VelocityIncs2User_trdVel of 0.25, 1001 shows as
+            // 250.25.
+            return Math.Round(((int)value) * FactorGroup.VelocityIncs2User_trdVel, 2);
+        }
+
+        /// <summary>
+        /// Converts a string value to int32 value.
+        /// </summary>
+        /// <param name="value">The string value.</param>
+        /// <param name="targetType">Not used</param>
+        /// <param name="parameter">Not used</param>
+        /// <param name="culture">Not used</param>
+        /// <returns>At error zero will return, otherwise the value for model/controller</returns>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (null == TreeViewManager.ActiveAxis) return null;
+
+            UnitConversion.FactorGroup FactorGroup =
+                TreeViewManager.ActiveAxis.FactorGroup;
+
+            double dblValue = 0;
+            int i32Value;
+
+            // Only signed whole numbers parse under NumberStyles.Integer; "3,7" turns into "3.7"
+            // and fails, leaving 0.
+            if (int.TryParse(((string)value).Replace(",", "."),
+                NumberStyles.Integer, CultureInfo.InvariantCulture, out i32Value))
+            {
+                // The product is returned as a double, not cast back to int; with
+                // VelocityUser2Incs_trdVel of 4, typing 25 gives 100.0.
+                dblValue = i32Value * FactorGroup.VelocityUser2Incs_trdVel;
+            }
+
+            // On a parse failure this is still the initial 0.
+            return dblValue;
+        }
+
+        #endregion Conversion methods
+
+        #region MarkupExtension
+        /// <inheritdoc/>
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            // Stateless, so the markup extension hands out itself.
+            return this;
+        }
+
+        #endregion MarkupExtension
+    }
+}

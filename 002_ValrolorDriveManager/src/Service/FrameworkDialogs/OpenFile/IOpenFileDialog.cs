@@ -1,0 +1,7 @@
+namespace Valrolor.DriveManager.Service.FrameworkDialogs.OpenFile
+{
+    public interface IOpenFileDialog : IFileDialog
+    {
+        bool Multiselect { get; set; }
+    }
+}

@@ -1,0 +1,32 @@
+namespace Valrolor.DriveManager.View
+{
+    using System.Windows;
+    using System.Windows.Input;
+
+    /// <summary>
+    /// Interaction logic for the calibrationOffsetGenView.xaml screen.
+    /// </summary>
+    public partial class CalibrationOffsetGenView : Window
+    {
+        public CalibrationOffsetGenView()
+        {
+            this.InitializeComponent();
+
+            var close = new CommandBinding(ApplicationCommands.Close);
+            close.Executed += this.CloseWindow;
+            this.CommandBindings.Add(close);
+
+        }
+
+        private void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void CloseWindow(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+}

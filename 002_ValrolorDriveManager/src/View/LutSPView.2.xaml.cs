@@ -1,0 +1,36 @@
+using Valrolor.DriveManager.Model;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Valrolor.DriveManager.View
+{
+    public partial class LutSPView : Window
+    {
+        #region === Constructor ===
+
+        public LutSPView()
+        {
+            InitializeComponent();
+            var close1 = new CommandBinding(ApplicationCommands.Close);
+            close1.Executed += new ExecutedRoutedEventHandler(CloseWindow);
+            this.CommandBindings.Add(close1);
+        }
+
+        #endregion
+
+        #region === Events ===
+
+        private void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void CloseWindow(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+/*
+ * Panel code that only builds its declared controls and adds no logic.
+ */
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Valrolor.DriveManager.View
+{
+    public partial class OffEnergyView : UserControl
+    {
+        public OffEnergyView ()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Valrolor.DriveManager.View.OperationModes
+{
+    /// <summary>
+    /// Interaction logic for PowerCurveView.xaml
+    /// </summary>
+    public partial class PowerCurveView : Window
+    {
+        public PowerCurveView()
+        {
+            InitializeComponent();
+            CommandBinding closeBind = new CommandBinding(ApplicationCommands.Close);
+            closeBind.Executed += new ExecutedRoutedEventHandler(this.CloseWindow);
+            CommandBindings.Add(closeBind);
+        }
+        
+        private void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void CloseWindow(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Windows;
+using System.Windows.Input;
+
+namespace Valrolor.DriveManager.View
+{
+    /// <summary>
+    /// Interaction logic for PVGuardView.xaml
+    /// </summary>
+    public partial class PVGuardView : Window
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public PVGuardView()
+        {
+            InitializeComponent();
+
+            CommandBinding cb = new CommandBinding(ApplicationCommands.Close);
+
+
+            cb.Executed += CloseWindow;
+
+            CommandBindings.Add(cb);
+        }
+
+        void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+            Close();
+        }
+
+        private void CloseWindow(object sender, System.Windows.RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+/*
+ * Power-supply page code-behind whose constructor only loads the XAML layout; this class sets no
+ * DataContext and handles no events.
+ */
+using Valrolor.DriveManager.Model;
+using Valrolor.DriveManager.ViewModel;
+using Valrolor.DriveManager.ViewModel.IO.Inputs;
+using Valrolor.DriveManager.ViewModel.IO.Outputs;
+using Valrolor.DriveManager.ViewModel.System;
+using Valrolor.DriveManager.ViewModel.Utilities;
+using System.Windows.Controls;
+
+namespace Valrolor.DriveManager.View
+{
+	/// <summary>
+	/// Interaction logic for PowerSupplyView.xaml
+	/// </summary>
+	public partial class PowerSupplyView : UserControl
+	{
+		public PowerSupplyView()
+		{
+			InitializeComponent();
+		}
+	}
+}

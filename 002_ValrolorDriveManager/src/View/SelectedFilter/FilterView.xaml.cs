@@ -1,0 +1,34 @@
+/*
+ * Window for digital filter settings that closes through the routed Close command. The markup's
+ * Close button raises that command, and the constructor's binding routes it to CloseWindow.
+ */
+using Valrolor.DriveManager.ViewModel.DigitalFilter;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Valrolor.DriveManager.View.SelectedFilter
+{
+    /// <summary>
+    /// Interaction logic for FilterView.xaml
+    /// </summary>
+    public partial class FilterView : Window
+    {
+        public FilterView()
+        {
+            InitializeComponent();
+            // Without this binding the Close command has no handler, so the Close button stays
+            // disabled.
+            CommandBinding closeCommand = new CommandBinding(ApplicationCommands.Close);
+            closeCommand.Executed += new ExecutedRoutedEventHandler(CloseWindow);
+            this.CommandBindings.Add(closeCommand);
+        }
+
+        /// <summary>
+        /// Close the window.
+        /// </summary>
+        private void CloseWindow(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

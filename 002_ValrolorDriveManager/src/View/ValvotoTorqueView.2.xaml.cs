@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Valrolor.DriveManager.View
+{
+    public partial class ValvotoTorqueView
+    {
+        public ValvotoTorqueView()
+        {
+            InitializeComponent();
+        }
+    }
+}

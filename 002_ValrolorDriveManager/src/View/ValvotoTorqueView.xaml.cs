@@ -1,0 +1,23 @@
+/*
+ * Code-behind for a torque panel. It only loads the XAML that defines the panel's layout and
+ * bindings.
+ */
+using System.Windows.Controls;
+
+namespace Valrolor.DriveManager.View
+{
+    /// <summary>
+    ///     Interaction logic for ValvotoTorqueView.xaml
+    /// </summary>
+    public partial class ValvotoTorqueView : UserControl
+    {
+        #region Constructors
+
+        public ValvotoTorqueView()
+        {
+            InitializeComponent();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,21 @@
+/*
+ * Empty control for the third wizard step. Its constructor only loads markup that declares no
+ * content.
+ */
+using System.Windows;
+using System.Windows.Controls;
+
+
+namespace Valrolor.DriveManager.View.WizardIdentification
+{
+    /// <summary>
+    /// Interaction logic for step3.xaml
+    /// </summary>
+    public partial class step3 :UserControl 
+    {
+        public step3()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Valrolor.DriveManager.Model;
+
+namespace Valrolor.DriveManager.ViewModel
+{
+  internal class EmptyViewModel : AbstractViewModel
+  {
+    public EmptyViewModel()
+    {
+    }
+  }
+}

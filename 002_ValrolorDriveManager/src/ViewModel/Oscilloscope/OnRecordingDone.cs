@@ -1,0 +1,4 @@
+namespace Valrolor.DriveManager.ViewModel.Oscilloscope
+{
+    public delegate void OnRecordingDone(byte[] rawData);
+}

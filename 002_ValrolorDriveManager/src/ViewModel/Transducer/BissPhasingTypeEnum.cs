@@ -1,0 +1,7 @@
+namespace Valrolor.DriveManager.ViewModel.Transducer
+{
+    public enum BissPhasingTypeEnum
+    {
+        StoreOnEncoder, StoreOnDrive
+    }
+}

@@ -1,0 +1,10 @@
+namespace Valrolor.DriveManager.ViewModel.UnitConversion
+{
+    public enum AccelerationUnitsEnum
+    {
+        rpm_s,
+        rad_s2,
+        incs_s2,
+        pos_s2
+    }
+}

@@ -1,0 +1,7 @@
+namespace Valrolor.DriveManager.ViewModel.WizardIdentification
+{
+    public enum Direction
+    {
+        Positive, Negative
+    }
+}

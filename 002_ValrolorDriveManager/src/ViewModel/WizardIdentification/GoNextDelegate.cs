@@ -1,0 +1,4 @@
+namespace Valrolor.DriveManager.ViewModel.WizardIdentification
+{
+    public delegate void GoNextDelegate(bool result);
+}

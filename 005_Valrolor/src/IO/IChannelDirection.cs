@@ -1,0 +1,8 @@
+namespace Valrolor.IO
+{
+    public enum IChannelDirection
+    {
+        Receive,
+        Transmit
+    }
+}

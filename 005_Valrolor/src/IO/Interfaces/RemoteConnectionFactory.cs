@@ -1,0 +1,13 @@
+using Valrolor.IO.EtherCAT;
+using Valrolor.IO.Remote;
+
+namespace Valrolor.IO.Interfaces
+{
+  class RemoteConnectionFactory
+  {
+    public static IDriveConnection getRemoteConnection()
+    {
+      return RemoteConnection.getInstance();
+    }
+  }
+}

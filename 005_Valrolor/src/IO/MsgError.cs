@@ -1,0 +1,12 @@
+namespace Valrolor.IO
+{
+    public enum MsgError
+    {
+        Stuff = 1,
+        Form,
+        Acknowledge,
+        Bit,
+        Crc = 6,
+        Other
+    }
+}

@@ -1,0 +1,8 @@
+namespace Valrolor.Parser
+{
+    public enum LogicBlock
+    {
+        COMMUNICATION,
+        APPLICATION
+    }
+}
