@@ -8,6 +8,15 @@ namespace Valrolor.IO.CANopen
 		private short subindex;
 		#endregion
 
+		public const int OD_INTEGER8 = DATA_TYPE_S08;
+		public const int OD_UNSIGNED8 = DATA_TYPE_U08;
+		public const int OD_INTEGER16 = DATA_TYPE_S16;
+		public const int OD_UNSIGNED16 = DATA_TYPE_U16;
+		public const int OD_INTEGER32 = DATA_TYPE_S32;
+		public const int OD_UNSIGNED32 = DATA_TYPE_U32;
+		public const int OD_REAL32 = DATA_TYPE_F32;
+		public const int OD_VISIBLE_STRING = DATA_TYPE_CHR;
+
         public ODSubEntry(int index, int subindex)
         {
             this.index = (short)index;

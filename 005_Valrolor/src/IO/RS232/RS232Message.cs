@@ -103,7 +103,7 @@ namespace Valrolor.IO.RS232
             RS232Channel channel = new RS232Channel(this, nodeID, chnID);
             lock (channelList)
             {
-                if (direction == IChannelDirection.IChannelDirection_In)
+                if (direction == IChannelDirection.Receive)
                 {
                     channelList.AddLast(channel);
                 }

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Valrolor.IO.Properties
+{
+    /// <summary>
+    /// User settings of the communication library: the last interface, port and baud rate,
+    /// kept in Valrolor.IO.settings in the user's application data folder.
+    /// </summary>
+    public sealed class Settings
+    {
+        private static Settings defaultInstance;
+        private readonly string path;
+
+        public static Settings Default
+        {
+            get
+            {
+                if (defaultInstance == null)
+                {
+                    defaultInstance = new Settings(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valrolor", "Valrolor.IO.settings"));
+                }
+                return defaultInstance;
+            }
+        }
+
+        public InterfaceType CommunicationInterface { get; set; }
+        public string CommunicationPort { get; set; }
+        public string BaudRate { get; set; }
+
+        private Settings(string path)
+        {
+            this.path = path;
+            CommunicationInterface = InterfaceType.None;
+            CommunicationPort = string.Empty;
+            BaudRate = string.Empty;
+            if (!File.Exists(path))
+            {
+                return;
+            }
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            foreach (string line in File.ReadAllLines(path))
+            {
+                int split = line.IndexOf('=');
+                if (split > 0)
+                {
+                    values[line.Substring(0, split)] = line.Substring(split + 1);
+                }
+            }
+            InterfaceType type;
+            if (values.ContainsKey("CommunicationInterface") && Enum.TryParse(values["CommunicationInterface"], out type))
+            {
+                CommunicationInterface = type;
+            }
+            if (values.ContainsKey("CommunicationPort"))
+            {
+                CommunicationPort = values["CommunicationPort"];
+            }
+            if (values.ContainsKey("BaudRate"))
+            {
+                BaudRate = values["BaudRate"];
+            }
+        }
+
+        public void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, new string[]
+            {
+                "CommunicationInterface=" + CommunicationInterface,
+                "CommunicationPort=" + CommunicationPort,
+                "BaudRate=" + BaudRate
+            });
+        }
+    }
+}
