@@ -1,18 +1,21 @@
 // Stand-in for the native EtherCAT master that 001's EcatBridgeWrapper calls as the static class Module1
-// (a device-side library that can't be had here). It keeps the simulated network in memory: the slaves
-// found on connect (SimulatedEtherCATNetwork.Slaves), their states, their SDO objects and the files
-// received by FoE. Results are computed from that state.
+// and 005's EcatBridgeWrapper P/Invokes as EctLib.dll (a device-side library that can't be had here; the
+// C shim stubs/EctLib/ectlib.c forwards EctLib.dll's entry points to SimulatedEtherCATNetwork below).
+// It keeps the simulated network in memory: the slaves found on connect (SimulatedEtherCATNetwork.Slaves),
+// their states, their SDO objects and the files received by FoE. SDO data crosses the master's interface
+// as hex text, two characters a byte; downloads and uploads return 0 when done, FoE the bytes sent.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Text;
 using Stubs;
 
 public static unsafe class Module1
 {
     public static int ecat_connect(sbyte* net_id)
     {
-        string id = Marshal.PtrToStringAnsi((IntPtr)net_id);
-        return SimulatedEtherCATNetwork.Connect(id);
+        return SimulatedEtherCATNetwork.Connect(Marshal.PtrToStringAnsi((IntPtr)net_id));
     }
 
     public static void ecat_disconnect()
@@ -37,9 +40,7 @@ public static unsafe class Module1
 
     public static int ecat_download(ushort slave, ushort index, byte sub, ushort siz, sbyte* data)
     {
-        byte[] bytes = new byte[siz];
-        Marshal.Copy((IntPtr)data, bytes, 0, siz);
-        return SimulatedEtherCATNetwork.Download(slave, index, sub, bytes);
+        return SimulatedEtherCATNetwork.Download(slave, index, sub, siz, Marshal.PtrToStringAnsi((IntPtr)data));
     }
 
     public static int ecat_foe_download(ushort slave, sbyte* fileName)
@@ -51,7 +52,7 @@ public static unsafe class Module1
 namespace Stubs
 {
     /// <summary>The simulated EtherCAT segment behind the master stand-ins: slaves with state, SDO and FoE data.</summary>
-    public static class SimulatedEtherCATNetwork
+    public static partial class SimulatedEtherCATNetwork
     {
         public class Slave
         {
@@ -103,26 +104,32 @@ namespace Stubs
             return state;
         }
 
-        /// <summary>Returns the working counter (1) when the slave took the value, else a negative error.</summary>
-        public static int Download(ushort slave, ushort index, byte sub, byte[] data)
+        /// <summary>Writes siz bytes given as hex text; returns 0 when the slave took them, else a negative error.</summary>
+        public static int Download(ushort slave, ushort index, byte sub, int siz, string hex)
         {
             if (!Connected || slave == 0 || slave > Slaves.Count) return -1;
             var drive = Slaves[slave - 1].Drive;
-            if (!drive.Contains(index, sub)) return -2;
-            drive.Set(index, sub, data);
-            return 1;
+            if (!drive.Contains(index, sub) || hex == null || hex.Length < siz * 2) return -2;
+            drive.Set(index, sub, Convert.FromHexString(hex.Substring(0, siz * 2)));
+            return 0;
         }
 
-        /// <summary>Uploads a value; returns its length, or a negative error.</summary>
-        public static int Upload(ushort slave, ushort index, byte sub, out byte[] data)
+        /// <summary>Reads a value as hex text; returns 0 and its length in siz, or a negative error.</summary>
+        public static int Upload(ushort slave, ushort index, byte sub, ref ushort siz, out string hex)
         {
-            data = null;
+            hex = null;
             if (!Connected || slave == 0 || slave > Slaves.Count) return -1;
-            data = Slaves[slave - 1].Drive.Get(index, sub);
-            return data == null ? -2 : data.Length;
+            byte[] data = Slaves[slave - 1].Drive.Get(index, sub);
+            if (data == null) return -2;
+            siz = (ushort)Math.Min(data.Length, siz);
+            hex = Convert.ToHexString(data, 0, siz);
+            return 0;
         }
 
-        /// <summary>FoE write of a file; only a slave in BOOT state (3) takes it. Returns 1, or a negative error.</summary>
+        /// <summary>Errors and emergencies the master has collected, oldest first.</summary>
+        public static readonly Queue<string> Errors = new Queue<string>();
+
+        /// <summary>FoE write of a file; only a slave in BOOT state (3) takes it. Returns the bytes sent, or a negative error.</summary>
         public static int FoeDownload(ushort slave, string fileName)
         {
             if (!Connected || slave == 0 || slave > Slaves.Count) return -1;
@@ -131,7 +138,7 @@ namespace Stubs
             if (s.State != 3) return -4;
             s.FoeFile = File.ReadAllBytes(fileName);
             s.FoeFileName = Path.GetFileName(fileName);
-            return 1;
+            return s.FoeFile.Length;
         }
     }
 }

@@ -31,11 +31,11 @@ namespace Tests
                 Assert.Equal(1, wrapper.GetState());
                 Assert.Equal(2, wrapper.SetState(2, 0));
                 Assert.Equal(2, wrapper.GetState());
-                Assert.Equal(1, wrapper.Download(1, 0x2000, 1, 4, "abcd"));
-                Assert.Equal(new byte[] { (byte)'a', (byte)'b', (byte)'c', (byte)'d' }, slave.Drive.Get(0x2000, 1));
+                Assert.Equal(0, wrapper.Download(1, 0x2000, 1, 4, "0A0B0C0D"));
+                Assert.Equal(new byte[] { 0x0A, 0x0B, 0x0C, 0x0D }, slave.Drive.Get(0x2000, 1));
                 Assert.True(wrapper.FoeDownload(1, file) < 0);
                 wrapper.SetState(3, 1);
-                Assert.Equal(1, wrapper.FoeDownload(1, file));
+                Assert.Equal(3, wrapper.FoeDownload(1, file));
                 Assert.Equal(new byte[] { 1, 2, 3 }, slave.FoeFile);
             }
             Assert.Equal(0, SimulatedEtherCATNetwork.ReadState());
@@ -48,7 +48,7 @@ namespace Tests
             using (var wrapper = new EcatBridgeWrapper())
             {
                 Assert.Equal(0, wrapper.Connect("other"));
-                Assert.True(wrapper.Download(1, 0x2000, 1, 4, "abcd") < 0);
+                Assert.True(wrapper.Download(1, 0x2000, 1, 4, "0A0B0C0D") < 0);
             }
         }
     }
