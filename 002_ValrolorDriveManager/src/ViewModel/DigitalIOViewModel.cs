@@ -736,19 +736,4 @@ namespace Valrolor.DriveManager.ViewModel
 
     }
 
-
-    /// <summary>
-    /// This class is used in digitalio view to make compision between user defined and binded values
-    /// in any combobox of this view
-    /// </summary>
-    public class EnumDisplayEntry
-    {
-        /// <summary>
-        /// Holds one combobox entry: the enum value as a string, the text shown for it, and a flag
-        /// marking entries to leave out of the list.
-        /// </summary>
-        public string EnumValue { get; set; }
-        public string DisplayString { get; set; }
-        public bool ExcludeFromDisplay { get; set; }
-    }
 }

@@ -25,7 +25,7 @@ namespace Valrolor.DriveManager.ViewModel
     /// The Fault View Model is the interface between models and views for view fault to work. 
     /// It retrieves the information wanted and transfers it to the view.
     /// </summary>
-    internal class FaultDisplayViewModel : AbstractViewModel
+    internal partial class FaultDisplayViewModel : AbstractViewModel
     {
         private uint workingTime;
         public uint WorkingTime
@@ -567,7 +567,6 @@ namespace Valrolor.DriveManager.ViewModel
                 return (FaultProgress > 0 && FaultProgress < 100);
             }
         }
-        private int faultProgress;
         public int FaultProgress
         {
             get

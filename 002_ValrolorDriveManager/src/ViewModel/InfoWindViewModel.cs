@@ -31,7 +31,7 @@ namespace Valrolor.DriveManager.ViewModel
     /// dialogService, propertyMap, Log, Axis) and must be built with the axis it shows, which is
     /// passed to the base constructor.
     /// </summary>
-    public class InfoWindViewModel : AbstractViewModel
+    public partial class InfoWindViewModel : AbstractViewModel
     {
         #region ** local variables
 
@@ -236,22 +236,6 @@ namespace Valrolor.DriveManager.ViewModel
                 workingMode = value;
                 UpdateObjectDictionary("WorkingMode", value);
                 OnPropertyChanged("WorkingMode");
-            }
-        }
-        /// <summary>
-        /// get/set drive OperatingMode
-        /// </summary>
-        public OperatingModeEnum OperatingMode
-        {
-            get
-            {
-                return operatingMode;
-            }
-            set
-            {
-                operatingMode = value;
-                UpdateObjectDictionary("OperatingMode", value);
-                OnPropertyChanged("OperatingMode");
             }
         }
         /// <summary>

@@ -19,31 +19,6 @@ using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 
 namespace Valrolor.DriveManager.ViewModel {
-    /// <summary>
-    /// Holds the axis list passed in and the axis chosen from it; the list is stored by reference,
-    /// so later changes the caller makes to it show through AsseList.
-    /// </summary>
-    class MonitorSelectViewModel {
-        List<DriveAxis> asseList;
-
-        public List<DriveAxis> AsseList {
-            get {
-                return this.asseList;
-            }
-        }
-
-        DriveAxis asseSelezionato;
-
-        public DriveAxis AsseSelezionato {
-            get { return asseSelezionato; }
-            set { asseSelezionato = value; }
-        }
-
-        public MonitorSelectViewModel(List<DriveAxis> axisList) {
-            asseList = axisList;
-        }
-    }
-
     class MonitorViewModel : AbstractViewModel {
         /// <summary>
         /// Decimal 111 is binary 0110_1111: bits 0-3, 5 and 6 survive the mask, while bit 4 and
