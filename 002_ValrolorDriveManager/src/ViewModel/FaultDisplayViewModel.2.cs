@@ -46,10 +46,6 @@ namespace Valrolor.DriveManager.ViewModel
         }
 
         #region Commands
-        /// <summary>
-        /// Percentage shown by the progress bar; written from the ProgressChanged handler.
-        /// </summary>
-        private int faultProgress = 0;
         #endregion
 
 

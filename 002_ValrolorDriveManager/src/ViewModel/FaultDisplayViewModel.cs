@@ -567,6 +567,7 @@ namespace Valrolor.DriveManager.ViewModel
                 return (FaultProgress > 0 && FaultProgress < 100);
             }
         }
+        private int faultProgress;
         public int FaultProgress
         {
             get

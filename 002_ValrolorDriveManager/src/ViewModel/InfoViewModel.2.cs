@@ -47,24 +47,6 @@ namespace Valrolor.DriveManager.ViewModel
     public partial class InfoViewModel : AbstractViewModel
     {
         /// <summary>
-        /// Raw value mirrored from the locmod object; workingMode is always recomputed from it in
-        /// the Locmod setter.
-        /// </summary>
-        private sbyte locmod = 0;
-        /// <summary>
-        /// Chooses between the full and the base working mode lists; only OperatingMode changes it
-        /// in this class, setting it for GantryMode.
-        /// </summary>
-        private bool displayAllWorkingModes = false;
-        private OperatingModeEnum operatingMode = 0;
-        private float maxCurrentDrive = 0.0f;
-        /// <summary>
-        /// Only written to the drive when the constructor found underVoltageThreshold in the
-        /// dictionary and mapped it.
-        /// </summary>
-        private uint underVoltageTh = 0;
-        private uint overVoltageTh = 0;
-        /// <summary>
         /// True for both wind drive versions. DisplayBaseWorkingModes and DisplayAllWorkingModes
         /// then both return false, so the three flags never select more than one list.
         /// </summary>
@@ -94,19 +76,6 @@ namespace Valrolor.DriveManager.ViewModel
                 UpdateObjectDictionary("FlashMemory", value);
                 OnPropertyChanged("FlashMemory");
             }
-        }
-
-        /// <summary>
-        /// Enabled for firmware at or above the minimum and outside offline mode. It does not check
-        /// IsConnected itself.
-        /// </summary>
-        bool ReloadConfigurationCanExecute()
-        {
-            if (Axis.SWVersion >= ReloadConfigurationMinVersion)
-                return (!connectionManager.IsOffLineMode);
-            else
-                return false;
-
         }
     }
 }

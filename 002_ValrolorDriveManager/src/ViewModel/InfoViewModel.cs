@@ -74,6 +74,20 @@ namespace Valrolor.DriveManager.ViewModel
         /// WorkingMode setter can write it back into locmod.
         /// </summary>
         WorkingModeEnum workingMode;
+        sbyte locmod;
+        /// <summary>
+        /// Changed through DisplayAllWorkingModes, which the OperatingMode setter drives; it has no
+        /// effect on the display flags for wind drive versions.
+        /// </summary>
+        bool displayAllWorkingModes;
+
+        /// <summary>
+        /// Cached operating mode; setting it also decides whether all working modes or only the
+        /// base list are offered.
+        /// </summary>
+        OperatingModeEnum operatingMode;
+
+        float maxCurrentDrive;
         string driveSize;
         string hwConfiguration;
         string swRelease;
@@ -84,6 +98,13 @@ namespace Valrolor.DriveManager.ViewModel
         /// configurations and firmware versions.
         /// </summary>
         byte stringAxisNameMaxLength = 31;
+
+        /// <summary>
+        /// Both thresholds are only backed by the drive when the constructor finds their entries;
+        /// the availability flags near the end record that.
+        /// </summary>
+        uint underVoltageTh;
+        uint overVoltageTh;
 
         /// <summary>
         /// internalCanEnabled is the bool view of internalCanEnableObjet, where only 0x01 counts as
@@ -1589,6 +1610,17 @@ namespace Valrolor.DriveManager.ViewModel
         /// Firmware from 0.3.1 on is needed for reloading.
         /// </summary>
         SoftwareVersion ReloadConfigurationMinVersion = new SoftwareVersion(0, 3, 1);
+
+        /// <summary>
+        /// Checks if the axis firmware version is allowed to access this feature.
+        /// </summary>
+        /// <returns>Returns true if the version is valid to run the command. Otherwise, returns false.</returns>
+        bool ReloadConfigurationCanExecute()
+        {
+            // Offline sessions are excluded even when the version is high enough; the connection
+            // state itself is not checked.
+            return (Axis.SWVersion >= ReloadConfigurationMinVersion && !connectionManager.IsOffLineMode);
+        }
 
         /// <summary>
         /// Executes the ReloadConfiguration command.

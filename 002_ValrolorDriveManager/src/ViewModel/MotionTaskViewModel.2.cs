@@ -24,9 +24,6 @@ namespace Valrolor.DriveManager.ViewModel
 {
     partial class MotionTaskViewModel : AbstractViewModel
     {
-        private const ushort FSM_MASK = 0x00000000 + 0x1 + 0x2 + 0x4 + 0x8 + 0x20 + 0x40; // MASK do STATUSWORD para dar CiA402State
-
-        private System.Windows.Controls.Control activeItem;
 
         public bool DisplayWindWorkingModes
         {
@@ -34,25 +31,6 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 return ((Axis.DriveVersion == DriveVersionEnum.WIND_GEN) ||
                         (Axis.DriveVersion == DriveVersionEnum.WIND_GRID));
-            }
-        }
-
-        private System.Windows.Input.ICommand sendCommand;
-        private System.Windows.Input.ICommand manyEnable;
-        private System.Windows.Input.ICommand quickStop;
-
-        public override ICommand ReloadCommand
-        {
-            get
-            {
-                if (reloadCommand == null)
-                {
-                    uploader.DoWork += new DoWorkEventHandler(uploader_DoWork);
-                    uploader.RunWorkerCompleted += new RunWorkerCompletedEventHandler(uploader_RunWorkerCompleted);
-
-                    reloadCommand = new DelegateCommand(ReloadExecuted, ReloadCanExecute);
-                }
-                return reloadCommand;
             }
         }
 

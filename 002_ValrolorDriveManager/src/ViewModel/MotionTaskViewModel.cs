@@ -36,6 +36,12 @@ namespace Valrolor.DriveManager.ViewModel
     /// </summary>
     internal partial class MotionTaskViewModel : AbstractViewModel
     {
+        /// <summary>
+        /// Keeps status-word bits 0 to 3, 5 and 6 and drops bit 4, bit 7 and all bits from 8 up, so
+        /// DriveState can be compared directly with a Cia402State value; for example, a status word
+        /// of 0x0237 masks to 0x0027.
+        /// </summary>
+        const UInt16 FSM_MASK = 0x006F;
 
         /// <summary>
         /// Maps each state-machine command to the control-word value written to ControlLocal; it is
@@ -134,6 +140,13 @@ namespace Valrolor.DriveManager.ViewModel
         AnalogAngularModeView   analogAngularModeView;
         ProfiDrivePositionModeViewModel profiDrivePositionModeViewModel;
         ProfiDrivePositionModeView profiDrivePositionModeView;
+
+
+        /// <summary>
+        /// Page currently displayed for the selected mode; within this class only CallSelectedView
+        /// sets it, and the setter's change notification lets the bound content area swap pages.
+        /// </summary>
+        Control activeItem;
         public Control ActiveItem
         {
             get
@@ -371,6 +384,8 @@ namespace Valrolor.DriveManager.ViewModel
                 activeViewModel = value;
             }
         }
+
+        ICommand sendCommand;
         /// <summary>
         /// Created on first read, and its availability comes from SendCanExecute.
         /// </summary>
@@ -386,6 +401,8 @@ namespace Valrolor.DriveManager.ViewModel
                 return sendCommand;
             }
         }
+
+        ICommand manyEnable;
         /// <summary>
         /// Has no can-execute check, so it stays available even when disconnected or in a remote
         /// working mode.
@@ -460,6 +477,8 @@ namespace Valrolor.DriveManager.ViewModel
             }
 
         }
+
+        ICommand quickStop;
         public ICommand QuickStop
         {
             get
@@ -909,6 +928,28 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 //update current mode only
                 ActiveViewModel.RefreshContent();
+            }
+        }
+
+
+        /// <summary>
+        /// Handlers are attached the first time the getter runs, guarded by reloadCommand being
+        /// null, so they are added only once; ReloadExecuted relies on this getter having been read
+        /// first.
+        /// </summary>
+        public override ICommand ReloadCommand
+        {
+            get
+            {
+                if (reloadCommand == null)
+                {
+                    uploader.DoWork += BGupdate;  //monogamous initialization
+                    uploader.RunWorkerCompleted += BGupdateAfterRun;
+
+                    reloadCommand = new DelegateCommand(ReloadExecuted, ReloadCanExecute);
+                }
+
+                return reloadCommand;
             }
         }
 
