@@ -69,7 +69,7 @@ namespace BootLoaderCAN.ViewModel
 
         public bool IsCanConnection
         {
-            get { return connectionManager.Type == InterfaceType.CAN; }
+            get { return connectionManager.Type == InterfaceType.IXXAT_Interface; }
         }
 
         /// <summary>
@@ -85,8 +85,8 @@ namespace BootLoaderCAN.ViewModel
                 return;
             }
 
-            connectionManager.Type = InterfaceType.CAN;
-            PortList = connectionManager.ScanPorts(InterfaceType.CAN);
+            connectionManager.Type = InterfaceType.IXXAT_Interface;
+            PortList = connectionManager.ScanPorts(InterfaceType.IXXAT_Interface);
 
             if ((PortList is null) || (PortList.Length == 0))
             {
@@ -94,14 +94,14 @@ namespace BootLoaderCAN.ViewModel
             }
 
             SelectedPort = PortList[0];
-            BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.CAN, SelectedPort);
+            BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.IXXAT_Interface, SelectedPort);
 
             if ((BaudList != null) && (BaudList.Length > 0))
             {
                 SelectedBaud = BaudList[1];
             }
 
-            if (!connectionManager.DetectInterface(InterfaceType.CAN, selectedPort))
+            if (!connectionManager.DetectInterface(InterfaceType.IXXAT_Interface, selectedPort))
             {
                 // No Interface has been detected
                 ErrorMessage = UIStrings.labelDeviceNotFound;
@@ -653,13 +653,13 @@ namespace BootLoaderCAN.ViewModel
 
             if (this.rxBootloaderChannel == null)
             {//receive sdo from valrolor client
-                this.rxBootloaderChannel = connMan.Connection.OpenChannel(0x700 + (uint)_nodeID, 0, IChannelDirection.RECEIVE);
+                this.rxBootloaderChannel = connMan.Connection.OpenChannel(0x700 + (uint)_nodeID, 0, IChannelDirection.Receive);
                 this.rxBootloaderChannel.callback += this.NotifyCANBootResponse;
                 this.boot_wh = new ManualResetEvent(true);
             }
             if (this.txBootloaderChannel == null)
             {//send sdo to client on node ID
-                this.txBootloaderChannel = connMan.Connection.OpenChannel(0x780 + (uint)_nodeID, 0, IChannelDirection.TRANSMIT);
+                this.txBootloaderChannel = connMan.Connection.OpenChannel(0x780 + (uint)_nodeID, 0, IChannelDirection.Transmit);
             }
             connMan.Connection.TimeoutRxThread = 0;
 

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace BootLoaderCAN
+{
+    public partial class App : Application
+    {
+    }
+}
