@@ -1,0 +1,75 @@
+using Stubs;
+using Valrolor.IO;
+using Valrolor.IO.CANopen;
+using Xunit;
+
+namespace Tests
+{
+    // ConnectionManager is one instance for the program, and the device stand-ins keep static state: one collection.
+    [Collection("EtherCAT")]
+    public class ConnectionTests
+    {
+        private static IDriveConnection ConnectVia(InterfaceType type, string port, string baud)
+        {
+            ConnectionManager manager = ConnectionManager.getInstance();
+            manager.Disconnect();
+            manager.Type = type;
+            manager.Port = port;
+            manager.BaudRate = baud;
+            Assert.True(manager.Connect());
+            Assert.False(manager.Connection.IsOffLine);
+            return manager.Connection;
+        }
+
+        private static void DisconnectVia()
+        {
+            ConnectionManager manager = ConnectionManager.getInstance();
+            IDriveConnection connection = manager.Connection;
+            manager.Disconnect();
+            Assert.False(manager.IsConnected);
+            Assert.True(connection.IsOffLine);
+        }
+
+        private static SimulatedDrive CanDrive(byte node)
+        {
+            lock (SimulatedCanNetwork.Nodes) SimulatedCanNetwork.Nodes.Clear();
+            var drive = new SimulatedDrive(node);
+            SimulatedCanNetwork.Attach(drive);
+            return drive;
+        }
+
+        [Fact]
+        public void IxxatCanConnectsAndSdoUploadsAndDownloads()
+        {
+            var drive = CanDrive(3);
+            drive.Set(0x6041, 0, 0x0237, 2);
+            drive.Set(0x2100, 0, new byte[10]);
+            var sdo = new SDOhandler(3);
+            sdo.Connection = ConnectVia(InterfaceType.IXXAT_Interface, "VCI0", "500 Kbps");
+            try
+            {
+                var status = new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16);
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDOUpload(status));
+                Assert.Equal((ushort)0x0237, status.getValue());
+
+                var word = new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16);
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDODownload(word, (ushort)0x1234));
+                Assert.Equal(new byte[] { 0x34, 0x12 }, drive.Get(0x6041, 0));
+
+                byte[] block = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
+                var array = new ODEntry(0x2100, ODEntry.DATA_TYPE_U08, 10);
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDODownload(array, block));
+                Assert.Equal(block, drive.Get(0x2100, 0));
+                var back = new ODEntry(0x2100, ODEntry.DATA_TYPE_U08, 10);
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDOUpload(back));
+                Assert.Equal(block, back.getValue());
+
+                Assert.Equal(SDOhandler.SDO_ABORTED, sdo.SDOUpload(new ODSubEntry(0x5FFF, 0, ODEntry.DATA_TYPE_U32)));
+            }
+            finally
+            {
+                DisconnectVia();
+            }
+        }
+    }
+}
