@@ -71,5 +71,32 @@ namespace Tests
                 DisconnectVia();
             }
         }
+
+        [Fact]
+        public void FtdiScansCablesConnectsAndSdoUploads()
+        {
+            var drive = new SimulatedDrive(1);
+            drive.Set(0x6041, 0, 0x0640, 2);
+            lock (Ftd2xxDriver.Cables)
+            {
+                Ftd2xxDriver.Cables.Clear();
+                Ftd2xxDriver.Cables.Add(new SimulatedFtdiCable { SerialNumber = "FT000001", ComPort = 7, Drive = drive });
+            }
+            ConnectionManager manager = ConnectionManager.getInstance();
+            Assert.Equal(new[] { "FT000001" }, manager.ScanPorts(InterfaceType.Ftdi_Interface));
+            Assert.Equal(new[] { "COM7" }, manager.ScanPorts(InterfaceType.RS232_FTDI_Interface));
+            var sdo = new SDOhandler(1);
+            sdo.Connection = ConnectVia(InterfaceType.Ftdi_Interface, "FT000001", "");
+            try
+            {
+                var status = new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16);
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDOUpload(status));
+                Assert.Equal((ushort)0x0640, status.getValue());
+            }
+            finally
+            {
+                DisconnectVia();
+            }
+        }
     }
 }
