@@ -1,3 +1,4 @@
+using System.Net.NetworkInformation;
 using Stubs;
 using Valrolor.IO;
 using Valrolor.IO.CANopen;
@@ -97,6 +98,36 @@ namespace Tests
             {
                 DisconnectVia();
             }
+        }
+
+        [Fact]
+        public void EtherCatConnectsOnANicAndSdoGoesThroughTheGateway()
+        {
+            // The master takes the adapter's Id; the program names the adapter: use one this machine has.
+            NetworkInterface nic = NetworkInterface.GetAllNetworkInterfaces()[0];
+            SimulatedEtherCATNetwork.Nics.Clear();
+            SimulatedEtherCATNetwork.Slaves.Clear();
+            SimulatedEtherCATNetwork.Nics.Add(nic.Id);
+            var slave = new SimulatedEtherCATNetwork.Slave();
+            SimulatedEtherCATNetwork.Slaves.Add(slave);
+            slave.Drive.Set(0x6041, 0, 0x0250, 2);
+            var sdo = new Valrolor.IO.EtherCAT.EcatSDOGateway(1);
+            sdo.Connection = ConnectVia(InterfaceType.EtherCAT_Interface, nic.Name, "");
+            try
+            {
+                Assert.Equal(1, sdo.Connection.SlaveCount);
+                Assert.Equal(2, slave.State);
+                var status = new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16);
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDOUpload(status));
+                Assert.Equal((ushort)0x0250, status.getValue());
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDODownload(status, (ushort)0x000F));
+                Assert.Equal(new byte[] { 0x0F, 0x00 }, slave.Drive.Get(0x6041, 0));
+            }
+            finally
+            {
+                DisconnectVia();
+            }
+            Assert.Equal(1, slave.State);
         }
     }
 }
