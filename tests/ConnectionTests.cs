@@ -1,5 +1,7 @@
 using System.Net.NetworkInformation;
+using System.Collections.Generic;
 using Stubs;
+using Valrolor.IO.Remote;
 using Valrolor.IO;
 using Valrolor.IO.CANopen;
 using Xunit;
@@ -128,6 +130,60 @@ namespace Tests
                 DisconnectVia();
             }
             Assert.Equal(1, slave.State);
+        }
+
+        // The remote peer: it reaches a drive for the program and carries the 8-byte frames both ways.
+        private class RemotePeer : IObserver
+        {
+            public readonly SimulatedDrive Drive = new SimulatedDrive(1);
+            private readonly Queue<byte[]> answers = new Queue<byte[]>();
+            public string Port;
+            public void Notify(string text) { }
+            public bool DetectHardware(string port) { return port == "peer0"; }
+            public string[] ScanPorts() { return new[] { "peer0" }; }
+            public string[] GetAvailableBaudRates() { return new string[0]; }
+            public void OpenReceiveChannel() { }
+            public void OpenTransmitChannel() { }
+            public void CloseChannels() { }
+            public bool SendMessage(byte[] data, byte dataLength)
+            {
+                lock (answers) answers.Enqueue(Drive.HandleSdo(data));
+                return true;
+            }
+            public bool TryReceive(ref byte[] msg)
+            {
+                lock (answers)
+                {
+                    if (answers.Count == 0) return false;
+                    msg = answers.Dequeue();
+                    return true;
+                }
+            }
+            public void Connect(string port, string baud) { Port = port; }
+            public void Disconnect() { Port = null; }
+        }
+
+        [Fact]
+        public void RemoteConnectsThroughThePeerAndSdoUploads()
+        {
+            var peer = new RemotePeer();
+            peer.Drive.Set(0x6041, 0, 0x0031, 2);
+            RemoteConnection.Attach(peer);
+            Assert.Equal(new[] { "peer0" }, ConnectionManager.getInstance().ScanPorts(InterfaceType.Remote_Interface));
+            var sdo = new SDOhandler(1);
+            sdo.Connection = ConnectVia(InterfaceType.Remote_Interface, "peer0", "");
+            try
+            {
+                Assert.Equal("peer0", peer.Port);
+                var status = new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16);
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDOUpload(status));
+                Assert.Equal((ushort)0x0031, status.getValue());
+            }
+            finally
+            {
+                DisconnectVia();
+            }
+            Assert.Null(peer.Port);
         }
     }
 }
