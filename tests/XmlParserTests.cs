@@ -1,0 +1,49 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Valrolor.IO.CANopen;
+using Valrolor.Parser;
+using Xunit;
+
+namespace Tests
+{
+    public class XmlParserTests
+    {
+        private static string DataFile(string name, [CallerFilePath] string source = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(source), "data", name);
+        }
+
+        [Fact]
+        public void ParsesAnObjectDictionaryFileIntoAxisDictionaries()
+        {
+            var parser = new XmlParser();
+            parser.parseOD(DataFile("sample_od.xml"));
+            ObjectDictionary[] dictionaries = parser.getObjectDictionary().ToArray();
+            Assert.Equal(2, dictionaries.Length);
+            Assert.Equal(3, parser.getBasicObjectList().Count);
+
+            ObjectDictionary app = dictionaries[0];
+            ODEntry status = app.findObject("statusword");
+            Assert.Equal(0x6041, status.getIndex());
+            Assert.Equal(ODEntry.DATA_TYPE_U16, status.getDataType());
+            Assert.Equal(ODEntry.ACCES_TYPE_RO, status.getAccessType());
+            Assert.True(status.isPdoMappable());
+            Assert.Equal(LogicBlock.APPLICATION, status.LogicBlock);
+            Assert.Equal(LogicBlock.COMMUNICATION, app.findObject("node_id").LogicBlock);
+            Assert.Equal(StorageType.ROM_MEMORY, app.findObject("node_id").StorageType);
+
+            ODEntry current = app.findObject(0x2010);
+            Assert.Equal(2, current.subNodes.Count);
+            ODEntry second = app.findObject(0x2010, 2);
+            Assert.Equal("max_current[1]", second.ID);
+            Assert.Equal(ODEntry.ACCES_TYPE_RW, second.getAccessType());
+            Assert.Equal(StorageType.CUSTOMER_SETTINGS, second.StorageType);
+
+            // The second axis has its own dictionary, with the storage types of the first.
+            ODEntry axis2 = dictionaries[1].findObject("max_current[0]");
+            Assert.Equal(0x2810, axis2.getIndex());
+            Assert.Equal(StorageType.CUSTOMER_SETTINGS, axis2.StorageType);
+        }
+    }
+}
