@@ -1,5 +1,7 @@
 using System.Net.NetworkInformation;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
 using Stubs;
 using Valrolor.IO.Remote;
 using Valrolor.IO;
@@ -184,6 +186,48 @@ namespace Tests
                 DisconnectVia();
             }
             Assert.Null(peer.Port);
+        }
+
+        // The drive's address on the network is a setting (tests/data/ethernet.settings), here this machine.
+        private static string DriveAddressSetting([CallerFilePath] string source = "")
+        {
+            string line = File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "data", "ethernet.settings")).Trim();
+            return line.Substring(line.IndexOf('=') + 1);
+        }
+
+        [Fact]
+        public void EthernetConnectsToTheDriveAndSdoGoesThroughTheEoeGateway()
+        {
+            string address = DriveAddressSetting();
+            using (var slave = new SimulatedEoeSlave(address))
+            {
+                slave.Drive.Set(0x6041, 0, 0x0021, 2);
+                slave.Drive.Set(0x2100, 0, new byte[10]);
+                var gateway = new Valrolor.IO.Ethernet.EoESDOGateway(address, 1);
+                Assert.True(gateway.isServerConnected);
+                gateway.Connection = ConnectVia(InterfaceType.Ethernet_Interface, NetworkInterface.GetAllNetworkInterfaces()[0].Name, "");
+                try
+                {
+                    var status = new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16);
+                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(status));
+                    Assert.Equal((ushort)0x0021, status.getValue());
+
+                    byte[] block = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
+                    var array = new ODEntry(0x2100, ODEntry.DATA_TYPE_U08, 10);
+                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDODownload(array, block));
+                    Assert.Equal(block, slave.Drive.Get(0x2100, 0));
+                    var back = new ODEntry(0x2100, ODEntry.DATA_TYPE_U08, 10);
+                    back.setValue(new byte[10]);
+                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(back));
+                    Assert.Equal(block, back.getValue());
+                }
+                finally
+                {
+                    DisconnectVia();
+                    gateway.Dispose(1);
+                }
+                Assert.False(slave.Connected);
+            }
         }
     }
 }
