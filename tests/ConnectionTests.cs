@@ -229,5 +229,30 @@ namespace Tests
                 Assert.False(slave.Connected);
             }
         }
+
+        [Theory]
+        [InlineData(InterfaceType.RS232_Interface, false)]
+        [InlineData(InterfaceType.RS232V2_Interface, true)]
+        public void Rs232ConnectsOverASerialLineAndSdoUploads(InterfaceType type, bool v2)
+        {
+            var drive = new SimulatedDrive(2);
+            drive.Set(0x6041, 0, 0x0637, 2);
+            using (var line = new SimulatedSerialDrive(drive, v2))
+            {
+                var sdo = new SDOhandler(2);
+                sdo.Connection = ConnectVia(type, line.PortName, "115200");
+                try
+                {
+                    var status = new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16);
+                    Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDOUpload(status));
+                    Assert.Equal((ushort)0x0637, status.getValue());
+                }
+                finally
+                {
+                    sdo.Connection = null;
+                    DisconnectVia();
+                }
+            }
+        }
     }
 }
