@@ -254,5 +254,34 @@ namespace Tests
                 }
             }
         }
+
+        [Fact]
+        public void SdoTimesOutAndCountsTheErrorWhenNoDriveAnswers()
+        {
+            CanDrive(3);
+            var sdo = new SDOhandler(9) { Timeout = 100 };
+            sdo.Connection = ConnectVia(InterfaceType.IXXAT_Interface, "VCI0", "1 Mbps");
+            try
+            {
+                Assert.Equal(SDOhandler.SDO_TIMEOUT, sdo.SDOUpload(new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16)));
+                Assert.Equal(1, sdo.Connection.TimeoutError);
+                Assert.Equal(SDOhandler.SDO_TIMEOUT, sdo.SDODownload(new ODSubEntry(0x6040, 0, ODEntry.DATA_TYPE_U16), (ushort)6));
+                Assert.Equal(2, sdo.Connection.TimeoutError);
+            }
+            finally
+            {
+                DisconnectVia();
+            }
+        }
+
+        [Fact]
+        public void ConnectWithoutAnInterfaceIsRefused()
+        {
+            ConnectionManager manager = ConnectionManager.getInstance();
+            manager.Disconnect();
+            manager.Type = InterfaceType.None;
+            Assert.Equal("No interface selected", Assert.Throws<System.Exception>(() => manager.Connect()).Message);
+            Assert.False(manager.IsConnected);
+        }
     }
 }
