@@ -220,6 +220,17 @@ namespace Tests
                     back.setValue(new byte[10]);
                     Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(back));
                     Assert.Equal(block, back.getValue());
+
+                    // More than 112 bytes: segmented both ways.
+                    byte[] table = new byte[130];
+                    for (int i = 0; i < table.Length; i++) table[i] = (byte)(i * 7);
+                    slave.Drive.Set(0x2200, 0, new byte[130]);
+                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDODownload(new ODEntry(0x2200, ODEntry.DATA_TYPE_U08, 130), table));
+                    Assert.Equal(table, slave.Drive.Get(0x2200, 0));
+                    var tableBack = new ODEntry(0x2200, ODEntry.DATA_TYPE_U08, 130);
+                    tableBack.setValue(new byte[130]);
+                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(tableBack));
+                    Assert.Equal(table, tableBack.getValue());
                 }
                 finally
                 {
