@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using System.IO;
-using System.IO.Compression;
 using System.Xml;
 using System.Security.Cryptography;
 using System.Windows;

@@ -143,7 +143,7 @@ namespace BootLoaderEtherCAT.IO
         public bool SelectBootMode()
         {
             ConnectionManager cmd = ConnectionManager.getInstance();
-            cmd.Type = InterfaceType.SERIAL_I;
+            cmd.Type = InterfaceType.RS232_Interface;
             cmd.Port = comport.PortName;
             cmd.DetectInterface();
             cmd.Connect();
@@ -207,7 +207,7 @@ namespace BootLoaderEtherCAT.IO
 
                 Thread.Sleep(250);
                 ConnectionManager cmd = ConnectionManager.getInstance();
-                cmd.Type = InterfaceType.SERIAL_I;
+                cmd.Type = InterfaceType.RS232_Interface;
                 cmd.Port = comport.PortName;
                 cmd.DetectInterface();
 

@@ -110,7 +110,7 @@ namespace BootLoaderEtherCAT.Model
 
             // Gateway interfaces get an EcatSDOGateway built from the node ID widened to int, and
             // every other interface type gets a plain SDOhandler.
-            if (connectionManager.Type == InterfaceType.EtherCatGateway)
+            if (connectionManager.Type == InterfaceType.EtherCAT_Interface)
             {
                 sdoHandler = new EcatSDOGateway((int)this.NodeID);
             }

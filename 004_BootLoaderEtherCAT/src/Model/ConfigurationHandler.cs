@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Valrolor.WindowsIOToolkit.IO;
 using Valrolor.IO.CANopen;
-using Valrolor.Util;
 using Valrolor.IO;
 using Valrolor.Parser;
 
@@ -558,7 +556,7 @@ namespace BootLoaderEtherCAT.Model {
         }
 
         private XmlElement UpdateAndAppendEntry(ODEntry entry, XmlDocument xmldoc) {
-            if (entry == null || entry.StorageType != StorageType.RAM || entry.LogicBlock != LogicBlock.USER || entry.ID.Equals("interpSubmodeSelect[0]") || entry.ID.Equals("filterTypeNum")) {
+            if (entry == null || entry.StorageType != StorageType.RAM_MEMORY || entry.LogicBlock != LogicBlock.APPLICATION || entry.ID.Equals("interpSubmodeSelect[0]") || entry.ID.Equals("filterTypeNum")) {
                 return null;}
             this.ReadUpdated(entry.ID);
             SaveableParameter param = new SaveableParameter(entry);
@@ -583,7 +581,7 @@ namespace BootLoaderEtherCAT.Model {
         }
 
         private XmlElement AppendEntry(ODEntry entry, XmlDocument xmldoc)  {
-            if (entry == null || entry.StorageType != StorageType.RAM || entry.LogicBlock != LogicBlock.USER || entry.ID.Equals("interpSubmodeSelect[0]") || entry.ID.Equals("filterTypeNum")) {
+            if (entry == null || entry.StorageType != StorageType.RAM_MEMORY || entry.LogicBlock != LogicBlock.APPLICATION || entry.ID.Equals("interpSubmodeSelect[0]") || entry.ID.Equals("filterTypeNum")) {
                 return null;}
             Read(entry.ID);
 

@@ -8,7 +8,6 @@
  */
 using BootLoaderEtherCAT.Resources;
 using BootLoaderEtherCAT.ViewModel;
-using BootLoaderEtherCAT.ViewModels;
 using Valrolor.IO;
 using System;
 using System.Collections.Generic;
@@ -419,7 +418,7 @@ namespace BootLoaderEtherCAT.ViewModel
                     OnPropertyChanged("SelectedPort");
 
                     //calculate available baud rates for selected port
-                    BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.RS232, selectedPort);
+                    BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.RS232_Interface, selectedPort);
                     // An empty rate list leaves the previous baud selection in place.
                     if (BaudList.Length > 0)
                         SelectedBaud = BaudList[0];

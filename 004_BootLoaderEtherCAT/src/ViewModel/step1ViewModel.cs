@@ -5,7 +5,6 @@
  * and choosing a port reloads the baud list for that port. A helper can also unpack every .zhm
  * archive from a folder under the user's TEMP directory.
  */
-using BootLoaderEtherCAT.Helpers;
 using BootLoaderEtherCAT.Properties;
 using BootLoaderEtherCAT.Resources;
 using Ionic.Zip;
@@ -92,7 +91,7 @@ namespace BootLoaderEtherCAT.ViewModel
                 OnPropertyChanged("SelectedPort");
 
                 //calculate available baud rates for selected port
-                BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.RS232, selectedPort);
+                BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.RS232_Interface, selectedPort);
                 if(BaudList.Count() > 0)
                     SelectedBaud = BaudList[0];
             }
@@ -179,13 +178,13 @@ namespace BootLoaderEtherCAT.ViewModel
         /// </summary>
         internal override TryGoNextEnum TryGoNext(GoNextDelegate goNextDelegate)
         {
-            PortList = connectionManager.ScanPorts(Valrolor.IO.InterfaceType.RS232);
+            PortList = connectionManager.ScanPorts(Valrolor.IO.InterfaceType.RS232_Interface);
             if (string.IsNullOrEmpty(connectionManager.Port) && PortList != null)
                 SelectedPort = PortList[0];
             else
                 SelectedPort = connectionManager.Port;
 
-            BaudList = connectionManager.GetAvailableBaudRates(Valrolor.IO.InterfaceType.RS232);
+            BaudList = connectionManager.GetAvailableBaudRates(Valrolor.IO.InterfaceType.RS232_Interface);
             if (string.IsNullOrEmpty(connectionManager.BaudRate) && BaudList != null)
                 SelectedBaud = BaudList[0];
             else

@@ -99,7 +99,7 @@ namespace BootLoaderEtherCAT.ViewModel
                     BootLoaderEtherCAT.Properties.Settings.Default.PortName = selectedPort;
                     OnPropertyChanged( "SelectedPort" );
                     BaudList = connectionManager.GetAvailableBaudRates(
-                    InterfaceType.EtherCAT, selectedPort);
+                    InterfaceType.EtherCAT_Interface, selectedPort);
 
                     if ( BaudList.Length > 0 )
                         SelectedBaud = BaudList[ 0 ];
@@ -333,7 +333,7 @@ namespace BootLoaderEtherCAT.ViewModel
                     connectionManager.Disconnect();
                 }
                 
-                connectionManager.Type      = InterfaceType.EtherCAT;
+                connectionManager.Type      = InterfaceType.EtherCAT_Interface;
                 connectionManager.Port      = SelectedPort;
                 connectionManager.BaudRate  = SelectedBaud;
                 connectionManager.DetectInterface();

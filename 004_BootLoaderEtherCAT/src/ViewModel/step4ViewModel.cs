@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Valrolor.IO.EtherCAT;
 using Valrolor.IO;
-using BootLoaderEtherCAT.Utilz;
 using BootLoaderEtherCAT.Model;
 using BootLoaderEtherCAT.UploadBootFile;
 using System.Windows.Controls.Primitives;
@@ -19,7 +18,6 @@ using Xceed.Wpf.Toolkit;
 using System.Runtime.InteropServices;
 using Ionic.Zip;
 using System.Xml;
-using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 using BootLoaderEtherCAT.Resources;
 using BootLoaderEtherCAT.Properties;
 

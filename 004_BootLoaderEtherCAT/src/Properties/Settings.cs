@@ -1,0 +1,65 @@
+/*
+ * User settings of the EtherCAT boot loader: the port and baud rate the wizard last chose and the
+ * culture its texts run in, kept in BootLoaderEtherCAT.settings in the user's application data folder.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+
+namespace BootLoaderEtherCAT.Properties
+{
+    public sealed class Settings
+    {
+        private static Settings defaultInstance;
+        private readonly string path;
+
+        public static Settings Default
+        {
+            get
+            {
+                if (defaultInstance == null)
+                    defaultInstance = new Settings(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valrolor", "BootLoaderEtherCAT.settings"));
+                return defaultInstance;
+            }
+        }
+
+        public string PortName { get; set; }
+        public string BaudRate { get; set; }
+        public CultureInfo ApplicationCulture { get; set; }
+
+        private Settings(string path)
+        {
+            this.path = path;
+            PortName = string.Empty;
+            BaudRate = string.Empty;
+            ApplicationCulture = CultureInfo.CurrentUICulture;
+            if (!File.Exists(path))
+                return;
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            foreach (string line in File.ReadAllLines(path))
+            {
+                int split = line.IndexOf('=');
+                if (split > 0)
+                    values[line.Substring(0, split)] = line.Substring(split + 1);
+            }
+            if (values.ContainsKey("PortName"))
+                PortName = values["PortName"];
+            if (values.ContainsKey("BaudRate"))
+                BaudRate = values["BaudRate"];
+            if (values.ContainsKey("ApplicationCulture"))
+                ApplicationCulture = new CultureInfo(values["ApplicationCulture"]);
+        }
+
+        public void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, new string[]
+            {
+                "PortName=" + PortName,
+                "BaudRate=" + BaudRate,
+                "ApplicationCulture=" + ApplicationCulture.Name
+            });
+        }
+    }
+}
