@@ -418,7 +418,7 @@ namespace BootLoaderEtherCAT.ViewModel
                     OnPropertyChanged("SelectedPort");
 
                     //calculate available baud rates for selected port
-                    BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.RS232_Interface, selectedPort);
+                    BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.EtherCAT_Interface, selectedPort);
                     // An empty rate list leaves the previous baud selection in place.
                     if (BaudList.Length > 0)
                         SelectedBaud = BaudList[0];

@@ -91,7 +91,7 @@ namespace BootLoaderEtherCAT.ViewModel
                 OnPropertyChanged("SelectedPort");
 
                 //calculate available baud rates for selected port
-                BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.RS232_Interface, selectedPort);
+                BaudList = connectionManager.GetAvailableBaudRates(InterfaceType.EtherCAT_Interface, selectedPort);
                 if(BaudList.Count() > 0)
                     SelectedBaud = BaudList[0];
             }
@@ -178,13 +178,13 @@ namespace BootLoaderEtherCAT.ViewModel
         /// </summary>
         internal override TryGoNextEnum TryGoNext(GoNextDelegate goNextDelegate)
         {
-            PortList = connectionManager.ScanPorts(Valrolor.IO.InterfaceType.RS232_Interface);
+            PortList = connectionManager.ScanPorts(Valrolor.IO.InterfaceType.EtherCAT_Interface);
             if (string.IsNullOrEmpty(connectionManager.Port) && PortList != null)
                 SelectedPort = PortList[0];
             else
                 SelectedPort = connectionManager.Port;
 
-            BaudList = connectionManager.GetAvailableBaudRates(Valrolor.IO.InterfaceType.RS232_Interface);
+            BaudList = connectionManager.GetAvailableBaudRates(Valrolor.IO.InterfaceType.EtherCAT_Interface);
             if (string.IsNullOrEmpty(connectionManager.BaudRate) && BaudList != null)
                 SelectedBaud = BaudList[0];
             else

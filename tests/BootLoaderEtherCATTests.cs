@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Threading;
+using BootLoaderEtherCAT.ViewModel;
+using Stubs;
+using Valrolor.IO;
+using Valrolor.IO.EtherCAT;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("EtherCAT")]
+    public class BootLoaderEtherCATTests
+    {
+        // Where WPF's dispatcher would take the workers' progress and completion calls: here they wait unrun.
+        private class HeldContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { }
+        }
+
+        // One simulated slave on this machine's first EtherCAT-capable NIC; the wizard's first page has scanned the NICs
+        // and the second has detected the chosen one; then the connect that the second page's TryGoNext makes first
+        // (its other branches show WPF dialogs, which can't load here).
+        private static SimulatedEtherCATNetwork.Slave WizardConnected(out BootLoaderEcatViewModel vm)
+        {
+            ConnectionManager.getInstance().Disconnect();
+            string nic = EtherCATConnection.ScanNics().First();
+            SimulatedEtherCATNetwork.Nics.Clear();
+            SimulatedEtherCATNetwork.Slaves.Clear();
+            SimulatedEtherCATNetwork.Nics.Add(NetworkInterface.GetAllNetworkInterfaces().First(n => n.Name == nic).Id);
+            var slave = new SimulatedEtherCATNetwork.Slave();
+            SimulatedEtherCATNetwork.Slaves.Add(slave);
+            vm = new BootLoaderEcatViewModel();
+            vm.CmdNext.Execute(null);
+            Assert.Equal(nic, ((step2ViewModel)vm.CurrentPage).SelectedPort);
+            Assert.True(vm.CmdNext.CanExecute(null));
+            Assert.True(vm.connectionManager.Connect());
+            return slave;
+        }
+
+        [Fact]
+        public void ConnectsOverEtherCatAndTheCloseConfirmDropsTheConnection()
+        {
+            var slave = WizardConnected(out BootLoaderEcatViewModel vm);
+            Assert.Equal(InterfaceType.EtherCAT_Interface, vm.connectionManager.Type);
+            Assert.Equal(2, slave.State);
+            vm.ClosingCommand.Execute(null);
+            Assert.False(vm.connectionManager.IsConnected);
+            Assert.True(vm.CloseProgram);
+            Assert.False(SimulatedEtherCATNetwork.Connected);
+        }
+
+        [Fact]
+        public void UploadsTheChosenHexFileByFoeInBootState()
+        {
+            var slave = WizardConnected(out BootLoaderEcatViewModel vm);
+            var step3 = (step3ViewModel)vm.Pages[2];
+            string hex = Path.Combine(Path.GetTempPath(), "bootecat_fw.hex");
+            File.WriteAllText(hex, ":0400000001020304F2\n:00000001FF\n");
+            step3.IsManualSelectionFileEnabled = true;
+            step3.SelectionFilePath = hex;
+            SynchronizationContext old = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new HeldContext());
+            try
+            {
+                vm.Pages[3].IsCurrentPage = true;
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(old);
+            }
+            for (int i = 0; i < 100 && slave.FoeFile == null; i++)
+                Thread.Sleep(50);
+            Assert.Equal(File.ReadAllBytes(hex), slave.FoeFile);
+            Assert.Equal(3, slave.State);
+            Assert.True(vm.CloseProgram);
+            vm.ClosingCommand.Execute(null);
+        }
+    }
+}
