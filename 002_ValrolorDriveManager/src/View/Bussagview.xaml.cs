@@ -5,9 +5,7 @@
  */
 using System.Windows;
 using Valrolor.UI.Terminal;
-using Valrolor.UI.Terminal.Commands;
 using Abt.Controls.SciChart.Visuals.Numerics;
-using Valrolor.Communications.ParameterInterface.Communication;
 using System.Windows.Input;
 using Abt.Controls.SciChart.Visuals.Axes;
 using Abt.Controls.SciChart.Model.DataSeries;
@@ -15,18 +13,13 @@ using Valrolor.IO;
 using Abt.Controls.SciChart.Visuals.Axes.LabelProviders;
 using System.Windows.Controls;
 using log4net;
-using Valrolor.DriveManager.ParameterTools;
 using Abt.Controls.SciChart.Model.ChartSeries;
 using Abt.Controls.SciChart.Visuals.Annotations;
 using Abt.Controls.SciChart.Visuals.RenderableSeries;
 using WPFToolkit.Extended.Utilities;
 using Microsoft.Win32;
-using Valrolor.Communications.ParameterInterface.Parameters;
-using Valrolor.Communications.ParameterInterface;
 using Abt.Controls.SciChart.Visuals.PointMarkers;
-using Valrolor.DriveManager.ResourceFiles.Log;
 using Valrolor.DriveManager.ViewModel;
-using Valrolor.DriveManager.ViewModel.EncoderNameplateViewModel;
 
 namespace Valrolor.DriveManager.View
 {

@@ -1,4 +1,3 @@
-using Valrolor.DriveManager.Communication.Types;
 using Valrolor.DriveManager.ViewModel;
 using Valrolor.IO;
 

@@ -2,7 +2,6 @@
  * Memory-management dialog that closes on the Close command or a close handler, and reports
  * success through DialogResult when confirmed.
  */
-using Valrolor.DriveManager.ViewModel.EEPRom;
 using System.Windows;
 using System.Windows.Input;
 

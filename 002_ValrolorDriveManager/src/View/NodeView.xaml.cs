@@ -3,7 +3,6 @@
  * handlers are set here.
  */
 using Valrolor.DriveManager.ViewModel;
-using Valrolor.DriveManager.ViewModel.ADB;
 using System.Windows.Controls;
 
 namespace Valrolor.DriveManager.View

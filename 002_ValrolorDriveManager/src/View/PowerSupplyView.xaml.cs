@@ -4,9 +4,6 @@
  */
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.ViewModel;
-using Valrolor.DriveManager.ViewModel.IO.Inputs;
-using Valrolor.DriveManager.ViewModel.IO.Outputs;
-using Valrolor.DriveManager.ViewModel.System;
 using Valrolor.DriveManager.ViewModel.Utilities;
 using System.Windows.Controls;
 

@@ -9,8 +9,6 @@ using Abt.Controls.SciChart.Visuals.Axes.LabelProviders;
 using log4net;
 using Abt.Controls.SciChart.Visuals.RenderableSeries;
 using WPFToolkit.Extended.Utilities;
-using Valrolor.Communications.ParameterInterface.Parameters;
-using Valrolor.DriveManager.ResourceFiles.Log;
 
 namespace Valrolor.DriveManager.View
 {

@@ -1,7 +1,5 @@
 using System;
-using Valrolor.DriveManager.Manager;
 using System.Windows.Forms;
-using Valrolor.DriveManager.Utility;
 
 
 namespace Valrolor.DriveManager.ViewModel

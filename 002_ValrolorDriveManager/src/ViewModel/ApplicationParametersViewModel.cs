@@ -15,12 +15,10 @@ using System.Management;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Win32;
-using Valrolor.DriveManager.Utility;
 using Valrolor.DriveManager.Resources;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using Valrolor.DriveManager.Manager;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 
 namespace Valrolor.DriveManager.ViewModel

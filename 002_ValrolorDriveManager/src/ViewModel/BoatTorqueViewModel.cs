@@ -9,11 +9,9 @@
  */
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.Communication;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
-using Valrolor.DriveManager.X2C;
 using System;
 using System.Linq;
 using System.Windows.Threading;

@@ -12,10 +12,8 @@ using Valrolor.DriveManager.ViewModel.UnitConversion;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System;
 using System.Linq;
-using Valrolor.DriveManager.X2C;
 using Valrolor.DriveManager.Model;
 using System.Windows.Threading;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.View;
 
 namespace Valrolor.DriveManager.ViewModel

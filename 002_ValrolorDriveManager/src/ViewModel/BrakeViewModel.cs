@@ -10,12 +10,8 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Valrolor.Instruments.Ethercat;
 using Valrolor.IO;
 using Valrolor.IO.CANopen;
-using Valrolor.IO.Pgt;
-using Valrolor.Logging;
-using Valrolor.UI.Extensions;
 
 namespace Valrolor.DriveManager.ViewModel
 {

@@ -9,7 +9,6 @@
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System;
 using System.Threading;

@@ -16,12 +16,8 @@ using System.Xml;
 using System.Windows;
 using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
-using Valrolor.DriveManager.Views;
 using Valrolor.DriveManager.Resources;
-using Valrolor.DriveManager.Library;
-using Valrolor.DriveManager.Library.UserPermissionsLib;
 using Valrolor.IO;
-using Valrolor.Logging;
 
 namespace Valrolor.DriveManager.ViewModel
 {

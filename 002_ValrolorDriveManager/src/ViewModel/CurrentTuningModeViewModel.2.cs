@@ -8,7 +8,6 @@ using log4net;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 
 namespace Valrolor.DriveManager.ViewModel

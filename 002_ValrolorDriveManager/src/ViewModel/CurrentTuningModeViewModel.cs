@@ -9,7 +9,6 @@
  * drive.
  */
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
-using Valrolor.DriveManager.ViewModel.TuningMode;
 using System;
 using System.ComponentModel;
 using System.Management;

@@ -1,6 +1,5 @@
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
-using Valrolor.S2LPV2.Model;
 using log4net;
 
 namespace Valrolor.DriveManager.ViewModel

@@ -10,7 +10,6 @@
  */
 using System;
 using Valrolor.DriveManager.Model;
-using Valrolor.DriveManager.ViewModel.Extensions;
 
 namespace Valrolor.DriveManager.ViewModel
 {

@@ -7,7 +7,6 @@
  * is enabled only while a motor is selected.
  */
 using log4net;
-using Valrolor.DriveManager.Library;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.IO;

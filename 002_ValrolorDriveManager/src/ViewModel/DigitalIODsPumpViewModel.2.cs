@@ -1,9 +1,6 @@
-using Valrolor.DCU.Interface.Odid;
-using Valrolor.DCU.Interface.Protocol.DCAN;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.Service;
-using Valrolor.DriveManager.UserManagment;
 using Valrolor.DriveManager.View;
 using System.Windows.Input;
 

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
-using Valrolor.S2LPV2.Model;
 
 namespace Valrolor.DriveManager.ViewModel
 {

@@ -13,7 +13,6 @@ namespace Valrolor.DriveManager.ViewModel
 {
     using System;
     using Valrolor.DriveManager.Model;
-    using Valrolor.DriveManager.ViewModel.Extensions;
     using Valrolor.DriveManager.View;
     using Valrolor.DriveManager.Resources;
 

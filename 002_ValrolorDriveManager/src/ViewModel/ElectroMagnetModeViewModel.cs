@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Valrolor.IO.Ecat;
 using Valrolor.DriveManager.Resources;
 using System.Xml.Serialization;
 using Valrolor.DriveManager.View;

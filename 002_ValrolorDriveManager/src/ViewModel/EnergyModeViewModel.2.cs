@@ -1,6 +1,5 @@
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System.Threading;
 using System.Windows.Controls;

@@ -7,7 +7,6 @@
  * last.
  */
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
-using Valrolor.DriveManager.ViewModel.TuningMode;
 using System;
 using System.Windows.Controls;
 using System.Windows.Threading;

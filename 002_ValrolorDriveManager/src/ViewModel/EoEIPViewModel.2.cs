@@ -1,6 +1,4 @@
-using Valrolor.DCU.Interface.Odid;
 using Valrolor.DriveManager.Model;
-using Valrolor.DriveManager.Util;
 using System.Windows.Input;
 
 namespace Valrolor.DriveManager.ViewModel

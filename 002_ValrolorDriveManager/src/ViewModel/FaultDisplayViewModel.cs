@@ -16,7 +16,6 @@ using Valrolor.Parser;
 using System.ComponentModel;
 using Valrolor.IO.CANopen;
 using System.Windows;
-using Valrolor.Logging;
 using System.Threading;
 
 namespace Valrolor.DriveManager.ViewModel

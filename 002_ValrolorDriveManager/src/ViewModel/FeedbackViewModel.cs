@@ -1,7 +1,6 @@
 using log4net;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
-using Valrolor.DriveManager.Services;
 using Valrolor.DriveManager.ViewModel.Transducer;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 using System;

@@ -1,6 +1,5 @@
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System;
 using System.Windows;

@@ -13,12 +13,10 @@ using System;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Input;
-using Valrolor.DriveManager.Dialog;
 using System.Windows.Controls;
 
 namespace Valrolor.DriveManager.ViewModel

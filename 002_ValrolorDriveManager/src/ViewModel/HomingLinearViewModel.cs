@@ -10,9 +10,6 @@
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
-using Valrolor.DriveManager.FileImportExport;
-using Valrolor.DriveManager.Logging;
-using Valrolor.DriveManager.X2C;
 using System;
 
 namespace Valrolor.DriveManager.ViewModel

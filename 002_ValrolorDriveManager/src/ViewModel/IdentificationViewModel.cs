@@ -20,7 +20,6 @@ using Valrolor.DriveManager.ViewModel.Oscilloscope;
 using Valrolor.DriveManager.ViewModel.Utilities;
 using Valrolor.IO;
 using Valrolor.IO.CANopen;
-using Valrolor.IO.CANopen.Calibration;
 using Valrolor.IO.EtherCAT;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using Valrolor.DriveManager.Model;
-using Valrolor.DriveManager.UserControls;
 using System.Linq;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.Service;

@@ -12,13 +12,10 @@
  */
 using Abt.Controls.SciChart.Model.DataSeries;
 using LibGIS.Net;
-using Valrolor.DriveManager.AbstractClass;
-using Valrolor.DriveManager.CommunicationManager;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.Service;
 using Valrolor.DriveManager.Service.FrameworkDialogs.OpenFile;
-using Valrolor.DriveManager.Service.FrameworkDialogs.SaveFile;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.ViewModel.Utilities;
 using Valrolor.IO;

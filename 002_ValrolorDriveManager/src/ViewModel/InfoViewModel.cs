@@ -30,7 +30,6 @@ using System.Windows.Controls;
 using Valrolor.IO;
 
 using System.IO;
-using Valrolor.Logging;
 using MessageBox = Xceed.Wpf.Toolkit.MessageBox;
  
 namespace Valrolor.DriveManager.ViewModel

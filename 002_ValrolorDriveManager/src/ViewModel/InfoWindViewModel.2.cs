@@ -11,9 +11,7 @@ using Valrolor.DriveManager.Service;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.Service.FrameworkDialogs.OpenFile;
-using Valrolor.DriveManager.Service.FrameworkDialogs.SaveFile;
 using Valrolor.DriveManager.ViewModel.Utilities;
-using Valrolor.DriveManager.Service.FrameworkDialogs.FolderBrowser;
 
 using Application = System.Windows.Application;
 

@@ -2,7 +2,6 @@ namespace Valrolor.DriveManager.ViewModel
 {
     using Valrolor.DriveManager.Resources;
     using Valrolor.DriveManager.View;
-    using Valrolor.DriveManager.View.FunctionGenerator;
     using Valrolor.DriveManager.ViewModel.FunctionGenerator;
     using System.Windows;
     using System.Windows.Controls;

@@ -6,11 +6,9 @@
  * sub view model. Refresh, reload and activation calls are then forwarded to that sub view model.
  */
 using System;
-using Valrolor.DriveManager.Dialog;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System.Windows.Threading;
 using System.Threading;

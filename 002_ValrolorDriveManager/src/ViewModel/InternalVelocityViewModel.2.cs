@@ -1,5 +1,4 @@
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 namespace Valrolor.DriveManager.ViewModel
 {
     using Valrolor.DriveManager.Resources;
-    using Valrolor.DriveManager.UI.ViewModels;
     using System.Collections.Generic;
     using System.ComponentModel;
 

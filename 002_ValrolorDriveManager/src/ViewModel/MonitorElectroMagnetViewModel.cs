@@ -7,7 +7,6 @@
  * are split into boolean flags with their own notifications. MaxTemperature is recomputed on every
  * read and notified whenever either temperature changes.
  */
-using Valrolor.Logging;
 using System;
 using System.Timers;
 

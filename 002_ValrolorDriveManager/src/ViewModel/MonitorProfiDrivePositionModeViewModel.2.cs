@@ -1,5 +1,4 @@
 using Valrolor.DriveManager.Model;
-using Valrolor.DriveManager.ObjectDictMath;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 using System;
 

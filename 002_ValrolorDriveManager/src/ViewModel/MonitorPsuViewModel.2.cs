@@ -2,26 +2,15 @@ using System;
 using System.Timers;
 
 using Valrolor.DriveManager;
-using Valrolor.DriveManager.DriveIO.CAN.CanOpen;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Converter;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
-using Valrolor.DriveManager.Model.Entities;
-using Valrolor.DriveManager.DriveCommands.CommandMapping;
-using Valrolor.DriveManager.DriveIO.CAN.CanOpen.Maxon;
-using Valrolor.DriveManager.DriveCommands.SavingParameters;
 using Valrolor.IO;
-using Valrolor.DriveManager.Periodicity;
-using Valrolor.DriveManager.View.UserControls.WebBrowser;
 using Xceed.Wpf.Toolkit;
-using Valrolor.DriveManager.Logging;
 using Valrolor.DriveManager.View;
 using System.Windows.Interactivity;
-using Valrolor.DriveManager.View.UserControls;
 using Valrolor.DriveManager.Resources;
-using Valrolor.DriveManager.View.UserControls.Debug;
 using Valrolor.DriveManager.ViewModel.Utilities;
-using Valrolor.DriveManager.DriveIO;
 
 namespace Valrolor.DriveManager.ViewModel
 {

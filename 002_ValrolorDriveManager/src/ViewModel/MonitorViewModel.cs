@@ -14,7 +14,6 @@ using System.Timers;
 
 using System.Windows;
 using log4net;
-using Valrolor.DriveManager.Commands;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 

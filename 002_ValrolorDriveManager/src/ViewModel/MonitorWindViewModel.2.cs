@@ -1,5 +1,4 @@
 using System;
-using Valrolor.DriveManager.DriveAxis;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 

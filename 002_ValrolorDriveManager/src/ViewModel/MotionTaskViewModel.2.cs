@@ -1,5 +1,4 @@
 using Valrolor.DriveManager.Model;
-using Valrolor.DriveManager.Util;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.View.OperationModes;
 using Valrolor.DriveManager.ViewModel.OperationModes;
@@ -17,7 +16,6 @@ using System.Windows.Controls;
 using Control = System.Windows.Controls.Control;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Valrolor.DriveManager.View.Dialog;
 
 
 namespace Valrolor.DriveManager.ViewModel

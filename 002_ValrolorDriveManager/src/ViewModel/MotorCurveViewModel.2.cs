@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Abt.Controls.SciChart;
 using Valrolor.DriveManager.Model;
-using Valrolor.DriveManager.Tools;
 using Valrolor.DriveManager.ViewModel;
 using Valrolor.DriveManager.ViewModel.Oscilloscope;
 using System.Windows.Media;

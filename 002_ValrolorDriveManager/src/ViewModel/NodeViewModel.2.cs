@@ -15,7 +15,6 @@ namespace Valrolor.DriveManager.ViewModel
 {
     using System.Collections.Generic;
     using Valrolor.DriveManager.Service;
-    using Valrolor.Logging;
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Input;

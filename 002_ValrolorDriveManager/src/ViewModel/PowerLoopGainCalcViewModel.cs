@@ -9,8 +9,6 @@ using System;
 using System.Windows.Input;
 using Valrolor.DriveManager.Model;
 using Valrolor.IO;
-using Valrolor.IO.ObjectDictionary;
-using Valrolor.IO.ObjectDictionary.Communication;
 
 namespace Valrolor.DriveManager.ViewModel
 {

@@ -1,4 +1,3 @@
-using Valrolor.DriveManager.Exceptions;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.View.SelectedFilter;

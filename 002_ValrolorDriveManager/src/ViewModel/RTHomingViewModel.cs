@@ -6,7 +6,6 @@
  * and Stop writes 0, so both commands go through that same setter.
  */
 using System;
-using CanOpen;
 using System.Windows.Input;
 using Valrolor.IO;
 using Valrolor.DriveManager.Model;

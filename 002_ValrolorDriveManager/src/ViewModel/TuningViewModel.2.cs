@@ -4,9 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.ViewModel.Parameters;
 using log4net;
-using Valrolor.DriveManager.ViewModel.Domain;
 using Domain = Valrolor.DriveManager.Model.Domain;
 
 namespace Valrolor.DriveManager.ViewModel

@@ -10,12 +10,10 @@
  */
 #region using
 
-using Valrolor.DriveManager.Commands;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.View.SelectedFilter;
-using Valrolor.DriveManager.View.VelocityLoop;
 using Valrolor.DriveManager.ViewModel.Communication;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 using System;

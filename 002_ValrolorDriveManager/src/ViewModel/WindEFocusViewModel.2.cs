@@ -1,7 +1,6 @@
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
-using Valrolor.DriveManager.Utils;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System.Windows.Input;
 using System.Windows.Threading;

@@ -1,4 +1,3 @@
-using Valrolor.AMCTerminals;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View.OperationModes;

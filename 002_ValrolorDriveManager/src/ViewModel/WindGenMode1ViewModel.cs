@@ -9,11 +9,8 @@
  */
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
-using Valrolor.DriveManager.Services;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.View.OperationModes;
-using Valrolor.DriveManager.ViewModel.Devices;
-using Valrolor.Logging;
 using System;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -2,8 +2,6 @@ using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.View.OperationModes;
 using Valrolor.DriveManager.Resources;
-using Valrolor.FastMvvm;
-using Valrolor.Utils;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -12,7 +12,6 @@ namespace Valrolor.DriveManager.ViewModel
     using Valrolor.DriveManager.Model;
     using Valrolor.DriveManager.Resources;
     using Valrolor.DriveManager.View.OperationModes;
-    using Valrolor.DriveManager.ViewModel.Dialog;
     using System;
     using System.Linq;
     using System.Windows.Controls;

@@ -9,8 +9,6 @@ using BootLoaderCAN.HexFile;
 using BootLoaderCAN.Resources;
 using Microsoft.Win32;
 using Valrolor.IO.CAN;
-using Valrolor.IO.COM;
-using Valrolor.IO.CANOpen;
 
 namespace BootLoaderCAN.ViewModel
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Valrolor.WindowsIOToolkit.IO;
 using Valrolor.IO.CANopen;
-using Valrolor.Util;
 using Valrolor.IO;
 using Valrolor.Parser;
 

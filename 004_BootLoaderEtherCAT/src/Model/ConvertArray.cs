@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Valrolor.Util;
-using Valrolor.Util.Conversions;
 
 namespace BootLoaderEtherCAT.Model {
     class ConvertArray {

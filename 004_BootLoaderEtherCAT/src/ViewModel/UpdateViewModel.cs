@@ -1,6 +1,5 @@
 using BootLoaderEtherCAT.IO;
 using Xceed.Wpf.Toolkit;
-using Valrolor.IO.ImageProtocol;
 using System.Windows;
 using System.Xml.Schema;
 using System.Data.SqlTypes;

@@ -2,7 +2,6 @@
  * Modal window that shows a data grid, an error text and a chart side by side. The OK button ends
  * it with a true result, while the Close command closes it without setting a result.
  */
-using Valrolor.DriveManager.ViewModel.DigitalFilter;
 using System.Windows;
 using System.Windows.Input;
 

@@ -7,7 +7,6 @@ using Abt.Controls.SciChart.Visuals.Annotations;
 
 
 using System.Windows.Controls;
-using Valrolor.IO.Devices;
 using System.Windows;
 
 

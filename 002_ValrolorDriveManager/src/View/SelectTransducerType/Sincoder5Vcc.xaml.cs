@@ -4,7 +4,6 @@
  */
 using Abt.Controls.SciChart.Model.DataSeries;
 using Abt.Controls.SciChart.Visuals.Annotations;
-using Valrolor.IO.Devices;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -2,7 +2,6 @@
  * Window for digital filter settings that closes through the routed Close command. The markup's
  * Close button raises that command, and the constructor's binding routes it to CloseWindow.
  */
-using Valrolor.DriveManager.ViewModel.DigitalFilter;
 using System.Windows;
 using System.Windows.Input;
 

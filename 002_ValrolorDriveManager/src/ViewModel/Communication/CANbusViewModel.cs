@@ -15,12 +15,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using Valrolor.Communication.OD;
 using Valrolor.DriveManager.View.Communication;
 using Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
-using Valrolor.DriveManager.Utilities;
 
 namespace Valrolor.DriveManager.ViewModel.Communication
 {

@@ -5,7 +5,6 @@
  * dictionary.
  */
 using Valrolor.DriveManager.Resources;
-using Valrolor.ObjectDictionary;
 
 namespace Valrolor.DriveManager.ViewModel.Communication
 {

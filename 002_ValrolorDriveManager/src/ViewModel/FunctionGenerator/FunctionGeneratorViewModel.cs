@@ -9,7 +9,6 @@ using System;
 using System.ComponentModel;
 using System.Threading;
 using System.Windows.Input;
-using Valrolor.Logging;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 using log4net;

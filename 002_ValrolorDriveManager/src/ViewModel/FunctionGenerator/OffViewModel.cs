@@ -2,7 +2,6 @@
  * Holds one function generator setting, an integer offset. Each assignment is passed to the object
  * dictionary under the Offset name and raises a property change.
  */
-using Valrolor.Logging;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
 using log4net;

@@ -10,7 +10,6 @@ using System.Threading;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.ViewModel.UnitConversion;
-using Valrolor.ObjectDictionary;
 
 namespace Valrolor.DriveManager.ViewModel.OperationModes
 {

@@ -21,7 +21,6 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
     using CsvHelper.TypeConversion;
     using System.Text;
     using Xceed.Wpf.Toolkit;
-    using Valrolor.DriveManager.Mediator.Messages.Oscilloscope;
     using System.Collections.ObjectModel;
     using Abt.Controls.SciChart;
     using Valrolor.DriveManager.Service.FrameworkDialogs.OpenFile;

@@ -24,7 +24,6 @@ using Valrolor.DriveManager.ViewModel.Utilities;
 using Abt.Controls.SciChart;
 using System.Windows.Input;
 using Valrolor.DriveManager.Resources;
-using Valrolor.DriveManager.Model.Communication;
 using Valrolor.DriveManager.Service;
 using Valrolor.DriveManager.Service.FrameworkDialogs.FolderBrowse;
 using Valrolor.DriveManager.Service.FrameworkDialogs.OpenFile;

@@ -13,7 +13,6 @@ using System.Windows;
 using Abt.Controls.SciChart.Visuals.Annotations;
 using System.Windows.Shapes;
 using Abt.Controls.SciChart.Visuals.RenderableSeries;
-using Valrolor.Logging;
 
 namespace Valrolor.DriveManager.ViewModel.Oscilloscope
 {

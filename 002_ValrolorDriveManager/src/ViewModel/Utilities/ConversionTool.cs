@@ -21,7 +21,6 @@ using Valrolor.DriveManager.Service;
 using System.Diagnostics;
 using BootLoader.HexFile;
 using Ionic.Zip;
-using Valrolor.Logging;
 using System.Collections;
 using MessageBox = Xceed.Wpf.Toolkit.MessageBox;
 

@@ -8,7 +8,6 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
     using Valrolor.DriveManager.Model;
     using System.Collections.ObjectModel;
     using System.Collections.Generic;
-    using Valrolor.DriveManager.ViewModel.Tools;
 
 
     using Valrolor.DriveManager.ViewModel.UnitConversion;

@@ -1,5 +1,4 @@
 using Valrolor.DriveManager.Model;
-using Valrolor.DriveManager.UI;
 using System.ComponentModel;
 
 namespace Valrolor.DriveManager.ViewModel.WizardIdentification

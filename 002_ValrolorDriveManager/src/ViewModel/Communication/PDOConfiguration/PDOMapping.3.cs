@@ -1,5 +1,4 @@
 using System;
-using Valrolor.DriveManager.ViewModel.Common;
 
 namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
 {
