@@ -938,7 +938,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             return ItsOk && FunctionSpeed1 != 0 && Acceleration != 0 && RecordingTime != 0;            
         }
 
-        internal override TryGoNextEnum TryGoNext(Valrolor.DriveManager.ViewModel.GoNextDelegate goNextDelegate)
+        internal override TryGoNextEnum TryGoNext(GoNextDelegate goNextDelegate)
         {
             Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, Valrolor.DriveManager.Resources.UIStrings.DlgShowMakeSureNoObstaclesAroundTheMotorText, Valrolor.DriveManager.Resources.UIStrings.dlgInformation, MessageBoxButton.OK, MessageBoxImage.Warning);
             return TryGoNextEnum.OK;
