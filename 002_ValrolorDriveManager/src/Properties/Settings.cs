@@ -38,19 +38,7 @@ namespace Valrolor.DriveManager.Properties
             IdToolFolder = string.Empty;
             OscilloScopeDialog = string.Empty;
             UpDownDialog = string.Empty;
-            if (!File.Exists(path))
-            {
-                return;
-            }
-            Dictionary<string, string> values = new Dictionary<string, string>();
-            foreach (string line in File.ReadAllLines(path))
-            {
-                int split = line.IndexOf('=');
-                if (split > 0)
-                {
-                    values[line.Substring(0, split)] = line.Substring(split + 1);
-                }
-            }
+            Dictionary<string, string> values = Valrolor.IO.Properties.SettingsFile.Read(path);
             if (values.ContainsKey("ApplicationCulture"))
             {
                 ApplicationCulture = new CultureInfo(values["ApplicationCulture"]);
@@ -71,14 +59,11 @@ namespace Valrolor.DriveManager.Properties
 
         public void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllLines(path, new string[]
-            {
+            Valrolor.IO.Properties.SettingsFile.Write(path,
                 "ApplicationCulture=" + ApplicationCulture.Name,
                 "IdToolFolder=" + IdToolFolder,
                 "OscilloScopeDialog=" + OscilloScopeDialog,
-                "UpDownDialog=" + UpDownDialog
-            });
+                "UpDownDialog=" + UpDownDialog);
         }
     }
 }

@@ -34,15 +34,7 @@ namespace BootLoaderEtherCAT.Properties
             PortName = string.Empty;
             BaudRate = string.Empty;
             ApplicationCulture = CultureInfo.CurrentUICulture;
-            if (!File.Exists(path))
-                return;
-            Dictionary<string, string> values = new Dictionary<string, string>();
-            foreach (string line in File.ReadAllLines(path))
-            {
-                int split = line.IndexOf('=');
-                if (split > 0)
-                    values[line.Substring(0, split)] = line.Substring(split + 1);
-            }
+            Dictionary<string, string> values = Valrolor.IO.Properties.SettingsFile.Read(path);
             if (values.ContainsKey("PortName"))
                 PortName = values["PortName"];
             if (values.ContainsKey("BaudRate"))
@@ -53,13 +45,10 @@ namespace BootLoaderEtherCAT.Properties
 
         public void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllLines(path, new string[]
-            {
+            Valrolor.IO.Properties.SettingsFile.Write(path,
                 "PortName=" + PortName,
                 "BaudRate=" + BaudRate,
-                "ApplicationCulture=" + ApplicationCulture.Name
-            });
+                "ApplicationCulture=" + ApplicationCulture.Name);
         }
     }
 }

@@ -35,19 +35,7 @@ namespace Valrolor.IO.Properties
             CommunicationInterface = InterfaceType.None;
             CommunicationPort = string.Empty;
             BaudRate = string.Empty;
-            if (!File.Exists(path))
-            {
-                return;
-            }
-            Dictionary<string, string> values = new Dictionary<string, string>();
-            foreach (string line in File.ReadAllLines(path))
-            {
-                int split = line.IndexOf('=');
-                if (split > 0)
-                {
-                    values[line.Substring(0, split)] = line.Substring(split + 1);
-                }
-            }
+            Dictionary<string, string> values = SettingsFile.Read(path);
             InterfaceType type;
             if (values.ContainsKey("CommunicationInterface") && Enum.TryParse(values["CommunicationInterface"], out type))
             {
@@ -65,13 +53,10 @@ namespace Valrolor.IO.Properties
 
         public void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllLines(path, new string[]
-            {
+            SettingsFile.Write(path,
                 "CommunicationInterface=" + CommunicationInterface,
                 "CommunicationPort=" + CommunicationPort,
-                "BaudRate=" + BaudRate
-            });
+                "BaudRate=" + BaudRate);
         }
     }
 }
