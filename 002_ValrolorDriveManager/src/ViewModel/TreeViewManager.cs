@@ -10,7 +10,7 @@
  * first. SetFileNames must be called before the worker runs, because worker_DoWork reads the
  * stored names and grid flag.
  */
-using BootLoader.HexFile;
+using BootLoaderCAN.HexFile;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;

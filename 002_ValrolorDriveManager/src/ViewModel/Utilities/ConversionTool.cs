@@ -19,7 +19,7 @@ using Valrolor.Parser;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Service;
 using System.Diagnostics;
-using BootLoader.HexFile;
+using BootLoaderCAN.HexFile;
 using Ionic.Zip;
 using System.Collections;
 using MessageBox = Xceed.Wpf.Toolkit.MessageBox;
