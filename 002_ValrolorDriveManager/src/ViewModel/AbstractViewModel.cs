@@ -378,6 +378,14 @@ namespace Valrolor.DriveManager.ViewModel
             }
         }
 
+        /// <summary>
+        /// True when the axis's object dictionary holds the named object.
+        /// </summary>
+        protected bool ObjectExists(string objectName)
+        {
+            return this.bq.GetODEntry(objectName) != null;
+        }
+
         public IAxisDataService AxisDataService
         {
             get { return this.bq; }

@@ -15,6 +15,7 @@ using System.Linq;
 using Valrolor.DriveManager.Model;
 using System.Windows.Threading;
 using Valrolor.DriveManager.View;
+using Valrolor.DriveManager.View.FunctionGenerator;
 
 namespace Valrolor.DriveManager.ViewModel
 {

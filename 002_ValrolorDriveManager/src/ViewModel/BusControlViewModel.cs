@@ -14,6 +14,7 @@ using System;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using Valrolor.DriveManager.View.FunctionGenerator;
 
 namespace Valrolor.DriveManager.ViewModel
 {

@@ -26,6 +26,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// set, and apply clears it.
         /// </summary>
         private bool valuesModified;
+        private bool isLoaded;
         private bool isLPF;
         private bool isDiabledFilter;
         private bool isLagFilter;
@@ -340,6 +341,7 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("PoleFrequency","poleFreq["+filterNumber+"]");
             // RefreshContent is called only after all five mappings have been added.
             RefreshContent();
+            isLoaded = true;
         }
 
         #endregion

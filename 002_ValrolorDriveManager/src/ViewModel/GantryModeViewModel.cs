@@ -18,6 +18,7 @@ using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Input;
 using System.Windows.Controls;
+using Valrolor.DriveManager.View.FunctionGenerator;
 
 namespace Valrolor.DriveManager.ViewModel
 {
@@ -288,7 +289,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 isGantryMaster = value;
-                if (UpdateChannelAvailable)
+                if (br)
                 {
                     byte isMasterValue = (byte)isMaster;
                     isMasterValue &= (byte)0b0010;
@@ -341,7 +342,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 isSyncMaster = value;
-                if (UpdateChannelAvailable)
+                if (br)
                 {
                     byte isMasterValue = (byte)isMaster;
                     isMasterValue &= (byte)0b0001;

@@ -180,7 +180,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // the new rating. ratedCurrent is stored first because the MaximumCurrentCiA402
                 // setter reads RatedCurrent. For example, MaximumCurrent 10 with a new rating of
                 // 5000 gives 10 / 5 * 1000 = 2000.
-                if (IsFeatureDefined)
+                if (br)
                 {
                     MaximumCurrentCiA402 = (ushort)((double)(MaximumCurrent / (((float)value) / 1000.0f)) * 1000);
                 }
@@ -237,7 +237,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // then computes and rounds maximumCurrent from it. For example, 7.3333 at a rating
                 // of 3000 gives 2444.43, stored as 2444 and shown back as 7.33. When
                 // IsFeatureDefined is false, the entry changes nothing.
-                if (IsFeatureDefined)
+                if (br)
                 {
                     MaximumCurrentCiA402 = (ushort)((double)(value / (((float)RatedCurrent / 1000.0f))) * 1000);
 

@@ -99,6 +99,14 @@ namespace Valrolor.DriveManager.ViewModel
         private DelegateCommand cancelClosingCommand;
         #endregion
 
+        /// <summary>
+        /// Combo entries of the four recorded channels, as ReloadChannels last set them.
+        /// </summary>
+        public ODComboEntry Channel1Object { get { return channel1Object; } }
+        public ODComboEntry Channel2Object { get { return channel2Object; } }
+        public ODComboEntry Channel3Object { get { return channel3Object; } }
+        public ODComboEntry Channel4Object { get { return channel4Object; } }
+
         #region Properties
         /// <summary>
         /// Exposes ObjectList

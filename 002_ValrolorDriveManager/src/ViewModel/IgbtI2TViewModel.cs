@@ -247,7 +247,7 @@ namespace Valrolor.DriveManager.ViewModel
             Valrolor.DriveManager.Service.ApplicationSettingsManager _applSetting = new Valrolor.DriveManager.Service.ApplicationSettingsManager();
             // The size description read from the drive selects the entry in the current table
             // below.
-            string drvSize = (string)BlueAccess.ReadUpdated("drvsizdsc");
+            string drvSize = (string)bq.ReadUpdated("drvsizdsc");
             ushort[] nominalPeakValues = new ushort[2];
             nominalPeakValues = getNominalAndPeakCurrent(drvSize);
             this.nominalCurrent = nominalPeakValues[0];
@@ -261,8 +261,8 @@ namespace Valrolor.DriveManager.ViewModel
             // the result, which must therefore be a boxed float or the unbox throws.
             if (axis.OD.findObject("igbtParamIndex") != null)   
             {
-                BlueAccess.SilentWrite("igbtParamIndex", (ushort)4);
-                this.maxIgbtTemp = (ushort)(float)BlueAccess.ReadUpdated("igbtParamValue");        
+                bq.SilentWrite("igbtParamIndex", (ushort)4);
+                this.maxIgbtTemp = (ushort)(float)bq.ReadUpdated("igbtParamValue");        
             }
             else
             {

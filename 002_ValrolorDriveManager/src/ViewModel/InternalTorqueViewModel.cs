@@ -13,6 +13,7 @@ using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Controls;
+using Valrolor.DriveManager.View.FunctionGenerator;
 
 namespace Valrolor.DriveManager.ViewModel
 {

@@ -12,6 +12,7 @@ using Valrolor.DriveManager.View;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System.Windows.Threading;
 using System.Threading;
+using Valrolor.DriveManager.View.FunctionGenerator;
 
 namespace Valrolor.DriveManager.ViewModel
 {

@@ -80,7 +80,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                AddProperty("VelCorrectionFactor", "velLUTcorrectionFactor");
 
-               float voltage = (float)propertyBuffer.ReadUpdated("dCBusVoltage");
+               float voltage = (float)bq.ReadUpdated("dCBusVoltage");
                correctionFormula = "Velocity Input = Measured velocity + (Vbus - " + voltage.ToString() + ") * input correction";
             }
          }
@@ -185,7 +185,7 @@ namespace Valrolor.DriveManager.ViewModel
          }
          set
          {
-            if ((gainSchedulingActivationOnlyInDeceleration != value) && isLookupLoadedFromDrive && isGsActivationParameterPresent)
+            if ((gainSchedulingActivationOnlyInDeceleration != value) && br && isGsActivationParameterPresent)
             {
                UpdateObjectDictionary("GainSchedulingActivationOnlyInDeceleration", value);
             }
@@ -202,7 +202,7 @@ namespace Valrolor.DriveManager.ViewModel
          }
          set
          {
-            if ((gainSchedulingEnable != value) && isLookupLoadedFromDrive && IsGsEnableParameterPresent)
+            if ((gainSchedulingEnable != value) && br && IsGsEnableParameterPresent)
             {
                UpdateObjectDictionary("GainSchedulingEnable", value);
             }
@@ -826,13 +826,13 @@ namespace Valrolor.DriveManager.ViewModel
                isGSVelocityLUT = false;
                isThetaLUT = false;
 
-               switch (propertyBuffer.Axis.FactorGroup.VelocityUnits_itf)
+               switch (bq.Axis.FactorGroup.VelocityUnits_itf)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = "[incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (propertyBuffer.Axis.FactorGroup.PositionUnits_itf)
+                     switch (bq.Axis.FactorGroup.PositionUnits_itf)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = "[incs/s]";
@@ -910,13 +910,13 @@ namespace Valrolor.DriveManager.ViewModel
                isGSPressureLUT = false;
                isGSVelocityLUT = false;
                isThetaLUT = false;
-               switch (propertyBuffer.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = "[incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (propertyBuffer.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = "[incs/s]";
@@ -991,13 +991,13 @@ namespace Valrolor.DriveManager.ViewModel
                   temp = "Velocità";
                }
                TitleLabel = "Look-up Table: " + temp + " - Theta Offset";
-               switch (propertyBuffer.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = temp + " [incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (propertyBuffer.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = temp + " [incs/s]";
@@ -1052,13 +1052,13 @@ namespace Valrolor.DriveManager.ViewModel
                }
                TitleLabel = "Look-up Table: " + temp2 + " - ID";
 
-               switch (propertyBuffer.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = temp2 + " [incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (propertyBuffer.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = temp2 + " [incs/s]";
@@ -1188,13 +1188,13 @@ namespace Valrolor.DriveManager.ViewModel
                IsGantryLUT = false;
                IsWindLUT = false;
                isThetaLUT = false;
-               switch (propertyBuffer.Axis.FactorGroup.VelocityUnits_itf)
+               switch (bq.Axis.FactorGroup.VelocityUnits_itf)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = "[incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (propertyBuffer.Axis.FactorGroup.PositionUnits_itf)
+                     switch (bq.Axis.FactorGroup.PositionUnits_itf)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = "[incs/s]";
@@ -1270,13 +1270,13 @@ namespace Valrolor.DriveManager.ViewModel
                IsGantryLUT = false;
                IsWindLUT = false;
                isThetaLUT = false;
-               switch (propertyBuffer.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = "[incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (propertyBuffer.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = "[incs/s]";
@@ -1347,13 +1347,13 @@ namespace Valrolor.DriveManager.ViewModel
                   temp = "Velocità";
                }
                TitleLabel = "Look-up Table: " + temp + " - Theta Offset";
-               switch (propertyBuffer.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = temp + " [incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (propertyBuffer.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = temp + " [incs/s]";
@@ -1408,13 +1408,13 @@ namespace Valrolor.DriveManager.ViewModel
                }
                TitleLabel = "Look-up Table: " + temp2 + " - ID";
 
-               switch (propertyBuffer.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = temp2 + " [incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (propertyBuffer.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = temp2 + " [incs/s]";
@@ -1451,7 +1451,7 @@ namespace Valrolor.DriveManager.ViewModel
                      break;
                }
                OutputUnitsLabel = "Id [Apk]";
-               float voltage = (float)propertyBuffer.ReadUpdated("dCBusVoltage");
+               float voltage = (float)bq.ReadUpdated("dCBusVoltage");
                correctionFormula = "Velocity Input = Measured velocity + (Vbus - " + voltage.ToString() + ") * input correction";
                break;
          }

@@ -247,7 +247,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.fieldWeakeningType = value;
 
-                if (this.canBeWritten == true)
+                if (this.br == true)
                 {
                     if ((ushort)fieldWeakeningType == 0x01)
                     {
@@ -278,7 +278,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.fieldWeakeningSlope = value;
 
-                if (this.canBeWritten == true)
+                if (this.br == true)
                 {
                     FieldWeakening = (ushort)((ushort)fieldWeakeningIDLimit + (ushort)fieldWeakeningSlope + (ushort)fieldWeakeningType);
                 }
@@ -297,7 +297,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.fieldWeakeningIDLimit = value;
 
-                if (this.canBeWritten == true)
+                if (this.br == true)
                 {
                     FieldWeakening = (ushort)((ushort)fieldWeakeningIDLimit + (ushort)fieldWeakeningSlope + (ushort)fieldWeakeningType);
                 }
@@ -398,7 +398,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 this.ratedCurrent = value;
-                if (canBeWritten == true)
+                if (br == true)
                 {
                     MaximumCurrentCiA402 = (ushort)((MaximumCurrent / (ratedCurrent / 1000f)) * 1000);
                 }
@@ -446,7 +446,7 @@ namespace Valrolor.DriveManager.ViewModel
                     return;
                 }
 
-                if (canBeWritten == true)
+                if (br == true)
                 {
                     MaximumCurrentCiA402 = (ushort)((value / (RatedCurrent / 1000f)) * 1000);
                 }
@@ -1114,14 +1114,14 @@ namespace Valrolor.DriveManager.ViewModel
                     }
 
                     // Force max_current to 1000 (100%)
-                    this.canalyzer.SilentWrite("maxCurrent", (ushort)1000);
+                    this.bq.SilentWrite("maxCurrent", (ushort)1000);
 
                     // Write the rated current of the motor
                     UpdateObjectDictionary("RatedCurrent", (uint)Math.Round(databaseMotorsViewModel.MotorSelected.RatedCurrent * 1000));
                     this.UpdateSync("RatedCurrent");
 
                     // First READ PEAK Current of Drive
-                    double peakCurrDrive = (float)this.canalyzer.ReadUpdated("driveCurrentPeak");
+                    double peakCurrDrive = (float)this.bq.ReadUpdated("driveCurrentPeak");
 
                     // Now we divide for sqrt of 2 to convert from peak to sinusoidal rms
                     peakCurrDrive /= Math.Sqrt(2);
@@ -1138,11 +1138,11 @@ namespace Valrolor.DriveManager.ViewModel
                     if (databaseMotorsViewModel.MotorSelected.MaximumCurrent > peakCurrDrive)
                     {
                         // Processing when SW version is 1.0.6 or greater
-                        if ((this.canalyzer.Axis.SWVersion.Configuration == SoftwareConfiguration.DI2020) ||
-                            (this.canalyzer.Axis.SWVersion.Configuration == SoftwareConfiguration.DR2020) ||
-                            (this.canalyzer.Axis.SWVersion.Configuration == SoftwareConfiguration.DS2020) ||
-                            (this.canalyzer.Axis.SWVersion.Configuration == SoftwareConfiguration.PUMP_DS) ||
-                            (this.canalyzer.Axis.DriveVersion == DriveVersionEnum.STD) && (this.canalyzer.Axis.SWVersion >= v100_6))
+                        if ((this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.DI2020) ||
+                            (this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.DR2020) ||
+                            (this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.DS2020) ||
+                            (this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.PUMP_DS) ||
+                            (this.bq.Axis.DriveVersion == DriveVersionEnum.STD) && (this.bq.Axis.SWVersion >= v100_6))
                         {
                             Xceed.Wpf.Toolkit.MessageBox.Show(
                                 Application.Current.MainWindow,
@@ -1352,7 +1352,7 @@ namespace Valrolor.DriveManager.ViewModel
         private void ShowThetaOffsetViewExecuted(Control parameter)
         {
             // First reload factor group
-            this.canalyzer.Axis.FactorGroup.ReloadViewSync();
+            this.bq.Axis.FactorGroup.ReloadViewSync();
 
             this.lookupThetaOffsetViewModel.ReloadViewSync();
             // Show LUTView window
@@ -1421,7 +1421,7 @@ namespace Valrolor.DriveManager.ViewModel
         private void ShowConfigureFWLUTWindowExecuted(Control parameter)
         {
             // First reload factor group
-            this.canalyzer.Axis.FactorGroup.ReloadViewSync();
+            this.bq.Axis.FactorGroup.ReloadViewSync();
 
             this.lookupFWViewModel.ReloadViewSync();
             // Show LUTView window

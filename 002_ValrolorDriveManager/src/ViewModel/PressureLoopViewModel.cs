@@ -51,7 +51,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// <summary>
         /// Get access to the Factor Group
         /// </summary>
-        public FactorGroup FactorGroup { get { return this.bo.Axis.FactorGroup; } }
+        public FactorGroup FactorGroup { get { return this.bq.Axis.FactorGroup; } }
 
         #endregion External properties
 
@@ -396,7 +396,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         private void GainSchedulingPressureCommandExecuted(Control parameter)
         {
-            this.bo.Axis.FactorGroup.ReloadViewSync();
+            this.bq.Axis.FactorGroup.ReloadViewSync();
             lookupGainPressureViewModel.ReloadViewSync();
             dialogService.ShowDialog<LutSPView>(this, lookupGainPressureViewModel, parameter);
         }
@@ -419,7 +419,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         private void GainSchedulingVelocityCommandExecuted(Control parameter)
         {
-            this.bo.Axis.FactorGroup.ReloadViewSync();
+            this.bq.Axis.FactorGroup.ReloadViewSync();
             lookupGainVelocityViewModel.ReloadViewSync();
             dialogService.ShowDialog<LutSPView>(this, lookupGainVelocityViewModel, parameter);
         }

@@ -215,7 +215,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // only the local field changes and nothing reaches the drive. The sum keeps bit 4
                 // and clears every other bit, not just the low nibble. For example, locmod 0x13
                 // with mode 2 gives 0x10 + 2 = 0x12.
-                if (this.Configurator)
+                if (this.br)
                 {
                     // Clean the Lower nibble of the current Locmod
                     // Set the lower nibble with the combobox selection

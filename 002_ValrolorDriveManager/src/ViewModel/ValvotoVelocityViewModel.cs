@@ -476,7 +476,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // Values below 0 become 0. On anything but the primary axis the input is
                 // discarded.
                 value = Math.Max(value, 0);
-                if (primaryAxis)
+                if (br)
                 {
                     // Reverses the formula: 10.0 Nm with RatedCurrent 4000 mA gives 10.0 / 4.0 ×
                     // 1000 = 2500. That is stored through the MaximumTorqueCiA402 setter, so the
@@ -550,7 +550,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreeshold; }
             set
             {
-                if (primaryAxis)
+                if (br)
                 {
                     // Scales the typed speed to a raw threshold: 4.0 with a factor of 1.5 stores
                     // and sends 6.0. The display is then set to 4.0, and the display setter stops
@@ -595,7 +595,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreesholdDisplay; }
             set
             {
-                if (primaryAxis)
+                if (br)
                 {
                     if (value != windSpeedThreesholdDisplay)
                     {

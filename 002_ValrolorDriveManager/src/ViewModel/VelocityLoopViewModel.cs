@@ -20,6 +20,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Valrolor.DriveManager.View.VelocityLoop;
 
 #endregion
 
@@ -260,7 +261,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // MaximumCurrent 10 with a new RatedCurrent of 4000 gives 10 / 4 * 1000 = 2500.
                 // ratedCurrent is assigned first because the MaximumCurrentCiA402 setter reads
                 // RatedCurrent.
-                if (IsViewDataValid)
+                if (br)
                 {
                     MaximumCurrentCiA402 = (ushort)(MaximumCurrent / ((float)value / 1000f) * 1000);
                 }
@@ -292,7 +293,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             set
             {
-                if (IsViewDataValid)
+                if (br)
                 {
                     // This is the only path that changes MaximumCurrent, and before view data is
                     // valid the setter does nothing. The cast to ushort truncates, so input snaps

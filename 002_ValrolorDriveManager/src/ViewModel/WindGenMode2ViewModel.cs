@@ -477,7 +477,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // Negative torques are clamped to 0. Unless this is the primary axis, the value is
                 // dropped and nothing is sent.
                 value = Math.Max(value, 0);
-                if (primaryAxis)
+                if (br)
                 {
                     // Inverts the formula above. 7.5 Nm with RatedCurrent 5000 mA gives 7.5 / 5.0
                     // × 1000 = 1500. That goes through the MaximumTorqueCiA402 setter, so
@@ -551,7 +551,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreeshold; }
             set
             {
-                if (primaryAxis)
+                if (br)
                 {
                     // Converts a typed speed to the raw threshold: 3.5 with voltPerMtPerSec 2.0
                     // stores and sends 7.0. The display is then set to 3.5. When the display
@@ -597,7 +597,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreesholdDisplay; }
             set
             {
-                if (primaryAxis)
+                if (br)
                 {
                     if (value != windSpeedThreesholdDisplay)
                     {

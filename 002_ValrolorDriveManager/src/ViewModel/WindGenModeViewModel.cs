@@ -447,7 +447,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // then recomputes and announces BrakingTorque. Otherwise the input is dropped and
                 // the field keeps its value. For example, 6.0 with rated current 12000 gives 6 /
                 // 12 × 1000 = 500, which maps back to 6.0.
-                if (this.Configurator)
+                if (this.br)
                 {
                     this.MaximumTorqueCiA402 = (UInt16)(Math.Round(value / ((Single)this.RatedCurrent / 1000) * 1000));
                 }
@@ -542,7 +542,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // In Configurator mode, value is the speed the user entered. The drive gets that
                 // speed times VoltPerMtPerSec, rounded to two decimals (3 × 1.25 = 3.75), and the
                 // entered speed becomes the display value.
-                if (this.Configurator)
+                if (this.br)
                 {
                     this.windSpeedThreeshold = (Single)Math.Round(value * this.VoltPerMtPerSec, 2);
                     this.OnPropertyChanged("WindSpeedThreeshold");
@@ -596,7 +596,7 @@ namespace Valrolor.DriveManager.ViewModel
 
             set
             {
-                if (this.Configurator)
+                if (this.br)
                 {
                     // This equality check ends the mutual recursion: WindSpeedThreeshold calls
                     // back into this setter with the same value, which then does nothing. For

@@ -177,7 +177,7 @@ namespace Valrolor.DriveManager.ViewModel.FunctionGenerator
         {
             get
             {
-                return bo.Axis.FactorGroup;
+                return bq.Axis.FactorGroup;
             }
         }
 

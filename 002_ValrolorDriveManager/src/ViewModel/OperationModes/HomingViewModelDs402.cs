@@ -157,7 +157,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
         {
             get
             {
-                return bo.Axis.FactorGroup;
+                return bq.Axis.FactorGroup;
             }
         }
 

@@ -231,12 +231,12 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
 
             // Optional objects are tested through driveAccess.GetODEntry before their properties
             // are registered.
-            if (driveAccess.GetODEntry("acc_softStart") != null)
+            if (bq.GetODEntry("acc_softStart") != null)
             {
                 AddProperty("Acceleration", "acc_softStart");
             }
 
-            if (this.driveAccess.GetODEntry("ssTargetVelocity") != null)
+            if (this.bq.GetODEntry("ssTargetVelocity") != null)
             {
                 this.AddProperty("Velocity", "ssTargetVelocity");
             }

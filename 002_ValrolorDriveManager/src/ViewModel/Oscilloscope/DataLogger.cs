@@ -391,7 +391,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             else
             {
                 // No SD
-                recordingSize = (uint)axisService.ReadUpdated("dlgsiz");
+                recordingSize = (uint)bq.ReadUpdated("dlgsiz");
                 // The size is read from dlgsiz first because uploadMemory copies exactly
                 // recordingSize bytes, checking for cancellation after each chunk.
                 uploadMemory(true, e); //true for checkStop
@@ -417,7 +417,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             }
             if (DLControl == DataLoggerControl.ReadyForDownload)
             {
-                recordingSize = (uint)axisService.ReadUpdated("dlgsiz");
+                recordingSize = (uint)bq.ReadUpdated("dlgsiz");
                 uploadMemory(false, null);
                 RecordingInProgress = false;
                 RecordingDone = true;
@@ -431,7 +431,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         {
             get
             {
-                return this.axisService.Axis.FactorGroup;
+                return this.bq.Axis.FactorGroup;
             }
         }
 

@@ -102,7 +102,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.codeType != value || WriteAllValuesIntoAxis)
+                    if (this.codeType != value || br)
                     {
                         this.codeType = value;
                         UpdateObjectDictionary("CodeType", value);
@@ -132,7 +132,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.incrementsPerMotorTurns != value || WriteAllValuesIntoAxis)
+                    if (this.incrementsPerMotorTurns != value || br)
                     {
                         this.incrementsPerMotorTurns = value;
                         UpdateObjectDictionary("IncrementsPerMotorTurns", value);
@@ -150,7 +150,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.encoderPoles != value || WriteAllValuesIntoAxis)
+                    if (this.encoderPoles != value || br)
                     {
                         this.encoderPoles = value;
                         UpdateObjectDictionary("EncoderPoles", value);
@@ -168,7 +168,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.thetaEncoder != value || WriteAllValuesIntoAxis)
+                    if (this.thetaEncoder != value || br)
                     {
                         this.thetaEncoder = value;
                         UpdateObjectDictionary("ThetaEncoder", value);

@@ -252,7 +252,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.resolverPoles != value || WriteAllValuesIntoAxis)
+                    if (this.resolverPoles != value || br)
                     {
                         this.resolverPoles = value;
                         UpdateObjectDictionary("ResolverPoles", value);
@@ -284,7 +284,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                 {
                     if (Axis.SWVersion >= new SoftwareVersion(1, 0, 0))
                     {
-                        if (this.thetaAngle != value || WriteAllValuesIntoAxis)
+                        if (this.thetaAngle != value || br)
                         {
                             this.thetaAngle = value;
                             UpdateObjectDictionary("ThetaAngle", value);
@@ -587,7 +587,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             get { return sin2Cos2Tolerant; }
             set
             {
-                if (this.sin2Cos2Tolerant != value || WriteAllValuesIntoAxis)
+                if (this.sin2Cos2Tolerant != value || br)
                 {
                     ushort tempFlags = strutturona[optionOffset + FLAGS_OFFSET];
                     if (value)
@@ -611,7 +611,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             get { return longCableCompensation; }
             set
             {
-                if (this.longCableCompensation != value || WriteAllValuesIntoAxis)
+                if (this.longCableCompensation != value || br)
                 {
                     ushort tempFlags = strutturona[optionOffset + FLAGS_OFFSET];
                     if (value)

@@ -118,7 +118,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             get { return sinesPerMotorTurns; }
             set
             {
-                if (this.sinesPerMotorTurns != value || WriteAllValuesIntoAxis)
+                if (this.sinesPerMotorTurns != value || br)
                 {
                     this.sinesPerMotorTurns = value;
                     UpdateObjectDictionary("SinesPerMotorTurns", value);
@@ -151,7 +151,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.thetaEncoder != value || WriteAllValuesIntoAxis)
+                    if (this.thetaEncoder != value || br)
                     {
                         this.thetaEncoder = value;
                         UpdateObjectDictionary("ThetaEncoder", value);

@@ -116,7 +116,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             get { return sinesPerMotorTurns; }
             set
             {
-                if (sinesPerMotorTurns != value || RetriggerWriteEvent)
+                if (sinesPerMotorTurns != value || br)
                 {
                     sinesPerMotorTurns = value;
                     UpdateObjectDictionary("SinesPerMotorTurns", value);
@@ -146,7 +146,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if ((thetaEncoder != value) || RetriggerWriteEvent)
+                    if ((thetaEncoder != value) || br)
                     {
                         thetaEncoder = value;
                         UpdateObjectDictionary("ThetaEncoder", value);

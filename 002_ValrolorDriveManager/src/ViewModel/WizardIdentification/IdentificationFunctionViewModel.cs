@@ -24,7 +24,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         private bool waitingForNextConfirm;
 
         public DriveAxis axis;
-        public FactorGroup FactorGroup { get { return bo.Axis.FactorGroup; } }
+        public FactorGroup FactorGroup { get { return bq.Axis.FactorGroup; } }
         #region Get & Set
         private uint samples;
 
@@ -94,7 +94,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             set
             {
                 oWorkingMode = value;
-                if (bp)
+                if (br)
                 {
                     OLocmod = (sbyte)((oLocmod & VOLTAGE_ENABLE_MASK) + (int)oWorkingMode);
                 }
@@ -342,7 +342,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             set
             {
                 workingMode = value;
-                if (bp)
+                if (br)
                 {
                     Locmod = (sbyte)((locmod & VOLTAGE_ENABLE_MASK) + (int)workingMode);
                 }
@@ -810,7 +810,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         public IdentificationFunctionViewModel(DriveAxis axis)
         {
             this.axis = axis;
-            bo.Axis = axis;
+            bq.Axis = axis;
             AddProperty("FunctionSpeed1", "fcnvel1");
             AddProperty("FunctionTrigger", "fcntrg");
             AddProperty("Acceleration", "fcnacc");

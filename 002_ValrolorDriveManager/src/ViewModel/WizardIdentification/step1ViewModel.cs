@@ -64,7 +64,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         {
             get
             {
-                return bo.Axis.FactorGroup;
+                return bq.Axis.FactorGroup;
             }
         }
         private bool savingParametersInactiveLed = true;
@@ -76,7 +76,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         {
             this.identificationFunctionViewModel = identificationFunctionViewModel;            
             this.axis = identificationFunctionViewModel.axis;
-            bo.Axis = identificationFunctionViewModel.axis;
+            bq.Axis = identificationFunctionViewModel.axis;
             
             AddProperty("FunctionSpeed1", "fcnvel1");
             AddProperty("FunctionTrigger", "fcntrg");
@@ -240,7 +240,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             DataLogger dataLogger = new DataLogger(axis);
             dataLogger.OutputMode = OutputModeEnum.SAVE_ON_SD;
 
-            OnRecordingDone onRecordingDone = delegate(Byte[] rawData)
+            Oscilloscope.OnRecordingDone onRecordingDone = delegate(Byte[] rawData)
             {
                 OutputModeEnum outputMode = dataLogger.OutputMode;
                 return;//No implementation
@@ -664,7 +664,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             set
             {
                 this.workingMode = value;   
-                if (this.isInitialized)
+                if (this.br)
                 {
                     Locmod = (SByte)((locmod & VOLTAGE_ENABLE_MASK) + (Byte)workingMode);
                 }
