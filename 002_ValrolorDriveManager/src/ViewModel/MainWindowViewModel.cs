@@ -1,0 +1,362 @@
+/*
+ * View model of the main window, written from what MainWindow, TreeViewManager, ConnectionChecker,
+ * MonitorThread and the axis view models use of it. It keeps the connected nodes (NodeList), every
+ * axis of them (TotalAxisList), the axes shown in a monitor window (MonitoredAxisList) and their
+ * view models (ActiveMonitors). SelectNode/DetectRS232Node read the firmware name (0x100A) of the
+ * nodes on the open link and give, per node ID, the path of its parameter package
+ * (Version/<firmware>.zhm beside the program, the folder File->Open also uses), or an empty string
+ * where no node answers. bwUploadAll/bwUploadSingleNode read every object of the nodes' axes from
+ * the drive while UploadInProgress holds the view models still, then refresh them. The connection
+ * checker and the monitor refresh thread start when a drive is connected.
+ */
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using Valrolor.DriveManager.Model;
+using Valrolor.DriveManager.Properties;
+using Valrolor.DriveManager.Service;
+using Valrolor.IO;
+using Valrolor.IO.CANopen;
+
+namespace Valrolor.DriveManager.ViewModel
+{
+    public class MainWindowViewModel : INotifyPropertyChanged, IDisposable
+    {
+        public delegate void RefreshTV(bool reconnect);
+        public delegate void AutoDetectDelegate();
+
+        /// <summary>True while bwUploadAll/bwUploadSingleNode read the drives: view models neither refresh nor write.</summary>
+        public static bool UploadInProgress { get; set; }
+        public static bool BootloaderRS232IsActive { get; set; }
+        public static bool BootloaderEtherCATIsActive { get; set; }
+
+        private readonly ConnectionManager connectionManager = ConnectionManager.getInstance();
+        internal List<CommunicationNode> nodeList = new List<CommunicationNode>();
+        private ConnectionChecker connectionChecker;
+        private MonitorThread monitorThread;
+        private string selectedNode = string.Empty;
+        private bool deviceConnected;
+        private bool isDriveConnected;
+        private bool offLineMode;
+        private string specialModeLabel = string.Empty;
+
+        public AutoDetectDelegate autoDetectDelegate;
+        public AutoDetectDelegate autoDetectDelegate2;
+        public readonly BackgroundWorker bwUploadAll = new BackgroundWorker();
+        public readonly BackgroundWorker bwUploadSingleNode = new BackgroundWorker();
+
+        public MainWindowViewModel()
+        {
+            TotalAxisList = new List<DriveAxis>();
+            MonitoredAxisList = new ObservableCollection<DriveAxis>();
+            ActiveMonitors = new List<AbstractViewModel>();
+            EthIpList = new List<string>();
+            EthNodeList = new List<CommunicationNode>();
+            bwUploadAll.DoWork += (s, e) => Upload(nodeList.ToArray());
+            bwUploadAll.RunWorkerCompleted += UploadCompleted;
+            bwUploadSingleNode.DoWork += (s, e) => Upload(new[] { (CommunicationNode)e.Argument });
+            bwUploadSingleNode.RunWorkerCompleted += UploadCompleted;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        #region Nodes and axes
+
+        /// <summary>TreeViewManager puts a new empty list here when the last node is gone.</summary>
+        public List<CommunicationNode> NodeList
+        {
+            get { return nodeList; }
+            set { nodeList = value; OnPropertyChanged("NodeCount"); }
+        }
+
+        public int NodeCount
+        {
+            get { return nodeList.Count; }
+        }
+
+        public List<DriveAxis> TotalAxisList { get; private set; }
+        public ObservableCollection<DriveAxis> MonitoredAxisList { get; private set; }
+        public List<AbstractViewModel> ActiveMonitors { get; private set; }
+        public List<string> EthIpList { get; private set; }
+        public List<CommunicationNode> EthNodeList { get; private set; }
+
+        /// <summary>Name the next node gets ("Node n"); TreeViewManager names the node after it.</summary>
+        public string SelectedNode
+        {
+            get { return selectedNode; }
+            set { selectedNode = value; OnPropertyChanged("SelectedNode"); }
+        }
+
+        public byte NodeID { get; set; }
+
+        public InterfaceType SelectedInterface
+        {
+            get { return connectionManager.Type; }
+        }
+
+        public bool IsEnglishSelected
+        {
+            get { return Settings.Default.ApplicationCulture == null || Settings.Default.ApplicationCulture.TwoLetterISOLanguageName == "en"; }
+        }
+
+        public void AddNode(CommunicationNode node)
+        {
+            lock (nodeList)
+            {
+                nodeList.Add(node);
+                if (SelectedInterface == InterfaceType.Ethernet_Interface)
+                    EthNodeList.Add(node);
+            }
+            lock (TotalAxisList)
+            {
+                foreach (DriveAxis axis in node)
+                    TotalAxisList.Add(axis);
+            }
+            OnPropertyChanged("NodeCount");
+        }
+
+        public void RemoveNode(CommunicationNode node)
+        {
+            lock (TotalAxisList)
+            {
+                foreach (DriveAxis axis in node)
+                {
+                    TotalAxisList.Remove(axis);
+                    MonitoredAxisList.Remove(axis);
+                }
+            }
+            lock (nodeList)
+            {
+                nodeList.Remove(node);
+                EthNodeList.Remove(node);
+            }
+            OnPropertyChanged("NodeCount");
+        }
+
+        #endregion Nodes and axes
+
+        #region Node detection
+
+        /// <summary>
+        /// On EtherCAT every slave, on the other links the node IDs 1 to 127, are asked for their
+        /// firmware name; names[id - 1] is the package of node id, string.Empty where none answers.
+        /// error is set when no node answers at all.
+        /// </summary>
+        public void SelectNode(ref List<string> names, ref List<bool> isDM2020, ref bool error)
+        {
+            int last = SelectedInterface == InterfaceType.EtherCAT_Interface ? connectionManager.Connection.SlaveCount : 127;
+            for (int id = 1; id <= last; id++)
+            {
+                string firmware = ReadFirmwareName((byte)id);
+                names.Add(firmware == null ? string.Empty : PackagePath(firmware));
+                isDM2020.Add(firmware != null && firmware.Contains("dm2020"));
+            }
+            error = names.All(n => n == string.Empty);
+        }
+
+        /// <summary>A serial link reaches one drive: node 1. isDx2020RS tells a DM2020 firmware.</summary>
+        public void DetectRS232Node(ref List<string> names, ref bool isDx2020RS)
+        {
+            string firmware = ReadFirmwareName(1);
+            names.Add(firmware == null ? string.Empty : PackagePath(firmware));
+            isDx2020RS = firmware != null && firmware.Contains("dm2020");
+        }
+
+        private string ReadFirmwareName(byte id)
+        {
+            SDOhandler handler = connectionManager.Type == InterfaceType.EtherCAT_Interface
+                ? new Valrolor.IO.EtherCAT.EcatSDOGateway(id) : new SDOhandler(id);
+            handler.Connection = connectionManager.Connection;
+            ODEntry name = new ODEntry(0x100A, 0x09, 0x40);
+            lock (connectionManager.Connection)
+            {
+                if (handler.SDOUpload(name) != 0)
+                    return null;
+            }
+            return ((string)name.getValue()).TrimEnd('\0', ' ');
+        }
+
+        private static string PackagePath(string firmware)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Version", firmware + ".zhm");
+        }
+
+        #endregion Node detection
+
+        #region Upload
+
+        private void Upload(CommunicationNode[] nodes)
+        {
+            UploadInProgress = true;
+            foreach (CommunicationNode node in nodes)
+            {
+                foreach (DriveAxis axis in node)
+                {
+                    foreach (ODEntry entry in axis.OD.GetObjectList())
+                    {
+                        lock (connectionManager.Connection)
+                        {
+                            axis.Handler.SDOUpload(entry);
+                        }
+                    }
+                }
+            }
+        }
+
+        private void UploadCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            UploadInProgress = false;
+            foreach (DriveAxis axis in TotalAxisList.ToArray())
+            {
+                foreach (AbstractViewModel vm in axis.RelatedVMList.ToArray())
+                    vm.RefreshContent();
+            }
+        }
+
+        #endregion Upload
+
+        #region Connection state and background threads
+
+        public bool DeviceConnected
+        {
+            get { return deviceConnected; }
+            set { deviceConnected = value; OnPropertyChanged("DeviceConnected"); }
+        }
+
+        /// <summary>Set once the nodes are in the tree: the connection checker and the monitor thread start.</summary>
+        public bool IsDriveConnected
+        {
+            get { return isDriveConnected; }
+            set
+            {
+                isDriveConnected = value;
+                DeviceConnected = value;
+                if (value && connectionChecker == null)
+                {
+                    connectionChecker = new ConnectionChecker(this);
+                    monitorThread = new MonitorThread(this);
+                    connectionChecker.Start();
+                    monitorThread.Start();
+                }
+                OnPropertyChanged("IsDriveConnected");
+            }
+        }
+
+        public void StopBackgoundWorker()
+        {
+            connectionChecker?.Suspend();
+            monitorThread?.Suspend();
+        }
+
+        public void RestartBackgoundWorker()
+        {
+            connectionChecker?.Resume();
+            monitorThread?.Resume();
+        }
+
+        public bool OffLineMode
+        {
+            get { return offLineMode; }
+            set { offLineMode = value; OnPropertyChanged("OffLineMode"); }
+        }
+
+        /// <summary>File->Open without a drive: the program goes into (or back out of) offline mode.</summary>
+        public void SwitchModeExecuted()
+        {
+            connectionManager.IsOffLineMode = !OffLineMode;
+            OffLineMode = connectionManager.IsOffLineMode;
+        }
+
+        /// <summary>When the program closes: the drives' link is let go, so their serial port is free again.</summary>
+        public void ActivateSMICommunication()
+        {
+            StopBackgoundWorker();
+            if (connectionManager.IsConnected)
+                connectionManager.Disconnect();
+        }
+
+        /// <summary>The connection checker's call when a node goes away (false) or comes back (true).</summary>
+        public void RefreshTreeView(bool reconnect)
+        {
+            DeviceConnected = reconnect;
+            if (reconnect && ActiveVM != null)
+                ActiveVM.RefreshContent();
+        }
+
+        public void NotifyAccessLevelChanged()
+        {
+            ServiceLocator.Resolve<IMessageBroker>().NotifyColleagues("AccessLevelChanged");
+        }
+
+        public void Dispose()
+        {
+            connectionChecker?.TerminateAndWait();
+            monitorThread?.TerminateAndWait();
+            bwUploadAll.Dispose();
+            bwUploadSingleNode.Dispose();
+        }
+
+        #endregion Connection state and background threads
+
+        #region Monitors
+
+        public void AddMonitor(AbstractViewModel viewModel)
+        {
+            lock (ActiveMonitors)
+            {
+                ActiveMonitors.Add(viewModel);
+            }
+        }
+
+        public void RemoveMonitor(AbstractViewModel viewModel)
+        {
+            lock (ActiveMonitors)
+            {
+                ActiveMonitors.Remove(viewModel);
+            }
+        }
+
+        #endregion Monitors
+
+        #region Shown items
+
+        /// <summary>The tree's connect item (a TreeViewItem).</summary>
+        public object ConnectItem { get; set; }
+
+        /// <summary>The screen picked in the tree (its title and view); the main window shows it.</summary>
+        public ShellContent ActiveItem
+        {
+            get { return activeItem; }
+            set { activeItem = value; OnPropertyChanged("ActiveItem"); OnPropertyChanged("ActiveView"); }
+        }
+        private ShellContent activeItem;
+
+        /// <summary>The view of the picked screen; its DataContext is the screen's view model.</summary>
+        public System.Windows.Controls.Control ActiveView
+        {
+            get { return activeItem?.View; }
+        }
+
+        public AbstractViewModel ActiveVM { get; set; }
+
+        public bool TerminalIsOpen { get; set; }
+
+        public bool IsKeyDownSpecialCombination { get; set; }
+
+        public string SpecialModeLabel
+        {
+            get { return specialModeLabel; }
+            set { specialModeLabel = value; OnPropertyChanged("SpecialModeLabel"); }
+        }
+
+        #endregion Shown items
+    }
+}
