@@ -10,6 +10,7 @@ using System.Windows.Data;
 using System.Windows.Markup;
 
 using Valrolor.DriveManager.ViewModel;
+using UnitConversion = Valrolor.DriveManager.ViewModel.UnitConversion;
 
 namespace Valrolor.DriveManager.Converter
 {

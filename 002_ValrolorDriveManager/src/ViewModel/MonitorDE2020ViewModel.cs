@@ -74,7 +74,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 // The incoming enum is cast to UInt16 and ANDed with FSM_MASK, so a status word of
                 // 0x0237 is stored as 0x27.
-                driveState = (Model.Cia402State)((UInt16)value & FSM_MASK);
+                driveState = (Cia402State)((UInt16)value & FSM_MASK);
                 OnPropertyChanged("DriveStatus");
             }
         }

@@ -136,7 +136,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 // For a status word of 0x0237 the stored state is 0x27, while the bit properties
                 // below report bits 0, 1, 2, 4, 5 and 9 as true.
-                driveState = (Model.Cia402State)((UInt16)value & FSM_MASK);
+                driveState = (Cia402State)((UInt16)value & FSM_MASK);
                 // Each bit setter already raises its own change; the list after DriveStatus raises
                 // every bit name again once DriveStatus itself has been raised.
                 this.StatusWord_bit0 = (( (ushort)value & 0x01)!=0);
@@ -382,7 +382,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return positionStatus; }
             set
             {
-                positionStatus = (Model.StrokePositionStatusEnum)((UInt16)value);
+                positionStatus = (StrokePositionStatusEnum)((UInt16)value);
                 OnPropertyChanged("PositionStatus");
             }
         }

@@ -1,4 +1,4 @@
-namespace Valrolor.DriveManager.ViewModel.UnitConversion
+namespace Valrolor.DriveManager.Model
 {
     public enum AccelerationUnitsEnum
     {
