@@ -5,6 +5,8 @@ namespace Valrolor.DriveManager.Model
         STD,
         WIND_GRID,
         WIND_GEN,
+        GANTRY,
+        V1_45_ND,
     }
 
     public enum Cia402Command

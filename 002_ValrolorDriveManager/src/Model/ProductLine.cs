@@ -44,6 +44,8 @@ namespace Valrolor.DriveManager.Model
         PUMP_DM_MASTER,
         PUMP_DM_SLAVE,
         PUMP_DS,
-        ELECTRO_MAGNET
+        ELECTRO_MAGNET,
+        CA2020,
+        CB2020S
     };
 }

@@ -365,7 +365,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                if ((VelocityFeedback != PositionFeedback && this.PositionFeedback != PositionVelocityFeedbackEnum.NO_Feedback && this.VelocityFeedback != PositionVelocityFeedbackEnum.AUX_Input))
+                if ((VelocityFeedback != PositionFeedback && this.PositionFeedback != PositionVelocityFeedbackEnum.None && this.VelocityFeedback != PositionVelocityFeedbackEnum.AUX_Input))
                 {
                     FactorGroup.IsVelocityAndPositionFeedbackDifferent = true;
                     this.unitsVelocityFeedbackLabel = UIStrings.groupBoxUnitsVelocityFeedback;

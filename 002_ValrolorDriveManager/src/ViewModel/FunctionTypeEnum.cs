@@ -14,7 +14,8 @@ namespace Valrolor.DriveManager.ViewModel
         FUNCTION_TRAPEZOID = 0x04,
         FUNCTION_SINUS= 0x05,
         FUNCTION_PROFILE = 0x06,
-        FUNCTION_JOG = 7
+        FUNCTION_JOG = 7,
+        FUNCTION_GENERATOR = 8
     };
 
     

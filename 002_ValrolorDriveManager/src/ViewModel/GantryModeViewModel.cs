@@ -245,7 +245,7 @@ namespace Valrolor.DriveManager.ViewModel
             // choice.
             get
             {
-                if (MonitoringPosition == MonitoringPositionEnum.PositionIs)
+                if (MonitoringPosition == MonitoringPositionEnum.GANTRY_MAX_POSITION_ERROR)
                 {
                     tmpMonitoringPosition = gantryMaxPositionError;
                 }
@@ -259,7 +259,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 // Goes through the matching public setter so the chosen limit is also written to
                 // the drive.
-                if (MonitoringPosition == MonitoringPositionEnum.PositionIs)
+                if (MonitoringPosition == MonitoringPositionEnum.GANTRY_MAX_POSITION_ERROR)
                 {
                     GantryMaxPositionError = value;
                 }

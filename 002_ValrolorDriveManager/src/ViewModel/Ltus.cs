@@ -4,7 +4,8 @@ namespace Valrolor.DriveManager.ViewModel
     {
         INIT = 0,
         OK = 0x1000,
-        ERROR = 0x2000
+        ERROR = 0x2000,
+        FAILED = 0x3000 // both state bits; the view models fold it into ERROR
     }
 
     public enum DriveStatusWindGenEnum : int

@@ -777,14 +777,14 @@ namespace Valrolor.DriveManager.ViewModel
 
         public bool FieldWeakeningEnabled
         {
-            get { return (this.AsynchronousIsSelected == false && this.FieldWeakeningType != FieldWeakeningEnum.NO && this.FieldWeakeningType != FieldWeakeningEnum.LUT); }
+            get { return (this.AsynchronousIsSelected == false && this.FieldWeakeningType != FieldWeakeningEnum.DISABLED && this.FieldWeakeningType != FieldWeakeningEnum.LUT); }
         }
 
         public bool FieldWeakeningSlopeEnabled
         {
             get
             {
-                return (this.AsynchronousIsSelected == false && this.FieldWeakeningType != FieldWeakeningEnum.NO &&
+                return (this.AsynchronousIsSelected == false && this.FieldWeakeningType != FieldWeakeningEnum.DISABLED &&
                         this.FieldWeakeningType != FieldWeakeningEnum.INTEGRATIVE && this.FieldWeakeningType != FieldWeakeningEnum.LUT);
             }
         }

@@ -548,7 +548,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                if (VelocityFeedback != PositionFeedback && PositionFeedback != PositionVelocityFeedbackEnum.NONE && VelocityFeedback != PositionVelocityFeedbackEnum.AUX_Input)
+                if (VelocityFeedback != PositionFeedback && PositionFeedback != PositionVelocityFeedbackEnum.None && VelocityFeedback != PositionVelocityFeedbackEnum.AUX_Input)
                 {
                     return true;
                 }

@@ -279,7 +279,7 @@ namespace Valrolor.DriveManager.ViewModel
             else
             {
                 return this.connectionManager.IsConnected && this.WorkingMode == WorkingModeEnum.Local
-                                                          && (this.DriveStatus == DriveStatusEnum.DISABLED
+                                                          && (this.DriveStatus == DriveStatusEnum.INIT
                                                               || this.DriveStatus == DriveStatusEnum.ERROR);
             }
         }

@@ -276,7 +276,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                if ((this.VelocityFeedback != PositionFeedback) && (this.PositionFeedback != PositionVelocityFeedbackEnum.NONE) && (this.VelocityFeedback != PositionVelocityFeedbackEnum.AUX_Input))
+                if ((this.VelocityFeedback != PositionFeedback) && (this.PositionFeedback != PositionVelocityFeedbackEnum.None) && (this.VelocityFeedback != PositionVelocityFeedbackEnum.AUX_Input))
                 {
                     FactorGroup.IsVelocityAndPositionFeedbackDifferent = true;
                     this.unitsVelocityFeedbackLabel = UIStrings.groupBoxUnitsVelocityFeedback;

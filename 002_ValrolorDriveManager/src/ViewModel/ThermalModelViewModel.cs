@@ -541,7 +541,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // AIR example with RTH 0.5: Rth1 = 0.1 and Rth2 = 0.4 before the multiply below.
                 // Other cooling with RTH 0.6: Rth1 = 0.5 and Rth2 ≈ 0.1.
-                if(Cooling == TypeCoolingEnum.AIR)
+                if(Cooling == TypeCoolingEnum.Air)
                 {
                     RTh_bulk = Bulk * 0.1f;
                     Rth1 = (RTH / 5);

@@ -857,22 +857,22 @@ namespace Valrolor.DriveManager.ViewModel.Logging
 
       switch (handler.CanErrorFrame.Value)
       {
-        case MsgError.StuffError:
+        case MsgError.Stuff:
           mes += "Stuff Error";
           break;
-        case MsgError.FormError:
+        case MsgError.Form:
           mes += "Form Error";
           break;
-        case MsgError.AcknowledgmentError:
+        case MsgError.Acknowledge:
           mes += "Acknowledgment Error";
           break;
-        case MsgError.BitError:
+        case MsgError.Bit:
           mes += "Bit Error";
           break;
-        case MsgError.CRCError:
+        case MsgError.Crc:
           mes += "CRC Error";
           break;
-        case MsgError.OtherError:
+        case MsgError.Other:
           mes += "Other Error";
           break;
         default:
@@ -899,22 +899,22 @@ namespace Valrolor.DriveManager.ViewModel.Logging
       {
         switch (handler.CanErrorFrame.Value)
         {
-          case MsgError.StuffError:
+          case MsgError.Stuff:
             error = true;
             break;
-          case MsgError.FormError:
+          case MsgError.Form:
             error = true;
             break;
-          case MsgError.AcknowledgmentError:
+          case MsgError.Acknowledge:
             error = true;
             break;
-          case MsgError.BitError:
+          case MsgError.Bit:
             error = true;
             break;
-          case MsgError.CRCError:
+          case MsgError.Crc:
             error = true;
             break;
-          case MsgError.OtherError:
+          case MsgError.Other:
             error = true;
             break;
         } // end case

@@ -290,7 +290,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
             // Runs before the bit operations so they start from the synchronised ControlLocal
             // value.
             UpdateSync("ControlLocal");
-            if (positioningType == PositioningType.ChStart)
+            if (positioningType == PositioningType.COMPLETE_POSITIONING)
             {
                 // Produces a rising edge on bit 4: a set bit is cleared first, then set, held for
                 // at least 1 ms and cleared again. For example, 0x0013 becomes 0x0003, then

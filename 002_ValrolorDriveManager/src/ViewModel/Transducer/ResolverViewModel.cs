@@ -487,7 +487,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                 UpdateSync("TransducerElement3");
             else
                 UpdateSync("Strutturona");
-            while (resolverState >= ResolverStateEnum.RES_INIT_ADJUST && resolverState < ResolverStateEnum.RES_INIT_TIMEOUT_ERROR)
+            while (resolverState >= ResolverStateEnum.RES_OFFSET_COMPENSATION && resolverState < ResolverStateEnum.RES_INIT_OK)
             {
                 cableCompWorker.ReportProgress(1);
                 Thread.Sleep(250);

@@ -1805,7 +1805,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         private static XmlElement UpdateAndAppendFactoryEntry(IAxisDataService axisDataService, ODEntry entry, XmlDocument xmldoc)
         {
             // Only FACTORY entries of the DRIVE block pass, minus the two excluded IDs.
-            if (entry == null || entry.StorageType != StorageType.FACTORY || entry.LogicBlock != LogicBlock.DRIVE ||
+            if (entry == null || entry.StorageType != StorageType.FACTORY_SETTINGS || entry.LogicBlock != LogicBlock.APPLICATION ||
                 entry.ID.Equals("interpSubmodeSelect[0]") || entry.ID.Equals("filterTypeNum"))
                 return null;
 
@@ -1858,7 +1858,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         {
             // Reads mansfwver for every entry, because the exception below depends on it.
             var firmwareVersion = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
-            if (entry == null || entry.StorageType != StorageType.SETTING || entry.LogicBlock != LogicBlock.DRIVE ||
+            if (entry == null || entry.StorageType != StorageType.CUSTOMER_SETTINGS || entry.LogicBlock != LogicBlock.APPLICATION ||
                 entry.ID.Equals("interpSubmodeSelect[0]") || entry.ID.Equals("filterTypeNum"))
             {
                 // A rejected entry is still exported when it is rs422can_enable and the firmware
@@ -1972,7 +1972,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // Applies the same filter and dw2020 exception as UpdateAndAppendEntry, then refreshes
             // the entry from the drive and formats a clone of it.
             var firmwareVersion = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
-            if (entry == null || entry.StorageType != StorageType.SETTING || entry.LogicBlock != LogicBlock.DRIVE ||
+            if (entry == null || entry.StorageType != StorageType.CUSTOMER_SETTINGS || entry.LogicBlock != LogicBlock.APPLICATION ||
                 entry.ID.Equals("interpSubmodeSelect[0]") || entry.ID.Equals("filterTypeNum"))
             {
                 if (!entry.ID.Equals("rs422can_enable") || !firmwareVersion.Contains("dw2020"))
@@ -2255,7 +2255,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         private static XmlElement AppendEntry(IAxisDataService axisDataService, ODEntry entry, XmlDocument xmldoc)
         {
             // Same filter as UpdateAndAppendEntry, but without the rs422can_enable exception.
-            if (entry == null || entry.StorageType != StorageType.SETTING || entry.LogicBlock != LogicBlock.DRIVE ||
+            if (entry == null || entry.StorageType != StorageType.CUSTOMER_SETTINGS || entry.LogicBlock != LogicBlock.APPLICATION ||
                 entry.ID.Equals("interpSubmodeSelect[0]") || entry.ID.Equals("filterTypeNum"))
                 return null;
 

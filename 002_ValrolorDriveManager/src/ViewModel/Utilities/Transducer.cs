@@ -89,7 +89,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         {
             // For these four types the whole block is replaced with zeros. Only the disabled type
             // keeps its type code in word 0.
-            if (type == TransucerTypeEnum.STEGMANN_ENCODER || type == TransucerTypeEnum.ENDAT22 || type == TransucerTypeEnum.NONE || type == TransucerTypeEnum.SENSOR_DISABLED)
+            if (type == TransucerTypeEnum.STEGMANN_ENCODER || type == TransucerTypeEnum.ENDAT22 || type == TransucerTypeEnum.NO_TRANSDUCER || type == TransucerTypeEnum.SENSOR_DISABLED)
             {
                 memory = new ushort[104];
                 for (int i = 0; i < 104; i++)

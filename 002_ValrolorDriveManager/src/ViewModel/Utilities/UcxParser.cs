@@ -200,27 +200,27 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         {
             // Stores the decoded sample in the trace's entry; 8-bit types hand over the byte array
             // itself, and a data type not listed leaves the entry's previous value in place.
-            switch (trace.entry.getDataType())
+            switch ((OD_DataType)trace.entry.getDataType())
             {
-                case DataType.Integer8:
-                case DataType.Unsigned8:
+                case OD_DataType.INTEGER8:
+                case OD_DataType.UNSIGNED8:
                     trace.entry.setValue(record);
                     break;
-                case DataType.Integer16:
+                case OD_DataType.INTEGER16:
                     trace.entry.setValue(BitConverter.ToInt16(record, 0));
                     break;
-                case DataType.Unsigned16:
+                case OD_DataType.UNSIGNED16:
                     trace.entry.setValue(BitConverter.ToUInt16(record, 0));
                     break;
-                case DataType.Integer32:
+                case OD_DataType.INTEGER32:
                     Int32 x = BitConverter.ToInt32(record, 0);
                     trace.entry.setValue(x);
                     break;
-                case DataType.Unsigned32:
+                case OD_DataType.UNSIGNED32:
                     UInt32 y = BitConverter.ToUInt32(record, 0);
                     trace.entry.setValue(y);
                     break;
-                case DataType.Real32:
+                case OD_DataType.REAL32:
                     Single z = BitConverter.ToSingle(record, 0);
                     trace.entry.setValue(z);
                     break;
@@ -401,25 +401,25 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
                 // rawData is little endian data and must be converted before written into UCX
                 // integer numbers
-                switch ((DataType)selection[i].getDataType())
+                switch ((OD_DataType)selection[i].getDataType())
                 {
-                    case DataType.Real32:
+                    case OD_DataType.REAL32:
                         val = (float)(BitConverter.ToSingle(entryRecord,0));
                         break;
-                    case DataType.Integer32:
+                    case OD_DataType.INTEGER32:
                         val = (float)(BitConverter.ToInt32(entryRecord, 0));
                         break;
-                    case DataType.Unsigned32:
+                    case OD_DataType.UNSIGNED32:
                         val = (float)(BitConverter.ToUInt32(entryRecord, 0));
                         break;
-                    case DataType.Integer16:
+                    case OD_DataType.INTEGER16:
                         val = (float)(BitConverter.ToInt16(entryRecord, 0));
                         break;
-                    case DataType.Unsigned16:
+                    case OD_DataType.UNSIGNED16:
                         val = (float)(BitConverter.ToUInt16(entryRecord, 0));
                         break;
-                    case DataType.Integer8:
-                    case DataType.Unsigned8:
+                    case OD_DataType.INTEGER8:
+                    case OD_DataType.UNSIGNED8:
                         // 8-bit values are taken straight from rawData without the reversed copy.
                         val = (float)(rawData[recordOffset + offset]);
                         break;
