@@ -238,26 +238,6 @@ namespace Valrolor.DriveManager.Model
 
         #endregion
 
-        #region object access
-
-        public ODEntry GetODEntry(ushort index, byte subIndex)
-        {
-            return od == null ? null : od.findObject(index, subIndex);
-        }
-
-        /// <summary>Uploads the object from the drive and returns its value; null when the dictionary has no such object.</summary>
-        public object ReadUpdated(string object_ID)
-        {
-            ODEntry entry = od == null ? null : od.findObject(object_ID);
-            if (entry == null)
-                return null;
-            if (sdoHandler != null && !App.IsOffline)
-                sdoHandler.SDOUpload(entry);
-            return entry.getValue();
-        }
-
-        #endregion
-
         #region brake displayers
 
         /// <summary>Brake control choices shown for this axis (DEFAULT is shown as AUTO_FSM_BRAKE, so it is not offered).</summary>

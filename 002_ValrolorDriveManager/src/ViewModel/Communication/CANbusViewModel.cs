@@ -433,7 +433,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication
                 // Position of the selected entry, or Count when nothing is selected or the
                 // selection is not in this mapping, in which case the new entry is appended.
                 for(; SelectedMapping.Count>i && selectedPDO != selectedMapping[i] ; i++);
-                if (selectedMapping.Direction == Valrolor.Communication.Xml.PDODirection.inbound)
+                if (selectedMapping.Direction == PDOConfiguration.PDODirection.RECEIVE)
                 {
                     short rx = 0x1600;
                     // E.g. "0x1A01" is parsed as hex 1A01 = 6657, which replaces the preset value.

@@ -301,7 +301,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication
                 // not in this mapping, i ends at Count and the new entry is appended; otherwise it
                 // goes in front of the selected entry.
                 for (; i < EcatCanSelectedMapping.Count && selectedPDO != ecatCanSelectedMapping[i]; i++) ;
-                if (ecatCanSelectedMapping.Direction == Valrolor.Communication.Xml.PDODirection.inbound)
+                if (ecatCanSelectedMapping.Direction == PDOConfiguration.PDODirection.RECEIVE)
                 {
                     short rx = 0x1602;
                     // The index string is parsed back to a number, e.g. "0x1602" becomes hex 1602

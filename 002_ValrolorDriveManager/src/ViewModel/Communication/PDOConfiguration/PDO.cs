@@ -211,7 +211,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
 
                 //find the id of the index
                 if (odAxis == null)
-                    tempEntry = DriveAxis.GetODEntry(parsedIndex, SubIndex);
+                    tempEntry = bq.GetODEntry(parsedIndex, SubIndex);
                 else
                     tempEntry = odAxis.OD.findObject(parsedIndex, SubIndex);
 
@@ -509,7 +509,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
             //create the object id
             string objectID = propertyMap[propertyName];
 
-            object update = DriveAxis.ReadUpdated(objectID);
+            object update = bq.ReadUpdated(objectID);
 
             if (update != null)
             {

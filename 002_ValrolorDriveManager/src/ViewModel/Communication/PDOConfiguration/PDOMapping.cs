@@ -632,7 +632,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
             //create the object id
             string objectID = propertyMap[propertyName];
 
-            object update = DriveAxis.ReadUpdated(objectID);
+            object update = bq.ReadUpdated(objectID);
 
             if (update != null)
             {
