@@ -462,10 +462,10 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
         {
             base.RefreshContent();
 
-            //workaround: bp is switched off while the factors are reloaded and restored afterwards
-            if (bp)
+            //workaround: br is switched off while the factors are reloaded and restored afterwards
+            if (br)
             {
-                bp = false;
+                br = false;
                 restore = true;
             }
 
@@ -476,7 +476,7 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             if (restore)
             {
                 restore = false;
-                bp = true;
+                br = true;
             }
         }
 
@@ -484,10 +484,10 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
         {
             base.ReloadViewSync();
 
-            //workaround: bp is switched off while the factors are reloaded and restored afterwards
-            if (bp)
+            //workaround: br is switched off while the factors are reloaded and restored afterwards
+            if (br)
             {
-                bp = false;
+                br = false;
                 restore = true;
             }
 
@@ -498,7 +498,7 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             if (restore)
             {
                 restore = false;
-                bp = true;
+                br = true;
             }
         }
 
