@@ -146,20 +146,36 @@ namespace Valrolor.DriveManager.ViewModel
         #region Node detection
 
         /// <summary>
-        /// On EtherCAT every slave, on the other links the node IDs 1 to 127, are asked for their
-        /// firmware name; names[id - 1] is the package of node id, string.Empty where none answers.
-        /// error is set when no node answers at all.
+        /// On EtherCAT every slave, on the other links the node that the node dialog picks, is asked
+        /// for its firmware name; names[id - 1] is the package of node id, string.Empty for the IDs
+        /// below it that aren't asked or don't answer. error is set when no node answers.
         /// </summary>
         public void SelectNode(ref List<string> names, ref List<bool> isDM2020, ref bool error)
         {
-            int last = SelectedInterface == InterfaceType.EtherCAT_Interface ? connectionManager.Connection.SlaveCount : 127;
-            for (int id = 1; id <= last; id++)
+            List<byte> ids = new List<byte>();
+            if (SelectedInterface == InterfaceType.EtherCAT_Interface)
             {
-                string firmware = ReadFirmwareName((byte)id);
+                for (int id = 1; id <= connectionManager.Connection.SlaveCount; id++)
+                    ids.Add((byte)id);
+            }
+            else
+            {
+                PickNodeByDialog(ids);
+            }
+            for (int id = 1; id <= (ids.Count == 0 ? 0 : ids.Max()); id++)
+            {
+                string firmware = ids.Contains((byte)id) ? ReadFirmwareName((byte)id) : null;
                 names.Add(firmware == null ? string.Empty : PackagePath(firmware));
                 isDM2020.Add(firmware != null && firmware.Contains("dm2020"));
             }
             error = names.All(n => n == string.Empty);
+        }
+
+        private void PickNodeByDialog(List<byte> ids)
+        {
+            NodeSelectViewModel nodeSelect = new NodeSelectViewModel(NodeCount + 1);
+            if (ServiceLocator.Resolve<IDialogService>().ShowDialog<View.NodeSelectDialog>(this, nodeSelect) == true)
+                ids.Add(nodeSelect.NodeID);
         }
 
         /// <summary>A serial link reaches one drive: node 1. isDx2020RS tells a DM2020 firmware.</summary>
