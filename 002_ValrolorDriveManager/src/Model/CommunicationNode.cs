@@ -66,11 +66,11 @@ namespace Valrolor.DriveManager.Model
         {
             SDOhandler newSDOhandler;
 
-            if (connectionManager.Type == InterfaceType.ECAT)
+            if (connectionManager.Type == InterfaceType.EtherCAT_Interface)
             {
                 newSDOhandler = new EcatSDOGateway(NodeID);
             }
-            else if (connectionManager.Type == InterfaceType.EoE)
+            else if (connectionManager.Type == InterfaceType.Ethernet_Interface)
             {
                 if (ethIp != null)
                 {
@@ -98,11 +98,11 @@ namespace Valrolor.DriveManager.Model
 
             this.sdoHandler = setSDOHandler(connectioManager);
 
-            if (connectioManager.Type == InterfaceType.ECAT)
+            if (connectioManager.Type == InterfaceType.EtherCAT_Interface)
             {
                 this.sdoHandler = new EcatSDOGateway(this.NodeID);
             }
-            else if (connectioManager.Type == InterfaceType.EoE)
+            else if (connectioManager.Type == InterfaceType.Ethernet_Interface)
             {
                 if (ethIp != null)
                 {
@@ -128,11 +128,11 @@ namespace Valrolor.DriveManager.Model
 
             this.sdoHandler = setSDOHandler(connectioManager);
 
-            if (connectioManager.Type == InterfaceType.ECAT)
+            if (connectioManager.Type == InterfaceType.EtherCAT_Interface)
             {
                 this.sdoHandler = new EcatSDOGateway(this.NodeID);
             }
-            else if (connectioManager.Type == InterfaceType.EoE)
+            else if (connectioManager.Type == InterfaceType.Ethernet_Interface)
             {
                 ethIp = ip;
                 if (ethIp != null)

@@ -293,7 +293,7 @@ namespace Valrolor.DriveManager.ViewModel
                                                             // disabled, and a tree view refresh is queued once
                                                             // per axis. The node is marked disabled after its
                                                             // axes, and later passes skip it.
-                                                            foreach (CommunicationNode _cn in mainWindowViewModel.nodeList)
+                                                            foreach (CommunicationNode _cn in mainWindowViewModel.NodeList)
                                                             {
                                                                 if (_cn.NodeID == node.NodeID)
                                                                 {

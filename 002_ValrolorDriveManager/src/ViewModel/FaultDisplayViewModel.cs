@@ -548,7 +548,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             // Progress is shown only on the RS232_PNET interface; on every other interface it is
             // forced to 0, which keeps the bar hidden.
-            if (connectionManager.Type == Valrolor.IO.InterfaceType.RS232_PNET)
+            if (connectionManager.Type == Valrolor.IO.InterfaceType.RS232_Interface)
             {
                 FaultProgress = e.ProgressPercentage;
             }
@@ -730,7 +730,7 @@ namespace Valrolor.DriveManager.ViewModel
             // Counts 100 ms sleeps between refreshes: the loop below sleeps 99 times, about 9.9 s,
             // or 199 times, about 19.9 s, on RS232_PNET.
             int REFRESH_RATE = 100;
-            if(connectionManager.Type == Valrolor.IO.InterfaceType.RS232_PNET) // increases the loop for serial to reduce rate of updates
+            if(connectionManager.Type == Valrolor.IO.InterfaceType.RS232_Interface) // increases the loop for serial to reduce rate of updates
             {
                 REFRESH_RATE = 200;
             }

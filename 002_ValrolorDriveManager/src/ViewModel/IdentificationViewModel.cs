@@ -986,7 +986,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return connectionManager.Type == InterfaceType.CAN;
+                return connectionManager.Type == InterfaceType.IXXAT_Interface;
             }
         }
         #endregion

@@ -1972,9 +1972,9 @@ namespace Valrolor.DriveManager.ViewModel
             // Gen4_axisType is disabled, so no axis of another type stays enabled.
             Axis.IsDisabled = false;
             
-            if (Axis.IsGen4 && connectionManager.Type == InterfaceType.EtherCAT && Axis.CheckGen4_Axis(connectionManager, Axis.OD) != 0)
+            if (Axis.IsGen4 && connectionManager.Type == InterfaceType.EtherCAT_Interface && Axis.CheckGen4_Axis(connectionManager, Axis.OD) != 0)
             {
-                if (Axis.IsGen4 && connectionManager.Type == InterfaceType.EtherCAT && Axis.CheckGen4_Axis(connectionManager, Axis.OD) != Axis.Gen4_axisType)
+                if (Axis.IsGen4 && connectionManager.Type == InterfaceType.EtherCAT_Interface && Axis.CheckGen4_Axis(connectionManager, Axis.OD) != Axis.Gen4_axisType)
                 {
                     Axis.SetGen4_Axis(connectionManager, Axis.OD);
                 }

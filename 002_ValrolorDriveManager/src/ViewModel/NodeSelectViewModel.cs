@@ -100,8 +100,7 @@ namespace Valrolor.DriveManager.ViewModel
             get
             {
                 // True for both the plain CAN interface type and the Ixxat type.
-                return (connectionManager.Type == Valrolor.IO.InterfaceType.CAN ||
-                        connectionManager.Type == Valrolor.IO.InterfaceType.Ixxat);
+                return (connectionManager.Type == Valrolor.IO.InterfaceType.IXXAT_Interface);
             }
         }
 

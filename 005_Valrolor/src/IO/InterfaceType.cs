@@ -10,6 +10,11 @@ namespace Valrolor.IO
         Remote_Interface,
         EtherCAT_Interface,
         Ftdi_Interface,
-        Ethernet_Interface
+        Ethernet_Interface,
+        // kinds the drive manager names that no connection of this library serves yet
+        DM2020_RS485,
+        DT,
+        CH,
+        DYNALINK
     }
 }
