@@ -24,6 +24,7 @@ using Valrolor.DriveManager.Controls;
 using Valrolor.Logging;
 using System.Windows.Automation;
 using log4net;
+using log4net.Appender;
 using System.Threading;
 using System.Windows.Documents;
 using System.Windows.Data;
@@ -435,7 +436,7 @@ namespace Valrolor.DriveManager
             List<bool> isDM2020 = new List<bool>();
             bool isDx2020RS = false;
 
-            if (mainWindowViewModel.SelectedInterface == InterfaceType.DX2020_RS232)
+            if (mainWindowViewModel.SelectedInterface == InterfaceType.RS232_Interface)
             {
                 mainWindowViewModel.DetectRS232Node(ref notFormatedNameSpaceAxes, ref isDx2020RS);
                 isDM2020.Add(isDx2020RS);
@@ -451,7 +452,7 @@ namespace Valrolor.DriveManager
                 if (notFormatedNameSpaceAxes[i - 1] != string.Empty)
                 {
                     w.SetFileNames(notFormatedNameSpaceAxes[i - 1],isDM2020[i-1]);
-                    if (mainWindowViewModel.SelectedInterface == InterfaceType.ETHERNET)
+                    if (mainWindowViewModel.SelectedInterface == InterfaceType.Ethernet_Interface)
                     {
                         w.NodeID = mainWindowViewModel.NodeID = (byte)(mainWindowViewModel.EthNodeList.Count);
                     }
@@ -477,7 +478,7 @@ namespace Valrolor.DriveManager
             mainWindowViewModel.IsDriveConnected = true;
 
             //continue only if we have the right nodes
-            if (mainWindowViewModel.SelectedInterface == InterfaceType.ETHERNET)
+            if (mainWindowViewModel.SelectedInterface == InterfaceType.Ethernet_Interface)
             {
                 if (mainWindowViewModel.NodeCount == 1)
                     mainWindowViewModel.bwUploadSingleNode.RunWorkerAsync(mainWindowViewModel.NodeList[mainWindowViewModel.NodeList.Count - 1]);
@@ -490,7 +491,7 @@ namespace Valrolor.DriveManager
 
         private void AutoDetect()
         {
-            if (mainWindowViewModel.SelectedInterface == InterfaceType.DX2020_RS232)
+            if (mainWindowViewModel.SelectedInterface == InterfaceType.RS232_Interface)
             {
                 if (mainWindowViewModel.NodeCount == 0)
                 {
@@ -552,7 +553,7 @@ namespace Valrolor.DriveManager
                 List<string> notFormatedNameSpaceAxes = new List<string>();
                 List<bool> isDM2020 = new List<bool>();
                 bool isDx2020RS = false;
-                if (mainWindowViewModel.SelectedInterface == InterfaceType.DX2020_RS232 || mainWindowViewModel.SelectedInterface == InterfaceType.DM2020_RS485)
+                if (mainWindowViewModel.SelectedInterface == InterfaceType.RS232_Interface || mainWindowViewModel.SelectedInterface == InterfaceType.DM2020_RS485)
                 {
                     mainWindowViewModel.DetectRS232Node(ref notFormatedNameSpaceAxes, ref isDx2020RS);
                     isDM2020.Add(isDx2020RS);
@@ -570,7 +571,7 @@ namespace Valrolor.DriveManager
                         w.SetFileNames(notFormatedNameSpaceAxes[i - 1],isDM2020[i-1]);
 
                         w.NodeID = (byte)(i);
-                        if (mainWindowViewModel.SelectedInterface == InterfaceType.ETHERNET)
+                        if (mainWindowViewModel.SelectedInterface == InterfaceType.Ethernet_Interface)
                         {
                             w.NodeID = mainWindowViewModel.NodeID = (byte)(mainWindowViewModel.EthNodeList.Count);
                         }

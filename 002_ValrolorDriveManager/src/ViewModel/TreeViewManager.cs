@@ -352,7 +352,7 @@ namespace Valrolor.DriveManager.ViewModel
             // Which entry is removed therefore depends on how CommunicationNode defines equality.
             var c = new CommunicationNode(Convert.ToByte(nodeVM.NodeID));
             mainWindowViewModel.NodeList.Remove(c);
-            if (mainWindowViewModel.SelectedInterface == InterfaceType.USBETHERNET)
+            if (mainWindowViewModel.SelectedInterface == InterfaceType.Ethernet_Interface)
             {
                 // Any exception while removing the IP is swallowed, so a missing or unremovable
                 // entry does not stop the rest of the removal.
@@ -615,13 +615,13 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 // Only these interface types take the node ID chosen in the main window. For any
                 // other type NodeID keeps its earlier value, which starts as 0x7F.
-                if ((conMana.Type == InterfaceType.CAN) || (conMana.Type == InterfaceType.DT) || (conMana.Type == InterfaceType.USBETHERNET))
+                if ((conMana.Type == InterfaceType.IXXAT_Interface) || (conMana.Type == InterfaceType.DT) || (conMana.Type == InterfaceType.Ethernet_Interface))
                 {
                     this.NodeID = mainWindowViewModel.NodeID;
                 }
 
                 CommunicationNode newNode;
-                if (conMana.Type == InterfaceType.USBETHERNET)
+                if (conMana.Type == InterfaceType.Ethernet_Interface)
                 {
                     // Offline, the node is built from its ID alone. Online, EthIpList is indexed
                     // by the node ID, so it must hold an entry for that ID.
@@ -645,11 +645,11 @@ namespace Valrolor.DriveManager.ViewModel
                 // USBETHERNET offline gives "Node 5 :: [5]", or "Nodo 5 :: [5]" when English is
                 // not selected. Online it shows the node's IP in the brackets. Any other interface
                 // uses SelectedNode alone.
-                if ((conMana.Type == InterfaceType.DT) || (conMana.Type == InterfaceType.CH) || (conMana.Type == InterfaceType.CAN))
+                if ((conMana.Type == InterfaceType.DT) || (conMana.Type == InterfaceType.CH) || (conMana.Type == InterfaceType.IXXAT_Interface))
                 {
                     newNode.NodeName = mainWindowViewModel.SelectedNode + " :: [ " + this.NodeID.ToString() + " ]";
                 }
-                else if (conMana.Type == InterfaceType.USBETHERNET)
+                else if (conMana.Type == InterfaceType.Ethernet_Interface)
                 {
                     if (mainWindowViewModel.OffLineMode)
                     {
