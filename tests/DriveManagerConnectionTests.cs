@@ -42,6 +42,7 @@ namespace Tests
             Assert.True(manager.DetectInterface(ports));
             Assert.True(manager.CanConnect);
             Assert.True(manager.Connect());
+            Assert.Equal((object)Ixxat.Vci4.Bal.Can.CanBitrate.Cia500KBit, SimulatedCanNetwork.Bitrate);
 
             var parser = new XmlParser();
             parser.parseOD(DataFile("sample_od.xml"));
