@@ -16,6 +16,12 @@ namespace Stubs
 
         public byte NodeId { get; set; }
 
+        /// <summary>Raised after a download has stored a whole value (index, subindex), so a drive function can act on it.</summary>
+        public event Action<ushort, byte> Written;
+
+        /// <summary>Raised before an upload takes a value (index, subindex), so a drive function can compute it.</summary>
+        public event Action<ushort, byte> Reading;
+
         public SimulatedDrive(byte nodeId)
         {
             NodeId = nodeId;
@@ -61,6 +67,7 @@ namespace Stubs
                     {
                         int n = (rq[0] & 0x01) != 0 ? 4 - ((rq[0] >> 2) & 3) : 4;
                         Set(index, sub, rq[4..(4 + n)]);
+                        Written?.Invoke(index, sub);
                     }
                     else
                     {
@@ -79,9 +86,11 @@ namespace Stubs
                     {
                         lock (objects) objects[segmentKey] = segmentData.ToArray();
                         segmentData = null;
+                        Written?.Invoke((ushort)(segmentKey >> 8), (byte)segmentKey);
                     }
                     return rs;
                 case 2: // initiate upload
+                    Reading?.Invoke(index, sub);
                     byte[] value = Get(index, sub);
                     if (value == null) return Abort(index, sub, 0x06020000);
                     if (value.Length <= 4)

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Stubs;
+using Valrolor.DriveManager.Model;
+using Valrolor.IO;
+using Valrolor.IO.CANopen;
+using Valrolor.Parser;
+using Xunit;
+
+namespace Tests
+{
+    // The drive's EEPROM through DriveAxis.EEPRom (Service.Eeprom over the axis's SDO handler) on IXXAT CAN,
+    // the axis built as TreeViewManager.worker_DoWork builds it from tests/data/eeprom_od.xml.
+    [Collection("EtherCAT")]
+    public class DriveManagerEepromTests
+    {
+        private const byte Node = 3;
+
+        private static DriveAxis Connect(SimulatedDrive drive, [CallerFilePath] string source = "")
+        {
+            lock (SimulatedCanNetwork.Nodes) SimulatedCanNetwork.Nodes.Clear();
+            SimulatedCanNetwork.Attach(drive);
+            ConnectionManager manager = ConnectionManager.getInstance();
+            manager.Disconnect();
+            manager.Type = InterfaceType.IXXAT_Interface;
+            manager.Port = "VCI0";
+            manager.BaudRate = "500 Kbps";
+            Assert.True(manager.Connect());
+
+            var parser = new XmlParser();
+            parser.parseOD(Path.Combine(Path.GetDirectoryName(source), "data", "eeprom_od.xml"));
+            ObjectDictionary od = parser.getObjectDictionary().First.Value;
+            var node = new CommunicationNode(Node);
+            return new DriveAxis(od, parser.getBasicObjectList(), node.Handler, od, node);
+        }
+
+        [Fact]
+        public void DriveCodeAndBusGainWrittenToTheEepromReadBack()
+        {
+            var drive = new SimulatedDrive(Node);
+            var eeprom = new SimulatedEeprom(drive, 0x2E10, 0x2E11, 64);
+            DriveAxis axis = Connect(drive);
+            try
+            {
+                axis.EEPRom.Write("DriveCode", "DS2020-40A-01B1");
+                axis.EEPRom.Write("VBusGain", 1.25f);
+
+                Assert.Equal(Encoding.ASCII.GetBytes("DS2020-40A-01B1"), eeprom.Cells[10..25]);
+                byte[] content = axis.EEPRom.GetContent();
+                Assert.Equal(1.25f, BitConverter.ToSingle(content, 46));
+                Assert.Equal("DS2020-40A-01B1", axis.EEPRom.Read("DriveCode"));
+                Assert.Equal("B1", axis.EEPRom.Read("DefaultBrake"));
+                Assert.Equal(1.25f, axis.EEPRom.Read("VBusGain"));
+            }
+            finally
+            {
+                ConnectionManager.getInstance().Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ReadOfADriveWithoutEepromGivesNothing()
+        {
+            var drive = new SimulatedDrive(Node); // answers the EEPROM objects with an abort
+            DriveAxis axis = Connect(drive);
+            try
+            {
+                Assert.Null(axis.EEPRom.Read("HardwareRelease"));
+            }
+            finally
+            {
+                ConnectionManager.getInstance().Disconnect();
+            }
+        }
+    }
+}
