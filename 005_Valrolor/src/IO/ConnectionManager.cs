@@ -403,7 +403,7 @@ namespace Valrolor.IO
             }
             set
             {
-                canConnect = false;
+                canConnect = value;
             }
         }
 
