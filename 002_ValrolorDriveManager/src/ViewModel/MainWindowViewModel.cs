@@ -188,9 +188,8 @@ namespace Valrolor.DriveManager.ViewModel
 
         private string ReadFirmwareName(byte id)
         {
-            SDOhandler handler = connectionManager.Type == InterfaceType.EtherCAT_Interface
-                ? new Valrolor.IO.EtherCAT.EcatSDOGateway(id) : new SDOhandler(id);
-            handler.Connection = connectionManager.Connection;
+            // The node's own handler for the open link (EtherCAT, Ethernet or CANopen SDO).
+            SDOhandler handler = new CommunicationNode(id).Handler;
             ODEntry name = new ODEntry(0x100A, 0x09, 0x40);
             lock (connectionManager.Connection)
             {
