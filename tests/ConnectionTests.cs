@@ -1,7 +1,6 @@
 using System.Net.NetworkInformation;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using Stubs;
 using Valrolor.IO.Remote;
 using Valrolor.IO;
@@ -189,9 +188,9 @@ namespace Tests
         }
 
         // The drive's address on the network is a setting (tests/data/ethernet.settings), here this machine.
-        private static string DriveAddressSetting([CallerFilePath] string source = "")
+        private static string DriveAddressSetting()
         {
-            string line = File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "data", "ethernet.settings")).Trim();
+            string line = File.ReadAllText(TestData.File("ethernet.settings")).Trim();
             return line.Substring(line.IndexOf('=') + 1);
         }
 

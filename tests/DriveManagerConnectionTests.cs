@@ -1,10 +1,7 @@
-using System.IO;
-using System.Runtime.CompilerServices;
 using Stubs;
 using Valrolor.DriveManager.Model;
 using Valrolor.IO;
 using Valrolor.IO.CANopen;
-using Valrolor.Parser;
 using Xunit;
 
 namespace Tests
@@ -13,11 +10,6 @@ namespace Tests
     [Collection("EtherCAT")]
     public class DriveManagerConnectionTests
     {
-        private static string DataFile(string name, [CallerFilePath] string source = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(source), "data", name);
-        }
-
         // The connection dialog's steps on ConnectionManager (ConnectionDialogViewModel itself can't be built here:
         // its base constructor resolves IDialogService, whose declaration names WPF's Window): picking the interface
         // scans its ports, picking a port lists its baud rates, OK stores the three and detects the interface with the
@@ -44,11 +36,7 @@ namespace Tests
             Assert.True(manager.Connect());
             Assert.Equal((object)Ixxat.Vci4.Bal.Can.CanBitrate.Cia500KBit, SimulatedCanNetwork.Bitrate);
 
-            var parser = new XmlParser();
-            parser.parseOD(DataFile("sample_od.xml"));
-            ObjectDictionary od = parser.getObjectDictionary().First.Value;
-            var node = new CommunicationNode(1);
-            var axis = new DriveAxis(od, parser.getBasicObjectList(), node.Handler, od, node);
+            DriveAxis axis = TestData.Axis("sample_od.xml", 1);
             ODEntry status = axis.OD.findObject("statusword");
             try
             {

@@ -1,12 +1,9 @@
 using System;
-using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 using Stubs;
 using Valrolor.DriveManager.Model;
 using Valrolor.IO;
 using Valrolor.IO.CANopen;
-using Valrolor.Parser;
 using Xunit;
 
 namespace Tests
@@ -18,7 +15,7 @@ namespace Tests
     {
         private const byte Node = 3;
 
-        private static DriveAxis Connect(SimulatedDrive drive, [CallerFilePath] string source = "")
+        private static DriveAxis Connect(SimulatedDrive drive)
         {
             lock (SimulatedCanNetwork.Nodes) SimulatedCanNetwork.Nodes.Clear();
             SimulatedCanNetwork.Attach(drive);
@@ -29,11 +26,7 @@ namespace Tests
             manager.BaudRate = "500 Kbps";
             Assert.True(manager.Connect());
 
-            var parser = new XmlParser();
-            parser.parseOD(Path.Combine(Path.GetDirectoryName(source), "data", "eeprom_od.xml"));
-            ObjectDictionary od = parser.getObjectDictionary().First.Value;
-            var node = new CommunicationNode(Node);
-            return new DriveAxis(od, parser.getBasicObjectList(), node.Handler, od, node);
+            return TestData.Axis("eeprom_od.xml", Node);
         }
 
         [Fact]

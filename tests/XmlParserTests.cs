@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Valrolor.IO.CANopen;
 using Valrolor.Parser;
 using Xunit;
@@ -9,16 +7,11 @@ namespace Tests
 {
     public class XmlParserTests
     {
-        private static string DataFile(string name, [CallerFilePath] string source = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(source), "data", name);
-        }
-
         [Fact]
         public void ParsesAnObjectDictionaryFileIntoAxisDictionaries()
         {
             var parser = new XmlParser();
-            parser.parseOD(DataFile("sample_od.xml"));
+            parser.parseOD(TestData.File("sample_od.xml"));
             ObjectDictionary[] dictionaries = parser.getObjectDictionary().ToArray();
             Assert.Equal(2, dictionaries.Length);
             Assert.Equal(3, parser.getBasicObjectList().Count);
