@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 
 namespace Valrolor.DriveManager.Properties
 {
@@ -20,7 +18,7 @@ namespace Valrolor.DriveManager.Properties
             {
                 if (defaultInstance == null)
                 {
-                    defaultInstance = new Settings(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valrolor", "DriveManager.settings"));
+                    defaultInstance = new Settings(Valrolor.IO.Properties.SettingsFile.UserPath("DriveManager.settings"));
                 }
                 return defaultInstance;
             }

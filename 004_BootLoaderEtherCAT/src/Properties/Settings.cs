@@ -2,10 +2,8 @@
  * User settings of the EtherCAT boot loader: the port and baud rate the wizard last chose and the
  * culture its texts run in, kept in BootLoaderEtherCAT.settings in the user's application data folder.
  */
-using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 
 namespace BootLoaderEtherCAT.Properties
 {
@@ -19,7 +17,7 @@ namespace BootLoaderEtherCAT.Properties
             get
             {
                 if (defaultInstance == null)
-                    defaultInstance = new Settings(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valrolor", "BootLoaderEtherCAT.settings"));
+                    defaultInstance = new Settings(Valrolor.IO.Properties.SettingsFile.UserPath("BootLoaderEtherCAT.settings"));
                 return defaultInstance;
             }
         }

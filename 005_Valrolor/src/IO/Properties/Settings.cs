@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace Valrolor.IO.Properties
 {
@@ -19,7 +18,7 @@ namespace Valrolor.IO.Properties
             {
                 if (defaultInstance == null)
                 {
-                    defaultInstance = new Settings(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valrolor", "Valrolor.IO.settings"));
+                    defaultInstance = new Settings(SettingsFile.UserPath("Valrolor.IO.settings"));
                 }
                 return defaultInstance;
             }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -9,6 +10,12 @@ namespace Valrolor.IO.Properties
     /// </summary>
     public static class SettingsFile
     {
+        /// <summary>Where a program's settings file lies: the Valrolor folder of the user's application data.</summary>
+        public static string UserPath(string fileName)
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valrolor", fileName);
+        }
+
         public static Dictionary<string, string> Read(string path)
         {
             Dictionary<string, string> values = new Dictionary<string, string>();
