@@ -17,7 +17,11 @@ namespace Valrolor.DriveManager.ViewModel
             this.canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute()
         {
@@ -36,9 +40,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         public void RaiseCanExecuteChanged()
         {
-            EventHandler handler = CanExecuteChanged;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
+            CommandManager.InvalidateRequerySuggested();
         }
     }
 
@@ -56,7 +58,11 @@ namespace Valrolor.DriveManager.ViewModel
             this.canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute(T parameter)
         {
@@ -75,9 +81,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         public void RaiseCanExecuteChanged()
         {
-            EventHandler handler = CanExecuteChanged;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
+            CommandManager.InvalidateRequerySuggested();
         }
     }
 
