@@ -63,6 +63,12 @@ namespace Valrolor.DriveManager.Model
             LogAxis = LogManager.GetLogger("Axis " + axisCounter);
             ODEntry version = od == null ? null : od.findObject("mansfwver");
             SWVersion = version == null ? new SoftwareVersion() : new SoftwareVersion((string)version.getValue());
+            // Wind drives (dw2020_) of the grid or generator side; every other drive keeps STD.
+            string name = SWVersion.CompleteSoftwareName.ToLower();
+            if (name.Contains("dw2020_") && (name.Contains("grid") || name.Contains("afe")))
+                DriveVersion = DriveVersionEnum.WIND_GRID;
+            if (name.Contains("dw2020_") && (name.Contains("gen") || name.Contains("mot")))
+                DriveVersion = DriveVersionEnum.WIND_GEN;
         }
 
         public bool IsDisabled { get; set; }
