@@ -50,6 +50,20 @@ namespace Valrolor.DriveManager.ViewModel
 
         public MainWindowViewModel()
         {
+            // The view models' messages: a save, reset, reload, phasing or transducer setup holds the
+            // background workers until its "done" message; Refresh reloads an axis's view models.
+            IMessageBroker broker = ServiceLocator.Resolve<IMessageBroker>();
+            foreach (string message in new[] { "SavingParams", "ResettingDevice", "ReloadingConfiguration", "Phasing", "ConfiguringTransducer" })
+                broker.Register(message, new Action(StopBackgoundWorker), null);
+            foreach (string message in new[] { "SaveDone", "ResetDone", "ConfigurationReloaded", "PhasingDone", "ConfigurationDone" })
+                broker.Register(message, new Action(RestartBackgoundWorker), null);
+            broker.Register("Refresh", new Action<DriveAxis>(axis =>
+            {
+                foreach (AbstractViewModel vm in axis.RelatedVMList.ToArray())
+                    vm.RefreshContent();
+            }), null);
+            broker.Register(MessageEnum.RefreshTreeView.ToString(), new RefreshTV(RefreshTreeView), null);
+
             TotalAxisList = new List<DriveAxis>();
             MonitoredAxisList = new ObservableCollection<DriveAxis>();
             ActiveMonitors = new List<AbstractViewModel>();
