@@ -302,6 +302,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             connectionManager.IsOffLineMode = !OffLineMode;
             OffLineMode = connectionManager.IsOffLineMode;
+            App.IsOffline = OffLineMode;
         }
 
         /// <summary>When the program closes: the drives' link is let go, so their serial port is free again.</summary>
