@@ -260,7 +260,7 @@ namespace Valrolor.DriveManager.ViewModel
             set { deviceConnected = value; OnPropertyChanged("DeviceConnected"); }
         }
 
-        /// <summary>Set once the nodes are in the tree: the connection checker and the monitor thread start.</summary>
+        /// <summary>Set once the nodes are in the tree: the connection checker and the monitor thread start (or resume after a later connect).</summary>
         public bool IsDriveConnected
         {
             get { return isDriveConnected; }
@@ -273,8 +273,11 @@ namespace Valrolor.DriveManager.ViewModel
                     connectionChecker = new ConnectionChecker(this);
                     monitorThread = new MonitorThread(this);
                     connectionChecker.Start();
+                    connectionChecker.suspendChecker.Set();
                     monitorThread.Start();
                 }
+                else if (value)
+                    RestartBackgoundWorker();
                 OnPropertyChanged("IsDriveConnected");
             }
         }
