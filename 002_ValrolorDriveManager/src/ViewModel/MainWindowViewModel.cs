@@ -50,6 +50,20 @@ namespace Valrolor.DriveManager.ViewModel
 
         public MainWindowViewModel()
         {
+            // The view models' messages: a save, reset, reload, phasing or transducer setup holds the
+            // background workers until its "done" message; Refresh reloads an axis's view models.
+            IMessageBroker broker = ServiceLocator.Resolve<IMessageBroker>();
+            foreach (string message in new[] { "SavingParams", "ResettingDevice", "ReloadingConfiguration", "Phasing", "ConfiguringTransducer" })
+                broker.Register(message, new Action(StopBackgoundWorker), null);
+            foreach (string message in new[] { "SaveDone", "ResetDone", "ConfigurationReloaded", "PhasingDone", "ConfigurationDone" })
+                broker.Register(message, new Action(RestartBackgoundWorker), null);
+            broker.Register("Refresh", new Action<DriveAxis>(axis =>
+            {
+                foreach (AbstractViewModel vm in axis.RelatedVMList.ToArray())
+                    vm.RefreshContent();
+            }), null);
+            broker.Register(MessageEnum.RefreshTreeView.ToString(), new RefreshTV(RefreshTreeView), null);
+
             TotalAxisList = new List<DriveAxis>();
             MonitoredAxisList = new ObservableCollection<DriveAxis>();
             ActiveMonitors = new List<AbstractViewModel>();
@@ -246,7 +260,7 @@ namespace Valrolor.DriveManager.ViewModel
             set { deviceConnected = value; OnPropertyChanged("DeviceConnected"); }
         }
 
-        /// <summary>Set once the nodes are in the tree: the connection checker and the monitor thread start.</summary>
+        /// <summary>Set once the nodes are in the tree: the connection checker and the monitor thread start (or resume after a later connect).</summary>
         public bool IsDriveConnected
         {
             get { return isDriveConnected; }
@@ -259,8 +273,11 @@ namespace Valrolor.DriveManager.ViewModel
                     connectionChecker = new ConnectionChecker(this);
                     monitorThread = new MonitorThread(this);
                     connectionChecker.Start();
+                    connectionChecker.suspendChecker.Set();
                     monitorThread.Start();
                 }
+                else if (value)
+                    RestartBackgoundWorker();
                 OnPropertyChanged("IsDriveConnected");
             }
         }
@@ -288,6 +305,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             connectionManager.IsOffLineMode = !OffLineMode;
             OffLineMode = connectionManager.IsOffLineMode;
+            App.IsOffline = OffLineMode;
         }
 
         /// <summary>When the program closes: the drives' link is let go, so their serial port is free again.</summary>
