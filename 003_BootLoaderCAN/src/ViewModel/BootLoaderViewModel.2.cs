@@ -439,7 +439,16 @@ namespace BootLoaderCAN.ViewModel
                 this.FilePath = string.Empty;
                 HexFileManager hexFileManager = new HexFileManager();
 
-                filePath = hexFileManager.HashZipManager(openFileDialog.FileName, openFileDialog.SafeFileName);
+                filePath = openFileDialog.FileName;
+                if (openFileDialog.SafeFileName.EndsWith(".zhm"))
+                {
+                    filePath = hexFileManager.HashZipManager(openFileDialog.FileName, openFileDialog.SafeFileName);
+                    if (!hexFileManager.IsFwEqual(filePath))
+                    {
+                        Xceed.Wpf.Toolkit.MessageBox.Show(UIStrings.DlgShowBootFileIsCorruptedText, UIStrings.DlgShowBootFileIsCorruptedTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                        filePath = null;
+                    }
+                }
                 this.FilePath = filePath;
                 IsValid();
             }

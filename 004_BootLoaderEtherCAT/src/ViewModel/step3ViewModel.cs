@@ -1088,7 +1088,8 @@ namespace BootLoaderEtherCAT.ViewModel
 
         /// <summary>
         /// Lets the user choose a .hex or .zhm file by hand. A .zhm goes through
-        /// HexFileManager.HashZipManager, whose return value becomes SelectionFilePath, while a
+        /// HexFileManager.HashZipManager, whose return value becomes SelectionFilePath only if
+        /// IsFwEqual confirms its hash (else the corrupted-file message shows), while a
         /// .hex path is used as chosen. The extension test is case-sensitive, so any other ending
         /// leaves SelectionFilePath unchanged.
         /// </summary>
@@ -1106,7 +1107,11 @@ namespace BootLoaderEtherCAT.ViewModel
                     // Cleared first, so the bound path shows empty until HashZipManager returns.
                     SelectionFilePath = string.Empty;
                     HexFileManager hashFile = new HexFileManager();
-                    SelectionFilePath = hashFile.HashZipManager(ofd.FileName, ofd.SafeFileName);
+                    string zhmPath = hashFile.HashZipManager(ofd.FileName, ofd.SafeFileName);
+                    if (hashFile.IsFwEqual(zhmPath))
+                        SelectionFilePath = zhmPath;
+                    else
+                        VMessageBox.Show(WApp.Current.MainWindow, UIStrings.DlgShowBootFileIsCorruptedText, UIStrings.DlgShowBootFileIsCorruptedTitle, MessageBoxButton.OK, MessageBoxImage.Error);
                     IsValid();
                 }
                 else if (ofd.SafeFileName.EndsWith(".hex"))
