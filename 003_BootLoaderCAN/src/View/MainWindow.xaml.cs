@@ -1,4 +1,5 @@
 using System.Windows;
+using BootLoaderCAN.ViewModel;
 
 namespace BootLoaderCAN.View
 {
@@ -7,6 +8,8 @@ namespace BootLoaderCAN.View
         public MainWindow()
         {
             InitializeComponent();
+            // Closing by the title bar drops the CAN link as Exit does.
+            Closing += (s, e) => ((BootLoaderViewModel)DataContext).OnRequestClose();
         }
     }
 }

@@ -200,7 +200,7 @@ namespace BootLoaderCAN.ViewModel
             }
         }
 
-        private void OnRequestClose()
+        internal void OnRequestClose()
         {
             if (connectionManager.IsConnected)
             {
