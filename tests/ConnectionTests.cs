@@ -1,5 +1,4 @@
 using System.Net.NetworkInformation;
-using System.Collections.Generic;
 using System.IO;
 using Stubs;
 using Valrolor.IO.Remote;
@@ -133,36 +132,8 @@ namespace Tests
             Assert.Equal(1, slave.State);
         }
 
-        // The remote peer: it reaches a drive for the program and carries the 8-byte frames both ways.
-        private class RemotePeer : IObserver
-        {
-            public readonly SimulatedDrive Drive = new SimulatedDrive(1);
-            private readonly Queue<byte[]> answers = new Queue<byte[]>();
-            public string Port;
-            public void Notify(string text) { }
-            public bool DetectHardware(string port) { return port == "peer0"; }
-            public string[] ScanPorts() { return new[] { "peer0" }; }
-            public string[] GetAvailableBaudRates() { return new string[0]; }
-            public void OpenReceiveChannel() { }
-            public void OpenTransmitChannel() { }
-            public void CloseChannels() { }
-            public bool SendMessage(byte[] data, byte dataLength)
-            {
-                lock (answers) answers.Enqueue(Drive.HandleSdo(data));
-                return true;
-            }
-            public bool TryReceive(ref byte[] msg)
-            {
-                lock (answers)
-                {
-                    if (answers.Count == 0) return false;
-                    msg = answers.Dequeue();
-                    return true;
-                }
-            }
-            public void Connect(string port, string baud) { Port = port; }
-            public void Disconnect() { Port = null; }
-        }
+        // The remote peer (stubs/SimulatedRemotePeer.cs) as the IObserver it attaches as.
+        private class RemotePeer : SimulatedRemotePeer, IObserver { }
 
         [Fact]
         public void RemoteConnectsThroughThePeerAndSdoUploads()
