@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
+using BootLoaderEtherCAT.HexFile;
 using BootLoaderEtherCAT.ViewModel;
 using Stubs;
 using Valrolor.IO;
@@ -78,6 +81,35 @@ namespace Tests
             Assert.Equal(3, slave.State);
             Assert.True(vm.CloseProgram);
             vm.ClosingCommand.Execute(null);
+        }
+
+        private const string PackedHex = ":0400000001020304F2\n:00000001FF\n";
+
+        // The hash check step 3's Browse reads (IsFwEqual after HashZipManager) on a package's unpacked folder whose
+        // Version.xml holds the hash of PackedHex: HashZipManager's unpacking (ZipUnpacking) names WPF types in its
+        // catch and can't be compiled here, so the test starts where the unpacking ends.
+        private static bool HashCheckOfUnpacked(string hex)
+        {
+            string dir = Directory.CreateTempSubdirectory("bootecat").FullName;
+            File.WriteAllText(Path.Combine(dir, "fw.hex"), hex);
+            string hash = Convert.ToHexString(SHA512.HashData(Encoding.ASCII.GetBytes(PackedHex))).ToLowerInvariant();
+            File.WriteAllText(Path.Combine(dir, "Version.xml"), "<Files><FileInfo Version=\"1.0.5\" Hash=\"" + hash + "\"/></Files>");
+            var manager = new HexFileManager { UnArchivedPath = dir };
+            manager.ReadHfmFile();
+            manager.checkHashFile();
+            return manager.IsFwEqual(null);
+        }
+
+        [Fact]
+        public void HashCheckTakesAPackageWhoseHexMatchesItsVersionXml()
+        {
+            Assert.True(HashCheckOfUnpacked(PackedHex));
+        }
+
+        [Fact]
+        public void HashCheckRefusesAPackageWhoseHexWasAltered()
+        {
+            Assert.False(HashCheckOfUnpacked(PackedHex.Replace("04F2", "05F1")));
         }
     }
 }
