@@ -25,8 +25,16 @@ namespace Valrolor.DriveManager.View.WizardIdentification
             Close();
         }
 
+        /// <summary>
+        /// Gives the drive back the settings the first page changed for the identification.
+        /// </summary>
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
+            mainWindowViewModel = DataContext as IdentificationFunctionViewModel;
+            if (mainWindowViewModel != null)
+            {
+                mainWindowViewModel.RecoverParameters();
+            }
             base.OnClosing(e);
         }
     }

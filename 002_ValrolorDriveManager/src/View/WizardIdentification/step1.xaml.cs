@@ -1,6 +1,5 @@
 /*
- * Empty control for the first wizard step. Its constructor only loads markup that declares no
- * content.
+ * Control for the first wizard step: its markup binds the values of step1ViewModel.
  */
 using System.Windows;
 using System.Windows.Controls;

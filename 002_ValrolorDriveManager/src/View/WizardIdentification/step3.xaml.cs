@@ -1,6 +1,5 @@
 /*
- * Empty control for the third wizard step. Its constructor only loads markup that declares no
- * content.
+ * Control for the third wizard step: its markup binds the values of step3ViewModel.
  */
 using System.Windows;
 using System.Windows.Controls;

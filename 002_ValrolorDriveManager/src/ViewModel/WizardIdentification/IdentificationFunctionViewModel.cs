@@ -810,7 +810,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         public IdentificationFunctionViewModel(DriveAxis axis)
         {
             this.axis = axis;
-            bq.Axis = axis;
+            Axis = axis;
             AddProperty("FunctionSpeed1", "fcnvel1");
             AddProperty("FunctionTrigger", "fcntrg");
             AddProperty("Acceleration", "fcnacc");

@@ -76,7 +76,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         {
             this.identificationFunctionViewModel = identificationFunctionViewModel;            
             this.axis = identificationFunctionViewModel.axis;
-            bq.Axis = identificationFunctionViewModel.axis;
+            Axis = identificationFunctionViewModel.axis;
             
             AddProperty("FunctionSpeed1", "fcnvel1");
             AddProperty("FunctionTrigger", "fcntrg");
@@ -830,7 +830,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             set
             {
                 this.triggerType = value;
-                this.UpdateObjectDictionary("TriggerTypeObj", this.triggerType);
+                this.UpdateObjectDictionary("TriggerType", this.triggerType);
             }
         }
 

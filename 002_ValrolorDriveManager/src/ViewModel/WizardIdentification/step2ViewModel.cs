@@ -17,7 +17,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             this.vm1 = vm1;
             this.identificationFunctionViewModel = vm1.identificationFunctionViewModel;
             this.axis = vm1.identificationFunctionViewModel.axis;
-            this.bq.Axis = vm1.identificationFunctionViewModel.axis;
+            this.Axis = vm1.identificationFunctionViewModel.axis;
         }
 
         #region WizardViewModelBase Members

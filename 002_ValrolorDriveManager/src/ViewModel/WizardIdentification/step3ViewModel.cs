@@ -13,7 +13,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             this.vm2 = vm2;
             this.identificationFunctionViewModel = vm2.identificationFunctionViewModel;
             this.axis = vm2.identificationFunctionViewModel.axis;
-            this.bq.Axis = vm2.identificationFunctionViewModel.axis;
+            this.Axis = vm2.identificationFunctionViewModel.axis;
 
             AddProperty("PP1", "PP1");
             AddProperty("PP2", "PP2");
