@@ -49,6 +49,9 @@ namespace BootLoaderCAN.HexFile
             // Contains matches .zhm anywhere in the name, so fw.zhm.bak also takes this branch.
             if (SafeFileName.Contains(".zhm"))
             {
+                // 002 gives the folder and the package name apart; 003 gives the package's full path.
+                if (Directory.Exists(FilePath))
+                    FilePath = Path.Combine(FilePath, SafeFileName);
                 UnArchivedFileName = Path.GetFileNameWithoutExtension(SafeFileName);
                 UnArchivedCfgFileName = Path.GetFileNameWithoutExtension(SafeFileName) + ".cfg";
                 ZipUnpacking(FilePath, true);
@@ -138,8 +141,16 @@ namespace BootLoaderCAN.HexFile
             }
             catch (UnauthorizedAccessException e)
             {
-                Xceed.Wpf.Toolkit.MessageBox.Show(System.Windows.Application.Current.MainWindow, e.Message);
+                ShowError(e.Message);
             }
+        }
+
+        /// <summary>
+        /// The message box of ZipUnpacking's catch, apart so that ZipUnpacking itself names no WPF type.
+        /// </summary>
+        private static void ShowError(string message)
+        {
+            Xceed.Wpf.Toolkit.MessageBox.Show(System.Windows.Application.Current.MainWindow, message);
         }
 
         public void ZipUnpacking(string FileName)
