@@ -1,7 +1,13 @@
 // Stand-in for the CAN wiring behind the simulated IXXAT adapter: the nodes (drives, bootloaders) that
-// receive what the code transmits and answer it.
+// receive what the code transmits and answer it. A bus found empty when the line opens gets the drive of
+// the firmware package beside the program.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
 
 namespace Stubs
 {
@@ -22,6 +28,30 @@ namespace Stubs
                     return Array.Empty<KeyValuePair<uint, byte[]>>();
                 return new[] { new KeyValuePair<uint, byte[]>(0x580u + drive.NodeId, drive.HandleSdo(data)) };
             });
+        }
+
+        /// <summary>
+        /// When the line opens with no node on the bus, node 1 becomes the drive of the firmware package beside the
+        /// program (the first Version/&lt;fw&gt;.zhm of the program's folder): its objects hold the def values of the
+        /// package's &lt;fw&gt;.xml, its 0x100A the firmware name &lt;fw&gt;, and its bootloader answers on the same node.
+        /// </summary>
+        internal static void AttachPackageDrive()
+        {
+            lock (Nodes)
+            {
+                string folder = Path.Combine(AppContext.BaseDirectory, "Version");
+                string package = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.zhm").OrderBy(f => f).FirstOrDefault() : null;
+                if (Nodes.Count != 0 || package == null)
+                    return;
+                string firmware = Path.GetFileNameWithoutExtension(package);
+                var drive = new SimulatedDrive(1);
+                using (ZipArchive zip = ZipFile.OpenRead(package))
+                using (Stream od = zip.GetEntry(firmware + ".xml").Open())
+                    drive.Load(XDocument.Load(od));
+                drive.Set(0x100A, 0, Encoding.ASCII.GetBytes(firmware));
+                Attach(drive);
+                new SimulatedCanBootloader(1).Attach();
+            }
         }
 
         internal static IEnumerable<KeyValuePair<uint, byte[]>> Deliver(uint id, byte[] data)

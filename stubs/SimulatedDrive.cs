@@ -1,8 +1,13 @@
 // Stand-in for the drive itself: a CANopen SDO server that keeps its object dictionary in memory.
 // The CAN, FTDI, serial and EtherCAT stand-ins hand it the 8-byte SDO requests the code sends and
 // return its answers (expedited and segmented transfers, abort 0x06020000 for an unknown object).
+// Its objects can be set one by one or from an object dictionary file (Load).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
 
 namespace Stubs
 {
@@ -40,6 +45,36 @@ namespace Stubs
         public void Set(ushort index, byte sub, uint value, int size)
         {
             Set(index, sub, BitConverter.GetBytes(value)[..size]);
+        }
+
+        /// <summary>
+        /// Sets every object of an object dictionary file (Object elements: Basic typ/def, one or more CANopen
+        /// idx/fst/lst) to its def value in the size of its type; the def of an array lists one value per subindex,
+        /// separated by commas.
+        /// </summary>
+        public void Load(XDocument od)
+        {
+            foreach (XElement obj in od.Descendants("Object").Where(o => o.Element("Basic") != null))
+            {
+                string typ = (string)obj.Element("Basic").Attribute("typ");
+                string def = (string)obj.Element("Basic").Attribute("def") ?? "0";
+                string[] values = typ == "chr" ? new[] { def } : def.Split(',');
+                foreach (XElement co in obj.Elements("CANopen"))
+                {
+                    ushort index = Convert.ToUInt16((string)co.Attribute("idx"), 16);
+                    int first = (int?)co.Attribute("fst") ?? 0, last = (int?)co.Attribute("lst") ?? first;
+                    for (int sub = first; sub <= last; sub++)
+                        Set(index, (byte)sub, Value(typ, values[Math.Min(sub - first, values.Length - 1)].Trim()));
+                }
+            }
+        }
+
+        private static byte[] Value(string typ, string text)
+        {
+            if (typ == "chr") return Encoding.ASCII.GetBytes(text);
+            if (typ == "f32") return BitConverter.GetBytes(float.Parse(text, CultureInfo.InvariantCulture));
+            long value = text.StartsWith("0x") ? Convert.ToInt64(text, 16) : long.Parse(text, CultureInfo.InvariantCulture);
+            return BitConverter.GetBytes(value)[..(typ.EndsWith("08") ? 1 : typ.EndsWith("16") ? 2 : 4)];
         }
 
         public byte[] Get(ushort index, byte sub)

@@ -1,7 +1,7 @@
 // Stand-in for the IXXAT VCI 4 .NET API (Ixxat.Vci4, Ixxat.Vci4.Bal.Can), which is a device driver and
 // not served here. Only the members the code calls. One simulated USB-to-CAN adapter is present; the
 // frames written to its channel go to the nodes of SimulatedCanNetwork, whose answers come back through
-// the channel's reader.
+// the channel's reader. Starting the line puts the package drive on an empty bus (SimulatedCanNetwork).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -219,7 +219,7 @@ namespace Ixxat.Vci4.Bal.Can
         public void InitLine(CanOperatingModes mode, CanBitrate bitrate) { SimulatedCanNetwork.Bitrate = bitrate; }
         public void SetAccFilter(CanFilter select, uint code, uint mask) { }
         public void AddFilterIds(CanFilter select, uint code, uint mask) { }
-        public void StartLine() { Running = true; LineStatus.ControllerStatus = CanCtrlStatus.Running; }
+        public void StartLine() { SimulatedCanNetwork.AttachPackageDrive(); Running = true; LineStatus.ControllerStatus = CanCtrlStatus.Running; }
         public void Dispose() { Running = false; LineStatus.ControllerStatus = CanCtrlStatus.Stopped; }
     }
 }
