@@ -206,6 +206,58 @@ namespace Valrolor.DriveManager.ViewModel
 
         #endregion Node detection
 
+        #region Connect and disconnect
+
+        private DelegateCommand connectCommand;
+        private DelegateCommand disconnectCommand;
+
+        /// <summary>
+        /// Toolbar Connect: the connection dialog picks the interface, port and baud rate (its OK
+        /// stores them on the connection manager), then the link is opened; once it is up, the
+        /// connection checker and the monitor thread run. The tree's connect item then finds the
+        /// drives on it.
+        /// </summary>
+        public System.Windows.Input.ICommand ConnectCommand
+        {
+            get
+            {
+                if (connectCommand == null)
+                    connectCommand = new DelegateCommand(ConnectExecuted);
+                return connectCommand;
+            }
+        }
+
+        private void ConnectExecuted()
+        {
+            if (ServiceLocator.Resolve<IDialogService>().ShowDialog<View.ConnectionDialog>(this, new ConnectionDialogViewModel()) == true
+                && connectionManager.Connect())
+            {
+                OnPropertyChanged("SelectedInterface");
+                // As MainWindow's AutoDetect: the checker and monitor start, or resume after a Disconnect.
+                IsDriveConnected = true;
+                RestartBackgoundWorker();
+            }
+        }
+
+        /// <summary>Toolbar Disconnect: the link is closed as on Exit.</summary>
+        public System.Windows.Input.ICommand DisconnectCommand
+        {
+            get
+            {
+                if (disconnectCommand == null)
+                    disconnectCommand = new DelegateCommand(DisconnectExecuted);
+                return disconnectCommand;
+            }
+        }
+
+        private void DisconnectExecuted()
+        {
+            ActivateSMICommunication();
+            IsDriveConnected = false;
+        }
+
+        #endregion Connect and disconnect
+
         #region Upload
 
         private void Upload(CommunicationNode[] nodes)
