@@ -149,6 +149,9 @@ namespace Valrolor.DriveManager.ViewModel
         /// On EtherCAT every slave, on the other links the node that the node dialog picks, is asked
         /// for its firmware name; names[id - 1] is the package of node id, string.Empty for the IDs
         /// below it that aren't asked or don't answer. error is set when no node answers.
+        /// On Ethernet each address of the range that the Ethernet node dialog gives is asked; each
+        /// one that answers is added to EthIpList and to names, in that order: TreeViewManager
+        /// builds the next node (NodeID = EthNodeList.Count) at EthIpList[NodeID].
         /// </summary>
         public void SelectNode(ref List<string> names, ref List<bool> isDM2020, ref bool error)
         {
@@ -158,13 +161,26 @@ namespace Valrolor.DriveManager.ViewModel
                 for (int id = 1; id <= connectionManager.Connection.SlaveCount; id++)
                     ids.Add((byte)id);
             }
+            else if (SelectedInterface == InterfaceType.Ethernet_Interface)
+            {
+                foreach (string ip in PickEthAddressesByDialog())
+                {
+                    string firmware = ReadFirmwareName(new CommunicationNode(ip, (byte)EthIpList.Count));
+                    if (firmware != null)
+                    {
+                        EthIpList.Add(ip);
+                        names.Add(PackagePath(firmware));
+                        isDM2020.Add(firmware.Contains("dm2020"));
+                    }
+                }
+            }
             else
             {
                 PickNodeByDialog(ids);
             }
             for (int id = 1; id <= (ids.Count == 0 ? 0 : ids.Max()); id++)
             {
-                string firmware = ids.Contains((byte)id) ? ReadFirmwareName((byte)id) : null;
+                string firmware = ids.Contains((byte)id) ? ReadFirmwareName(new CommunicationNode((byte)id)) : null;
                 names.Add(firmware == null ? string.Empty : PackagePath(firmware));
                 isDM2020.Add(firmware != null && firmware.Contains("dm2020"));
             }
@@ -175,25 +191,42 @@ namespace Valrolor.DriveManager.ViewModel
         {
             NodeSelectViewModel nodeSelect = new NodeSelectViewModel(NodeCount + 1);
             if (ServiceLocator.Resolve<IDialogService>().ShowDialog<View.NodeSelectDialog>(this, nodeSelect) == true)
+            {
+                NodeID = nodeSelect.NodeID;
                 ids.Add(nodeSelect.NodeID);
+            }
+        }
+
+        /// <summary>The addresses from the first to the last one typed in the Ethernet node dialog; none when it is cancelled.</summary>
+        private List<string> PickEthAddressesByDialog()
+        {
+            NodeEthSelectViewModel range = new NodeEthSelectViewModel();
+            if (ServiceLocator.Resolve<IDialogService>().ShowDialog<View.NodeEthSelectDialog>(this, range) == true)
+                return range.Addresses;
+            return new List<string>();
         }
 
         /// <summary>A serial link reaches one drive: node 1. isDx2020RS tells a DM2020 firmware.</summary>
         public void DetectRS232Node(ref List<string> names, ref bool isDx2020RS)
         {
-            string firmware = ReadFirmwareName(1);
+            string firmware = ReadFirmwareName(new CommunicationNode(1));
             names.Add(firmware == null ? string.Empty : PackagePath(firmware));
             isDx2020RS = firmware != null && firmware.Contains("dm2020");
         }
 
-        private string ReadFirmwareName(byte id)
+        private string ReadFirmwareName(CommunicationNode node)
         {
             // The node's own handler for the open link (EtherCAT, Ethernet or CANopen SDO).
-            SDOhandler handler = new CommunicationNode(id).Handler;
+            SDOhandler handler = node.Handler;
             ODEntry name = new ODEntry(0x100A, 0x09, 0x40);
             lock (connectionManager.Connection)
             {
-                if (handler.SDOUpload(name) != 0)
+                int result = handler.SDOUpload(name);
+                // An Ethernet gateway joins the link's gateway list when it is made: this one only
+                // asks, so it leaves the list (TreeViewManager's node makes its own).
+                if (handler is Valrolor.IO.Ethernet.EoESDOGateway)
+                    handler.Dispose(node.NodeID);
+                if (result != 0)
                     return null;
             }
             return ((string)name.getValue()).TrimEnd('\0', ' ');
