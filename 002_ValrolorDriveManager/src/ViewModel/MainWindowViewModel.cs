@@ -282,7 +282,6 @@ namespace Valrolor.DriveManager.ViewModel
                 OnPropertyChanged("SelectedInterface");
                 // As MainWindow's AutoDetect: the checker and monitor start, or resume after a Disconnect.
                 IsDriveConnected = true;
-                RestartBackgoundWorker();
             }
         }
 
