@@ -18,17 +18,10 @@ namespace Tests
         [Fact]
         public void CellsListTheEepromAndAChangedValueIsWrittenToItsCell()
         {
-            lock (SimulatedCanNetwork.Nodes) SimulatedCanNetwork.Nodes.Clear();
             var drive = new SimulatedDrive(Node);
             var eeprom = new SimulatedEeprom(drive, 0x2E10, 0x2E11, 64);
             eeprom.Cells[25] = 0x07;
-            SimulatedCanNetwork.Attach(drive);
-            ConnectionManager manager = ConnectionManager.getInstance();
-            manager.Disconnect();
-            manager.Type = InterfaceType.IXXAT_Interface;
-            manager.Port = "VCI0";
-            manager.BaudRate = "500 Kbps";
-            Assert.True(manager.Connect());
+            ConnectionManager manager = TestData.ConnectCan(drive);
             try
             {
                 DriveAxis axis = TestData.Axis("eeprom_od.xml", Node);

@@ -17,15 +17,7 @@ namespace Tests
 
         private static DriveAxis Connect(SimulatedDrive drive)
         {
-            lock (SimulatedCanNetwork.Nodes) SimulatedCanNetwork.Nodes.Clear();
-            SimulatedCanNetwork.Attach(drive);
-            ConnectionManager manager = ConnectionManager.getInstance();
-            manager.Disconnect();
-            manager.Type = InterfaceType.IXXAT_Interface;
-            manager.Port = "VCI0";
-            manager.BaudRate = "500 Kbps";
-            Assert.True(manager.Connect());
-
+            TestData.ConnectCan(drive);
             return TestData.Axis("eeprom_od.xml", Node);
         }
 

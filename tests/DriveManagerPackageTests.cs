@@ -25,16 +25,10 @@ namespace Tests
         [Fact]
         public void DefaultCanDriveLeadsToTheShippedPackageAndItsScreens()
         {
-            lock (SimulatedCanNetwork.Nodes) SimulatedCanNetwork.Nodes.Clear();
             ServiceLocator.Register<IAxisDataService, AxisDataService>();
             ServiceLocator.RegisterSingleton<IMessageBroker, MessageBroker>();
             var window = new MainWindowViewModel();
-            ConnectionManager manager = ConnectionManager.getInstance();
-            manager.Disconnect();
-            manager.Type = InterfaceType.IXXAT_Interface;
-            manager.Port = "VCI0";
-            manager.BaudRate = "500 Kbps";
-            Assert.True(manager.Connect());
+            ConnectionManager manager = TestData.ConnectCan();
             try
             {
                 var names = new List<string>();

@@ -1,5 +1,8 @@
 using System.IO;
 using System.Runtime.CompilerServices;
+using Stubs;
+using Valrolor.IO;
+using Xunit;
 using Valrolor.DriveManager.Model;
 using Valrolor.IO.CANopen;
 using Valrolor.Parser;
@@ -25,6 +28,21 @@ namespace Tests
             ObjectDictionary od = parser.getObjectDictionary().First.Value;
             var node = new CommunicationNode(nodeId);
             return new DriveAxis(od, parser.getBasicObjectList(), node.Handler, od, node);
+        }
+
+        /// <summary>The IXXAT CAN link opened as the connection dialog leaves it, with only these drives on the bus.</summary>
+        public static ConnectionManager ConnectCan(params SimulatedDrive[] drives)
+        {
+            lock (SimulatedCanNetwork.Nodes) SimulatedCanNetwork.Nodes.Clear();
+            foreach (SimulatedDrive drive in drives)
+                SimulatedCanNetwork.Attach(drive);
+            ConnectionManager manager = ConnectionManager.getInstance();
+            manager.Disconnect();
+            manager.Type = InterfaceType.IXXAT_Interface;
+            manager.Port = "VCI0";
+            manager.BaudRate = "500 Kbps";
+            Assert.True(manager.Connect());
+            return manager;
         }
     }
 }
