@@ -95,14 +95,16 @@ public class BootLoaderCanTests
         Assert.True(wizard.CmdNext.CanExecute(null));
     }
 
-    private static HexFileManager Unpacked(string hash)
+    // A package as step 3's Browse takes it: HashZipManager(chosen file, its name), then IsFwEqual.
+    private static HexFileManager Browsed(string name, string hash)
     {
         string dir = Directory.CreateTempSubdirectory("bootcan").FullName;
         File.WriteAllText(Path.Combine(dir, "fw.hex"), Hex);
         File.WriteAllText(Path.Combine(dir, "Version.xml"), "<Files><FileInfo Version=\"1.4\" Hash=\"" + hash + "\"/></Files>");
-        var manager = new HexFileManager { UnArchivedPath = dir };
-        manager.ReadHfmFile();
-        manager.checkHashFile();
+        string package = dir + ".zhm";
+        System.IO.Compression.ZipFile.CreateFromDirectory(dir, package);
+        var manager = new HexFileManager();
+        manager.HashZipManager(package, name);
         return manager;
     }
 
@@ -110,12 +112,12 @@ public class BootLoaderCanTests
     public void HexFileManagerAcceptsTheHexWhoseHashMatchesVersionXml()
     {
         string hash = Convert.ToHexString(SHA512.HashData(System.Text.Encoding.ASCII.GetBytes(Hex))).ToLowerInvariant();
-        Assert.True(Unpacked(hash).IsFwEqual(null));
+        Assert.True(Browsed("good.zhm", hash).IsFwEqual(null));
     }
 
     [Fact]
     public void HexFileManagerRejectsAHexWhoseHashDiffers()
     {
-        Assert.False(Unpacked(new string('0', 128)).IsFwEqual(null));
+        Assert.False(Browsed("bad.zhm", new string('0', 128)).IsFwEqual(null));
     }
 }
