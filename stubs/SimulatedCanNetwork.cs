@@ -33,7 +33,8 @@ namespace Stubs
         /// <summary>
         /// When the line opens with no node on the bus, node 1 becomes the drive of the firmware package beside the
         /// program (the first Version/&lt;fw&gt;.zhm of the program's folder): its objects hold the def values of the
-        /// package's &lt;fw&gt;.xml, its 0x100A the firmware name &lt;fw&gt;, and its bootloader answers on the same node.
+        /// package's &lt;fw&gt;.xml, its 0x100A the firmware name &lt;fw&gt;, its EEPROM (50 cells) sits behind the
+        /// dictionary's eeprom_address/eeprom_value objects when it has them, and its bootloader answers on the same node.
         /// </summary>
         internal static void AttachPackageDrive()
         {
@@ -45,13 +46,26 @@ namespace Stubs
                     return;
                 string firmware = Path.GetFileNameWithoutExtension(package);
                 var drive = new SimulatedDrive(1);
+                XDocument od;
                 using (ZipArchive zip = ZipFile.OpenRead(package))
-                using (Stream od = zip.GetEntry(firmware + ".xml").Open())
-                    drive.Load(XDocument.Load(od));
+                using (Stream entry = zip.GetEntry(firmware + ".xml").Open())
+                    od = XDocument.Load(entry);
+                drive.Load(od);
                 drive.Set(0x100A, 0, Encoding.ASCII.GetBytes(firmware));
+                ushort? address = Index(od, "eeprom_address"), value = Index(od, "eeprom_value");
+                if (address != null && value != null)
+                    new SimulatedEeprom(drive, address.Value, value.Value, 50);
                 Attach(drive);
                 new SimulatedCanBootloader(1).Attach();
             }
+        }
+
+        /// <summary>The CANopen index of the object named name in the dictionary; null when it has none.</summary>
+        private static ushort? Index(XDocument od, string name)
+        {
+            XElement co = od.Descendants("Object").Where(o => (string)o.Element("Basic")?.Attribute("val") == name)
+                .Select(o => o.Element("CANopen")).FirstOrDefault();
+            return co == null ? null : Convert.ToUInt16((string)co.Attribute("idx"), 16);
         }
 
         internal static IEnumerable<KeyValuePair<uint, byte[]>> Deliver(uint id, byte[] data)

@@ -21,7 +21,8 @@ namespace Tests
         // beside the program answers as node 1. Its firmware name gives the package path (SelectNode's CAN branch first
         // asks the node dialog, whose service names WPF types, so node 1 is read as DetectRS232Node reads it); the
         // package is unpacked as TreeViewManager.worker_DoWork does (HashZipManager with the folder and the file name),
-        // its hex matches Version.xml, its object dictionary parses and its cfg lists the screens.
+        // its hex matches Version.xml, its object dictionary parses, the drive's EEPROM lists its cells and its cfg lists
+        // the screens.
         [Fact]
         public void DefaultCanDriveLeadsToTheShippedPackageAndItsScreens()
         {
@@ -54,6 +55,13 @@ namespace Tests
                 size.setValue("");
                 Assert.Equal(SDOhandler.SDO_CONFIRMED, axis.Handler.SDOUpload(size));
                 Assert.Equal("Size 8 Arms", size.getValue());
+
+                // The EEPROM screen's cells: the package drive's EEPROM lists them and a written cell reads back.
+                List<EEPRomCell> cells = EEPRomCell.List(axis.EEPRom);
+                Assert.Equal(50, cells.Count);
+                Assert.Equal(0xFF, cells[24].Value);
+                cells[24].Value = 0x42;
+                Assert.Equal(0x42, EEPRomCell.List(axis.EEPRom)[24].Value);
 
                 var cfg = new XmlDocument();
                 cfg.Load(Path.Combine(hfm.UnArchivedPath, hfm.UnArchivedCfgFileName));

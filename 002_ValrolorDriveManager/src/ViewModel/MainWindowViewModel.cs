@@ -269,7 +269,7 @@ namespace Valrolor.DriveManager.ViewModel
             get
             {
                 if (connectCommand == null)
-                    connectCommand = new DelegateCommand(ConnectExecuted);
+                    connectCommand = new DelegateCommand(ConnectExecuted, () => !connectionManager.IsConnected);
                 return connectCommand;
             }
         }
@@ -291,7 +291,7 @@ namespace Valrolor.DriveManager.ViewModel
             get
             {
                 if (disconnectCommand == null)
-                    disconnectCommand = new DelegateCommand(DisconnectExecuted);
+                    disconnectCommand = new DelegateCommand(DisconnectExecuted, () => connectionManager.IsConnected);
                 return disconnectCommand;
             }
         }
@@ -400,10 +400,17 @@ namespace Valrolor.DriveManager.ViewModel
                 connectionManager.Disconnect();
         }
 
-        /// <summary>The connection checker's call when a node goes away (false) or comes back (true).</summary>
+        /// <summary>
+        /// After an axis is enabled or disabled, or a node goes away (false) or comes back (true):
+        /// the tree's items show their axis's state again.
+        /// </summary>
         public void RefreshTreeView(bool reconnect)
         {
-            DeviceConnected = reconnect;
+            foreach (DriveAxis axis in TotalAxisList.ToArray())
+            {
+                foreach (AbstractViewModel vm in axis.RelatedVMList.ToArray())
+                    vm.IsActiveRefresh();
+            }
             if (reconnect && ActiveVM != null)
                 ActiveVM.RefreshContent();
         }
