@@ -45,13 +45,21 @@ namespace EcatLib {
 
         public unsafe int Download(ushort slave, ushort index, byte sub, ushort siz, String data) {
             sbyte* value = (sbyte*)Marshal.StringToHGlobalAnsi(data).ToPointer();
-            // siz goes to the native call as given and is never derived from the length of data.
-            return Module1.ecat_download(slave, index, sub, siz, value);
+            try {
+                // siz goes to the native call as given and is never derived from the length of data.
+                return Module1.ecat_download(slave, index, sub, siz, value);
+            } finally {
+                Marshal.FreeHGlobal(new IntPtr(value));
+            }
         }
 
         public unsafe int FoeDownload(ushort slave, String fileName) {
             sbyte* value = (sbyte*)Marshal.StringToHGlobalAnsi(fileName).ToPointer();
-            return Module1.ecat_foe_download(slave, value);
+            try {
+                return Module1.ecat_foe_download(slave, value);
+            } finally {
+                Marshal.FreeHGlobal(new IntPtr(value));
+            }
         }
 
         /// <summary>
