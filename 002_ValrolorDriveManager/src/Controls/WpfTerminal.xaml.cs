@@ -158,7 +158,10 @@ namespace Valrolor.DriveManager.Controls
         private string GetTextAtPrompt()
         {
             // Example: prompt "Axis1 >>  " and last line "Axis1 >>  spe" give "spe".
-            return GetCurrentLine().Substring(terminal1.Prompt.Length);
+            string line = GetCurrentLine();
+            if (!line.StartsWith(terminal1.Prompt, StringComparison.Ordinal))
+                return "";
+            return line.Substring(terminal1.Prompt.Length);
         }
         private string GetCurrentLine()
         {
