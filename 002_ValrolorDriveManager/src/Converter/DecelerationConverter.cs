@@ -71,7 +71,7 @@ namespace Valrolor.DriveManager.Converter
             // Commas become dots so either separator parses under the invariant culture; failing
             // text returns 0.
             if (double.TryParse(((string)value).Replace(",", "."),
-                NumberStyles.Float, CultureInfo.InvariantCulture, out dblValue))
+                NumberStyles.Float, CultureInfo.InvariantCulture, out dblValue) && dblValue >= 0)
             {
                 // The cast truncates the fraction: with AccelerationUser2Incs_trdVel of 100, 2.579
                 // gives 257.
