@@ -42,7 +42,7 @@ namespace Valrolor.DriveManager.Converter
             if ((double)value == -1)
             {
                 //dissabled
-                if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.ToString(), "en"))
+                if (0 == string.Compare(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "en"))
                 {
                     outValue = "Disabled";
                 }
@@ -71,11 +71,11 @@ namespace Valrolor.DriveManager.Converter
         {
             double dblValue = 0;
 
-            float flValue;
+            double flValue;
 
-            // Parsing goes through float, so a typed "0.1" returns about 0.100000001 as a double;
+            // Parsing goes straight to double, so a typed "0.1" returns 0.1;
             // text that is not a number, the disabled words included, gives 0.
-            if (float.TryParse(((string)value).Replace(",", "."),
+            if (double.TryParse(((string)value).Replace(",", "."),
                 NumberStyles.Float, CultureInfo.InvariantCulture, out flValue))
             {
                 dblValue = flValue;
