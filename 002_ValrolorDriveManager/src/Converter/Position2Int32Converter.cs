@@ -7,6 +7,7 @@
  */
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
 using Valrolor.DriveManager.ViewModel;
@@ -56,7 +57,7 @@ namespace Valrolor.DriveManager.Converter
         /// <param name="targetType">Not used</param>
         /// <param name="parameter">Not used</param>
         /// <param name="culture">Not used</param>
-        /// <returns>At error zero will return, otherwise the int32 for model/controller</returns>
+        /// <returns>At error DependencyProperty.UnsetValue will return, otherwise the int32 for model/controller</returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (null == TreeViewManager.ActiveAxis) return null;
@@ -68,7 +69,7 @@ namespace Valrolor.DriveManager.Converter
             double dblValue;
 
             // Commas become dots so both separators parse under the invariant culture; text that
-            // fails to parse returns 0.
+            // fails to parse returns DependencyProperty.UnsetValue so the model is not written.
             if (double.TryParse(((string)value).Replace(",", "."),
                 NumberStyles.Float, CultureInfo.InvariantCulture, out dblValue))
             {
@@ -87,6 +88,10 @@ namespace Valrolor.DriveManager.Converter
                 // the cast truncates toward zero. With PositionUser2Incs_itf of 1000, -0.0019
                 // gives -1, not -2, and 5000000 is held near int.MaxValue.
                 outValue = (int)(dblValue * FactorGroup.PositionUser2Incs_itf);
+            }
+            else
+            {
+                return DependencyProperty.UnsetValue;
             }
 
             return outValue;
