@@ -1,8 +1,8 @@
 /*
- * Scales a whole-number velocity from the model to the user's unit and turns typed whole numbers
+ * Scales a whole-number velocity from the model to the user's unit and turns typed numbers
  * back. It reads VelocityIncs2User_trdVel and VelocityUser2Incs_trdVel from the active axis
  * through the static TreeViewManager at each call. Convert rounds to two decimals; ConvertBack
- * returns an unrounded double. Both return null while no axis is active.
+ * returns an int32 rounded to the nearest whole number. Both return null while no axis is active.
  */
 using System;
 using System.Globalization;
@@ -65,20 +65,19 @@ namespace Valrolor.DriveManager.Converter
                 TreeViewManager.ActiveAxis.FactorGroup;
 
             double dblValue = 0;
-            int i32Value;
+            double dblInput;
 
-            // Only signed whole numbers parse under NumberStyles.Integer; "3,7" turns into "3.7"
-            // and fails, leaving 0.
-            if (int.TryParse(((string)value).Replace(",", "."),
-                NumberStyles.Integer, CultureInfo.InvariantCulture, out i32Value))
+            // Signed decimal numbers parse under NumberStyles.Float; "3,7" turns into "3.7".
+            if (double.TryParse(((string)value).Replace(",", "."),
+                NumberStyles.Float, CultureInfo.InvariantCulture, out dblInput))
             {
-                // The product is returned as a double, not cast back to int; with
-                // VelocityUser2Incs_trdVel of 4, typing 25 gives 100.0.
-                dblValue = i32Value * FactorGroup.VelocityUser2Incs_trdVel;
+                // The product is rounded to the nearest int on return; with
+                // VelocityUser2Incs_trdVel of 4, typing 25 gives 100.
+                dblValue = dblInput * FactorGroup.VelocityUser2Incs_trdVel;
             }
 
             // On a parse failure this is still the initial 0.
-            return dblValue;
+            return (int)Math.Round(dblValue);
         }
 
         #endregion Conversion methods
