@@ -1,6 +1,6 @@
 /*
  * Scales a whole-number velocity from the model to the user's unit for display and turns typed
- * whole numbers back. It uses the active axis factors, read through the static TreeViewManager on
+ * numbers back into whole numbers. It uses the active axis factors, read through the static TreeViewManager on
  * each call. Convert multiplies by VelocityRpm2User_trdVel and rounds to two decimals; ConvertBack
  * multiplies by VelocityUser2Rpm_trdVel. Both return null while no axis is active.
  */
@@ -65,19 +65,19 @@ namespace Valrolor.DriveManager.Converter
                 TreeViewManager.ActiveAxis.FactorGroup;
 
             double dblValue = 0;
-            int intValue;
+            double parsedValue;
 
-            // NumberStyles.Integer accepts only whole numbers with an optional sign. After the
-            // comma swap "12,5" becomes "12.5", which fails and leaves 0, while "-40" parses.
-            if (int.TryParse(((string)value).Replace(",", "."),
-                NumberStyles.Integer, CultureInfo.InvariantCulture, out intValue))
+            // NumberStyles.Float accepts decimal numbers with an optional sign. After the
+            // comma swap "12,5" becomes "12.5", which parses, as does "-40".
+            if (double.TryParse(((string)value).Replace(",", "."),
+                NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue))
             {
-                // The product stays a double and is neither rounded nor cast to int; with
-                // VelocityUser2Rpm_trdVel of 10, typing 12 gives 120.0.
-                dblValue = intValue * FactorGroup.VelocityUser2Rpm_trdVel;
+                // The product is rounded and returned as int; with
+                // VelocityUser2Rpm_trdVel of 10, typing 12 gives 120.
+                dblValue = Math.Round(parsedValue * FactorGroup.VelocityUser2Rpm_trdVel);
             }
 
-            return dblValue;
+            return (int)dblValue;
         }
 
         #endregion Conversion methods
