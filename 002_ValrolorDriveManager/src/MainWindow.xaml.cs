@@ -213,7 +213,7 @@ namespace Valrolor.DriveManager
 
             if (System.Math.Floor((this.ActualHeight - newChild.MinSize.Height) / StartingValuePos - 2) < howMuchBelow)
             {
-                howMuchBelow = System.Math.Floor(this.ActualHeight / StartingValuePos - 2);
+                howMuchBelow = System.Math.Floor((this.ActualHeight - newChild.MinSize.Height) / StartingValuePos - 2);
             }
 
             newChild.Background = new SolidColorBrush(Colors.Blue);
@@ -277,7 +277,7 @@ namespace Valrolor.DriveManager
 
             if (System.Math.Floor((this.ActualHeight - newChild.MinSize.Height) / StartingValuePos - 2) < howMuchBelow)
             {
-                howMuchBelow = System.Math.Floor(this.ActualHeight / StartingValuePos - 2);
+                howMuchBelow = System.Math.Floor((this.ActualHeight - newChild.MinSize.Height) / StartingValuePos - 2);
             }
 
             newChild.Background = new SolidColorBrush(Colors.Blue);
@@ -410,6 +410,7 @@ namespace Valrolor.DriveManager
                     if (monitorMapItem.Key == axis)
                         monitorMapItem.Value.Close();
                 }
+                MonitorMap.RemoveAll(m => m.Key == (DriveAxis)(e.OldItems[0]));
             }
         }
 
