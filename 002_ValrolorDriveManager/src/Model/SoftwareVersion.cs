@@ -200,8 +200,8 @@ namespace Valrolor.DriveManager.Model
                 }
                 else if (versionName.Contains("das"))
                 {
-                    this.Configuration = SoftwareConfiguration.ECAT_DOUBLE_AXIS_SLAVE; // dm2020_das_ecat or dm2020_das_can
-                    this.ComConfiguration = ProtocolConfigurationEnum.ECAT;
+                    this.Configuration = versionName.Contains("can") ? SoftwareConfiguration.CAN_DOUBLE_AXIS_SLAVE : SoftwareConfiguration.ECAT_DOUBLE_AXIS_SLAVE; // dm2020_das_ecat or dm2020_das_can
+                    this.ComConfiguration = versionName.Contains("can") ? ProtocolConfigurationEnum.CAN : ProtocolConfigurationEnum.ECAT;
                 }
 
             }
@@ -220,13 +220,13 @@ namespace Valrolor.DriveManager.Model
                 */
                 this.ProductLine = ProductLineEnum.DW2020;
 
-                if (versionName.Contains("gen_dam_"))
+                if (versionName.Contains("gen_dam"))
                 {
                     this.Configuration = SoftwareConfiguration.GEN_DAM;
                     this.ComConfiguration = ProtocolConfigurationEnum.ECAT;
 
                 }
-                else if (versionName.Contains("gen_das_"))
+                else if (versionName.Contains("gen_das"))
                 {
                     this.Configuration = SoftwareConfiguration.GEN_DAS;
                     this.ComConfiguration = ProtocolConfigurationEnum.ECAT;
@@ -236,7 +236,7 @@ namespace Valrolor.DriveManager.Model
                     this.Configuration = SoftwareConfiguration.GEN;
                     this.ComConfiguration = ProtocolConfigurationEnum.ECAT;
                 }
-                else if (versionName.Contains("grid_"))
+                else if (versionName.Contains("grid"))
                 {
                     this.Configuration = SoftwareConfiguration.GRID;
                     this.ComConfiguration = ProtocolConfigurationEnum.CAN;
@@ -261,8 +261,9 @@ namespace Valrolor.DriveManager.Model
             // can
             #region REGEX
             // Match a string like "vX.X.X"
-            System.Text.RegularExpressions.Regex reVersion = new System.Text.RegularExpressions.Regex("[0-9]*[.][0-9]*[.][0-9]*");
+            System.Text.RegularExpressions.Regex reVersion = new System.Text.RegularExpressions.Regex("[0-9]+[.][0-9]+[.][0-9]+");
             string version = reVersion.Match(versionName).Value;
+            if (version.Length == 0) version = "0.0.0";
 
             int pointLoc = version.IndexOf('.');
             int pointLoc2 = version.IndexOf('.', pointLoc + 1);
@@ -358,7 +359,11 @@ namespace Valrolor.DriveManager.Model
 
             if (this.ReleaseCandidate)
             {
-                version += this.MajorVersion.ToString() + "." + this.MinorVersion.ToString() + "." + this.Revision.ToString() + "_rc";
+                if (!char.IsDigit(version.LastOrDefault()))
+                {
+                    version += this.MajorVersion.ToString() + "." + this.MinorVersion.ToString() + "." + this.Revision.ToString();
+                }
+                version += "_rc";
             }
 
             switch (this.Configuration)
@@ -432,7 +437,7 @@ namespace Valrolor.DriveManager.Model
         #region Overloads     
         public static bool operator ==(SoftwareVersion x, SoftwareVersion y)
         {
-            if (x.MajorVersion == y.MajorVersion && x.MinorVersion == y.MinorVersion && x.Revision == y.Revision)
+            if (ReferenceEquals(x, y) || (!ReferenceEquals(x, null) && !ReferenceEquals(y, null) && x.MajorVersion == y.MajorVersion && x.MinorVersion == y.MinorVersion && x.Revision == y.Revision))
             {
                 return true;
             }
@@ -441,7 +446,7 @@ namespace Valrolor.DriveManager.Model
 
         public static bool operator !=(SoftwareVersion x, SoftwareVersion y)
         {
-            if (x.MajorVersion != y.MajorVersion || x.MinorVersion != y.MinorVersion || x.Revision != y.Revision)
+            if (!(x == y))
             {
                 return true;
             }
