@@ -554,7 +554,7 @@ namespace Valrolor.DriveManager.Service
                     errorMsg = null;
                     return true;
                 }
-                else if (val > 110 || val < 2)
+                else if (val > 48 || val < 2)
                 { 
                     errorMsg =  UIStrings.AxisDataServiceInsertNumberBetween2And48;
                     return false; 
