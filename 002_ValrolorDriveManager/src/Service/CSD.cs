@@ -448,9 +448,9 @@ namespace Valrolor.DriveManager.Service
             vddRCurrMax = vddCurrMax[rawCsdBytesBytes[6] & 7];
             vddWCurrMin = vddCurrMin[rawCsdBytesBytes[5] >> 5];
             vddWCurrMax = vddCurrMax[(rawCsdBytesBytes[5] >> 2) & 7];
-            // The low 2 bits of byte 5 become bits 3 and 2, and byte 4's top bit plus 2 (so 2 or
-            // 3) is ORed in. For byte5 & 3 = 1 with that bit set, this gives 4 | 3 = 7.
-            cSizeMult = (((rawCsdBytesBytes[5] & 3) << 2) | ((rawCsdBytes[4] >> 7) + 2));
+            // The low 2 bits of byte 5 become bits 2 and 1, and byte 4's top bit becomes bit 0.
+            // For byte5 & 3 = 1 with that bit set, this gives 2 | 1 = 3.
+            cSizeMult = (((rawCsdBytesBytes[5] & 3) << 1) | (rawCsdBytes[4] >> 7));
             eraseBlkEn = ((rawCsdBytesBytes[4] >> 6) & 1) == 1;
             // Takes the low 6 bits of byte 4 and the top bit of byte 3 as a 7-bit code and adds 1,
             // so the result runs from 1 to 128.
