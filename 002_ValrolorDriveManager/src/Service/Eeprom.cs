@@ -255,6 +255,10 @@ namespace Valrolor.DriveManager.Service
             {
               Bytevalue[i - 2] = (byte)this.eeprom_value.getValue();
             }
+            else
+            {
+              return null;
+            }
           }
           retVal = operationgMinutesCounter1 = (uint)BitConverter.ToInt32(Bytevalue, 0);
           break;
@@ -268,6 +272,10 @@ namespace Valrolor.DriveManager.Service
             if (err == 0)
             {
               Bytevalue[i - 6] = (byte)this.eeprom_value.getValue();
+            }
+            else
+            {
+              return null;
             }
           }
           retVal = operationgMinutesCounter2 = (uint)BitConverter.ToInt32(Bytevalue, 0);
@@ -322,6 +330,10 @@ namespace Valrolor.DriveManager.Service
             {
               Bytevalue[i - 44] = (byte)this.eeprom_value.getValue();
             }
+            else
+            {
+              return null;
+            }
           }
           retVal = vBusOffset = BitConverter.ToInt16(Bytevalue, 0);
 
@@ -336,6 +348,10 @@ namespace Valrolor.DriveManager.Service
             if (err == 0)
             {
               Bytevalue[i - 46] = (byte)this.eeprom_value.getValue();
+            }
+            else
+            {
+              return null;
             }
           }
 
@@ -407,6 +423,26 @@ namespace Valrolor.DriveManager.Service
               if (valueBytes.Length > (i - 10))
               {
                 this.handler.SDODownload(this.eeprom_value, (valueBytes[i - 10]));
+              }
+              else
+              {
+                this.handler.SDODownload(this.eeprom_value, (byte)0);
+              }
+            }
+          }
+
+          break;
+
+        case "DefaultBrake":
+          valueBytes = new System.Text.UTF8Encoding().GetBytes((string)Value);
+
+          for (ushort i = 23; i <= 24; i++)
+          {
+            if (this.handler.SDODownload(this.eeprom_address, i) == 0)
+            {
+              if (valueBytes.Length > (i - 23))
+              {
+                this.handler.SDODownload(this.eeprom_value, (valueBytes[i - 23]));
               }
               else
               {
