@@ -73,7 +73,7 @@ namespace Valrolor.DriveManager.Service
     public static void Encrypt(string fileIn, string fileOut, string Password)
     {
       FileStream fin = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
-      FileStream fout = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write);
+      FileStream fout = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
 
       byte[] IV = Encoding.ASCII.GetBytes("<SALT_PLACEHOLDER>");
       PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, IV);
@@ -163,7 +163,7 @@ namespace Valrolor.DriveManager.Service
     public static void Decrypt(string fileIn, string fileOut, string Password)
     {
       FileStream fin = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
-      FileStream fout = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write);
+      FileStream fout = new FileStream(fileOut, FileMode.Create, FileAccess.Write);
 
       byte[] IV = Encoding.ASCII.GetBytes("<SALT_PLACEHOLDER>");
       PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, IV);
@@ -180,15 +180,22 @@ namespace Valrolor.DriveManager.Service
       byte[] buffer = new byte[bufferLen];
       int bytesRead;
 
-      do
+      try
       {
-        bytesRead = fin.Read(buffer, 0, bufferLen);
-        cs.Write(buffer, 0, bytesRead);
+        do
+        {
+          bytesRead = fin.Read(buffer, 0, bufferLen);
+          cs.Write(buffer, 0, bytesRead);
 
-      } while (bytesRead != 0);
+        } while (bytesRead != 0);
 
-      cs.Close();
-      fin.Close();
+        cs.Close();
+      }
+      finally
+      {
+        fin.Close();
+        fout.Close();
+      }
 
     }
     #endregion encryption / decryption - static methods
