@@ -54,7 +54,7 @@ namespace Valrolor.DriveManager.Service
                 size++;
             string output = new UTF8Encoding().GetString(array);
             if (size < array.Length)
-                output = output.Remove(size); //removes most of the \0 obtained by padding
+                output = output.Remove(new UTF8Encoding().GetCharCount(array, 0, size)); //removes most of the \0 obtained by padding
             return output;
         }
 
@@ -138,6 +138,7 @@ namespace Valrolor.DriveManager.Service
                                     MessageBoxButton.OK, 
                                     MessageBoxImage.Hand
                                );
+                    return false;
                 }
 
                 Array.Copy(tempname, name, tempname.Length);
@@ -150,7 +151,7 @@ namespace Valrolor.DriveManager.Service
         public FileStream ReadStandardFile(int fileID, string fileName)
         {
             int offset = 0; //local offset used for reading from the file system and composing the stream
-            FileStream stream_file = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite); //Creates the local file stream
+            FileStream stream_file = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite); //Creates the local file stream
             BinaryWriter writer = new BinaryWriter(stream_file); //Allows for bullk writes
 
             //initializes local variables with data from the register
@@ -212,6 +213,7 @@ namespace Valrolor.DriveManager.Service
             if (reader.BaseStream.Length > (entry_size * FS2020_SECTOR_LEN))
             {
                 MessageBox.Show(Application.Current.MainWindow, UIStrings.dlgInvalidFileSize, UIStrings.DlgError, MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
             }
 
                 while (reader.BaseStream.Position < reader.BaseStream.Length & result)
