@@ -250,7 +250,7 @@ namespace Valrolor.DriveManager.Service
 
                     // This probe reopens the disk and overwrites diskGeo, and its matches are
                     // added the same way as above.
-                    if (IsUsbSD(physicalPath, out diskGeo))
+                    else if (IsUsbSD(physicalPath, out diskGeo))
                     {
                         //Check all drives and find the one that matches physicalPath, then save that to SDCard volume
                         foreach (DriveInfo drive in DriveInfo.GetDrives())
@@ -271,8 +271,11 @@ namespace Valrolor.DriveManager.Service
                             }
                         }
                     }
+                    mgtObj.Dispose();
                 }
             }
+            collection.Dispose();
+            searcher.Dispose();
 
             // Empty when WMI reports no disks or none passes a probe.
             return listSDCards;
@@ -304,7 +307,12 @@ namespace Valrolor.DriveManager.Service
                 // marshalled into the struct, then freed.
                 var tempPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DISK_GEOMETRY)));
 
-                NativeMethods.DeviceIoControl(fileHandle, IoCtlCode.DiskGetDriveGeometry, IntPtr.Zero, 0, tempPtr, Marshal.SizeOf(typeof(DISK_GEOMETRY)), out bytesReturned, IntPtr.Zero);
+                if (!NativeMethods.DeviceIoControl(fileHandle, IoCtlCode.DiskGetDriveGeometry, IntPtr.Zero, 0, tempPtr, Marshal.SizeOf(typeof(DISK_GEOMETRY)), out bytesReturned, IntPtr.Zero))
+                {
+                    Marshal.FreeHGlobal(tempPtr);
+                    diskGeo = default(DISK_GEOMETRY);
+                    return false;
+                }
 
                 diskGeo = (DISK_GEOMETRY)Marshal.PtrToStructure(tempPtr, typeof(DISK_GEOMETRY));
                 // A disk counts as a USB card only with media type 11 and a total size equal to
@@ -349,7 +357,12 @@ namespace Valrolor.DriveManager.Service
                 uint bytesReturned = 0;
                 var tempPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DISK_GEOMETRY)));
 
-                NativeMethods.DeviceIoControl(fileHandle, IoCtlCode.DiskGetDriveGeometry, IntPtr.Zero, 0, tempPtr, Marshal.SizeOf(typeof(DISK_GEOMETRY)), out bytesReturned, IntPtr.Zero);
+                if (!NativeMethods.DeviceIoControl(fileHandle, IoCtlCode.DiskGetDriveGeometry, IntPtr.Zero, 0, tempPtr, Marshal.SizeOf(typeof(DISK_GEOMETRY)), out bytesReturned, IntPtr.Zero))
+                {
+                    Marshal.FreeHGlobal(tempPtr);
+                    diskGeo = default(DISK_GEOMETRY);
+                    return false;
+                }
 
                 diskGeo = (DISK_GEOMETRY)Marshal.PtrToStructure(tempPtr, typeof(DISK_GEOMETRY));
                 Marshal.FreeHGlobal(tempPtr);
@@ -462,25 +475,36 @@ namespace Valrolor.DriveManager.Service
             int sectorSize = diskGeo.BytesPerSector;
             byte[] data = new byte[sectorSize];
 
-            // The byte offset is sector number times sector size, so sector 3 on a 512-byte-sector
-            // card starts at 1536.
-            int position = sectorNum * sectorSize;
-            if (fStream.Seek(position, SeekOrigin.Begin) != sectorNum * sectorSize)
-                MessageBox.Show(System.Windows.Application.Current.MainWindow,
-                                UIStrings.dlgCouldntReachSector + " " + sectorNum.ToString() + " " + UIStrings.dlgCouldntReachSectorFor + " " + physicalDrivePath,
-                                UIStrings.DlgError,
-                                MessageBoxButton.OK, 
-                                MessageBoxImage.Hand);
+            try
+            {
+                // The byte offset is sector number times sector size, so sector 3 on a 512-byte-sector
+                // card starts at 1536.
+                long position = (long)sectorNum * sectorSize;
+                if (fStream.Seek(position, SeekOrigin.Begin) != position)
+                {
+                    MessageBox.Show(System.Windows.Application.Current.MainWindow,
+                                    UIStrings.dlgCouldntReachSector + " " + sectorNum.ToString() + " " + UIStrings.dlgCouldntReachSectorFor + " " + physicalDrivePath,
+                                    UIStrings.DlgError,
+                                    MessageBoxButton.OK, 
+                                    MessageBoxImage.Hand);
+                    return null;
+                }
 
-            // A short read raises a dialog, and the buffer is still returned.
-            if (fStream.Read(data, 0, data.Length) != data.Length)
-                MessageBox.Show(System.Windows.Application.Current.MainWindow,
-                                UIStrings.dlgCouldntReadSector + " " + sectorNum.ToString() + " " + UIStrings.dlgCouldntReadSectorFor + " " + physicalDrivePath,
-                                UIStrings.DlgError,
-                                MessageBoxButton.OK, 
-                                MessageBoxImage.Hand);
-
-            CloseStream(fStream);
+                // A short read raises a dialog and returns null.
+                if (fStream.Read(data, 0, data.Length) != data.Length)
+                {
+                    MessageBox.Show(System.Windows.Application.Current.MainWindow,
+                                    UIStrings.dlgCouldntReadSector + " " + sectorNum.ToString() + " " + UIStrings.dlgCouldntReadSectorFor + " " + physicalDrivePath,
+                                    UIStrings.DlgError,
+                                    MessageBoxButton.OK, 
+                                    MessageBoxImage.Hand);
+                    return null;
+                }
+            }
+            finally
+            {
+                CloseStream(fStream);
+            }
             return data;
         }
 
@@ -611,7 +635,7 @@ namespace Valrolor.DriveManager.Service
             // both in native layout.
             Marshal.StructureToPtr(commandData, unmanagedBlock, true);
             //offset pointer for writing descriptor (unmanagedblock is not automatically advanced)
-            IntPtr descElement = new IntPtr(unmanagedBlock.ToInt32() + commandData.Size);
+            IntPtr descElement = new IntPtr(unmanagedBlock.ToInt64() + commandData.Size);
             Marshal.StructureToPtr(descriptor, descElement, true);
 
             // The managed array now holds header and descriptor, so the unmanaged block can be
