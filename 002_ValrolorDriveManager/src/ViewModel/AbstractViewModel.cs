@@ -604,6 +604,8 @@ namespace Valrolor.DriveManager.ViewModel
             lock (thisLock1)
             {
                 br = false;
+                try
+                {
                 for (int i = 0; i < this.propertyMap.Count; i++)
                 {
                     // A Dictionary enumerates Keys and Values in matching order, so index i pairs
@@ -629,7 +631,11 @@ namespace Valrolor.DriveManager.ViewModel
                     // A null read is assigned unchanged.
                     GetType().GetProperty(propertyName).SetValue(this, newValue, null);
                 }
-                br = true;
+                }
+                finally
+                {
+                    br = true;
+                }
             }
         }
 
@@ -653,6 +659,8 @@ namespace Valrolor.DriveManager.ViewModel
                 }
 
                 br = false;
+                try
+                {
                 string propertyKey = this.propertyMap[propertyName]; // end name
                 object newValue = this.bq.ReadUpdated(propertyKey);
                 if(null != newValue)
@@ -666,7 +674,11 @@ namespace Valrolor.DriveManager.ViewModel
                     }
                 }
                 GetType().GetProperty(propertyName).SetValue(this, newValue, null);
-                br = true;
+                }
+                finally
+                {
+                    br = true;
+                }
             }
         }
 
@@ -873,8 +885,8 @@ namespace Valrolor.DriveManager.ViewModel
 
         /// <summary>
         /// Re-reads one field's object with ReadUpdated and assigns it with br false, so
-        /// UpdateObjectDictionary writes nothing while it is assigned. Enum values go straight to
-        /// Enum.ToObject with no float handling here. Every exception is caught, and br is restored
+        /// UpdateObjectDictionary writes nothing while it is assigned. Enum values go to
+        /// Enum.ToObject, a float first becoming a short. Every exception is caught, and br is restored
         /// after the catch.
         /// </summary>
         private void UpLoadExecuted(Control parameter)
@@ -901,7 +913,11 @@ namespace Valrolor.DriveManager.ViewModel
                     {
                         Type t = GetType().GetProperty(activeProperty).PropertyType;
                         if (t.IsEnum)
+                        {
+                            if(newValue is float)
+                                newValue = short.Parse(newValue.ToString());
                             newValue = Enum.ToObject(t, newValue);
+                        }
                     }
                     GetType().GetProperty(activeProperty).SetValue(this, newValue, null);
                 }
