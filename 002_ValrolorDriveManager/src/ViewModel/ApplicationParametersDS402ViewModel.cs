@@ -291,7 +291,7 @@ namespace Valrolor.DriveManager.ViewModel
                     // increments, and the cast drops any fraction.
                     FollowingErrorWindow = (uint)(10.0 * FactorGroup.PositionDeg2Incs_itf);
                 }
-                else
+                else if (!followingControlEnabled)
                 {
                     // Disabling writes the sentinel, which the window setter sends to the drive
                     // and turns into a false flag.
@@ -603,7 +603,7 @@ namespace Valrolor.DriveManager.ViewModel
                     }
                     else
                     {
-                        MinPositionLimit = 0;
+                        MinPositionLimit = minPositionLimit;
                     }
                     if (MaxPositionLimit == 0)
                     {
@@ -613,7 +613,7 @@ namespace Valrolor.DriveManager.ViewModel
                     }
                     else
                     {
-                        MaxPositionLimit = 0;
+                        MaxPositionLimit = maxPositionLimit;
                     }
                 }
                 else
