@@ -442,7 +442,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // The cast to uint drops the fractional pulses. For example, with a factor of 1000
                 // and its inverse going back, 1.2345 becomes 1234 pulses, which converts back to
                 // 1.234 and is shown as 1.23.
-                ParkingProfileVelocity = (uint)((value) * FactorGroup.AccelerationUser2Incs_trdVel);
+                ParkingProfileVelocity = (uint)((value) * FactorGroup.VelocityUser2Incs_trdVel);
             }
             get { return _parkingProfileVelocity; }
         }
@@ -457,7 +457,7 @@ namespace Valrolor.DriveManager.ViewModel
                 parkingProfileVelocity = value;
                 // The user-unit value is recomputed from the pulse count and rounded to two
                 // decimals, so the screen shows the value the drive will actually receive.
-                _parkingProfileVelocity = value * FactorGroup.AccelerationIncs2User_trdVel;
+                _parkingProfileVelocity = value * FactorGroup.VelocityIncs2User_trdVel;
                 _parkingProfileVelocity = Math.Round(_parkingProfileVelocity, 2);
                 UpdateObjectDictionary("ParkingProfileVelocity", value);
                 // Only the user-unit name is notified. A binding on ParkingProfileVelocity itself
