@@ -332,7 +332,7 @@ namespace Valrolor.DriveManager.ViewModel
                 _parkingProfileVelocity = value;
                 // The cast truncates toward zero. For example, with a factor of 100, an input of
                 // 12.345 gives 1234.5, which is stored as 1234.
-                ParkingProfileVelocity =  (uint)( value * FactorGroup.AccelerationUser2Incs_trdVel );
+                ParkingProfileVelocity =  (uint)( value * FactorGroup.VelocityUser2Incs_trdVel );
             }
         }
 
@@ -348,7 +348,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // The user value is rebuilt from the increments and rounded to two decimals.
                 // Continuing the example with a reverse factor of 0.01, the view shows 12.34, not
                 // the 12.345 typed.
-                _parkingProfileVelocity = value * FactorGroup.AccelerationIncs2User_trdVel;
+                _parkingProfileVelocity = value * FactorGroup.VelocityIncs2User_trdVel;
                 _parkingProfileVelocity = Math.Round( _parkingProfileVelocity, 2 );
                 UpdateObjectDictionary("ParkingProfileVelocity", value); 
                 // Only the user-unit name is notified, so bindings to the raw
