@@ -134,8 +134,8 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // The key comes from this accessor's name by reflection, so the property name and
                 // its AddProperty entry in the constructor must stay in step.
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), refSource);
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), refSource);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
 
                 // When RefSrc is changed FunctionGenerator should be activated/deactivated
                 this.OnPropertyChanged("InternalReferenceIsEnabled");
@@ -170,8 +170,8 @@ namespace Valrolor.DriveManager.ViewModel
                     }
                 }
 
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), functionType);
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));                     
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), functionType);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));                     
             }
         }
 
@@ -187,8 +187,8 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // Here the notification comes before the dictionary write, the reverse of
                 // RefSource. There is no unchanged-value check, so every assignment is written.
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), cobIDRx);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), cobIDRx);
             }
         }
 
@@ -202,8 +202,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 cobIDTx1 = value;
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), cobIDTx1);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), cobIDTx1);
             }
         }
 
@@ -217,8 +217,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 cobIDTx2 = value;
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), cobIDTx2);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), cobIDTx2);
             }
         }
 
@@ -232,8 +232,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 commTime = value;
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), commTime);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), commTime);
             }
         }
 
@@ -247,8 +247,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 boatBaud = value;
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), boatBaud);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), boatBaud);
             }
         }
 
