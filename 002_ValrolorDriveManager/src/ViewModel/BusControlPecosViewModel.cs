@@ -118,7 +118,7 @@ namespace Valrolor.DriveManager.ViewModel
                     }
                 }
 
-                this.UpdateObjectDictionary("BusReference", value);
+                this.UpdateObjectDictionary("BusReference", this.busReference);
             }
         }
 
@@ -248,10 +248,9 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 if (br == true)
                 {
-                    // Inverse of the MaxGridPower formula, stored straight into maxGridPower;
-                    // there is no UpdateObjectDictionary call or notification here, and
-                    // maximumPower keeps its old value.
-                    this.maxGridPower = value * 1000.0f / this.RatedGridPower;
+                    // Inverse of the MaxGridPower formula, passed through MaxGridPower's setter,
+                    // which updates maximumPower, writes the drive and raises the notification.
+                    this.MaxGridPower = value * 1000.0f / this.RatedGridPower;
                 }
             }
         }
