@@ -265,7 +265,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 if (bp)
                 {
-                    maxGridPower = (value * 1000) / RatedGridPower;
+                    MaxGridPower = (value * 1000) / RatedGridPower;
                 }
 
             }
