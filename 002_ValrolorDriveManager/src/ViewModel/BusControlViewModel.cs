@@ -217,7 +217,7 @@ namespace Valrolor.DriveManager.ViewModel
                     else
                         BusReferenceDisplay = BusReferenceEnum.BR_730_VDC;
                 }
-                UpdateObjectDictionary( "BusReference", value );
+                UpdateObjectDictionary( "BusReference", busReference );
             }
         }
 
@@ -339,7 +339,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 if( br )
-                    maxGridPower = value * 1000 / RatedGridPower;
+                    MaxGridPower = value * 1000 / RatedGridPower;
             }
         }
 
