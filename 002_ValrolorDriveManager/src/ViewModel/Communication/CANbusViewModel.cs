@@ -409,12 +409,12 @@ namespace Valrolor.DriveManager.ViewModel.Communication
         }
 
         /// <summary>
-        /// Always enabled: no byte limit is checked here, and only the budget passed to the dialog
-        /// bounds the new signal.
+        /// Enabled whenever a mapping is selected: no byte limit is checked here, and only the
+        /// budget passed to the dialog bounds the new signal.
         /// </summary>
         private bool AddPDOCommandCanExecute()
         {
-            return true;
+            return SelectedMapping != null;
         }
 
         private void AddPDOCommandExecuted()
@@ -473,11 +473,11 @@ namespace Valrolor.DriveManager.ViewModel.Communication
         /// </summary>
         private bool MoveUpPDOCommandCanExecute()
         {
-            if (selectedPDO == null) 
+            if (selectedPDO == null || selectedMapping == null) 
                 return false;
             byte i = 0;
-            while(selectedPDO != selectedMapping[i]) i++;
-            return i > 0;
+            while(i < selectedMapping.Count && selectedPDO != selectedMapping[i]) i++;
+            return i > 0 && i < selectedMapping.Count;
         }
 
         private void MoveUpPDOCommandExecuted()
@@ -505,10 +505,10 @@ namespace Valrolor.DriveManager.ViewModel.Communication
 
         private bool MoveDownPDOCommandCanExecute()
         {
-            if (selectedPDO == null) 
+            if (selectedPDO == null || selectedMapping == null) 
                 return false;
             byte i = 0;
-            while(selectedPDO != selectedMapping[i]) i++;
+            while(i < selectedMapping.Count && selectedPDO != selectedMapping[i]) i++;
             // Enabled only when the entry is not last, so i + 1 stays inside the list.
             return i < selectedMapping.Count - 1;
         }
