@@ -343,11 +343,11 @@ namespace Valrolor.DriveManager.ViewModel.Communication
         /// </summary>
         private bool MoveUpPDOCommandCanExecute()
         {
-            if (selectedPDO == null)
+            if (selectedPDO == null || ecatCanSelectedMapping == null)
                 return false;
             byte i = 0;
-            while (selectedPDO != ecatCanSelectedMapping[i]) i++;
-            return i > 0;
+            while (i < ecatCanSelectedMapping.Count && selectedPDO != ecatCanSelectedMapping[i]) i++;
+            return i > 0 && i < ecatCanSelectedMapping.Count;
         }
 
         private void MoveUpPDOCommandExecuted()
@@ -375,10 +375,10 @@ namespace Valrolor.DriveManager.ViewModel.Communication
 
         private bool MoveDownPDOCommandCanExecute()
         {
-            if (selectedPDO == null)
+            if (selectedPDO == null || ecatCanSelectedMapping == null)
                 return false;
             byte i = 0;
-            while (selectedPDO != ecatCanSelectedMapping[i]) i++;
+            while (i < ecatCanSelectedMapping.Count && selectedPDO != ecatCanSelectedMapping[i]) i++;
             // Enabled only when the entry is not the last one, so the move to i + 1 stays inside
             // the list.
             return i < ecatCanSelectedMapping.Count - 1;
