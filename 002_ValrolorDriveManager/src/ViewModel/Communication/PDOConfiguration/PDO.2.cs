@@ -279,8 +279,8 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
                 // own PropertyChanged. SubIndex has to be set before the name lookup, because the
                 // lookup reads it back.
                 this.SubIndex = (byte)((this.pdoContent >> 8) & 0xFF);
-                // AssignDisplayName writes the displayString field directly, so no DisplayString
-                // change event is raised from here.
+                // AssignDisplayName writes the displayString field directly; the DisplayString
+                // change event is raised below, once the name is final.
                 this.AssignDisplayName(index, this.SubIndex, this.odAxis);
                 this.BitSize = (byte)(this.pdoContent & 0xFF);
 
@@ -308,6 +308,8 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
                 {
                     this.displayString = this.ID;
                 }
+
+                this.OnPropertyChanged("DisplayString");
 
                 // PDOContent is announced last, once the parts and the ID all reflect the new
                 // word.
