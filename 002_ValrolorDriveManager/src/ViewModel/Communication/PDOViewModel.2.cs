@@ -69,9 +69,9 @@ namespace Valrolor.DriveManager.ViewModel.Communication
                 this.objectList.Add(new PDOConfiguration.PDO("0x60FD", 0, 32));
 
                 //single axis cylinder objects
-                if (this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DS2020 ||
-                    this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DR2020 ||
-                    this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DI2020 ||
+                if (this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DS2020 &&
+                    this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DR2020 &&
+                    this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DI2020 &&
                     this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.PUMP_DS)
                 {
                     this.objectList.Add(new PDOConfiguration.PDO("0x6841", 0, 16));
@@ -101,9 +101,9 @@ namespace Valrolor.DriveManager.ViewModel.Communication
                 this.objectList.Add(new PDOConfiguration.PDO("0x60FE", 1, 32));
 
                 //single axis cylinder objects
-                if (this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DS2020 ||
-                    this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DR2020 ||
-                    this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DI2020 ||
+                if (this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DS2020 &&
+                    this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DR2020 &&
+                    this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.DI2020 &&
                     this.axis.SWVersion.Configuration != Model.SoftwareConfiguration.PUMP_DS)
                 {
                     this.objectList.Add(new PDOConfiguration.PDO("0x6840", 0, 16));
