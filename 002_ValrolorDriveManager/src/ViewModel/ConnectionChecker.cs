@@ -48,9 +48,8 @@ namespace Valrolor.DriveManager.ViewModel
         /// </summary>
         private int LogCount = 1;
         /// <summary>
-        /// The node IP for the disconnection dialog. It is written on the worker thread, and
-        /// NotifyDisconnectionMessage reads it when the dispatcher runs that call, not when the
-        /// call was queued.
+        /// The node IP for the disconnection dialog. It is written on the dispatcher thread just
+        /// before NotifyDisconnectionMessage runs, so each queued call shows its own node.
         /// </summary>
         private static string IpToDisplay;
 
@@ -106,8 +105,8 @@ namespace Valrolor.DriveManager.ViewModel
                     }
 
                     // Cleared at the start of every pass. It is set to true only on the path where
-                    // the link shows no hardware error, no error counter above 3 and no lost sync.
-                    // Only then does the log and heartbeat pass run.
+                    // the link is still connected and shows no hardware error, no error counter
+                    // above 3 and no lost sync. Only then does the log and heartbeat pass run.
                     hasError = false;
 
                     // With an empty node list, the pass does nothing except sleep.
@@ -283,11 +282,15 @@ namespace Valrolor.DriveManager.ViewModel
                                                         int index = 0;
                                                         foreach (CommunicationNode node in NodesToDisable)
                                                         {
-                                                            IpToDisplay = node.EthIp;
+                                                            string ipToShow = node.EthIp;
                                                             // The warning is queued before the gateway is
-                                                            // disconnected. It reads IpToDisplay later, when the
-                                                            // dispatcher gets to it.
-                                                            _dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new GenericDelegate(NotifyDisconnectionMessage));
+                                                            // disconnected. It carries this node's IP and sets
+                                                            // IpToDisplay when the dispatcher gets to it.
+                                                            _dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new GenericDelegate(delegate ()
+                                                            {
+                                                                IpToDisplay = ipToShow;
+                                                                NotifyDisconnectionMessage();
+                                                            }));
                                                             connection.Disconnect(GatewaysWithErrors[index++]);
                                                             // Every axis of the matching node is marked
                                                             // disabled, and a tree view refresh is queued once
@@ -373,7 +376,7 @@ namespace Valrolor.DriveManager.ViewModel
                                             {
                                                 this.connectionManager.resetChannelBuffer();
                                             }
-                                            else
+                                            else if (this.connectionManager.IsConnected)
                                             {
                                                 hasError = true;
                                             }
