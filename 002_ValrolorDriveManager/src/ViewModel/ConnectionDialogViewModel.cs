@@ -61,7 +61,7 @@ namespace Valrolor.DriveManager.ViewModel
             SelectedInterface = connectionManager.Type;
 
             // set default port and baud rate. Selezione elementi in lista
-            if ((string.IsNullOrEmpty(connectionManager.Port)) && (PortList!=null))
+            if ((string.IsNullOrEmpty(connectionManager.Port)) && (PortList!=null) && (PortList.Length > 0))
                 SelectedPort = PortList[0];
             else
                 SelectedPort = connectionManager.Port;
@@ -71,10 +71,10 @@ namespace Valrolor.DriveManager.ViewModel
             BaudList = connectionManager.GetAvailableBaudRates(selectedInterface);
             isBaudAvailable = true;
 
-            // A stored baud rate wins; the first rate is taken only when none is stored and a list
+            // A stored baud rate wins; the first rate is taken only when none is stored and a rate
             // exists. With no list the stored value is kept and the baud selector is marked
             // unavailable.
-            if ((string.IsNullOrEmpty(connectionManager.BaudRate)) && (BaudList != null))
+            if ((string.IsNullOrEmpty(connectionManager.BaudRate)) && (BaudList != null) && (BaudList.Length > 0))
                 SelectedBaud = BaudList[0];
             else
             {
