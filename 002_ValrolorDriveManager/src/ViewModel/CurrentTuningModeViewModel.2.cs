@@ -130,7 +130,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 profileNameString = value;
-                OnPropertyChanged("profileNameString");
+                OnPropertyChanged("ProfileNameString");
             }
         }
         #endregion Properties
@@ -372,7 +372,7 @@ namespace Valrolor.DriveManager.ViewModel
                 try
                 {
                     TimeSpan t = TimeSpan.FromSeconds(estimatedTime);
-                    estimatedTime_string = string.Format("{0:D2}h, {1:D2}m, {2:D2}s", t.Hours, t.Minutes, t.Seconds);
+                    estimatedTime_string = string.Format("{0:D2}h, {1:D2}m, {2:D2}s", (int)t.TotalHours, t.Minutes, t.Seconds);
                 }
                 catch (Exception)
                 {
