@@ -258,7 +258,10 @@ namespace Valrolor.DriveManager.ViewModel
         {
             // Forwards to the sub-view-model chosen by the last CallSelectedView; this view-model
             // keeps no activity state of its own.
-            ActiveViewModel.SetActive();
+            if (ActiveViewModel != null)
+            {
+                ActiveViewModel.SetActive();
+            }
         }
 
         /// <summary>
@@ -266,7 +269,10 @@ namespace Valrolor.DriveManager.ViewModel
         /// </summary>
         public override void SetInactive()
         {
-            ActiveViewModel.SetInactive();
+            if (ActiveViewModel != null)
+            {
+                ActiveViewModel.SetInactive();
+            }
         }
 
         /// <summary>
@@ -443,9 +449,8 @@ namespace Valrolor.DriveManager.ViewModel
                     // happens when a step or the frequency is zero; the catch turns all of these
                     // into the text "NaN".
                     TimeSpan estimatedTimeSpan = TimeSpan.FromSeconds(this.estimatedTime);
-                    // Only the Hours, Minutes and Seconds parts are formatted, so whole days are
-                    // left out: 90000 s shows as "01h, 00m, 00s".
-                    estimatedTime_string = string.Format("{0:D2}h, {1:D2}m, {2:D2}s", estimatedTimeSpan.Hours, estimatedTimeSpan.Minutes, estimatedTimeSpan.Seconds);
+                    // Whole days are folded into the hours part: 90000 s shows as "25h, 00m, 00s".
+                    estimatedTime_string = string.Format("{0:D2}h, {1:D2}m, {2:D2}s", (int)estimatedTimeSpan.TotalHours, estimatedTimeSpan.Minutes, estimatedTimeSpan.Seconds);
                 }
                 catch (Exception)
                 {
