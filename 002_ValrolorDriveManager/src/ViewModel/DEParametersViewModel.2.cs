@@ -57,6 +57,7 @@ namespace Valrolor.DriveManager.ViewModel
                 this.inputAcVoltage = value / 1.41;
                 inputAcVoltage = System.Math.Round(inputAcVoltage, 0);
                 UpdateObjectDictionary("DcBusVoltage", value);
+                OnPropertyChanged("DcBusVoltage");
                 OnPropertyChanged("InputAcVoltage");
             }
         }
