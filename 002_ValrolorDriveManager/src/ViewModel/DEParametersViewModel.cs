@@ -93,6 +93,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // Raised here rather than in the InputAcVoltage setter, so the AC field refreshes
                 // on screen whichever of the two properties was edited.
                 OnPropertyChanged("InputAcVoltage");
+                OnPropertyChanged("DcBusVoltage");
             }
         }
 
