@@ -21,7 +21,7 @@ namespace Valrolor.DriveManager.ViewModel
         [Description("ID:7 - Motor Brake")]
         Motor_Brake = 7,
         [Description("ID:11 - Actuator")]
-        Actuator = 8,
+        Actuator = 11,
         [Description("ID:12 - DS2110 Data")]
         DS2110_Data = 12,
         [Description("ID:13 - MSD Data")]
