@@ -55,11 +55,13 @@ namespace Valrolor.DriveManager.ViewModel
             if (!Directory.Exists(directoryPath))
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, UIStrings.DlgShowDBDirNotFoundText,UIStrings.DlgShowDBDirNotFoundTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
 
             if (!File.Exists(databasePath))
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, UIStrings.DlgShowDBNotFoundText, UIStrings.DlgShowDBNotFoundTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
 
             XmlDocument doc = new XmlDocument();
@@ -102,11 +104,15 @@ namespace Valrolor.DriveManager.ViewModel
             if (!Directory.Exists(directoryPath))
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow,UIStrings.DlgShowDBDirNotFoundText,UIStrings.DlgShowDBDirNotFoundTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                OnPropertyChanged("ListMotors");
+                return;
             }
 
             if (!File.Exists(databasePath))
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow,UIStrings.DlgShowDBNotFoundText,UIStrings.DlgShowDBNotFoundTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                OnPropertyChanged("ListMotors");
+                return;
             }
 
             XmlDocument doc = new XmlDocument();
