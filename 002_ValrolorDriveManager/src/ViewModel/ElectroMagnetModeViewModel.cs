@@ -307,13 +307,15 @@ namespace Valrolor.DriveManager.ViewModel
         public override void SetActive()
         {
             var temp = ActiveViewModel;
-            ActiveViewModel.SetActive();
+            if (temp != null)
+                temp.SetActive();
         }
 
         public override void SetInactive()
         {
             var temp = ActiveViewModel;
-            ActiveViewModel.SetInactive();
+            if (temp != null)
+                temp.SetInactive();
         }
 
         #endregion
