@@ -191,9 +191,12 @@ namespace Valrolor.DriveManager.ViewModel
         /// </summary>
         public override void SetActive()
         {
-            // Forwards to the sub-view-model from the last CallSelectedView; no activity state is
-            // tracked here.
-            ActiveViewModel.SetActive();
+            // Forwards to the sub-view-model from the last CallSelectedView, if one has been
+            // selected; no activity state is tracked here.
+            if (ActiveViewModel != null)
+            {
+                ActiveViewModel.SetActive();
+            }
         }
 
         /// <summary>
@@ -201,7 +204,10 @@ namespace Valrolor.DriveManager.ViewModel
         /// </summary>
          public override void SetInactive()
         {
-            ActiveViewModel.SetInactive();
+            if (ActiveViewModel != null)
+            {
+                ActiveViewModel.SetInactive();
+            }
         }
     }
 }
