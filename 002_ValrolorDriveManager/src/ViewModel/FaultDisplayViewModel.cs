@@ -174,10 +174,11 @@ namespace Valrolor.DriveManager.ViewModel
             }
 
             // The monitor is only created here; SetActive starts it and SetInactive asks it to
-            // stop.
+            // stop. A loop that ends after SetActive has run again is started anew.
             internalMonitor = new BackgroundWorker();
             internalMonitor.DoWork += new DoWorkEventHandler(internalMonitor_DoWork);
             internalMonitor.WorkerSupportsCancellation = true;
+            internalMonitor.RunWorkerCompleted += (s, args) => { if (args.Error == null && monitorActive && !internalMonitor.IsBusy) internalMonitor.RunWorkerAsync(); };
 
             //If Axis has object implemented, it means the device is Parking Capable
             if (axis.OD.findObject("parkingPosition") != null)
@@ -342,7 +343,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
 
                     uploader.WorkerReportsProgress = true;
-                    uploader.DoWork += new DoWorkEventHandler(uploader_DoWork);
+                    uploader.DoWork += (s, args) => { lock (uploadLock) uploader_DoWork(s, args); };
                     uploader.ProgressChanged += new ProgressChangedEventHandler(uploader_ProgressChanged);
                     uploader.RunWorkerCompleted += new RunWorkerCompletedEventHandler(uploader_RunWorkerCompleted);
 
@@ -376,15 +377,16 @@ namespace Valrolor.DriveManager.ViewModel
             base.ReloadViewSync();
 
             // A new list is built and then announced, so the view never sees a half filled list.
-            activeFaults = new List<FaultLog>();
+            List<FaultLog> newActiveFaults = new List<FaultLog>();
 
             // Progress is (n + 1) / 85 * 100 for the nth fault, and at least 1: the first fault
             // gives 2, the tenth gives 12.
             float auxProgressBar = 1.0f;
             uint faultsValue;
+            long faultsValueIndex = 0;
 
-            // The first word is read before the loop, so faults that come before any zero-offset
-            // entry use fausts[0] or the single fausts word.
+            // The first word is read before the loop, so faults in word 0 use fausts[0] or the
+            // single fausts word.
             if (isFaustsArray)
             {
 
@@ -403,10 +405,11 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     uploader.ReportProgress(currentProgress);
                 }
-                // A new status word is read only when a fault has offset 0; every other fault
-                // reuses the last word read, so each word is read once per run.
-                if (fault.fausts_offset == 0)
+                // A new status word is read only when a fault's word index differs from the last
+                // word read; every other fault reuses the last word read.
+                if (fault.fausts_index != faultsValueIndex)
                 {
+                    faultsValueIndex = fault.fausts_index;
 // read the correct faults value 
                     if (isFaustsArray)
                     {
@@ -425,11 +428,11 @@ namespace Valrolor.DriveManager.ViewModel
                     if (fault.FaultDescription == String.Empty)
                     {
                         // A fault with no description looks for a history slot whose fauval equals
-                        // its offset, selects that slot through fauhis and uses the faudsc text
+                        // its code, selects that slot through fauhis and uses the faudsc text
                         // after "min "; every match overwrites the last one.
                         for (int index = 0; index < 8; index++)
                         {
-                            if ((byte)bq.ReadUpdated("fauval[" + index + "]") == fault.fausts_offset)
+                            if ((byte)bq.ReadUpdated("fauval[" + index + "]") == fault.fausts_index * 32 + fault.fausts_offset)
                             {
                                 bq.SilentWrite("fauhis", (byte)index);
                                 string temp = (String)bq.ReadUpdated("faudsc");
@@ -438,9 +441,10 @@ namespace Valrolor.DriveManager.ViewModel
                             }
                         }
                     }
-                    activeFaults.Add(new FaultLog { Fault = fault.FaultDescription });
+                    newActiveFaults.Add(new FaultLog { Fault = fault.FaultDescription });
                 }
             }
+            activeFaults = newActiveFaults;
             OnPropertyChanged("ActiveFaults");
 
             faultsHistory = new List<FaultLog>();
@@ -605,6 +609,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         private DelegateCommand reloadCommand;
         private BackgroundWorker uploader = new BackgroundWorker();
+        private readonly object uploadLock = new object();
 
         #region Show Fault Dialog
 
@@ -742,7 +747,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     // Called with null arguments so it runs on this worker's thread without
                     // reporting progress.
-                    this.uploader_DoWork(null, null);
+                    lock (uploadLock) this.uploader_DoWork(null, null);
                 }
 
                 while (++cycle < REFRESH_RATE)
@@ -768,6 +773,7 @@ namespace Valrolor.DriveManager.ViewModel
             if (!MainWindowViewModel.UploadInProgress)
             {
                 base.SetActive();
+                monitorActive = true;
                 // The IsBusy check prevents a second start, since RunWorkerAsync on a running
                 // worker throws an InvalidOperationException.
                 if (!internalMonitor.IsBusy)
@@ -779,6 +785,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             // Only asks the loop to stop; a refresh already running finishes before the
             // cancellation is seen.
+            monitorActive = false;
             if (internalMonitor.IsBusy)
                 internalMonitor.CancelAsync();
         }
@@ -790,6 +797,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// constructor and supports cancellation.
         /// </summary>
         private BackgroundWorker internalMonitor;  // Monitors all the fault related parameters in the view in background
+        private volatile bool monitorActive;
 
 
     }
