@@ -727,7 +727,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             if (!this.startAutophasingWorker.CancellationPending)
             {
-                if (e.ProgressPercentage == 0)
+                if (e.ProgressPercentage == 0 && stopWatch.ElapsedMilliseconds <= 15000)
                 {
                     this.AutophasingError = false;
                     this.AutophasingInProgress = false;
@@ -828,7 +828,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             if (!this.startAutophasing17Worker.CancellationPending)
             {
-                if (e.ProgressPercentage == 0)
+                if (e.ProgressPercentage == 0 && stopWatch.ElapsedMilliseconds <= 15000)
                 {
                     this.AutophasingError17 = false;
                     this.AutophasingInProgress17 = false;
@@ -871,7 +871,7 @@ namespace Valrolor.DriveManager.ViewModel
 
             this.UpdateSync("ActualPosition");
             this.UpdateSync("MotorPoles");
-            double positionValue = (double)(this.ActualPosition * this.MotorPoles / 2);
+            double positionValue = (double)this.ActualPosition * this.MotorPoles / 2;
 
             positionValue /= this.FactorGroup.PositionDeg2Incs_itf;
 
@@ -942,7 +942,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             if (!this.startAutophasing13Worker.CancellationPending)
             {
-                if (e.ProgressPercentage == 0)
+                if (e.ProgressPercentage == 0 && stopWatch.ElapsedMilliseconds <= 15000)
                 {
                     this.AutophasingError = false;
                     this.AutophasingDone = false;
@@ -1032,7 +1032,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             if (!this.startAutophasing14Worker.CancellationPending)
             {
-                if (e.ProgressPercentage == 0)
+                if (e.ProgressPercentage == 0 && stopWatch.ElapsedMilliseconds <= 15000)
                 {
                     this.AutophasingError = false;
                     this.AutophasingDone = false;
