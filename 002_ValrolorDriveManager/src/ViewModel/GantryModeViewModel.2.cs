@@ -45,7 +45,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return functionType; }
             set
             {
-                if (functionType != value)
+                if (functionType != value || activeItem == null)
                 {
                     functionType = value;
                     // The view must be switched on the dispatcher this view model was created on.
@@ -236,8 +236,11 @@ namespace Valrolor.DriveManager.ViewModel
 
                 if (isMaster == -1)
                 {
-                    IsGantryMaster = false;
-                    IsSyncMaster = false;
+                    isGantryMaster = false;
+                    isSyncMaster = false;
+                    OnPropertyChanged("IsGantryMaster");
+                    OnPropertyChanged("IsSyncMaster");
+                    SendReceiveSync = UIStrings.labelReceiveSync;
                 }
                 else
                 {
