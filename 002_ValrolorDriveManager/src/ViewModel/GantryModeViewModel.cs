@@ -48,7 +48,7 @@ namespace Valrolor.DriveManager.ViewModel
         private FunctionGeneratorViewModel functionGeneratorViewModel;
 
         /// <summary>
-        /// Set only by CallSelectedView, so it stays null until the function type first changes;
+        /// Set only by CallSelectedView, so it stays null until the function type is first set;
         /// the null checks in RefreshContent and ReloadViewSync cover that period.
         /// </summary>
         private AbstractViewModel activeViewModel;
@@ -109,10 +109,10 @@ namespace Valrolor.DriveManager.ViewModel
             }
             set
             {
-                // The embedded view is rebuilt only on a real change, so a repeated value from the
-                // drive keeps the current control and skips the sub view model refresh inside
-                // CallSelectedView.
-                if (functionType != value)
+                // The embedded view is rebuilt only on a real change or while none exists yet, so a
+                // repeated value from the drive keeps the current control and skips the sub view
+                // model refresh inside CallSelectedView.
+                if (functionType != value || ActiveItem == null)
                 {
                     functionType = value;
 
