@@ -182,7 +182,9 @@ namespace Valrolor.DriveManager.ViewModel
                 // 5000 gives 10 / 5 * 1000 = 2000.
                 if (br)
                 {
-                    MaximumCurrentCiA402 = (ushort)((double)(MaximumCurrent / (((float)value) / 1000.0f)) * 1000);
+                    double perMille = (double)(MaximumCurrent / (((float)value) / 1000.0f)) * 1000;
+                    if (value > 0 && perMille <= ushort.MaxValue)
+                        MaximumCurrentCiA402 = (ushort)perMille;
                 }
                 UpdateObjectDictionary("RatedCurrent", value);
                 OnPropertyChanged("RatedCurrent");
@@ -236,10 +238,13 @@ namespace Valrolor.DriveManager.ViewModel
                 // setpoint, which the ushort cast truncates, and the MaximumCurrentCiA402 setter
                 // then computes and rounds maximumCurrent from it. For example, 7.3333 at a rating
                 // of 3000 gives 2444.43, stored as 2444 and shown back as 7.33. When
-                // IsFeatureDefined is false, the entry changes nothing.
+                // IsFeatureDefined is false, or the rating is 0 or the setpoint passes the ushort
+                // range, the entry changes nothing.
                 if (br)
                 {
-                    MaximumCurrentCiA402 = (ushort)((double)(value / (((float)RatedCurrent / 1000.0f))) * 1000);
+                    double perMille = (double)(value / (((float)RatedCurrent / 1000.0f))) * 1000;
+                    if (RatedCurrent > 0 && perMille <= ushort.MaxValue)
+                        MaximumCurrentCiA402 = (ushort)perMille;
 
                 }
             }
