@@ -176,6 +176,8 @@ namespace Valrolor.DriveManager.ViewModel
             get { return leftLimit; }
             set
             {
+                if (feed == 0)
+                    return;
                 double leftLimitCiA402_f = (double)value / (double)FactorGroup.PositionIncs2User_itf / feed * encoderIncs;
                 LeftLimitCiA402 = (int)Math.Round(leftLimitCiA402_f);
             }
@@ -209,6 +211,8 @@ namespace Valrolor.DriveManager.ViewModel
             get { return rightLimit; }
             set
             {
+                if (feed == 0)
+                    return;
                 double rightLimitCiA402_f = (double)value / (double)FactorGroup.PositionIncs2User_itf / feed * encoderIncs;
                 RightLimitCiA402 = (int)Math.Round(rightLimitCiA402_f);
             }
