@@ -442,8 +442,8 @@ namespace Valrolor.DriveManager.ViewModel
             this.AddProperty("StrokeLength", "strokeLength");
             this.AddProperty("EncoderIncs", "encoderIncrements");
             this.AddProperty("Feed", "feed");
-            // The locmod parameter is bound to WorkingMode here, not to Locmod.
-            this.AddProperty("WorkingMode", "locmod");
+            // The locmod parameter is bound to Locmod, which derives WorkingMode from the low bits.
+            this.AddProperty("Locmod", "locmod");
             this.AddProperty("HomingStrokeRatio", "strokeTolerance");
             this.AddProperty("LeftLimitCiA402", "safePosition1");
             this.AddProperty("RightLimitCiA402", "safePosition2");
