@@ -79,7 +79,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     if (((_homingStatus >> 12) & 0x01) == 1)
                     {
-                        homingStatus = HomingStatusEnum.UNKNOWN;
+                        HomingStatus = HomingStatusEnum.UNKNOWN;
                     }
                     else
                     {
@@ -260,6 +260,8 @@ namespace Valrolor.DriveManager.ViewModel
 
         private void SendExecuted()
         {
+            _homingStatus = 0;
+            HomingStatus = HomingStatusEnum.UNKNOWN;
             bwHoming.RunWorkerAsync();
         }
 
