@@ -173,7 +173,7 @@ namespace Valrolor.DriveManager.ViewModel
                     if (((_homingStatus >> 12) & 0x1) == 1) /* Homing Status Register 0x1000 */
                     {
                         // HOMING_ON_GOING
-                        homingStatus = HomingStatusEnum.UNKNOWN;
+                        HomingStatus = HomingStatusEnum.UNKNOWN;
                     }
                     else
                     {
@@ -240,9 +240,9 @@ namespace Valrolor.DriveManager.ViewModel
                 parkingPosition = value;
                 if (parkingPosition == -1)
                 {
-                    // Compares the whole UI culture name with en, so only that exact name gives
-                    // None. Every other name, including a regional one, gives the other text.
-                    if (String.Compare(System.Threading.Thread.CurrentThread.CurrentUICulture.ToString(), "en") == 0)
+                    // Compares the UI culture's language code with en, so any English culture,
+                    // including a regional one, gives None. Every other language gives the other text.
+                    if (String.Compare(System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "en") == 0)
                     {//ENGLISH
                         StrParkingPosition = "None";
                     }
@@ -373,6 +373,10 @@ namespace Valrolor.DriveManager.ViewModel
 
 
             RefreshContent();
+            if (e.Error != null)
+            {
+                System.Windows.MessageBox.Show(e.Error.Message);
+            }
             // Makes WPF re-query SendCanExecute, which can turn true again now that the worker is
             // no longer busy.
             System.Windows.Input.CommandManager.InvalidateRequerySuggested();
