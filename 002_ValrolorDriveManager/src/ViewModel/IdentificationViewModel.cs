@@ -137,6 +137,17 @@ namespace Valrolor.DriveManager.ViewModel
                     // previous axis is no longer reachable through this view model.
                     bq.Axis = selectedAxis;
                     this.dataLogger = new DataLogger(SelectedAxis);
+                    if (selectedAxis != null)
+                    {
+                        this.objDictionary = selectedAxis.OD;
+                        if (selectedAxis.Type == DriveAxis.AxisType.SLAVE_TROUGH_MASTER || selectedAxis.Type == DriveAxis.AxisType.GRID_TROUGH_MASTER)
+                        {
+                            this.objDictionary = selectedAxis.OD.ShiftedClone();
+                        }
+                        this.oscopeManager = new OscilloscopeManager(objDictionary);
+                        this.objectList = oscopeManager.GetObjectList();
+                        OnPropertyChanged("ObjectList");
+                    }
                     OnPropertyChanged("SelectedAxis");
                 }
             }
@@ -401,6 +412,7 @@ namespace Valrolor.DriveManager.ViewModel
                     // The worker's DoWork handler is attached alongside the lazy command creation,
                     // which ties it to the first read of this property.
                     idWorker.DoWork += new DoWorkEventHandler(this.idWorker_DoWork);
+                    idWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.idWorker_RunWorkerCompleted);
                 }
 
                 return startIdentification;
@@ -414,6 +426,11 @@ namespace Valrolor.DriveManager.ViewModel
         /// </summary>
         private void IdentificationExecute(Command command)
         {
+            if (idWorker.IsBusy)
+            {
+                return;
+            }
+
             // Checked before anything is written to the drive, so a missing folder leaves the
             // drive untouched.
             if (this.path == string.Empty || !Directory.Exists(path))
@@ -563,6 +580,14 @@ namespace Valrolor.DriveManager.ViewModel
 
             // Reached whether or not the download returned data.
             this.dataLogger.StopRecording();
+        }
+
+        private void idWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                MessageBox.Show(Application.Current.MainWindow, e.Error.Message, UIStrings.DlgShowErrorTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         #endregion
 
@@ -1363,6 +1388,14 @@ namespace Valrolor.DriveManager.ViewModel
                         // table.
                         ESCDictionary.Add(key, escDescCell);
                     }
+                }
+                catch (IOException ex)
+                {
+                    MessageBox.Show(Application.Current.MainWindow, "Source: " + ex.Source + "\n Message: " + ex.Message, "Errore", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+                catch (FormatException ex)
+                {
+                    MessageBox.Show(Application.Current.MainWindow, "Source: " + ex.Source + "\n Message: " + ex.Message, "Errore", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 catch (System.Xml.XmlException ex)
                 {
