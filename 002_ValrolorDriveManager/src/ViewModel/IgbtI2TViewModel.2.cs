@@ -104,14 +104,14 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 try
                 {
+                    UpdateObjectDictionary("TemperatureThresholdPercentage", value);
                     this.temperatureThresholdPercentage = value;
                     ushort myMaxIgbtTemp = (ushort)((this.temperatureThresholdPercentage / 100.0f) * this.maxIgbtTemp);
                     this.MaxIgbtTempString = myMaxIgbtTemp.ToString() + " °C";
-                    UpdateObjectDictionary("TemperatureThresholdPercentage", value);
                     OnPropertyChanged("TemperatureThresholdPercentage");
                 }
                 catch
-                { }
+                { OnPropertyChanged("TemperatureThresholdPercentage"); }
             }
         }
 
@@ -122,14 +122,14 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 try
                 {
+                    UpdateObjectDictionary("CurrentLimitPercentage", value);
                     this.currentLimitPercentage = value;
                     ushort myCurrentLimit = (ushort)((this.currentLimitPercentage / 100.0f) * this.nominalCurrent);
                     this.CurrentLimitString = myCurrentLimit.ToString() + " A";
-                    UpdateObjectDictionary("CurrentLimitPercentage", value);
                     OnPropertyChanged("CurrentLimitPercentage");
                 }
                 catch
-                { }
+                { OnPropertyChanged("CurrentLimitPercentage"); }
             }
         }
 
