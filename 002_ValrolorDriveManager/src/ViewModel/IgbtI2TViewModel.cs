@@ -166,8 +166,10 @@ namespace Valrolor.DriveManager.ViewModel
             }
             set
             {
-                // Any exception in this block is discarded; the field is assigned first, so it
-                // keeps the new value even if the display text or the drive write did not happen.
+                // Any exception in this block restores the previous value and display text and is
+                // passed on to the caller.
+                ushort previousTemperatureThreshold = temperatureThresholdPercentage;
+                string previousMaxIgbtTempString = MaxIgbtTempString;
                 try 
 	            {
                     temperatureThresholdPercentage = value;
@@ -180,7 +182,10 @@ namespace Valrolor.DriveManager.ViewModel
 	            }
 	            catch 
 	            {
-		
+                    temperatureThresholdPercentage = previousTemperatureThreshold;
+                    MaxIgbtTempString = previousMaxIgbtTempString;
+                    OnPropertyChanged("TemperatureThresholdPercentage");
+                    throw;
 	            }
                 
             }
@@ -198,6 +203,8 @@ namespace Valrolor.DriveManager.ViewModel
             }
             set
             {
+                ushort previousCurrentLimit = currentLimitPercentage;
+                string previousCurrentLimitString = CurrentLimitString;
                 try
                 {
                     currentLimitPercentage = value;
@@ -210,6 +217,10 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 catch 
                 {
+                    currentLimitPercentage = previousCurrentLimit;
+                    CurrentLimitString = previousCurrentLimitString;
+                    OnPropertyChanged("CurrentLimitPercentage");
+                    throw;
                 }
             }
         }
