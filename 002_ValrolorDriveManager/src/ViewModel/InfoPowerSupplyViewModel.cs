@@ -8,6 +8,8 @@
  * waits in a modal dialog until it reads 0, then reports the result and broadcasts ResetDone.
  */
 using System;
+using System.Diagnostics;
+using System.Threading;
 using System.Windows.Input;
 using log4net;
 using Valrolor.DriveManager.Model;
@@ -272,10 +274,16 @@ namespace Valrolor.DriveManager.ViewModel
                     {
                         // Writes 1 to the reset entry, then keeps calling UpdateSync on it while
                         // the property is nonzero. The delegate returns true only once the value
-                        // reads 0, and the loop has no retry count or time limit.
+                        // reads 0, and false if the connection drops or the wait runs out.
                         this.PsuResetFaults = 1;
+                        Stopwatch resetWatch = Stopwatch.StartNew();
                         while (this.PsuResetFaults != 0)
                         {
+                            if (!connectionManager.IsConnected || resetWatch.ElapsedMilliseconds > 30000)
+                            {
+                                return false;
+                            }
+                            Thread.Sleep(100);
                             this.UpdateSync("PsuResetFaults");
                         }
                         return true;
