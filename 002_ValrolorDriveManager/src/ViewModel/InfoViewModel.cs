@@ -271,7 +271,7 @@ namespace Valrolor.DriveManager.ViewModel
             SoftwareVersion ADV_DRIVE_FLASH_INCREASED_SW_VERSION = new SoftwareVersion(1, 0, 6);
             SoftwareVersion DR2020_FLASH_SUPPORTED_SW_VERSION = new SoftwareVersion(1, 0, 1);
             SoftwareVersion DR2020_FLASH_F3 = new SoftwareVersion(1, 0, 3);
-            SoftwareVersion DS2020_FLASH_SUPPORTED_SW_VERSION = new SoftwareVersion(1, 0, 8);
+            SoftwareVersion DS2020_FLASH_SUPPORTED_SW_VERSION = new SoftwareVersion(1, 0, 7);
 
             // Configuration and version pick the hex buffer size and the name limit. Example: a
             // DM2020 axis at 1.0.6 gets 20000 bytes, at 1.0.5 10000 bytes, and below 1.0.5 no
@@ -317,9 +317,14 @@ namespace Valrolor.DriveManager.ViewModel
                     StringAxisNameMaxLength = 10;
                 }
             }
-            else if(axis.SWVersion.Configuration == SoftwareConfiguration.DS2020 && axis.SWVersion>=DS2020_FLASH_SUPPORTED_SW_VERSION)
+            else if((axis.SWVersion.Configuration == SoftwareConfiguration.DS2020 || axis.SWVersion.Configuration == SoftwareConfiguration.PUMP_DS) && axis.SWVersion>=DS2020_FLASH_SUPPORTED_SW_VERSION)
             {
-                // DS2020 needs 1.0.8 or later for a buffer and keeps the 31-character name limit.
+                // DS2020 and PUMP_DS need 1.0.7 or later for a buffer and keep the 31-character name limit.
+                hexFile = new byte[20000];
+            }
+            else if (axis.SWVersion.Configuration == SoftwareConfiguration.DE2020)
+            {
+                // DE2020 is offered the hex save at any version, as DI2020 is.
                 hexFile = new byte[20000];
             }
              
@@ -1293,6 +1298,10 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     int readSize = 0;
                     bool error = false;
+                    if (hexFile != null)
+                    {
+                        Array.Clear(hexFile, 0, hexFile.Length);
+                    }
                     messageBroker.NotifyColleagues("SavingParams");
    
                     // The flash upload starts by writing 0x00 and then 0x55 to FlashEnable, with a
