@@ -479,7 +479,6 @@ namespace Valrolor.DriveManager.ViewModel
                 // progress, and Result is read only after ShowDialog returns.
                 dvmStore.BeginAsync();
                 dialogService.ShowDialog<WaitDialog>(this, dvmStore);
-                Log.Info(Res.GetLabelLogInfoParametersSaved);
                 // A false Result is reported to the user as an unexpected SDO response.
                 if (dvmStore.Result)
                 {
