@@ -129,13 +129,15 @@ namespace Valrolor.DriveManager.ViewModel
         public override void SetActive()
         {
             AbstractViewModel _ActiveViewModel = ActiveViewModel;
-            _ActiveViewModel.SetActive();
+            if (_ActiveViewModel != null)
+                _ActiveViewModel.SetActive();
         }
 
         public override void SetInactive()
         {
             AbstractViewModel _ActiveViewModel = ActiveViewModel;
-            _ActiveViewModel.SetInactive();
+            if (_ActiveViewModel != null)
+                _ActiveViewModel.SetInactive();
         }
     }
 }
