@@ -534,7 +534,7 @@ namespace Valrolor.DriveManager.ViewModel.Logging
 
         case CIA402_EV_LOG_EVENT:
           msg = "[CiA402 Event] :: ";
-          InfoType = InfoTypeEnum.Error;
+          InfoType = InfoTypeEnum.Info;
           switch (code & 0x000000FF)
           {
             case DRIVE_INITIALIZED: msg += "Drive Initialised"; break;
