@@ -130,14 +130,15 @@ namespace Valrolor.DriveManager.ViewModel
 
         /// <summary>
         /// Sorts the underlying List&lt;LookUpEntry&gt; directly; a default-constructed BindingList
-        /// keeps its items in a List, which is what the cast relies on. This override raises no
-        /// ListChanged event itself.
+        /// keeps its items in a List, which is what the cast relies on. This override raises a
+        /// ListChanged reset after sorting.
         /// </summary>
         protected override void ApplySortCore(System.ComponentModel.PropertyDescriptor property, System.ComponentModel.ListSortDirection direction)
         {
             List<LookUpEntry> itemsList = this.Items as List<LookUpEntry>;
             var pc = new PropertyComparer<LookUpEntry>(property, direction);
             itemsList.Sort(pc);
+            this.ResetBindings();
         }
 
         // work around for wind sorting, where 0 entry needs to stay at place 0
@@ -149,6 +150,7 @@ namespace Valrolor.DriveManager.ViewModel
             // on six rows reorders indices 0 to 3. A count larger than the list throws
             // ArgumentException.
             itemsList.Sort(0, count, pc);
+            this.ResetBindings();
         }
 
 
