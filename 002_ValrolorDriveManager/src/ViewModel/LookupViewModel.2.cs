@@ -579,8 +579,11 @@ namespace Valrolor.DriveManager.ViewModel
          for (ushort count = validNumberOfEntries; count < lookupTable.Count; count++)
          {
             LookUpEntry lookup = new LookUpEntry(Axis, (byte)count, type);
-            lookup.LookupIn = sortedTable[validNumberOfEntries - 1].LookupIn;
-            lookup.LookupOut = sortedTable[validNumberOfEntries - 1].LookupOut;
+            if (validNumberOfEntries > 0)
+            {
+               lookup.LookupIn = sortedTable[validNumberOfEntries - 1].LookupIn;
+               lookup.LookupOut = sortedTable[validNumberOfEntries - 1].LookupOut;
+            }
             sortedTable.Add(lookup);
          }
 
