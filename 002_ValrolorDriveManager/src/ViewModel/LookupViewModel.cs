@@ -13,6 +13,7 @@ namespace Valrolor.DriveManager.ViewModel
             List<LookUpEntry> items = this.Items as List<LookUpEntry>;
             PropertyComparer<LookUpEntry> pc = new PropertyComparer<LookUpEntry>(property, direction);
             items.Sort(pc);
+            ResetBindings();
         }
 
         protected void MyApplySortCore(PropertyDescriptor property, ListSortDirection direction, int count)
@@ -23,6 +24,7 @@ namespace Valrolor.DriveManager.ViewModel
 
 
             items.Sort(0, count, pc);
+            ResetBindings();
         }
 
 
