@@ -358,9 +358,9 @@ namespace Valrolor.DriveManager.ViewModel
         }
         private bool CalculateCommandCanExecute()
         {
-            // Every input must be nonzero; velStep ≠ 0 also guards the division maxVel / velStep.
+            // Every input must be nonzero; velStep > 0 also guards the division maxVel / velStep.
             // maxVel is not checked, and 0 yields an empty curve.
-            return nPoles != 0 && rtt != 0 && ltt != 0 && imax != 0 && e1000 != 0 && vbus != 0 && velStep != 0;
+            return nPoles != 0 && rtt != 0 && ltt != 0 && imax != 0 && e1000 != 0 && vbus != 0 && velStep > 0;
         }
 
         private void CalculateCommandExecuted()
@@ -435,6 +435,10 @@ namespace Valrolor.DriveManager.ViewModel
 
             // The first resampled point with |Id| above 0.5 sets the start speed; if no point
             // passes, the method returns without writing anything.
+            if (currentPoints.Count == 0)
+            {
+                return;
+            }
             for (int i = 0; i < currentPoints.Count; i++)
             {
                 if (Math.Abs(currentPoints.ElementAt(i)) > 0.5)
