@@ -1135,7 +1135,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                     // Check maximumCurrent vs the read value
                     SoftwareVersion v100_6 = new SoftwareVersion (1, 0, 6);
-                    if (databaseMotorsViewModel.MotorSelected.MaximumCurrent > peakCurrDrive)
+                    if (((databaseMotorsViewModel.MotorSelected.MaximumCurrent / (RatedCurrent / 1000f)) * 1000) > peakCurrDrive)
                     {
                         // Processing when SW version is 1.0.6 or greater
                         if ((this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.DI2020) ||
