@@ -171,11 +171,11 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
 
         private bool EnableCommandCanExecute()
         {
-            // Enable is offered only when connected, in local mode, and with status ERROR or
-            // FAILED.
+            // Enable is offered only when connected, in local mode, and with status INIT (ready),
+            // ERROR or FAILED.
             return (connectionManager.IsConnected
                     && WorkingMode == WorkingModeEnum.Local
-                    && (DriveStatus == DriveStatusEnum.ERROR || DriveStatus == DriveStatusEnum.FAILED));
+                    && (DriveStatus == DriveStatusEnum.INIT || DriveStatus == DriveStatusEnum.ERROR || DriveStatus == DriveStatusEnum.FAILED));
         }
 
         private void EnableCommandExecuted()
