@@ -217,7 +217,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         /// <summary>
         /// Copies recordingSize bytes from repeated reads of dlgbuf into rawData, taking from each
         /// read only as many bytes as are still missing. The argument e is used only when checkStop
-        /// is true, which lets DownloadFile pass null. A failed read returns at once, leaving
+        /// is true, which lets DownloadFile pass null. A failed read rethrows at once, leaving
         /// rawData partly filled and skipping the final sleep.
         /// </summary>
         private void uploadMemory(bool checkStop, System.ComponentModel.DoWorkEventArgs e)
@@ -236,8 +236,8 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 }
                 catch (Exception)
                 {
-                    // If we are unable to retrieve data, just abort the read
-                    return;
+                    // If we are unable to retrieve data, abort the read and pass the error on
+                    throw;
                 }
 
                 // Example: 1000 bytes expected with 256-byte reads gives chunks of 256, 256, 256
@@ -274,13 +274,14 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             // Builds a name of the form yyyy.MM.dd_HH.mm.ss.fff from the local time; no file is
             // created or written here.
             String fileA = string.Empty;
-            fileA += DateTime.Now.ToString("yyyy") + ".";
-            fileA += DateTime.Now.ToString("MM") + ".";
-            fileA += DateTime.Now.ToString("dd") + "_";
-            fileA += DateTime.Now.ToString("HH") + ".";
-            fileA += DateTime.Now.ToString("mm") + ".";
-            fileA += DateTime.Now.ToString("ss") + ".";
-            fileA += DateTime.Now.ToString("fff");
+            DateTime now = DateTime.Now;
+            fileA += now.ToString("yyyy") + ".";
+            fileA += now.ToString("MM") + ".";
+            fileA += now.ToString("dd") + "_";
+            fileA += now.ToString("HH") + ".";
+            fileA += now.ToString("mm") + ".";
+            fileA += now.ToString("ss") + ".";
+            fileA += now.ToString("fff");
 
             return fileA;
         }
@@ -293,7 +294,16 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
 
             // A cancelled run steps the drive through ReadyForDownload back to Configuration, and
             // each state is written twice: once by the setter and once explicitly.
-            if (e.Cancelled)
+            if (e.Error != null)
+            {
+                RecordingInProgress = false;
+                RecordingDone = false;
+                DLControl = DataLoggerControl.Configuration;
+                UpdateObjectDictionary("DLControl", DLControl);
+                UpdateSync("DLError");
+                OnPropertyChanged("DLError");
+            }
+            else if (e.Cancelled)
             {
                 DLControl = DataLoggerControl.ReadyForDownload;
                 UpdateObjectDictionary("DLControl", DLControl);
@@ -372,7 +382,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 while (DLControl == DataLoggerControl.SavingOnSD)
                 {
                     UpdateSync("DLProgress");
-                    recordingWorker.ReportProgress((int)DLProgress);
+                    recordingWorker.ReportProgress(DLProgress == 0 ? 99 : (int)DLProgress);
                     System.Threading.Thread.Sleep(10);
                     UpdateSync("DLControl");
                     
