@@ -1063,7 +1063,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 //update the other enum values according to the type value
                 if ((this.TriggerType == TriggerTypeEnum.TRIGGER_FREE) && (this.triggerTypeObj != 0x00))
                 {
-                    this.IsTriggerTypeSingle = false;
+                    this.IsTriggerTypeSingle = true;
                     this.triggerType = TriggerTypeEnum.TRIGGER_SINGLE;
                     this.OnPropertyChanged("TriggerType");
                     return;
@@ -1625,8 +1625,10 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         }
         private void ReloadChannels()
         {
+            lock (selectedObjects)
+            {
             //List used to create the report Info
-            selectedObjects = new List<ODEntry>();
+            selectedObjects.Clear();
 
             if ((this.dataLoggerMask & 0x0400) == 0x00)
                 this.channel1Object = this.oscopeManager.EmptyItem;
@@ -1836,6 +1838,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             this.OnPropertyChanged("Channel3Object");
             this.OnPropertyChanged("Channel4Object");
             this.ReloadTrigger();
+            }
         }
         #endregion
 
@@ -1843,8 +1846,10 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         //used when DL properties changed
         private void RecalculateMask()
         {
+            lock (selectedObjects)
+            {
             //List used to create the report Info
-            selectedObjects = new List<ODEntry>();
+            selectedObjects.Clear();
 
 
             if (this.channel1Object == null)
@@ -2008,6 +2013,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             }
 
             this.DataLoggerMask = this.dataLoggerMask;
+            }
         }
 
 
@@ -2171,6 +2177,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             catch (IOException ex)
             {
                 Log.Error(ex.Message);
+                Xceed.Wpf.Toolkit.MessageBox.Show(System.Windows.Application.Current.MainWindow, ex.Message, UIStrings.DlgShowErrorTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
         #endregion
