@@ -102,9 +102,10 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         /// <summary>
         /// ODEntry for each active channel, in channel order, with no gap left for inactive
         /// channels. ReloadChannels and RecalculateMask rebuild it; it is passed to UcxParser
-        /// whenever a recording is saved or parsed, and the recording callback locks on it.
+        /// whenever a recording is saved or parsed, and it is guarded by selectedObjectsLock.
         /// </summary>
         private List<ODEntry> selectedObjects = new List<ODEntry>();
+        private readonly object selectedObjectsLock = new object();
 
         private bool isFitForScreenSelected = false;
 
@@ -483,7 +484,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 OnPropertyChanged("Channel1Color");
             }
 
-            if (oscopeManager.VisibleTC[1].Values.Count > 1)
+            if (oscopeManager.VisibleTC[1].Values.Count > 0)
             {
                 var xyDataSeries = _chartDataSet.AddSeries();
                 xyDataSeries.Append(oscopeManager.VisibleTC[1].Time, oscopeManager.VisibleTC[1].Values);
@@ -502,7 +503,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 }
             }
 
-            if (oscopeManager.VisibleTC[2].Values.Count > 2)
+            if (oscopeManager.VisibleTC[2].Values.Count > 0)
             {
                 var xyDataSeries = _chartDataSet.AddSeries();
                 xyDataSeries.Append(oscopeManager.VisibleTC[2].Time, oscopeManager.VisibleTC[2].Values);
@@ -524,7 +525,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 }
             }
 
-            if (oscopeManager.VisibleTC[3].Values.Count > 3)
+            if (oscopeManager.VisibleTC[3].Values.Count > 0)
             {
                 var xyDataSeries = _chartDataSet.AddSeries();
                 xyDataSeries.Append(oscopeManager.VisibleTC[3].Time, oscopeManager.VisibleTC[3].Values);
@@ -703,7 +704,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             internalMonitor.WorkerSupportsCancellation = true;
             
             // Runs when a recording's data has been uploaded. The parse, save and redraw steps
-            // happen under a lock on selectedObjects; the continuous restart happens after the
+            // happen under selectedObjectsLock; the continuous restart happens after the
             // lock is released.
             onRecordingDone = new OnRecordingDone(delegate(Byte[] rawData)
             {
@@ -712,7 +713,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 if (dataLogger.OutputMode == OutputModeEnum.SAVE_ON_SD)
                     return;
 
-                lock (selectedObjects)
+                lock (selectedObjectsLock)
                 {
                     // Called for the three properties read below, before samplingTime, the UCX
                     // header and the parse mask are taken from them.
@@ -784,7 +785,8 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 if (TriggerType == TriggerTypeEnum.TRIGGER_CONTINUOS && !stopRec)
                 {
                     Thread.Sleep(250);
-                    this.StartRecordingExecuted();
+                    if (!stopRec)
+                        dataLogger.StartRecording(onRecordingDone);
                 }
             });
 
@@ -1004,7 +1006,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 //Only for GUI, otherwise we get wrong visual effect
                 if (TriggerType == TriggerTypeEnum.TRIGGER_FREE && triggerTypeObj != 0)
                 {
-                    IsTriggerTypeSingle = false;
+                    IsTriggerTypeSingle = true;
                     triggerType = TriggerTypeEnum.TRIGGER_SINGLE;
                     OnPropertyChanged("TriggerType");
                 }
@@ -1398,7 +1400,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         private void StartRecordingExecuted()
         {
             // Cleared before starting, so an earlier Stop does not block continuous repeats of
-            // this run. The continuous branch of onRecordingDone calls this same method.
+            // this run. The continuous branch of onRecordingDone restarts the logger directly.
             stopRec = false;
             dataLogger.StartRecording(onRecordingDone);
         }
@@ -1472,6 +1474,8 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         /// </summary>
         private void ReloadChannels()
         {
+            lock (selectedObjectsLock)
+            {
             selectedObjects = new List<ODEntry>();
             // Bit 0x0400 marks channel 1. When it is clear, the pointer is not looked at.
             if ((dataLoggerMask & 0x0400) == 0)
@@ -1698,6 +1702,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
 
             // The trigger is matched last, against the same objectList.
             ReloadTrigger();
+            }
 
         }
 
@@ -1709,6 +1714,8 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         /// </summary>
         private void RecalculateMask()
         {
+            lock (selectedObjectsLock)
+            {
             selectedObjects = new List<ODEntry>();
 
             // A null selection from the combo box is treated as EmptyItem.
@@ -1866,6 +1873,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             // Single write of the combined mask. For example, with channels 1 and 3 selected and a
             // previous mask of 0x2800, the result is 0x1400.
             DataLoggerMask = dataLoggerMask;
+            }
 
         }
 
