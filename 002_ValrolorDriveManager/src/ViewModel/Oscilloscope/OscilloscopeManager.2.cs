@@ -85,10 +85,12 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 if (!Directory.Exists(xmlPath))
                 {
                     Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, Resources.UIStrings.DlgShowDirectoryNotFoundText, Resources.UIStrings.DlgShowErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return list;
                 }
                 if (!File.Exists(xmlPath + filePath))
                 {
                     Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, Resources.UIStrings.DlgShowFileNotFoundText, Resources.UIStrings.DlgShowErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return list;
                 }
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(xmlPath + filePath);
@@ -177,6 +179,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         //new constructor without needed path for advanced mode
         public OscilloscopeManager(ObjectDictionary od)
         {
+            this.updateChart = delegate { };
             //sets the used dictionary
             this.od = od;
 
@@ -272,12 +275,14 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 if (isFitToScreen)//fit to screen
                 {
                     RecordAmplitudeScales();
-                    grpBoxManualZoomHeader = Resources.UIStrings.groupBoxAutomaticZoom;//"Automatic Zoom";
+                    GrpBoxManualZoomHeader = Resources.UIStrings.groupBoxAutomaticZoom;//"Automatic Zoom";
+                    RecalculateTraceForFit();
                 }
                 else
                 {                    
                     ResetAmplitudeScales();
-                    grpBoxManualZoomHeader = Resources.UIStrings.groupBoxManualZoom;//"Manual Zoom";
+                    GrpBoxManualZoomHeader = Resources.UIStrings.groupBoxManualZoom;//"Manual Zoom";
+                    CalculateTrace();
                 }
                 OnPropertyChanged("IsFitToScreen");
                 updateChart.Invoke(VisibleTC); // does send the values to the chart, to display all drawings correctly
@@ -322,7 +327,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             Utilities.OTrace tempTrace = emptyTrace; // for saving the recalculated Trace
             foreach (Utilities.OTrace trace in visibleTC)
             {
-                tempTrace = emptyTrace;
+                tempTrace = new Utilities.OTrace();
                 if (trace.values.Count != 0)
                 {
                     tempTrace = new Utilities.OTrace();
@@ -614,7 +619,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 else
                 {
                     zoomStartPoint = value;
-                    RecalculateTrace(); // recalculates the graph with the new boundaries (checks if the entered value is valid)
+                    CalculateTrace(); // recalculates the graph with the new boundaries (checks if the entered value is valid)
                 }
             }
             get
@@ -631,15 +636,15 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 {
                     zoomEndPoint = recordingTime;
                 }
-                if (value <= recordingTime)
+                else if (value <= recordingTime)
                 {
                     zoomEndPoint = value;
-                    RecalculateTrace();// recalculates the graph with the new boundaries (checks if the entered value is valid)
+                    CalculateTrace();// recalculates the graph with the new boundaries (checks if the entered value is valid)
                 }
                 if (value > recordingTime) // resets the users value if it is larger than the total record time
                 {
                     zoomEndPoint = recordingTime;
-                    RecalculateTrace();
+                    CalculateTrace();
                     OnPropertyChanged("ZoomEndPoint");
                 }
             }
