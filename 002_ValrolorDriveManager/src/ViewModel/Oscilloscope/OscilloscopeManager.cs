@@ -399,10 +399,10 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                     zoomStartPoint = 0;
                     return;
                 }
-                // The visible traces are then recut from their current contents with the new lower
-                // bound.
+                // The visible traces are then rebuilt from the backup traces and cut with the new
+                // lower bound.
                 zoomStartPoint = value;
-                RecalculateTrace();
+                CalculateTrace();
             }
         }
 
@@ -417,17 +417,20 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             }
             set
             {
-                // A value not above the start point first sets the end to recordingTime, and the
-                // checks below still run on the same value.
+                // A value not above the start point sets the end to recordingTime instead, and the
+                // checks below are skipped.
                 if (value <= zoomStartPoint)
                 {
                     zoomEndPoint = recordingTime;
+                    CalculateTrace();
+                    OnPropertyChanged("ZoomEndPoint");
+                    return;
                 }
                 // Values up to recordingTime are taken as given and the visible traces are recut.
                 if (value <= recordingTime)
                 {
                     zoomEndPoint = value;
-                    RecalculateTrace();
+                    CalculateTrace();
                 }
                 // Larger values are clamped to recordingTime, and a change notification is raised
                 // so the view reads back the clamped value. Example: recording time 1000 and value
@@ -435,7 +438,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 if (value > recordingTime)
                 {
                     zoomEndPoint = recordingTime;
-                    RecalculateTrace();
+                    CalculateTrace();
                     OnPropertyChanged("ZoomEndPoint");
                 }
             }
@@ -621,8 +624,8 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 // Version folder beside the executing assembly.
                 string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "//Version";
 
-                // The folder check and the file check only show a warning. Neither returns, so
-                // execution goes on to the XML load below.
+                // The folder check only shows a warning. A missing file also shows a warning and
+                // returns the list holding only the placeholder entry.
                 if (!Directory.Exists(path))
                 {
                     Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, Valrolor.DriveManager.Resources.UIStrings.DlgShowDirectoryNotFoundText, Valrolor.DriveManager.Resources.UIStrings.DlgShowErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -632,6 +635,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 if (!File.Exists(filePathToVersionConfigFiles))
                 {
                     Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, Valrolor.DriveManager.Resources.UIStrings.DlgShowFileNotFoundText, Valrolor.DriveManager.Resources.UIStrings.DlgShowErrorTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return comboList;
                 }
 
                 XmlDocument xmlDoc = new XmlDocument();
@@ -896,14 +900,14 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                     // Turning fit on saves the current four multipliers and turning it off
                     // restores them, so factors changed while fitting are discarded.
                     RecordAmplitudeScales();
-                    // The header field is assigned directly, so this setter raises no notification
+                    // The header is assigned through its property, which raises the notification
                     // for GrpBoxManualZoomHeader.
-                    grpBoxManualZoomHeader = Valrolor.DriveManager.Resources.UIStrings.groupBoxAutomaticZoom;
+                    GrpBoxManualZoomHeader = Valrolor.DriveManager.Resources.UIStrings.groupBoxAutomaticZoom;
                 }
                 else
                 {
                     ResetAmplitudeScales();
-                    grpBoxManualZoomHeader = Valrolor.DriveManager.Resources.UIStrings.groupBoxManualZoom;
+                    GrpBoxManualZoomHeader = Valrolor.DriveManager.Resources.UIStrings.groupBoxManualZoom;
                 }
                 OnPropertyChanged("IsFitToScreen");
                 // The chart is redrawn with VisibleTC as it stands, and restored multipliers are
@@ -999,8 +1003,8 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
 
 
 
-            // The input is the current visibleTC, which earlier passes have already cut and
-            // scaled, and the result replaces it at the end.
+            // The input is the current visibleTC, as rebuilt from BackupTC by CalculateTrace, and
+            // the result replaces it at the end.
             foreach (OTrace t in visibleTC)
             {
                 // A trace with no samples maps to the shared emptyTrace rather than a new object.
