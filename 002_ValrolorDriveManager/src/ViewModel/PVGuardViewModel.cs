@@ -196,6 +196,7 @@ namespace Valrolor.DriveManager.ViewModel
                 isEndDumpingFault_Flag = (value & 0x02) == 0x02;
                 UpdateObjectDictionary("EndDumpingEnable", value);
                 OnPropertyChanged("IsEndDumpingEnabled_Flag");
+                OnPropertyChanged("IsEndDumpingFault_Flag");
             }
         }
 
