@@ -67,7 +67,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 //Password = "Valrolor" + current hour + minute
                 pswd = Service.EncryptDecrypt.Encrypt(pswd, "ENCRYPTION_KEY_PLACEHOLDER");
-                string ValrolorPass = Service.EncryptDecrypt.Encrypt("valrolor" + DateTime.Now.Hour.ToString("00") + DateTime.Now.Minute.ToString("00"), "ENCRYPTION_KEY_PLACEHOLDER");
+                DateTime now = DateTime.Now;
+                string ValrolorPass = Service.EncryptDecrypt.Encrypt("valrolor" + now.Hour.ToString("00") + now.Minute.ToString("00"), "ENCRYPTION_KEY_PLACEHOLDER");
 
                 if (string.Compare(pswd, ValrolorPass) == 0)
                 {
