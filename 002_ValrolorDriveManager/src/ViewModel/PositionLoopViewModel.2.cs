@@ -335,7 +335,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 isFreqFilterVelPos = value;                
-                OnPropertyChanged("isFreqFilterVelPos");
+                OnPropertyChanged("IsFreqFilterVelPos");
             }
         }
 
