@@ -554,7 +554,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 else
                 {
-                    this.gearRatio = 1;
+                    this.GearRatio = 1;
                     this.OnPropertyChanged("GearRatio");
                     return false;
                 }
