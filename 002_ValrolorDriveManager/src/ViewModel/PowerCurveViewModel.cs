@@ -171,9 +171,10 @@ namespace Valrolor.DriveManager.ViewModel
                     powerPoints.Add(0);
                 }
 
-                // The step != 0 test stops an endless loop when the largest speed is 0.
-                for (double vel = 0; step != 0 && vel <= max; vel += step)
+                // The step != 0 test skips the loop when the largest speed is 0.
+                for (int n = 0; step != 0 && n <= 100; n++)
                 {
+                    double vel = max * n / 100d;
                     int i = 0;
                     // Counts entries below the sample speed until the first entry at or above it.
                     // The sample is then interpolated between that entry and the one before it.
@@ -217,6 +218,10 @@ namespace Valrolor.DriveManager.ViewModel
                 XVisibleRange = new DoubleRange(velPoints.Min(), velPoints.Max());
                 OnPropertyChanged("YVisibleRange");
                 OnPropertyChanged("XVisibleRange");
+            }
+            else
+            {
+                OnPropertyChanged("ChartData");
             }
         }
 
