@@ -70,7 +70,7 @@ namespace Valrolor.DriveManager.ViewModel
                 else
                     IsEnableInterpEnabled = false;
 
-                OnPropertyChanged("IsEnableInterpEnabled");
+                OnPropertyChanged("EnableInterp");
             }
         }
         #endregion
