@@ -141,6 +141,8 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     IsEnableInterpEnabled = false;
                 }
+                UpdateObjectDictionary("EnableInterp", value);
+                OnPropertyChanged("EnableInterp");
                 OnPropertyChanged("IsEnableInterpEnabled");
             }
         } 
