@@ -339,7 +339,7 @@ namespace Valrolor.DriveManager.ViewModel
                     int _PressureVelSatNeg = (int)value;
                     Pres_sat_neg=pres_vel_sat_neg = (float)_PressureVelSatNeg;
                     OnPropertyChanged("Pres_vel_sat_neg");
-                    UpdateObjectDictionary("Pres_vel_sat_neg", value);
+                    UpdateObjectDictionary("Pres_vel_sat_neg", pres_vel_sat_neg);
                 }
             }
         }
