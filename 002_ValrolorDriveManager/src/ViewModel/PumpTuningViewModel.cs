@@ -3,7 +3,7 @@
  * limits written to the drive. Flow, displacement and the two speed limits each exist twice: a
  * drive-side property and a _Display copy. For MaxFlow and CC the drive-side setter checks a new
  * value against the speed limits before storing it. The constructor loads every mapped parameter
- * with Update set to true, so MaxFlow and CC set during loading only fill their display copies. On
+ * with Update set to true, so MaxFlow and CC set during loading fill their display copies and fields unchecked. On
  * OK, the implied speed (flow times 1000 divided by displacement) must not exceed the motor or
  * pump speed limit. If it fits, the derived limits are written and Info turns green; otherwise it
  * turns red.
@@ -36,7 +36,7 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("MaxPumpSpeed", "max_vel_pump_gui");
 
             // Update stays true only while these initial reads run, so any MaxFlow or CC set
-            // during them only fills the display fields instead of being checked and written back.
+            // during them fills the display and stored fields instead of being checked and written back.
             this.Update = true;
             this.UpdateSync("Pres_sat");
             this.UpdateSync("Pres_vel_sat");
@@ -111,8 +111,10 @@ namespace Valrolor.DriveManager.ViewModel
                 // opposite sign.
                 this.MaximumVelocity = ((this.maxFlow_Display * 1000 / this.cc_Display) * (2f * (float)Math.PI / 60f));
                 this.MinimumVelocity = (-1f) * this.MaximumVelocity;
-                // Only the display fields were checked; OK leaves the maxFlow and cc fields
-                // unchanged.
+                // Only the display fields were checked; OK also copies them into the maxFlow and
+                // cc fields.
+                this.maxFlow = this.maxFlow_Display;
+                this.cc = this.cc_Display;
                 this.InfoColor = Brushes.Green;
                 this.Info = Resources.UIStrings.labelPumpRightValues;
             }
@@ -126,7 +128,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         /// <summary>
         /// True only during the constructor's initial reads, where it switches MaxFlow and CC to
-        /// display-only updates.
+        /// unchecked updates that are not written back.
         /// </summary>
         private bool update = false;
         public bool Update
@@ -305,6 +307,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     if (this.Update)
                     {
+                        this.maxFlow = value;
                         this.MaxFlow_Display = value;
                     }
                     else
@@ -442,6 +445,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     if (this.Update)
                     {
+                        this.cc = value;
                         this.CC_Display = value;
                     }      
                     else
