@@ -300,6 +300,9 @@ namespace Valrolor.DriveManager.ViewModel
                     OnPropertyChanged("CC");
                     UpdateObjectDictionary("CC", CC);
 
+                    if (cc == 0)
+                        return;
+
                     this.MaximumSpeed = Convert.ToUInt32(maxFlow * 1000 / cc);
                     this.Pres_vel_sat = maxFlow * 1000 / cc;
                     this.Pres_sat = maxFlow * 1000 / cc;
@@ -712,6 +715,7 @@ namespace Valrolor.DriveManager.ViewModel
                 this.UpdateSync("Enable2ndPressureSensor");
                 this.UpdateSync("S1");
                 this.UpdateSync("S2");
+                this.UpdateSync("D");
                 this.UpdateSync("D1");
                 this.UpdateSync("D2");
                 this.UpdateSync("FK");
