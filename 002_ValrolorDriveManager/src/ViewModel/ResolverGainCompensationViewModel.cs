@@ -53,6 +53,9 @@ namespace Valrolor.DriveManager.ViewModel
         }
 
         private void BwInitialize_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) {
+                Xceed.Wpf.Toolkit.MessageBox.Show(e.Error.Message, UIStrings.DlgError, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             CommandManager.InvalidateRequerySuggested();
         }
 
@@ -280,8 +283,15 @@ namespace Valrolor.DriveManager.ViewModel
             }
         }
         private void BwSetDrive4Resolver_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) {
+                Xceed.Wpf.Toolkit.MessageBox.Show(e.Error.Message, UIStrings.DlgError, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             if (StartCheckResolverCircuit) {
                 bwCheckResolverCircuit.RunWorkerAsync();
+            }
+            else {
+                IsResolverWorking = false;
+                IsNotLocked = true;
             }
             StartCheckResolverCircuit = false;
             CommandManager.InvalidateRequerySuggested();
@@ -302,6 +312,10 @@ namespace Valrolor.DriveManager.ViewModel
             }
         }
         private void BwCheckResolverCircuit_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) {
+                IsOk = false;
+                Xceed.Wpf.Toolkit.MessageBox.Show(e.Error.Message, UIStrings.DlgError, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             messageBroker.NotifyColleagues("ResolverCompensationDone");
             ODEntry storePar10000 = axis.OD.findObject("stopar[0]");
 
@@ -316,7 +330,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 else
                 {
-                    Xceed.Wpf.Toolkit.MessageBox.Show(UIStrings.DlgShowParametersNotStoredText, UIStrings.DlgError, MessageBoxButton.OK, MessageBoxImage.Information);
+                    Xceed.Wpf.Toolkit.MessageBox.Show(UIStrings.DlgShowParametersNotStoredText, UIStrings.DlgError, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             IsResolverWorking = false;
@@ -475,8 +489,13 @@ namespace Valrolor.DriveManager.ViewModel
                 if (gain < 1.12 && gain > 0.98)
                 {
                     ODEntry cosGain_Ax1_Object= axis.OD.findObject("cosGain_Ax1");
-                    axis.Handler.SDODownload(cosGain_Ax1_Object, gain);
-                    bwCheckResolverCircuit.ReportProgress(50, true);
+                    if (axis.Handler.SDODownload(cosGain_Ax1_Object, gain) != 0) {
+                        IsOk = false;
+                        bwCheckResolverCircuit.ReportProgress(50, false);
+                    }
+                    else {
+                        bwCheckResolverCircuit.ReportProgress(50, true);
+                    }
                 }
                 else
                 {
@@ -582,8 +601,13 @@ namespace Valrolor.DriveManager.ViewModel
                 if (gain < 1.12 && gain > 0.98)
                 {
                     ODEntry cosGain_Ax2_Object = axis.OD.findObject("cosGain_Ax2");
-                    axis.Handler.SDODownload(cosGain_Ax2_Object, gain);
-                    bwCheckResolverCircuit.ReportProgress(100, true);
+                    if (axis.Handler.SDODownload(cosGain_Ax2_Object, gain) != 0) {
+                        IsOk = false;
+                        bwCheckResolverCircuit.ReportProgress(100, false);
+                    }
+                    else {
+                        bwCheckResolverCircuit.ReportProgress(100, true);
+                    }
                 }
                 else
                 {
