@@ -325,6 +325,7 @@ namespace Valrolor.DriveManager.ViewModel
                                 FileSize = "0".ToString(),
                                 FileID = "-1".ToString(),
                             });
+                            OnPropertyChanged("SDCardList");
 
                             MessageBox.Show(UIStrings.DlgMemoryCardIsNotValrolorFSFormatted, UIStrings.DlgError, MessageBoxButton.OK, MessageBoxImage.Error);
 
@@ -401,7 +402,16 @@ namespace Valrolor.DriveManager.ViewModel
 
 				if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
-					FileStream fileStreamIn = new FileStream(openFileDialog.FileName, FileMode.Open);
+					FileStream fileStreamIn;
+                    try
+                    {
+                        fileStreamIn = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(Application.Current.MainWindow, ex.Message, UIStrings.DlgError, MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
                     try
                     {
                         // A failed write is reported, but execution continues so the stream is
