@@ -826,18 +826,18 @@ namespace Valrolor.DriveManager.ViewModel
             
             if (this.StartAutophasing == 0)
             {
-            	this.startAutophasingWorker.ReportProgress(-1);
+            	this.startAutophasing13Worker.ReportProgress(-1);
             	return;
             }
 
             this.UpdateSync("PhasingProgress");
 			while (this.phasingProgress >= 0 && this.phasingProgress < 100)
 			{
-				if (!this.startAutophasingWorker.CancellationPending)
+				if (!this.startAutophasing13Worker.CancellationPending)
 				{
                 	Thread.Sleep(250);
                 	this.UpdateSync("PhasingProgress");
-                	this.startAutophasingWorker.ReportProgress(this.phasingProgress);
+                	this.startAutophasing13Worker.ReportProgress(this.phasingProgress);
 				}
 				else
 				{
@@ -848,7 +848,7 @@ namespace Valrolor.DriveManager.ViewModel
         
         void startAutophasing13Worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-        	if (!this.startAutophasingWorker.CancellationPending)
+        	if (!this.startAutophasing13Worker.CancellationPending)
         	{
 	        	if (e.ProgressPercentage == 0)
 	           	{
@@ -870,8 +870,8 @@ namespace Valrolor.DriveManager.ViewModel
 	           	{
 	           		if (stopWatch.ElapsedMilliseconds > 15000)
 	                {
-	                    this.startAutophasingWorker.ReportProgress(-1);
-	                	this.startAutophasingWorker.CancelAsync();
+	                    this.startAutophasing13Worker.ReportProgress(-1);
+	                	this.startAutophasing13Worker.CancelAsync();
 	                    stopWatch.Stop();
 	                    AutophasingError = true;
 	                    AutophasingDone = false;
@@ -923,18 +923,18 @@ namespace Valrolor.DriveManager.ViewModel
             
             if (this.StartAutophasing == 0)
             {
-            	this.startAutophasingWorker.ReportProgress(-1);
+            	this.startAutophasing14Worker.ReportProgress(-1);
             	return;
             }
 
             this.UpdateSync("PhasingProgress");
 			while (this.phasingProgress >= 0 && this.phasingProgress < 100)
 			{
-				if (!this.startAutophasingWorker.CancellationPending)
+				if (!this.startAutophasing14Worker.CancellationPending)
 				{
                 	Thread.Sleep(250);
                 	this.UpdateSync("PhasingProgress");
-                	this.startAutophasingWorker.ReportProgress(this.phasingProgress);
+                	this.startAutophasing14Worker.ReportProgress(this.phasingProgress);
 				}
 				else
 				{
@@ -945,7 +945,7 @@ namespace Valrolor.DriveManager.ViewModel
         
         void startAutophasing14Worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-        	if (!this.startAutophasingWorker.CancellationPending)
+        	if (!this.startAutophasing14Worker.CancellationPending)
         	{
 		        if (e.ProgressPercentage == 0)
 		        {
@@ -967,8 +967,8 @@ namespace Valrolor.DriveManager.ViewModel
 	           	{
 	           		if (stopWatch.ElapsedMilliseconds > 15000)
 	                {
-	                    this.startAutophasingWorker.ReportProgress(-1);
-	                	this.startAutophasingWorker.CancelAsync();
+	                    this.startAutophasing14Worker.ReportProgress(-1);
+	                	this.startAutophasing14Worker.CancelAsync();
 	                	stopWatch.Stop();
 	                    AutophasingError = true;
 	                    AutophasingDone = false;
