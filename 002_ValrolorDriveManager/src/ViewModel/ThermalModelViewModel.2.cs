@@ -68,6 +68,12 @@ namespace Valrolor.DriveManager.ViewModel
 
         private void bwReadFromCfgFile_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Message = Valrolor.DriveManager.Resources.UIStrings.DlgShowFileNotLoaded;
+                Title = Valrolor.DriveManager.Resources.UIStrings.DlgError;
+                MessageType = MessageBoxImage.Hand;
+            }
             if (this.Message != string.Empty && this.Title != string.Empty)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, Message, Title, MessageBoxButton.OK, MessageType);
@@ -77,6 +83,12 @@ namespace Valrolor.DriveManager.ViewModel
 
         private void bwWriteToCfgFile_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Message = Valrolor.DriveManager.Resources.UIStrings.DlgShowFileNotExported;
+                Title = Valrolor.DriveManager.Resources.UIStrings.DlgError;
+                MessageType = MessageBoxImage.Hand;
+            }
             if (this.Message != string.Empty && this.Title != string.Empty)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, Message, Title, MessageBoxButton.OK, MessageType);
@@ -424,7 +436,7 @@ namespace Valrolor.DriveManager.ViewModel
                 Rth1 = (float)(Rth1 * 3);
                 Cth1 = (float)c * Coeff_Cu;
                 Cth2 = (float)((double)Bulk / 1.5 * Coeff_Fe);
-                UInt16 i = (UInt16)(In / 1000);
+                double i = In / 1000.0;
                 Pfen = (float)(DeltaThetaMax / RTH - 1.5 * rs * Math.Pow(i, 2) * 1.4046);
             }
             
