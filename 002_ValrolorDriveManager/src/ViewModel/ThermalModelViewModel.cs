@@ -287,18 +287,23 @@ namespace Valrolor.DriveManager.ViewModel
                 // Children are taken by position, so the element order in the file decides which
                 // output gets which number. Assigning through the properties notifies the
                 // bindings. Calculate is not run, so the loaded values stay as read.
-                Rth1 = Convert.ToSingle(XNode[0].ChildNodes[0].Attributes["Value"].Value);
-                Rth2 = Convert.ToSingle(XNode[0].ChildNodes[1].Attributes["Value"].Value);
-                Cth1 = Convert.ToSingle(XNode[0].ChildNodes[2].Attributes["Value"].Value);
-                Cth2 = Convert.ToSingle(XNode[0].ChildNodes[3].Attributes["Value"].Value);
-                Pfen = Convert.ToSingle(XNode[0].ChildNodes[4].Attributes["Value"].Value);
+                float newRth1 = Convert.ToSingle(XNode[0].ChildNodes[0].Attributes["Value"].Value);
+                float newRth2 = Convert.ToSingle(XNode[0].ChildNodes[1].Attributes["Value"].Value);
+                float newCth1 = Convert.ToSingle(XNode[0].ChildNodes[2].Attributes["Value"].Value);
+                float newCth2 = Convert.ToSingle(XNode[0].ChildNodes[3].Attributes["Value"].Value);
+                float newPfen = Convert.ToSingle(XNode[0].ChildNodes[4].Attributes["Value"].Value);
+                Rth1 = newRth1;
+                Rth2 = newRth2;
+                Cth1 = newCth1;
+                Cth2 = newCth2;
+                Pfen = newPfen;
 
 
                 Message = UIStrings.DlgShowFileLoaded;
                 Title = UIStrings.DlgShowInformationTitle;
                 MessageType = MessageBoxImage.Information;
             }
-            catch (IOException)
+            catch (Exception)
             {
                 Message = UIStrings.DlgShowFileNotLoaded;
                 Title = UIStrings.DlgError;
