@@ -30,7 +30,8 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                         (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET+1] & 0x00ff),
                         (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET+1] & 0xff00) >> 8)
                     };
-                    BitConverter.ToInt32(incsPerRev, 0);
+                    incrementsPerMotorTurns = BitConverter.ToInt32(incsPerRev, 0);
+                    OnPropertyChanged("IncrementsPerMotorTurns");
                 }
             }
         }
