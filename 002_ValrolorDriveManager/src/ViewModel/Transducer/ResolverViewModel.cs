@@ -81,7 +81,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                     longCableCompChanged = true;
                 }
 
-                if (Axis.SWVersion < new SoftwareVersion(1, 0, 0) || this.sin2cos2limit_changed || longCableCompChanged)
+                if (Axis.SWVersion < new SoftwareVersion(1, 0, 0) || this.sin2cos2limit_changed || longCableCompChanged || br)
                 {
                     if (Axis.OD.findObject("drvtrdstc[0]") != null)
                         UpdateObjectDictionary("TransducerElement3", strutturona[optionOffset + FLAGS_OFFSET]); // Control Word
@@ -293,8 +293,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                     }
                     else
                     {
-                        this.thetaAngle = value;
-                        byte[] theta = BitConverter.GetBytes(thetaAngle);
+                        byte[] theta = BitConverter.GetBytes(value);
                         strutturona[optionOffset + THETA_OFFSET] = (ushort)((theta[1] << 8) + theta[0]);
                         strutturona[optionOffset + THETA_OFFSET + 1] = (ushort)((theta[3] << 8) + theta[2]);
 
@@ -307,6 +306,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                         {
                             Strutturona = this.strutturona;
                         }
+                        this.thetaAngle = value;
                     }
                 }
             }
