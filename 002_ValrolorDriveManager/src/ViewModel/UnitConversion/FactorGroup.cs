@@ -777,9 +777,22 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
 
                 case "velocityDemandValue": entry.ConversionFactor = velocityIncs2User_trdVel; ; break;
 
-                case "velocityActualValue":
                 case "profileAcceleration":
                 case "profileDeceleration":
+                    {
+                        if (IsVelocityAndPositionFeedbackDifferent && UnitsForPositionFbAvailable)
+                        {//different
+                            //only motor feedback available
+                            entry.ConversionFactor = accelerationIncs2User_trdPos;
+                        }
+                        else
+                        {
+                            entry.ConversionFactor = accelerationIncs2User_trdVel;
+                        }
+                    }
+                    break;
+
+                case "velocityActualValue":
                 case "profileVelocity":
                     {
                         if (IsVelocityAndPositionFeedbackDifferent && UnitsForPositionFbAvailable)
@@ -848,9 +861,22 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
 
                     case "velocityDemandValue": factor = velocityIncs2User_trdVel; ; break;
 
-                    case "velocityActualValue":
                     case "profileAcceleration":
                     case "profileDeceleration":
+                        {
+                            if (IsVelocityAndPositionFeedbackDifferent && UnitsForPositionFbAvailable)
+                            {//different
+                                //only motor feedback available
+                                factor = accelerationIncs2User_trdPos;
+                            }
+                            else
+                            {
+                                factor = accelerationIncs2User_trdVel;
+                            }
+                        }
+                        break;
+
+                    case "velocityActualValue":
                     case "profileVelocity":
                         {
                             if (IsVelocityAndPositionFeedbackDifferent && UnitsForPositionFbAvailable)
@@ -1880,6 +1906,7 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             functionOffset = Math.Round(functionOffset, 2);
             functionOffsetCurr = value * (1.0 / Math.Sqrt(2.0));
             functionOffsetCurr = Math.Round(functionOffsetCurr);
+            this.OnPropertyChanged("FunctionOffsetCurr");
             this.OnPropertyChanged("FunctionOffset");
         }
 
@@ -1945,6 +1972,7 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             functionMagnitude = Math.Round(functionMagnitude, 2);
             functionMagnitudeCurr = value * (1.0/Math.Sqrt(2.0));
             functionMagnitudeCurr = Math.Round(functionMagnitudeCurr);
+            this.OnPropertyChanged("FunctionMagnitudeCurr");
             this.OnPropertyChanged("FunctionMagnitude");
         }
 
