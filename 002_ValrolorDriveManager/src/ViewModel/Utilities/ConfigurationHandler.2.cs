@@ -95,6 +95,8 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             {
                 this.axisDataService.Write("cnfmod", (byte)1); // enter cnf mode
             }
+            try
+            {
             foreach (XmlElement param in doc.GetElementsByTagName("Param"))
             {
                 string id = param.GetAttribute("ID");
@@ -168,10 +170,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                             newStructure[205] = sourceStructure[205];
                             newStructure[206] = sourceStructure[206];
                             newStructure[207] = sourceStructure[207];
-                            newStructure[308] = sourceStructure[308];
-                            newStructure[309] = sourceStructure[309];
-                            newStructure[310] = sourceStructure[310];
-                            newStructure[311] = sourceStructure[311];
+                            if (newStructure.Length > 208)
+                            {
+                                newStructure[308] = sourceStructure[308];
+                                newStructure[309] = sourceStructure[309];
+                                newStructure[310] = sourceStructure[310];
+                                newStructure[311] = sourceStructure[311];
+                            }
                         }
                     }
                 }
@@ -221,7 +226,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     {
                         errorList.Add(newEntry.ID);
                     }
-                    else if (newEntry.ID.Equals("motorRatedCurrent") || newEntry.ID.Equals("gridRatedCurrent"))
+                    else if ((newEntry.ID.Equals("motorRatedCurrent") || newEntry.ID.Equals("gridRatedCurrent")) && maxCurrentEntryMother != null)
                     {
                         UInt32 val = (UInt32)newEntry.getValue();
                         double driveCurrent = (float)axisDataService.ReadUpdated("driveCurrentPeak");
@@ -267,11 +272,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     newEntry.ID.Equals("motorSensorType"))
                     this.axisDataService.Axis.Handler.Timeout = 1500;
             }
-
+            }
+            finally
+            {
             //close cnfmod
             if (cnfmodEntry != null)
             {
                 this.axisDataService.Write("cnfmod", (byte)0); // exit cnf mode
+            }
             }
 
             foreach (string id in errorList)
@@ -1389,9 +1397,11 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
             foreach (XmlNode node in auxList)
             {
-                node.ParentNode.RemoveChild(node);
                 if (node2 != null)
+                {
+                    node.ParentNode.RemoveChild(node);
                     node2.ParentNode.InsertAfter(node, node2);
+                }
             }
 
             // Move filterType parameters to follow pole 6
