@@ -1471,9 +1471,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                     else
                     {
-                        // Other configurations take itf_2 from interface 1 and itf_1 from
-                        // interface 2; the value joins itf_3, itf_2 and itf_1 with ", ", where
-                        // itf_3 is still the NO_TRANSDUCER placeholder from its declaration.
+                        // Other configurations take itf_3 from interface 0, itf_2 from
+                        // interface 1 and itf_1 from interface 2; the value joins itf_3, itf_2
+                        // and itf_1 with ", ".
+                        itf_3 = new Transducer(drvtrdstc, 0);
                         itf_2 = new Transducer(drvtrdstc, 1);
                         itf_1 = new Transducer(drvtrdstc, 2);
                         transValue = itf_3.generateFileValue(driveVer) +
