@@ -194,8 +194,8 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             XmlElement cachedContartorNode = null;
             // First pass over the new skeleton: drvtrdstc is kept by reference as the insertion
-            // anchor, while drvtrdtyp and drvtrdnum are cloned so they can be filled and inserted
-            // as new nodes; with repeated IDs the last occurrence wins.
+            // anchor, while drvtrdtyp and drvtrdnum are kept so they can be filled and moved
+            // after it; with repeated IDs the last occurrence wins.
             XmlElement cachedDrvTrdTypeNode = null;
             XmlElement cachedDrvTrdNumNode = null;
 
@@ -210,20 +210,19 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 }
                 else if (tempAttribute == @"drvtrdtyp")
                 {
-                    cachedDrvTrdTypeNode = (XmlElement)currentNode.Clone();
+                    cachedDrvTrdTypeNode = currentNode;
                 }
                 else if (tempAttribute == @"drvtrdnum")
                 {
-                    cachedDrvTrdNumNode = (XmlElement)currentNode.Clone();
+                    cachedDrvTrdNumNode = currentNode;
                 }
             }
 
-            // Second pass, over the drive's document. drvtrdnum is only remembered, so it must
-            // come before drvtrdtyp in that document for its value to be available when drvtrdtyp
-            // is handled.
+            // Second pass, over the drive's document. drvtrdnum is looked up beforehand and also
+            // remembered when met before drvtrdtyp; if it is absent the skeleton's value stays.
             target = XmlDocument.GetElementsByTagName(@"Param").GetEnumerator();
             XmlElement newparam = null;
-            XmlElement drvTrdNumVal = null;
+            XmlElement drvTrdNumVal = XmlDocument.GetElementsByTagName(@"Param").Cast<XmlElement>().LastOrDefault(e => e.GetAttribute("ID") == "drvtrdnum");
 
             System.SByte convertedParameterValue;
 
@@ -249,9 +248,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     cachedDrvTrdTypeNode.SetAttribute("note", newparam.GetAttribute("note"));
                     cachedContartorNode.ParentNode.InsertAfter(cachedDrvTrdTypeNode, cachedContartorNode);
 
-                    cachedDrvTrdNumNode.SetAttribute("value", drvTrdNumVal.GetAttribute("value"));
-                    cachedDrvTrdNumNode.SetAttribute("note", drvTrdNumVal.GetAttribute("note"));
-                    // Both clones go directly after drvtrdstc, the number second, so the resulting
+                    if (drvTrdNumVal != null)
+                    {
+                        cachedDrvTrdNumNode.SetAttribute("value", drvTrdNumVal.GetAttribute("value"));
+                        cachedDrvTrdNumNode.SetAttribute("note", drvTrdNumVal.GetAttribute("note"));
+                    }
+                    // Both nodes go directly after drvtrdstc, the number second, so the resulting
                     // order is drvtrdstc, drvtrdnum, drvtrdtyp.
                     cachedContartorNode.ParentNode.InsertAfter(cachedDrvTrdNumNode, cachedContartorNode);
                     continue;
@@ -263,7 +265,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         }
         /// <summary>
         /// Copies V.zhm from the Version folder beside the executable into the cache's Version
-        /// folder when the search finds a .zhm whose name contains V. Errors, such as a missing
+        /// folder when the search finds V.zhm. Errors, such as a missing
         /// folder, are shown in a message box and not rethrown, so ConvertDocument carries on and
         /// then finds no XML.
         /// </summary>
@@ -275,7 +277,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             try
             {
-               foreach( var ImageFile in Directory.GetFiles(FilePath, "*" + Version + "*.zhm"))
+               foreach( var ImageFile in Directory.GetFiles(FilePath, Version + ".zhm"))
                 {
                     File.Copy(FilePath + Version + ".zhm", tempPath + Version + ".zhm");
                 }
@@ -296,9 +298,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             string tempPath = Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User) + @"\Dx2020\Gui\Version\";
             try
             {
-                ZipFile ZFile = ZipFile.Read(FilePath);
-                ZFile.ExtractAll(tempPath + Version + @"\", ExtractExistingFileAction.OverwriteSilently);
-                ZFile.Dispose();
+                using (ZipFile ZFile = ZipFile.Read(FilePath))
+                {
+                    ZFile.ExtractAll(tempPath + Version + @"\", ExtractExistingFileAction.OverwriteSilently);
+                }
             }
             catch (Exception ex)
             {
