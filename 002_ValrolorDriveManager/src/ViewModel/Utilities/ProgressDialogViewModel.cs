@@ -183,8 +183,8 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         {
             while (true)
             {
-                // ProgressBarValue is set by worker_ProgressChanged, so a Method returning 40 and
-                // then 100 ends the loop at the first check after 100 has been applied; returning
+                // ProgressBarValue is set by worker_ProgressChanged; a Method returning 40 and
+                // then 100 ends the loop right after 100 is returned; returning
                 // -1 stops it as well.
                 if (ProgressBarValue >= 100 || ProgressBarValue <= -1 || worker.CancellationPending) break;
 
@@ -201,7 +201,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     worker.ReportProgress(newProgress);
                 }
 
-                if (worker.CancellationPending)
+                if (worker.CancellationPending || newProgress >= 100 || newProgress <= -1)
                 {
                     break;
                 }
