@@ -32,6 +32,8 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         public static TraceCollection ReadUcxFile(string fileName)
         {
             FileStream input = new FileStream(fileName, FileMode.Open, FileAccess.Read);
+            try
+            {
             if (input.Length < 0x2b5L)
             {
                 MessageBox.Show(System.Windows.Application.Current.MainWindow, UIStrings.DlgShowInvalidFileSizeUcxParserText, UIStrings.DlgShowInvalidFileSizeUcxParserTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -70,8 +72,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             {
                 MessageBox.Show(System.Windows.Application.Current.MainWindow, UIStrings.DlgShowInvalidEndingSequenceUcxParserText, UIStrings.DlgShowInvalidEndingSequenceUcxParserTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
-            input.Close();
             return tc;
+            }
+            finally
+            {
+                input.Close();
+            }
         }
 
         public static TraceCollection ParseRawData(byte[] rawData, uint dataSize, List<ODEntry> selection, float sTime)
@@ -302,9 +308,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 MessageBox.Show(System.Windows.Application.Current.MainWindow, exception.Message, exception.Source, MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
+            BinaryWriter writer = null;
             try
             {
-                BinaryWriter writer = new BinaryWriter(new FileStream(fileName, FileMode.Create));
+                writer = new BinaryWriter(new FileStream(fileName, FileMode.Create));
                 for (uint bit = 1; bit <= objectMask; bit = bit << 1)
                 {
                     if ((bit & objectMask) != 0L)
@@ -331,6 +338,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             catch (UnauthorizedAccessException)
             {
                 MessageBox.Show(System.Windows.Application.Current.MainWindow, UIStrings.DlgShowUnAuthorizedAccessText, UIStrings.DlgShowUnAuthorizedAccessTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
+            finally
+            {
+                if (writer != null)
+                {
+                    writer.Close();
+                }
             }
         }
     }
