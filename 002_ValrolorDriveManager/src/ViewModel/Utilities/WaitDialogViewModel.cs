@@ -42,8 +42,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// </summary>
         public event EventHandler RequestClose;
         /// <summary>
-        /// Holds the value returned by Method. It keeps its previous value (false by default) if
-        /// Method throws.
+        /// Holds the value returned by Method. It is set to false if Method throws.
         /// </summary>
         public bool Result { get; set; }
 
@@ -199,8 +198,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // Copying the delegate to a local before the null check keeps a handler removed in
             // between from causing a null call. BackgroundWorker raises this event on the
             // synchronization context that called RunWorkerAsync, so it runs on the UI thread when
-            // BeginAsync was called from there. It fires even when the work threw, because e.Error
-            // is not inspected.
+            // BeginAsync was called from there. It fires even when the work threw, in which case
+            // Result is set to false first.
+            if (e.Error != null)
+            {
+                Result = false;
+            }
+
             EventHandler handler = RequestClose;
 
             if (handler != null)
@@ -215,8 +219,8 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         protected virtual void worker_DoWork(object sender, DoWorkEventArgs e)
         {
             // Runs off the UI thread, so Method must not touch UI elements. An exception thrown
-            // here is caught by BackgroundWorker and passed to the completed handler, leaving
-            // Result unchanged.
+            // here is caught by BackgroundWorker and passed to the completed handler, which sets
+            // Result to false.
             Result = Method();
         }
         #endregion
