@@ -445,8 +445,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 // When connected, the input is taken in display units: value 3 with factor 1.25
                 // stores and pushes 3.75, then the display copy is set to 3. When disconnected,
-                // nothing is stored or pushed. The input is treated as already scaled and handed
-                // to the display setter, which divides it, so 3.75 shows as 3.
+                // the input is stored as already scaled, not pushed, and handed to the display
+                // setter, which divides it, so 3.75 shows as 3.
                 if (this.connectionManager.IsConnected)
                 {
                     this.windSpeedThreeshold = (float)Math.Round(value * this.voltPerMtPerSec, 2);
@@ -457,6 +457,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 else
                 {
+                    this.windSpeedThreeshold = value;
                     float displayValue = value / this.VoltPerMtPerSec;
                     // Passes the raw value, not displayValue, because the disconnected branch of
                     // the display setter does the division itself.
@@ -476,14 +477,15 @@ namespace Valrolor.DriveManager.ViewModel
                 // Compares the unrounded input with the stored, rounded factor. It then reapplies
                 // the current display value through WindSpeedThreeshold so the threshold follows
                 // the new factor. While connected, display 3 with a new factor of 1.5 stores 4.5.
-                // While disconnected, the same call divides instead, turning display 3 into 2.
+                // While disconnected, the stored threshold is passed instead, so the display is
+                // recomputed from it with the new factor.
                 if (value != this.voltPerMtPerSec)
                 {
                     this.voltPerMtPerSec = (float)Math.Round(value, 2);
 
                     this.OnPropertyChanged("VoltPerMtPerSec");
                     this.UpdateObjectDictionary("VoltPerMtPerSec", this.voltPerMtPerSec);
-                    this.WindSpeedThreeshold = this.WindSpeedThreesholdDisplay;
+                    this.WindSpeedThreeshold = this.connectionManager.IsConnected ? this.WindSpeedThreesholdDisplay : this.windSpeedThreeshold;
                 }
             }
         }
