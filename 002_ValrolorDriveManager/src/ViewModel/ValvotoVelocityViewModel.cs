@@ -562,9 +562,10 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 else
                 {
-                    // On other axes the incoming value is raw. It is left out of
+                    // On other axes the incoming value is raw. It is kept in
                     // windSpeedThreeshold and passed to the display setter, which divides it, only
                     // when the converted speed differs from the current display.
+                    windSpeedThreeshold = value;
                     float valueCalculated = value / VoltPerMtPerSec;
                     if (WindSpeedThreesholdDisplay != valueCalculated)
                     {
@@ -586,7 +587,7 @@ namespace Valrolor.DriveManager.ViewModel
                     voltPerMtPerSec = (float)Math.Round((double)value, 2);
                     OnPropertyChanged("VoltPerMtPerSec");
                     UpdateObjectDictionary("VoltPerMtPerSec", voltPerMtPerSec);
-                    WindSpeedThreeshold = WindSpeedThreesholdDisplay;
+                    WindSpeedThreeshold = br ? WindSpeedThreesholdDisplay : windSpeedThreeshold;
                 }
             }
         }
