@@ -841,7 +841,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 isServoPump = value;
-                OnPropertyChanged("isServoPump");
+                OnPropertyChanged("IsServoPump");
             }
         }
 
@@ -854,7 +854,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 isServoPumpDisplay = value;
-                OnPropertyChanged("isServoPumpDisplay");
+                OnPropertyChanged("IsServoPumpDisplay");
             }
         }
 
