@@ -183,7 +183,6 @@ namespace Valrolor.DriveManager.ViewModel
       ViewModelName = "eFocus Mode";
 
       AddProperty("BrakingTorque", "brakingTorque");
-      AddProperty("Acceleration", "acc_softStart");
 
       if (axis.Sm.GetODEntry("acc_softStart") != null)
       {
