@@ -451,6 +451,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 else
                 {
+                    windSpeedThreeshold = value;
                     var windSpeed = value / VoltPerMtPerSec;
                     if (WindSpeedThreesholdDisplay != windSpeed)
                     {
