@@ -564,9 +564,10 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 else
                 {
-                    // On other axes the argument is the raw threshold. It is not stored in
-                    // windSpeedThreeshold; it is only handed to the display setter, which divides
-                    // it, and only when the converted value differs from the current display.
+                    // On other axes the argument is the raw threshold. It is stored in
+                    // windSpeedThreeshold and handed to the display setter, which divides
+                    // it, but only when the converted value differs from the current display.
+                    windSpeedThreeshold = value;
                     float valueCalculated = value / VoltPerMtPerSec;
                     if (WindSpeedThreesholdDisplay != valueCalculated)
                     {
@@ -588,7 +589,7 @@ namespace Valrolor.DriveManager.ViewModel
                     voltPerMtPerSec = (float)Math.Round((double)value, 2);
                     OnPropertyChanged("VoltPerMtPerSec");
                     UpdateObjectDictionary("VoltPerMtPerSec", voltPerMtPerSec);
-                    WindSpeedThreeshold = WindSpeedThreesholdDisplay;
+                    WindSpeedThreeshold = br ? WindSpeedThreesholdDisplay : windSpeedThreeshold;
                 }
             }
         }
