@@ -579,10 +579,13 @@ namespace Valrolor.DriveManager.ViewModel
                     this.voltPerMtPerSec = (Single)Math.Round(value, 2);
                     this.OnPropertyChanged("VoltPerMtPerSec");
                     this.UpdateObjectDictionary("VoltPerMtPerSec", this.voltPerMtPerSec);
-                    // Re-applies the displayed speed so the drive threshold follows the new
-                    // factor. In Configurator mode, a display of 3 with the factor changed from
-                    // 1.25 to 2 writes 6.00.
-                    this.WindSpeedThreeshold = this.WindSpeedThreesholdDisplay;
+                    // In Configurator mode, re-applies the displayed speed so the drive threshold
+                    // follows the new factor: a display of 3 with the factor changed from 1.25 to
+                    // 2 writes 6.00. Otherwise the display follows the next vel_minima value.
+                    if (this.br)
+                    {
+                        this.WindSpeedThreeshold = this.WindSpeedThreesholdDisplay;
+                    }
                 }
             }
         }
