@@ -33,7 +33,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         }
         internal override void OnCurrentPageChanged()
         {
-            if (IsCurrentPage)
+            if (IsCurrentPage && !bwInitialize.IsBusy)
             {
                 bwInitialize.RunWorkerAsync();
             }
