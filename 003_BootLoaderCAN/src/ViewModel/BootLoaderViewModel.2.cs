@@ -284,6 +284,8 @@ namespace BootLoaderCAN.ViewModel
                 if (deviceType != 0x20192 && deviceType != 0x0)//different device type
                 {
                     Xceed.Wpf.Toolkit.MessageBox.Show(System.Windows.Application.Current.MainWindow, UIStrings.DlgShowInvalidDeviceTypeText, UIStrings.DlgShowErrorTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    sdoOnSDO.Dispose(NodeID);
+                    connectionManager.Disconnect();
                     return TryGoNextEnum.ERROR;
                 }
 
@@ -301,6 +303,7 @@ namespace BootLoaderCAN.ViewModel
 
                 Version = odManufacturerHwVersion.ToString().Replace("\0", string.Empty);
 
+                sdoOnSDO.Dispose(NodeID);
                 connectionManager.Disconnect();
                 return TryGoNextEnum.OK;
             }
@@ -711,6 +714,10 @@ namespace BootLoaderCAN.ViewModel
                 {
                     Thread.Sleep(1000);
                 }
+            }
+            else
+            {
+                bret = false;
             }
 
             return bret;
