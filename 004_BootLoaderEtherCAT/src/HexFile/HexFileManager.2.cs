@@ -86,6 +86,7 @@ namespace BootLoaderEtherCAT.HexFile
         public string FWVersion(string FilePath)
         {
             ZipUnpacking(FilePath);
+            ReadHfmFile();
             return Version;
         }
 
@@ -94,6 +95,7 @@ namespace BootLoaderEtherCAT.HexFile
         /// </summary>
         public void checkHashFile()
         {
+            IsHashesEqual = false;
             string[] filePaths = Directory.GetFiles(UnArchivedPath, "*.hex", SearchOption.TopDirectoryOnly);
             CorrectPath = filePaths[0];
 
@@ -132,9 +134,10 @@ namespace BootLoaderEtherCAT.HexFile
 
                 File.Copy(FileName, TempDir + SafeFileName);
 
-                ZipFile Zf = ZipFile.Read(TempDir + SafeFileName);
-                Zf.ExtractAll(TempDir + UnArchivedFileName + "\\", ExtractExistingFileAction.OverwriteSilently);
-                Zf.Dispose();
+                using (ZipFile Zf = ZipFile.Read(TempDir + SafeFileName))
+                {
+                    Zf.ExtractAll(TempDir + UnArchivedFileName + "\\", ExtractExistingFileAction.OverwriteSilently);
+                }
 
                 UnArchivedPath = TempDir + UnArchivedFileName + "\\";
                 UnArchivedFileName += ".xml";
@@ -143,6 +146,7 @@ namespace BootLoaderEtherCAT.HexFile
             {
                 
                 Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, UAEx.Message);
+                throw;
             }
         }
         /// <summary>
