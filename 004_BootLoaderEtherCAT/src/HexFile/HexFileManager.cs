@@ -62,7 +62,9 @@ namespace BootLoaderEtherCAT.HexFile
 
         public string FWVersion(string FilePath)
         {
+            this.SafeFileName = Path.GetFileName(FilePath);
             ZipUnpacking(FilePath);
+            ReadHfmFile();
             return Version;
         }
 
@@ -76,7 +78,7 @@ namespace BootLoaderEtherCAT.HexFile
             ConvertedHash = ConvertedHash.Replace("-", "");
             this.ReadHashFromXmlFile = this.ReadHashFromXmlFile.ToUpper();
             FileSource.Close();
-            if (this.ConvertedHash == this.ReadHashFromXmlFile) this.IsHashesEqual = true; 
+            this.IsHashesEqual = (this.ConvertedHash == this.ReadHashFromXmlFile);
         }
 
         public void ZipUnpacking(string FileName, bool useSrcDirectory)
@@ -93,9 +95,10 @@ namespace BootLoaderEtherCAT.HexFile
 
                 File.Copy(FileName, TempDir + SafeFileName);
 
-                ZipFile zip = ZipFile.Read(TempDir + SafeFileName);
-                zip.ExtractAll(TempDir + this.UnArchivedFileName + @"\", ExtractExistingFileAction.OverwriteSilently);
-                zip.Dispose();
+                using (ZipFile zip = ZipFile.Read(TempDir + SafeFileName))
+                {
+                    zip.ExtractAll(TempDir + this.UnArchivedFileName + @"\", ExtractExistingFileAction.OverwriteSilently);
+                }
                 UnArchivedPath = TempDir + this.UnArchivedFileName + @"\";
 
                 this.UnArchivedFileName += ".xml";
