@@ -157,6 +157,10 @@ namespace BootLoaderEtherCAT.IO
             {
                 Thread.Sleep(1000);
                 OpenPort();
+                if (!comport.IsOpen)
+                {
+                    return false;
+                }
                 byte[] buffer = new byte[1];
                 buffer[0] = (byte)'a';
                 comport.Write(buffer, 0, buffer.Length);
