@@ -393,6 +393,7 @@ namespace BootLoaderEtherCAT.Model {
                             intfVal_t = transducerConf_3.generateFileValue(version);
                         }
                         else {
+                            transducerConf_3 = new Transducer(checkValue, 0);
                             transducerConf_2 = new Transducer(checkValue, 1);
                             transducerConf_1 = new Transducer(checkValue, 2);
                             intfVal_t = transducerConf_3.generateFileValue(version) + ", " + transducerConf_2.generateFileValue(version) + ", " + transducerConf_1.generateFileValue(version);
