@@ -31,7 +31,7 @@ namespace BootLoaderEtherCAT.Model {
             String retArr = "";
             for (int i = 0; i < array.Count; i++) {
                 if (array[i] is System.Collections.IList) {
-                    retArr += ArrayToStringGeneric<T>((IList<T>)(object)array[i], delimeter);
+                    retArr += ArrayToString((System.Collections.IList)(object)array[i], delimeter);
                 }
                 else {
                     retArr += array[i];}
