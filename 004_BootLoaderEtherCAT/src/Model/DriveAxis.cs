@@ -66,14 +66,17 @@ namespace BootLoaderEtherCAT.Model
 
                 tmpStr = tmpStr.ToLower();
 
-                Regex versionRegex = new Regex("[0-9]*[.][0-9]*[.][0-9]*");
+                Regex versionRegex = new Regex("[0-9]+[.][0-9]+[.][0-9]+");
                 string bestMatch = versionRegex.Match(tmpStr).Value;
-                int firstDot = bestMatch.IndexOf('.');
-                int secondDot = bestMatch.IndexOf('.', firstDot + 1);
+                if (bestMatch.Length > 0)
+                {
+                    int firstDot = bestMatch.IndexOf('.');
+                    int secondDot = bestMatch.IndexOf('.', firstDot + 1);
 
-                softwareVersion.MajorVersion = System.UInt16.Parse(bestMatch.Substring(0, firstDot));
-                softwareVersion.MinorVersion = System.UInt16.Parse(bestMatch.Substring(firstDot + 1, secondDot - firstDot - 1));
-                softwareVersion.Revision = System.UInt16.Parse(bestMatch.Substring(secondDot + 1));
+                    softwareVersion.MajorVersion = System.UInt16.Parse(bestMatch.Substring(0, firstDot));
+                    softwareVersion.MinorVersion = System.UInt16.Parse(bestMatch.Substring(firstDot + 1, secondDot - firstDot - 1));
+                    softwareVersion.Revision = System.UInt16.Parse(bestMatch.Substring(secondDot + 1));
+                }
 
                 if (tmpStr.Contains("ds2020_") || tmpStr.Contains("dr2020_") || tmpStr.Contains("dm2020_") || tmpStr.Contains("di2020_"))
                     DriveVersion = DriveVersionEnum.STD;
