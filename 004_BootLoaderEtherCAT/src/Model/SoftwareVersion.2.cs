@@ -151,16 +151,16 @@ namespace BootLoaderEtherCAT.Model
                     s = "dm2020_sa";
                     break;
                 case SoftwareConfiguration.GEN_DAM:
-                    s = "dw2020_gen_dam" + MajorVersion.ToString() +"."+ MinorVersion.ToString() + "." + Revision.ToString();
+                    s = "dw2020_gen_dam";
                     break;
                 case SoftwareConfiguration.GEN_DAS:
-                    s = "dw2020_gen_das" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    s = "dw2020_gen_das";
                     break;
                 case SoftwareConfiguration.GEN:
-                    s = "dw2020_gen" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    s = "dw2020_gen";
                     break;
                 case SoftwareConfiguration.GRID:
-                    s = "dw2020_grid" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    s = "dw2020_grid";
                     break;
                 case SoftwareConfiguration.DS2020:
                     s = "ds2020_sa";
@@ -172,7 +172,7 @@ namespace BootLoaderEtherCAT.Model
                     s = "di2020_sa";
                     break;
                 case SoftwareConfiguration.POWER_SUPPLY:
-                    s = "dm2020" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    s = "dm2020";
                     break;
             }
             if (ReleaseCandidate)
@@ -211,6 +211,14 @@ namespace BootLoaderEtherCAT.Model
         #region operators
         public static bool operator ==(SoftwareVersion x, SoftwareVersion y)
         {
+            if (ReferenceEquals(x, y))
+            {
+                return true;
+            }
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null))
+            {
+                return false;
+            }
             if (x.MajorVersion == y.MajorVersion && x.MinorVersion == y.MinorVersion && x.Revision == y.Revision)
             {
                 return true;
@@ -222,6 +230,14 @@ namespace BootLoaderEtherCAT.Model
         }
         public static bool operator !=(SoftwareVersion x, SoftwareVersion y)
         {
+            if (ReferenceEquals(x, y))
+            {
+                return false;
+            }
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null))
+            {
+                return true;
+            }
             if (x.MajorVersion != y.MajorVersion || x.MinorVersion != y.MinorVersion || x.Revision != y.Revision)
             {
                 return true;
