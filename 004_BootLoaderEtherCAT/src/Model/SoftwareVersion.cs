@@ -142,16 +142,16 @@ namespace BootLoaderEtherCAT.Model
                     stringConfig = "dm2020_sa";
                     break;
                 case SoftwareConfiguration.GEN_DAM:
-                    stringConfig = "dw2020_gen_dam" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    stringConfig = "dw2020_gen_dam";
                     break;
                 case SoftwareConfiguration.GEN_DAS:
-                    stringConfig = "dw2020_gen_das" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    stringConfig = "dw2020_gen_das";
                     break;
                 case SoftwareConfiguration.GEN:
-                    stringConfig = "dw2020_gen" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    stringConfig = "dw2020_gen";
                     break;
                 case SoftwareConfiguration.GRID:
-                    stringConfig = "dw2020_grid" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    stringConfig = "dw2020_grid";
                     break;
                 case SoftwareConfiguration.DS2020:
                     stringConfig = "ds2020_sa";
@@ -163,7 +163,7 @@ namespace BootLoaderEtherCAT.Model
                     stringConfig = "di2020_sa";
                     break;
                 case SoftwareConfiguration.POWER_SUPPLY:
-                    stringConfig = "dm2020" + MajorVersion.ToString() + "." + MinorVersion.ToString() + "." + Revision.ToString();
+                    stringConfig = "dm2020";
                     break;
             }
 
@@ -202,6 +202,8 @@ namespace BootLoaderEtherCAT.Model
         }
         public static bool operator == (SoftwareVersion x, SoftwareVersion y)
         {
+            if (ReferenceEquals(x, y)) return true;
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null)) return false;
             if ((x.MajorVersion == y.MajorVersion) &&
                 (x.MinorVersion == y.MinorVersion) &&
                 (x.Revision == y.Revision))
@@ -216,6 +218,8 @@ namespace BootLoaderEtherCAT.Model
 
         public static bool operator !=(SoftwareVersion x, SoftwareVersion y)
         {
+            if (ReferenceEquals(x, y)) return false;
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null)) return true;
             if ((x.MajorVersion != y.MajorVersion) ||
                 (x.MinorVersion != y.MinorVersion) ||
                 (x.Revision != y.Revision))
