@@ -119,7 +119,7 @@ namespace BootLoaderEtherCAT.UploadBootFile {
 					if (FwFiles.Count() == 1) {
 
 						foreach (XmlNode val in chkSumNodes) {
-							if (string.Compare(val.Value, new DirectoryInfo(Folder).Name) == 0) {
+							if (string.Compare(val.Attributes["Fw"].Value, new DirectoryInfo(Folder).Name) == 0) {
 								check = true;
 								break;
 							}
@@ -152,7 +152,7 @@ namespace BootLoaderEtherCAT.UploadBootFile {
 					if (FwFiles.Count() == 1) {
 
 						foreach (XmlNode val in chkSumNodes) {
-							if (string.Compare(val.Value, new DirectoryInfo(Folder).Name) == 0) {
+							if (string.Compare(val.Attributes["Fw"].Value, new DirectoryInfo(Folder).Name) == 0) {
 								check = true;
 								break;
 							}
@@ -186,7 +186,7 @@ namespace BootLoaderEtherCAT.UploadBootFile {
 					if (FwFiles.Count() == 1) {
 
 						foreach (XmlNode val in chkSumNodes) {
-							if (string.Compare(val.Value, new DirectoryInfo(Folder).Name) == 0) {
+							if (string.Compare(val.Attributes["Fw"].Value, new DirectoryInfo(Folder).Name) == 0) {
 								check = true;
 								break;
 							}
@@ -219,7 +219,7 @@ namespace BootLoaderEtherCAT.UploadBootFile {
 					if (FwFiles.Count() == 1) {
 
 						foreach (XmlNode val in chkSumNodes) {
-							if (string.Compare(val.Value, new DirectoryInfo(Folder).Name) == 0) {
+							if (string.Compare(val.Attributes["Fw"].Value, new DirectoryInfo(Folder).Name) == 0) {
 								check = true;
 								break;
 
@@ -369,10 +369,13 @@ namespace BootLoaderEtherCAT.UploadBootFile {
 			try {
 				foreach (string f in Directory.GetFiles(TempDir, "*.zhm")) {
 					zipfile = ZipFile.Read(f);
-					ArrayPath = f.Split(new Char[] { '\\' });
-					DirName = ArrayPath[ArrayPath.Count() - 1].Substring(0, ArrayPath[ArrayPath.Count() - 1].Length - 4);
-					zipfile.ExtractAll(TempDir + DirName + "\\", ExtractExistingFileAction.OverwriteSilently);
-					zipfile.Dispose();
+					try {
+						ArrayPath = f.Split(new Char[] { '\\' });
+						DirName = ArrayPath[ArrayPath.Count() - 1].Substring(0, ArrayPath[ArrayPath.Count() - 1].Length - 4);
+						zipfile.ExtractAll(TempDir + DirName + "\\", ExtractExistingFileAction.OverwriteSilently);
+					} finally {
+						zipfile.Dispose();
+					}
 				}
 			} catch (Exception ex) {
 				Xceed.Wpf.Toolkit.MessageBox.Show(ex.Message, "Errore", MessageBoxButton.OK, MessageBoxImage.Error);
