@@ -150,6 +150,8 @@ namespace BootLoaderEtherCAT.ViewModel
                 foreach (var file in Directory.GetFiles(Temp, "*.zhm"))
                 {
                     zip = ZipFile.Read(file);
+                    try
+                    {
 
                     slippedPath = file.Split('\\');								   //slipped out file path
 
@@ -158,7 +160,11 @@ namespace BootLoaderEtherCAT.ViewModel
                     // overwriting files already there.
                     zipFileName = slippedPath[slippedPath.Count() - 1].Substring(0, slippedPath[slippedPath.Count() - 1].Length - 4);
                     zip.ExtractAll(Temp + zipFileName + @"\", ExtractExistingFileAction.OverwriteSilently);
+                    }
+                    finally
+                    {
                     zip.Dispose();
+                    }
                 }
             }
             catch (Exception ex)
