@@ -67,8 +67,7 @@ namespace BootLoaderEtherCAT.ViewModel
         /// </summary>
         string FwAxis1 = string.Empty;
         /// <summary>
-        /// Highest version found so far. It starts empty and is not reset here, so a later scan
-        /// only replaces it with a version that compares greater.
+        /// Highest version found so far. It is reset at the start of each worker run.
         /// </summary>
         string LastestFw = string.Empty;
         BackgroundWorker bwInitialize = new BackgroundWorker();
@@ -91,8 +90,8 @@ namespace BootLoaderEtherCAT.ViewModel
         List<CommunicationNode> tmpNodeList = new List<CommunicationNode>();
         /// <summary>
         /// Version strings gathered from package names. A DU or SP build keeps its suffix, e.g.
-        /// "1.0.5_DU", so that TryGoNext can rebuild the exact file name. The list is not cleared
-        /// between scans, so entries accumulate.
+        /// "1.0.5_DU", so that TryGoNext can rebuild the exact file name. The list is cleared at
+        /// the start of each worker run.
         /// </summary>
         List<string> tmpFirmwaresAvailable = new List<string>();
         /// <summary>
@@ -129,6 +128,12 @@ namespace BootLoaderEtherCAT.ViewModel
         /// </summary>
         void bwInitialize_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                VMessageBox.Show(WApp.Current.MainWindow, e.Error.Message);
+                tmpFirmwaresAvailable.Clear();
+                LastestFw = string.Empty;
+            }
             firmwaresAvailable = new ObservableCollection<string>();
             foreach (string fw in tmpFirmwaresAvailable)
             {
@@ -157,6 +162,8 @@ namespace BootLoaderEtherCAT.ViewModel
         /// </summary>
         private void PopulateFirmWareList()
         {
+            tmpFirmwaresAvailable.Clear();
+            LastestFw = string.Empty;
             foreach (CommunicationNode node in TmpNodeList)
             {
                 //se dw2020 controllo versione
@@ -164,8 +171,8 @@ namespace BootLoaderEtherCAT.ViewModel
                 {
                     // When the tag contains "dam" or "das", the first three fields must equal the
                     // tag, so "dw2020_gen_dam" matches "dw2020_gen_dam_<ver>_ecat.zhm". Other tags
-                    // compare only the first two fields, so "dw2020_gen" matches every
-                    // "dw2020_gen_..." file, including the dam and das ones.
+                    // compare the first two fields of four-field names only, so "dw2020_gen" does
+                    // not match the five-field dam and das files.
                     foreach (string zhmFile in Directory.GetFiles(TempDir, @"dw2020*.zhm"))
                     {
                         bool isAvailable = false;
@@ -176,7 +183,7 @@ namespace BootLoaderEtherCAT.ViewModel
                         }
                         else
                         {
-                            if (String.Compare(node.Fw, tmpField[0] + "_" + tmpField[1]) == 0) { isAvailable = true; } else { isAvailable = false; }
+                            if (tmpField.Length == 4 && String.Compare(node.Fw, tmpField[0] + "_" + tmpField[1]) == 0) { isAvailable = true; } else { isAvailable = false; }
                         }
                         if (isAvailable == true)
                         {
@@ -360,6 +367,10 @@ namespace BootLoaderEtherCAT.ViewModel
             { 
                 if (connectionManager.IsConnected)
                 {
+                    // The worker reads TmpNodeList, so a scan does not start while it runs.
+                    if (bwInitialize.IsBusy)
+                        return;
+
                     // Takes the tree control straight from the step3 view, so this must run on the
                     // UI thread.
                     System.Windows.Controls.TreeView tree = step3.AATreeView;
@@ -711,8 +722,7 @@ namespace BootLoaderEtherCAT.ViewModel
                         // This local shadows the field of the same name; the result reaches the
                         // view only through IsRed or IsGreen below. Example: two scanned nodes
                         // against three Node elements gives red. With equal counts, a node is red
-                        // only if it has the same ID at the same position but a different axis
-                        // count.
+                        // if its ID at the same position or its axis count differs.
                         bool isRed = false;
                         if (TmpNodeList.Count != nodeList.Count)
                             isRed = true;
@@ -720,15 +730,13 @@ namespace BootLoaderEtherCAT.ViewModel
                         {
                             for (int i = 0; i < nodeList.Count; i++)
                             {
-                                if (TmpNodeList[i].NodeID == Convert.ToByte((nodeList[i].Attributes["ID"]).Value) && TmpNodeList[i].AxisList.Count != nodeList[i].ChildNodes.Count)
+                                if (TmpNodeList[i].NodeID != Convert.ToByte((nodeList[i].Attributes["ID"]).Value) || TmpNodeList[i].AxisList.Count != nodeList[i].ChildNodes.Count)
                                     isRed = true;
                             }
                         }
 
-                        if (isRed == true)
-                            IsRed = true;
-                        else
-                            IsGreen = true;
+                        IsRed = isRed;
+                        IsGreen = !isRed;
 
                         // Only a matching configuration gives each axis a ConfigurationHandler.
                         // The extracted folder is deleted afterwards in either case.
@@ -1191,7 +1199,7 @@ namespace BootLoaderEtherCAT.ViewModel
                     // Later tests override earlier ones, so a name containing "das" gives
                     // "<ID>_das.xml" whatever else it contains. Example: the axis of node 3 whose
                     // name contains "dam" writes "3_dam.xml".
-                    if (tmpAxisNode.Name.Contains("sa"))
+                    if (tmpAxisNode.Name.Contains("sa") || tmpNode.AxisList.Count == 1)
                         fileXmlName = tmpNode.NodeID.ToString() + "_sa.xml";
                     if (tmpAxisNode.Name.Contains("dam"))
                         fileXmlName = tmpNode.NodeID.ToString() + "_dam.xml";
