@@ -74,6 +74,13 @@ namespace BootLoaderEtherCAT.ViewModel
 
         private void bwUploadFirmWare_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                ConnectionOk = false;
+                LblInfo = UIStrings.labelProgrammingError;
+                FinalStep();
+                return;
+            }
 
             if (SelectionFilePath == string.Empty)
             {
@@ -241,7 +248,8 @@ namespace BootLoaderEtherCAT.ViewModel
 
         private void bwUploadFirmWare_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            LblInfo = (string)e.UserState;
+            if (e.UserState != null)
+                LblInfo = (string)e.UserState;
 
             if (e.ProgressPercentage == 1)
                 IsIndeterminate = true;
@@ -380,6 +388,7 @@ namespace BootLoaderEtherCAT.ViewModel
 
                             LblInfo = UIStrings.DlgShowOperationCompletedText;
                             // lettura e caricamento file .zip
+                            bool configExtracted = false;
 
                             if (SaveConfigurationMode || LoadConfigurationMode)
                             {
@@ -387,25 +396,41 @@ namespace BootLoaderEtherCAT.ViewModel
 
                                 ZipFile tmpZipFile = new ZipFile();
 
-                                if (LoadConfigurationMode)
-                                    tmpZipFile = ZipFile.Read(LoadConfigurationFileName);
-                                else
-                                    tmpZipFile = ZipFile.Read(ConfigurationFileName);
+                                try
+                                {
+                                    if (LoadConfigurationMode)
+                                        tmpZipFile = ZipFile.Read(LoadConfigurationFileName);
+                                    else
+                                        tmpZipFile = ZipFile.Read(ConfigurationFileName);
 
-                                tmpZipFile.ExtractAll(TempDir + tmpFolderName + "\\", ExtractExistingFileAction.OverwriteSilently);
-                                tmpZipFile.Dispose();
+                                    tmpZipFile.ExtractAll(TempDir + tmpFolderName + "\\", ExtractExistingFileAction.OverwriteSilently);
+                                    configExtracted = true;
+                                }
+                                catch (Exception)
+                                {
+                                    if (Directory.Exists(TempDir + tmpFolderName))
+                                        Directory.Delete(TempDir + tmpFolderName, true);
+                                    LblInfo = UIStrings.labelProgrammingError;
+                                }
+                                finally
+                                {
+                                    tmpZipFile.Dispose();
+                                }
+                            }
 
+                            if (configExtracted)
+                            {
                                 // carico in memoria il file di configurazione
                                 XmlDocument docConfiguration = new XmlDocument();
                                 docConfiguration.Load(TempDir + tmpFolderName + "\\" + "DrivesConfiguration.xml");
 
                                 XmlNodeList nodesLoad = docConfiguration.SelectNodes("//Configuration/Node");
 
-                                for (int i = 0; i < nodesLoad.Count; i++)
+                                for (int i = 0; i < nodesLoad.Count && i < TmpNodeList.Count; i++)
                                 {
                                     if (TmpNodeList[i].NodeID == Convert.ToByte(nodesLoad[i].Attributes["ID"].Value))
                                     {
-                                        for (int j = 0; j < nodesLoad[i].ChildNodes.Count; j++)
+                                        for (int j = 0; j < nodesLoad[i].ChildNodes.Count && j < TmpNodeList[i].AxisList.Count(); j++)
                                         {
                                             TmpNodeList[i].AxisList[j].SelectedPath = nodesLoad[i].ChildNodes[j].Attributes["CfgFileName"].Value;
                                         }
@@ -552,7 +577,7 @@ namespace BootLoaderEtherCAT.ViewModel
 
         private bool UnZipFile(string fileNameWithPath)
         {
-            ZipFile tmpZipFile;
+            ZipFile tmpZipFile = null;
 
             string[] tmpSplitChar;
             string tmpFolderName = string.Empty;
@@ -572,6 +597,8 @@ namespace BootLoaderEtherCAT.ViewModel
             }
             catch (Exception)
             {
+                if (tmpZipFile != null)
+                    tmpZipFile.Dispose();
                 return false;
             }
 
