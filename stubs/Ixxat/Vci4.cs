@@ -26,11 +26,26 @@ namespace Ixxat.Vci4
         IBalObject OpenBusAccessLayer();
     }
 
-    public class VciDeviceManager
+    public interface IVciDeviceList : IEnumerable, IDisposable { }
+
+    public interface IVciDeviceManager : IDisposable
     {
-        public IEnumerable GetDeviceList()
+        IVciDeviceList GetDeviceList();
+    }
+
+    internal class VciDeviceManager : IVciDeviceManager
+    {
+        public IVciDeviceList GetDeviceList()
         {
-            return new IVciDevice[] { new Bal.Can.SimulatedDevice() };
+            return new DeviceList();
+        }
+
+        public void Dispose() { }
+
+        private class DeviceList : List<IVciDevice>, IVciDeviceList
+        {
+            public DeviceList() { Add(new Bal.Can.SimulatedDevice()); }
+            public void Dispose() { }
         }
     }
 
@@ -45,7 +60,7 @@ namespace Ixxat.Vci4
     public class VciServer
     {
         private static readonly VciServer server = new VciServer();
-        public VciDeviceManager DeviceManager { get; } = new VciDeviceManager();
+        public IVciDeviceManager DeviceManager { get { return new VciDeviceManager(); } }
         public MessageFactory MsgFactory { get; } = new MessageFactory();
 
         public static VciServer Instance()

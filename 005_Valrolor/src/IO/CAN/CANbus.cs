@@ -89,6 +89,8 @@ namespace Valrolor.IO.CAN
     public void Dispose()
     {
       rx_terminate = true;
+      if (rxThread != null && rxThread.IsAlive)
+        rxThread.Join();
       if (mDevice != null)
       {
         if (mDevice != null)
@@ -326,6 +328,7 @@ namespace Valrolor.IO.CAN
 
 
       CANController.StartLine();
+      bal.Dispose();
     }
 
     private byte getNewChannelID()
@@ -381,10 +384,14 @@ namespace Valrolor.IO.CAN
     private static void SelectDevice()
     {
       System.Collections.IEnumerator devMem;
+      IVciDeviceManager deviceManager = null;
+      IVciDeviceList deviceList = null;
 
       try
       {
-        devMem = VciServer.Instance().DeviceManager.GetDeviceList().GetEnumerator();
+        deviceManager = VciServer.Instance().DeviceManager;
+        deviceList = deviceManager.GetDeviceList();
+        devMem = deviceList.GetEnumerator();
         devMem.MoveNext();
         mDevice = devMem.Current as IVciDevice;
 
@@ -405,6 +412,13 @@ namespace Valrolor.IO.CAN
       catch (Exception)
       {
         throw new DeviceNotFoundException("No VCI device installed");
+      }
+      finally
+      {
+        if (deviceList != null)
+          deviceList.Dispose();
+        if (deviceManager != null)
+          deviceManager.Dispose();
       }
     }
 
