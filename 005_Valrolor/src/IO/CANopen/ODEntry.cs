@@ -153,6 +153,7 @@ namespace Valrolor.IO.CANopen
 			    }
 
 			    subNodes.Sort();
+			    subNumber++;
 			}
 		}
 
@@ -506,6 +507,8 @@ namespace Valrolor.IO.CANopen
 
 		public override string ToString()
 		{
+				if (value is Array)
+					return string.Join(",", ((IEnumerable)value).Cast<object>());
 				switch (this.dataType)
 				{
 					case ODEntry.DATA_TYPE_S08: return ((SByte)value).ToString();
@@ -561,6 +564,20 @@ namespace Valrolor.IO.CANopen
 
                         break;
 
+                    case ODEntry.DATA_TYPE_S16:
+                        int j = 0;
+                        output = new byte[elemNum * 2];
+                        foreach (short s16Value in (short[])value)
+                        {
+                            byte[] b = BitConverter.GetBytes(s16Value);
+                            output[j] = b[0];
+                            output[j + 1] = b[1];
+                            j += 2;
+                        }
+
+                        break;
+
+                    case ODEntry.DATA_TYPE_S08: output = Array.ConvertAll((sbyte[])value, s => (byte)s); break;
                     case ODEntry.DATA_TYPE_U08: output = (byte[])value; break;
                     case ODEntry.DATA_TYPE_CHR: output = new ASCIIEncoding().GetBytes((String)value); break;
                 }
@@ -1065,7 +1082,7 @@ namespace Valrolor.IO.CANopen
 					nodeString += "PDOMapping=0x1\n";
 				else 
 					nodeString += "PDOMapping=0x0\n";
-				nodeString += "DefaultValue=0x" + dataType + "\n";
+				nodeString += "DefaultValue=" + this.ToString() + "\n";
 			}
 			else  // Write subentries
 			{
