@@ -107,6 +107,7 @@ namespace BootLoaderEtherCAT.HexFile
             catch (UnauthorizedAccessException UAEx)
             {
                Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, UAEx.Message);
+               throw;
             }
         }
 
@@ -122,9 +123,10 @@ namespace BootLoaderEtherCAT.HexFile
                 string workPath = FileName.Substring(0, FileName.Length - SafeFileName.Length);
 
                 File.Copy(FileName, TempDir + SafeFileName, true);
-                ZipFile zip = ZipFile.Read(TempDir + SafeFileName);
-                zip.ExtractAll(TempDir + this.UnArchivedFileName + @"\", ExtractExistingFileAction.OverwriteSilently); 
-                zip.Dispose();
+                using (ZipFile zip = ZipFile.Read(TempDir + SafeFileName))
+                {
+                    zip.ExtractAll(TempDir + this.UnArchivedFileName + @"\", ExtractExistingFileAction.OverwriteSilently);
+                }
 
                 UnArchivedPath = TempDir + this.UnArchivedFileName + @"\";
                 
@@ -134,6 +136,7 @@ namespace BootLoaderEtherCAT.HexFile
             catch (UnauthorizedAccessException UAEx)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, UAEx.Message);
+                throw;
             }
         }
 
