@@ -291,7 +291,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         //Here are launched all the things that must be launched when this page becomes the current.
         internal override void OnCurrentPageChanged()
         {
-            if (IsCurrentPage)
+            if (IsCurrentPage && !this.bwInitialize.IsBusy)
             {
                 this.bwInitialize.RunWorkerAsync();
                     
