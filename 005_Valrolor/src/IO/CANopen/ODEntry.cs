@@ -1074,8 +1074,8 @@ namespace Valrolor.IO.CANopen
 				nodeString += "DataType=0x" + this.dataType + "\n";
 				switch(accessType)
 				{
-					case ODEntry.ACCES_TYPE_CONST:
-					case ODEntry.ACCES_TYPE_RO: nodeString += "AccessType=const\n"; break;
+					case ODEntry.ACCES_TYPE_CONST: nodeString += "AccessType=const\n"; break;
+					case ODEntry.ACCES_TYPE_RO: nodeString += "AccessType=ro\n"; break;
 					case ODEntry.ACCES_TYPE_RW: nodeString += "AccessType=rw\n"; break;
 				}
 				if (PDOmappable)
