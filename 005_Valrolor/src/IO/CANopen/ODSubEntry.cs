@@ -95,7 +95,7 @@ namespace Valrolor.IO.CANopen
 				nodeString += "PDOMapping=0x1\n";
 			else 
 				nodeString += "PDOMapping=0x0\n";
-			nodeString += "DefaultValue=0x" + dataType + "\n";
+			nodeString += "DefaultValue=" + this.ToString() + "\n";
 			return nodeString;
 		}
 		#endregion
