@@ -95,8 +95,9 @@ namespace BootLoaderEtherCAT.Model
                 }
             }
 
-            System.Text.RegularExpressions.Regex versionRegex = new System.Text.RegularExpressions.Regex("[0-9]*[.][0-9]*[.][0-9]*");
+            System.Text.RegularExpressions.Regex versionRegex = new System.Text.RegularExpressions.Regex("[0-9]+[.][0-9]+[.][0-9]+");
             string bestMatch = versionRegex.Match(versionName).Value;
+            if (bestMatch.Length == 0) bestMatch = "0.0.0";
             int firstDot = bestMatch.IndexOf('.');
             int secondDot = bestMatch.IndexOf('.', firstDot + 1);
 
