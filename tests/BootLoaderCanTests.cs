@@ -72,6 +72,24 @@ public class BootLoaderCanTests
     }
 
     [Fact]
+    public void SendBootFailsWhenNoBootloaderAnswers()
+    {
+        ConnectionManager cm = ConnectionManager.getInstance();
+        cm.Type = InterfaceType.IXXAT_Interface;
+        cm.BaudRate = "500 Kbps";
+        Assert.True(cm.Connect());
+        try
+        {
+            CanManager can = new CanManager(0x24, cm, "none.hex", true, false) { WorkerReportsProgress = true };
+            Assert.False(can.SendBoot());
+        }
+        finally
+        {
+            cm.Disconnect();
+        }
+    }
+
+    [Fact]
     public void ARecordTheNodeRejectsStopsFlashingOfABlankNode()
     {
         var loader = new SimulatedCanBootloader(0x22);

@@ -11,6 +11,7 @@ using Stubs;
 using Valrolor.IO;
 using Valrolor.IO.EtherCAT;
 using Xunit;
+using EcatVersion = BootLoaderEtherCAT.Model.SoftwareVersion;
 
 namespace Tests
 {
@@ -110,6 +111,44 @@ namespace Tests
         public void HashCheckRefusesAPackageWhoseHexWasAltered()
         {
             Assert.False(HashCheckOfUnpacked(PackedHex.Replace("04F2", "05F1")));
+        }
+
+        // The same manager checks a second package after a good one.
+        [Fact]
+        public void HashCheckOfAnAlteredPackageAfterAGoodOneRefusesIt()
+        {
+            string dir = Directory.CreateTempSubdirectory("bootecat").FullName;
+            File.WriteAllText(Path.Combine(dir, "fw.hex"), PackedHex);
+            string hash = Convert.ToHexString(SHA512.HashData(Encoding.ASCII.GetBytes(PackedHex)));
+            File.WriteAllText(Path.Combine(dir, "Version.xml"), "<Files><FileInfo Version=\"1.0.5\" Hash=\"" + hash + "\"/></Files>");
+            var manager = new HexFileManager { UnArchivedPath = dir };
+            manager.ReadHfmFile();
+            manager.checkHashFile();
+            Assert.True(manager.IsFwEqual(null));
+            File.WriteAllText(Path.Combine(dir, "fw.hex"), PackedHex.Replace("04F2", "05F1"));
+            manager.checkHashFile();
+            Assert.False(manager.IsFwEqual(null));
+        }
+
+        [Fact]
+        public void FirmwareNameHoldsTheVersionOnce()
+        {
+            var version = new EcatVersion(1, 2, 3) { Configuration = BootLoaderEtherCAT.Model.SoftwareConfiguration.GEN };
+            Assert.StartsWith("dw2020_gen1.2.3_", version.ToString());
+        }
+
+        [Fact]
+        public void VersionComparedWithNullIsNotEqual()
+        {
+            var version = new EcatVersion(1, 0, 8);
+            Assert.False(version == null);
+            Assert.True(version != null);
+        }
+
+        [Fact]
+        public void FirmwareNameWithoutFullVersionGivesZeroVersion()
+        {
+            Assert.True(new EcatVersion("ds2020_sa_can") == new EcatVersion(0, 0, 0));
         }
     }
 }

@@ -38,5 +38,23 @@ namespace Tests
             Assert.Equal(0x2810, axis2.getIndex());
             Assert.Equal(StorageType.CUSTOMER_SETTINGS, axis2.StorageType);
         }
+
+        // The EDS text of an object: a record lists each of its sub-entries, a variable its access and value.
+        [Fact]
+        public void EdsExportWritesEverySubEntryAndTheDefaultValue()
+        {
+            var parser = new XmlParser();
+            parser.parseOD(TestData.File("sample_od.xml"));
+            ObjectDictionary app = parser.getObjectDictionary().First.Value;
+
+            string record = app.findObject(0x2010).toEdsNode();
+            Assert.Contains("SubNumber=2\n", record);
+            Assert.Contains("[2010sub2]", record);
+            Assert.Contains("DefaultValue=1000\n", record);
+
+            string status = app.findObject("statusword").toEdsNode();
+            Assert.Contains("AccessType=ro\n", status);
+            Assert.Contains("DefaultValue=0\n", status);
+        }
     }
 }
