@@ -225,9 +225,9 @@ namespace Valrolor.DriveManager.ViewModel
                 // A value of -1 is shown as a word instead of a number.
                 if (parkingPosition == -1)
                 {
-                    // The comparison needs the UI culture name to be exactly "en", so any other
-                    // name, including a regional one such as "en-US", gets the Italian word.
-                    if (String.Compare(System.Threading.Thread.CurrentThread.CurrentUICulture.ToString(), "en") == 0)
+                    // Any English UI culture, "en" or a regional one such as "en-US", gets the
+                    // English word; every other culture gets the Italian one.
+                    if (String.Compare(System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, "en") == 0)
                     {
                         StrParkingPosition = "None";
                     }
