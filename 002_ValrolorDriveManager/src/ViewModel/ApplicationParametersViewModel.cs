@@ -671,7 +671,7 @@ namespace Valrolor.DriveManager.ViewModel
                     // the drive.
                     FollowingErrorWindow = (uint)(10.0 * FactorGroup.PositionDeg2Incs_itf);
                 }
-                else
+                else if (!followingControlEnabled)
                 {
                     FollowingErrorWindow = uint.MaxValue;
                 }
@@ -696,7 +696,7 @@ namespace Valrolor.DriveManager.ViewModel
                     // with VelocityUser2Incs_trdVel to reach increments.
                     VelocityTrackingErrorWindow = (uint)(50.0 * FactorGroup.VelocityRpm2User_trdVel * FactorGroup.VelocityUser2Incs_trdVel);
                 }
-                else
+                else if (!velocityTrackingControlEnabled)
                 {
                     VelocityTrackingErrorWindow = uint.MaxValue;
                 }
