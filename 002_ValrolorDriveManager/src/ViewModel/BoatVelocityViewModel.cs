@@ -142,8 +142,8 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // The key is derived from this accessor's name by reflection, so the property and
                 // its AddProperty entry must keep matching names.
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), refSource);
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), refSource);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
 
                 // When RefSrc is changed FunctionGenerator should be activated/deactivated
                 this.OnPropertyChanged("InternalReferenceIsEnabled");
@@ -179,8 +179,8 @@ namespace Valrolor.DriveManager.ViewModel
                     }
                 }
 
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), functionType);
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), functionType);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -196,8 +196,8 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // No change check: every assignment, even of the same CAN identifier, is written
                 // to the drive parameter again.
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), cobIDRx);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), cobIDRx);
             }
         }
 
@@ -211,8 +211,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 cobIDTx1 = value;
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), cobIDTx1);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), cobIDTx1);
             }
         }
 
@@ -226,8 +226,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 cobIDTx2 = value;
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), cobIDTx2);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), cobIDTx2);
             }
         }
 
@@ -241,8 +241,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 commTime = value;
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), commTime);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), commTime);
             }
         }
 
@@ -256,8 +256,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 boatBaud = value;
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), boatBaud);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), boatBaud);
             }
         }
 
