@@ -224,6 +224,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
                 if (string.IsNullOrEmpty(displayString))
                     displayString = ID;
 
+                OnPropertyChanged("DisplayString");
                 OnPropertyChanged("PDOContent");
             }
         }
