@@ -59,5 +59,40 @@ namespace Tests
                 ConnectionManager.getInstance().Disconnect();
             }
         }
+
+        [Fact]
+        public void DefaultBrakeWrittenReachesTheLastTwoCellsOfTheDriveCode()
+        {
+            var drive = new SimulatedDrive(Node);
+            var eeprom = new SimulatedEeprom(drive, 0x2E10, 0x2E11, 64);
+            DriveAxis axis = Connect(drive);
+            try
+            {
+                axis.EEPRom.Write("DriveCode", "DS2020-40A-01B1");
+                axis.EEPRom.DefaultBrake = "B2";
+
+                Assert.Equal(Encoding.ASCII.GetBytes("B2"), eeprom.Cells[23..25]);
+                Assert.Equal("DS2020-40A-01B2", axis.EEPRom.Read("DriveCode"));
+            }
+            finally
+            {
+                ConnectionManager.getInstance().Disconnect();
+            }
+        }
+
+        [Fact]
+        public void CounterReadOfADriveWithoutEepromGivesNothing()
+        {
+            var drive = new SimulatedDrive(Node); // answers the EEPROM objects with an abort
+            DriveAxis axis = Connect(drive);
+            try
+            {
+                Assert.Null(axis.EEPRom.Read("OperationgMinutesCounter1"));
+            }
+            finally
+            {
+                ConnectionManager.getInstance().Disconnect();
+            }
+        }
     }
 }
