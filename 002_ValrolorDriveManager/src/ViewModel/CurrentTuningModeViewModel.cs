@@ -168,7 +168,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return profileNameString; }
             set
             {
-                profileNameString = value; OnPropertyChanged("profileNameString");
+                profileNameString = value; OnPropertyChanged("ProfileNameString");
             }
         }
       
