@@ -126,7 +126,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 profileNameString = value;
-                OnPropertyChanged("profileNameString");
+                OnPropertyChanged("ProfileNameString");
             }
         }
 
