@@ -62,7 +62,7 @@ namespace Valrolor.DriveManager.ViewModel
         public string ProfileNameString
         {
             get { return profileNameString; }
-            set { profileNameString = value; OnPropertyChanged("profileNameString"); }
+            set { profileNameString = value; OnPropertyChanged("ProfileNameString"); }
         }
 
         private SelectView selectView;
