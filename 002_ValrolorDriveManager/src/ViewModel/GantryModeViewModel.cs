@@ -374,14 +374,16 @@ namespace Valrolor.DriveManager.ViewModel
                 UpdateObjectDictionary("IsMaster", value);
 
                 // When the update channel is available, the two flag setters called below re-pack
-                // isMaster, so the stored value can change again here. For -1: as a byte it is
-                // 255, clearing the gantry bit leaves 2, and clearing the sync bit leaves 0, which
-                // is stored and written.
+                // isMaster, so the stored value can change again here. -1 clears both flags
+                // through their fields and is kept as it is.
                 if (isMaster == -1)
                 {
                     // if value for IsMaster is not valid, set gantry and sync to false 
-                    IsGantryMaster = false;
-                    IsSyncMaster = false;
+                    isGantryMaster = false;
+                    isSyncMaster = false;
+                    OnPropertyChanged("IsGantryMaster");
+                    OnPropertyChanged("IsSyncMaster");
+                    SendReceiveSync = UIStrings.labelReceiveSync;
                 }
                 else
                 {
