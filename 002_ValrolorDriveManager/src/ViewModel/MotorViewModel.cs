@@ -400,7 +400,9 @@ namespace Valrolor.DriveManager.ViewModel
                 this.ratedCurrent = value;
                 if (br == true)
                 {
-                    MaximumCurrentCiA402 = (ushort)((MaximumCurrent / (ratedCurrent / 1000f)) * 1000);
+                    double perMille = (MaximumCurrent / (ratedCurrent / 1000f)) * 1000;
+                    if (ratedCurrent > 0 && perMille <= ushort.MaxValue)
+                        MaximumCurrentCiA402 = (ushort)perMille;
                 }
                 UpdateObjectDictionary("RatedCurrent", value);
                 this.OnPropertyChanged("RatedCurrent");
@@ -448,7 +450,9 @@ namespace Valrolor.DriveManager.ViewModel
 
                 if (br == true)
                 {
-                    MaximumCurrentCiA402 = (ushort)((value / (RatedCurrent / 1000f)) * 1000);
+                    double perMille = (value / (RatedCurrent / 1000f)) * 1000;
+                    if (RatedCurrent > 0 && perMille <= ushort.MaxValue)
+                        MaximumCurrentCiA402 = (ushort)perMille;
                 }
             }
         }
