@@ -287,7 +287,9 @@ namespace Valrolor.DriveManager.ViewModel
                 // Inverse conversion, rounded to whole increments and sent through
                 // LeftLimitCiA402, which recomputes leftLimit from the rounded value. For example,
                 // 48.8281 with factor 1, Feed 10 and EncoderIncs 4096 gives 19999.99, so 20000
-                // increments, shown again as 48.8281.
+                // increments, shown again as 48.8281. A zero Feed changes nothing.
+                if (feed == 0)
+                    return;
                 double encoder = (((double)value / FactorGroup.PositionIncs2User_itf) / feed) * encoderIncs;
                 LeftLimitCiA402 = (int)System.Math.Round(encoder);
             }
@@ -327,6 +329,8 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 // Same inverse conversion as LeftLimit, applied to the second limit.
+                if (feed == 0)
+                    return;
                 double encoder = (((double)value / FactorGroup.PositionIncs2User_itf) / feed) * encoderIncs;
                 RightLimitCiA402 = (int)System.Math.Round(encoder);
             }
