@@ -330,7 +330,10 @@ namespace Valrolor.DriveManager.ViewModel
 
         private void SendExecuted()
         {
-            // Returns at once. The polling runs on a thread-pool thread in bwHoming_DoWork.
+            // Returns at once. The polling runs on a thread-pool thread in bwHoming_DoWork. The
+            // status of an earlier run is cleared first, so the loop waits for this run's result.
+            _homingStatus = 0;
+            HomingStatus = HomingStatusEnum.UNKNOWN;
             bwHoming.RunWorkerAsync();
         }
         #endregion
