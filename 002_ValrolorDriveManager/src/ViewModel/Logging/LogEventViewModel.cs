@@ -540,9 +540,9 @@ namespace Valrolor.DriveManager.ViewModel.Logging
           break;
         case CIA402_EV_LOG_EVENT:
           message = "[CiA402 Event] :: ";
-          // CiA402 events all get Error severity, including the drive initialisation and fault
-          // reset records.
-          InfoType = InfoTypeEnum.Error;
+          // CiA402 events are state-machine records and get Info severity, as the other event
+          // groups' routine records do.
+          InfoType = InfoTypeEnum.Info;
 
           // Only the low byte selects the event, but the unknown text prints the low 16 bits. For
           // example, 0xF31203 gives "Enable Operation", while 0xF312FF gives "Unknown (Code
