@@ -444,8 +444,8 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 // Connected: the input is read as display units, so 4 with factor 0.5 stores and
-                // sends 2.0, then the display copy is set to 4. Disconnected: nothing is stored or
-                // sent. The input counts as already scaled, and the display setter divides it, so
+                // sends 2.0, then the display copy is set to 4. Disconnected: the input counts as
+                // already scaled and is stored, not sent, and the display setter divides it, so
                 // 2.0 shows as 4.
                 if (this.connectionManager.IsConnected)
                 {
@@ -457,6 +457,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 else
                 {
+                    this.windSpeedThreeshold = value;
                     float displayValue = value / this.VoltPerMtPerSec;
                     // The undivided value is passed on because the display setter's disconnected
                     // branch divides it itself.
