@@ -477,14 +477,14 @@ namespace Valrolor.DriveManager.ViewModel
                 // Tests the raw input against the rounded stored factor. It then pushes the
                 // current display value back through WindSpeedThreeshold, so the threshold tracks
                 // the new factor. Connected, display 4 with factor 0.75 stores 3.0. Disconnected,
-                // the same call divides, leaving display 4 / 0.75 ≈ 5.33.
+                // the stored threshold is passed instead, so the display is recomputed from it.
                 if (value != this.voltPerMtPerSec)
                 {
                     this.voltPerMtPerSec = (float)Math.Round(value, 2);
 
                     this.OnPropertyChanged("VoltPerMtPerSec");
                     this.UpdateObjectDictionary("VoltPerMtPerSec", this.voltPerMtPerSec);
-                    this.WindSpeedThreeshold = this.WindSpeedThreesholdDisplay;
+                    this.WindSpeedThreeshold = this.connectionManager.IsConnected ? this.WindSpeedThreesholdDisplay : this.windSpeedThreeshold;
                 }
             }
         }
