@@ -1915,8 +1915,8 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         /// <summary>
         /// Writes a parsed recording as a '|'-separated CSV file: a separator line, four header
         /// rows (column labels, variable names, conversion factors, units) and then one row per
-        /// sample. An IOException, including the no-data case, is only logged and no file is
-        /// produced.
+        /// sample. An IOException, including the no-data case, is logged and shown to the user,
+        /// and no file is produced.
         /// </summary>
         private void SaveOnCSVFile(TraceCollection _tc, string fileName)
         {
@@ -2035,6 +2035,11 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 // Only IOException is caught here. Other exceptions reach the caller, which is the
                 // recording callback.
                 Log.Error(ex.Message);
+                Xceed.Wpf.Toolkit.MessageBox.Show(System.Windows.Application.Current.MainWindow,
+                    ex.Message,
+                    UIStrings.DlgShowErrorTitle,
+                    MessageBoxButton.OK,
+                    MessageBoxImage.Exclamation);
             }
         }
 
