@@ -1007,19 +1007,9 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             // the result replaces it at the end.
             foreach (OTrace t in visibleTC)
             {
-                // A trace with no samples maps to the shared emptyTrace rather than a new object.
-                // Its Name is then overwritten, so the shared instance carries the name of the
-                // last empty trace seen.
-                OTrace trace = emptyTrace;
-
-                // case when the trace is empty
-                // no time and values to copy
-                if (t.values.Count != 0)
-                {
-                    // Non-empty traces get a fresh OTrace, so the traces held in BackupTC are not
-                    // modified here.
-                    trace = new OTrace();
-                }
+                // Every trace gets a fresh OTrace, so neither the traces held in BackupTC nor the
+                // shared emptyTrace are modified or renamed here.
+                OTrace trace = new OTrace();
 
                 trace.Name = t.Name;
 
