@@ -256,7 +256,7 @@ namespace Valrolor.DriveManager.ViewModel
                 doc.SelectSingleNode("//ThermalModelConfiguration")
                    .AppendChild(Pfen);               
 
-                // Save replaces any existing file at that path. An IOException raised here
+                // Save replaces any existing file at that path. An exception raised here
                 // switches to the not-exported texts.
                 doc.Save(FileToSave);
 
@@ -264,7 +264,7 @@ namespace Valrolor.DriveManager.ViewModel
                 Title = UIStrings.DlgShowInformationTitle;
                 MessageType = MessageBoxImage.Information;
             }
-            catch (IOException)
+            catch (Exception)
             {
                 Message = UIStrings.DlgShowFileNotExported;
                 Title = UIStrings.DlgError;
@@ -564,9 +564,8 @@ namespace Valrolor.DriveManager.ViewModel
                 Rth1 = Rth1 * 3;
                 Cth1 = (float)(RTh_bulk * Coeff_Cu);
                 Cth2 = (float)((Bulk / 1.5) * Coeff_Fe);
-                // Integer division turns milliamps into whole amps and drops the remainder: 3500
-                // mA becomes 3, not 3.5.
-                ushort temp_NominalCurrentValue = (ushort)(NominalCurrentValue / 1000);
+                // Milliamps become amps with the fraction kept: 3500 mA becomes 3.5.
+                double temp_NominalCurrentValue = NominalCurrentValue / 1000.0;
                 // With DeltaThetaMax 105, RTH 0.5, resistance 2 and 3 A: 105 / 0.5 = 210, minus
                 // 1.5 × 2 × 9 × 1.4046 = 37.92, giving Pfen ≈ 172.08. The first division is done
                 // in float, so RTH 0 gives an infinite term rather than an exception.
