@@ -189,10 +189,9 @@ namespace Valrolor.DriveManager.ViewModel
             : base(axis)
         {
             this.ViewModelName = "eFocus Mode";
-            // Braking torque and acceleration are linked on every drive; velocity is linked below
-            // only if ssTargetVelocity exists.
+            // Braking torque is linked on every drive; acceleration and velocity are linked below
+            // only if acc_softStart and ssTargetVelocity exist.
             this.AddProperty("BrakingTorque", "brakingTorque");
-            this.AddProperty("Acceleration", "acc_softStart");
 
             if (this.ObjectExists("acc_softStart"))
             {
