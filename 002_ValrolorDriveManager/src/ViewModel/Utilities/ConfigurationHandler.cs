@@ -143,7 +143,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // When the dictionary has cnfmod, it is set to 1 before the first parameter write and
             // back to 0 after the loop, so all writes happen inside that bracket. An exception in
-            // the loop skips the reset and leaves it at 1.
+            // the loop still resets it to 0.
             var cnfMode = axisDataService.GetODEntry("cnfmod");
             if (cnfMode != null)
             {
@@ -157,6 +157,8 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // Params are handled strictly in file order, which is why the Save methods reorder
             // their output; GetElementsByTagName finds Param elements at any depth of the
             // document.
+            try
+            {
             foreach (XmlElement param in xmlDoc.GetElementsByTagName("Param"))
             {
                 
@@ -217,7 +219,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 if (objectToWrite.ID.Equals("motorSensorType"))
                 {
                     // Convert.ToUInt16 throws on text that is not a whole number from 0 to 65535,
-                    // and that ends the whole load with cnfmod still at 1.
+                    // and that ends the whole load; cnfmod is then reset to 0.
                     sensorType = Convert.ToUInt16(value);
                 }
                 if (objectToWrite.ID.Equals("Cap_th[1]") && firmwareVersion.Contains("ds2020"))
@@ -258,10 +260,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         toWrite[205] = currentValue[205];
                         toWrite[206] = currentValue[206];
                         toWrite[207] = currentValue[207];
-                        toWrite[308] = currentValue[308];
-                        toWrite[309] = currentValue[309];
-                        toWrite[310] = currentValue[310];
-                        toWrite[311] = currentValue[311];
+                        if (toWrite.Length > 208)
+                        {
+                            toWrite[308] = currentValue[308];
+                            toWrite[309] = currentValue[309];
+                            toWrite[310] = currentValue[310];
+                            toWrite[311] = currentValue[311];
+                        }
                     }
                 }
                 else
@@ -320,8 +325,8 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         {
                             errors.Add(objectToWrite.ID);
                         }
-                        else if (objectToWrite.ID.Equals("motorRatedCurrent") ||
-                            objectToWrite.ID.Equals("gridRatedCurrent"))
+                        else if ((objectToWrite.ID.Equals("motorRatedCurrent") ||
+                            objectToWrite.ID.Equals("gridRatedCurrent")) && tmp2 != null)
                         {
                             // The limit scales the drive peak current by the rated current. With
                             // driveCurrentPeak 10 and v 5000: 10/√2 = 7.071…, rounded to 7.07,
@@ -387,15 +392,18 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                   axisDataService.Axis.Handler.Timeout = 1500;
                 }
             }
-
+            }
+            finally
+            {
             //set cnfmod to 0 if it exists
             if (cnfMode != null)
             {
               
-                // cnfmod goes back to 0 only after every Param has been handled, both online and
-                // offline.
+                // cnfmod goes back to 0 after every Param has been handled, both online and
+                // offline, or after an exception has ended the loop.
                 axisDataService.Write("cnfmod", (byte)0);
                
+            }
             }
             // The loop only logs; the caller is not told which IDs failed.
             foreach (var error in errors)
@@ -1578,11 +1586,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
             foreach (XmlNode xmlNode in list3)
             {
-                // Each aux Param is detached before the anchor check, so without a drvtrdtyp or
-                // drvtrdstc Param both aux select Params are dropped from the template.
-                xmlNode.ParentNode.RemoveChild(xmlNode);
+                // Without a drvtrdtyp or drvtrdstc Param the aux select Params stay where they
+                // are.
                 if (insertBefore != null)
+                {
+                    xmlNode.ParentNode.RemoveChild(xmlNode);
                     insertBefore.ParentNode.InsertAfter(xmlNode, insertBefore);
+                }
             }
 
             insertBefore = null;
