@@ -75,6 +75,8 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 throw new Exception("Invalid file size!");
             }
 
+            try
+            {
             TraceCollection traces = new TraceCollection();
             // read header
             byte[] header = new byte[UCX_HEADER_SIZE];
@@ -131,9 +133,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                                 MessageBoxImage.Error);
             }
 
-            fileStream.Close();
-
             return traces;
+            }
+            finally
+            {
+                fileStream.Close();
+            }
         }
 
         /// <summary>
@@ -459,9 +464,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
 
+            BinaryWriter stream = null;
             try
             {
-                BinaryWriter stream = new BinaryWriter(new FileStream(fileName, FileMode.Create));
+                stream = new BinaryWriter(new FileStream(fileName, FileMode.Create));
 
                 // Collects the ID of each set bit and sums the selected entries' sizes into
                 // recOffset, the byte length of one frame; an Integer16 plus a Real32 give 6.
@@ -493,8 +499,6 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 end[0] = 0xFF;
                 Array.Copy(BitConverter.GetBytes(9999.99f), 0, end, 1, 4);
                 stream.Write(end);
-
-                stream.Close();
             }
             catch (UnauthorizedAccessException unauthorizedEx)
             {
@@ -503,6 +507,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                                 Resources.UIStrings.DlgShowUnAuthorizedAccessTitle, 
                                 MessageBoxButton.OK,
                                         MessageBoxImage.Error);
+            }
+            finally
+            {
+                if (stream != null)
+                {
+                    stream.Close();
+                }
             }
         }       
     }
