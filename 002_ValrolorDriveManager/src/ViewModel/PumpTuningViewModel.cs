@@ -387,11 +387,10 @@ namespace Valrolor.DriveManager.ViewModel
                 if (this.pres_vel_sat_neg != value)
                 {
                     // The (int) cast truncates toward zero, so -1500.7 becomes -1500; the same
-                    // truncated value goes to Pres_sat_neg, while the drive write below uses the
-                    // value as passed.
+                    // truncated value goes to Pres_sat_neg and to the drive write below.
                     this.Pres_sat_neg = this.pres_vel_sat_neg = (int)value;
                     this.OnPropertyChanged("Pres_vel_sat_neg");
-                    this.UpdateObjectDictionary("Pres_vel_sat_neg", value);
+                    this.UpdateObjectDictionary("Pres_vel_sat_neg", this.pres_vel_sat_neg);
                 }
             }
         }
