@@ -69,7 +69,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 pswd = Service.EncryptDecrypt.Encrypt(pswd, "<ENCRYPTION_KEY>");
 
-                String expectedPswd = Service.EncryptDecrypt.Encrypt("<PASSWORD_PREFIX>" + DateTime.Now.Hour.ToString("00") + DateTime.Now.Minute.ToString("00"), "<ENCRYPTION_KEY>");
+                DateTime now = DateTime.Now;
+                String expectedPswd = Service.EncryptDecrypt.Encrypt("<PASSWORD_PREFIX>" + now.Hour.ToString("00") + now.Minute.ToString("00"), "<ENCRYPTION_KEY>");
 
                 if (String.Compare(pswd,expectedPswd) == 0)
                     IsCorrect = true;
