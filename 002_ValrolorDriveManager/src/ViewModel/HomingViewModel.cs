@@ -114,9 +114,9 @@ namespace Valrolor.DriveManager.ViewModel
                     homingMethod = value;
 
                     // Update Dictionary
-                    this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), value);
+                    this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), value);
 
-                    this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                    this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
                 }
             }
         }
@@ -217,8 +217,8 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 controlLocal = value;
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), controlLocal);
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), controlLocal);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -257,7 +257,7 @@ namespace Valrolor.DriveManager.ViewModel
                     StrParkingPosition = Convert.ToString(parkingPosition);
                 }
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
 
 
             }
@@ -282,7 +282,7 @@ namespace Valrolor.DriveManager.ViewModel
                     this.Locmod = (sbyte)((this.locmod & VOLTAGE_ENABLE_MASK) + (int)workingMode);
                 }
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -296,7 +296,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 locmod = value;
 
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), value);
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), value);
 
                 // The mode is taken from the low four bits of whatever was written. Setting the
                 // field directly keeps the WorkingMode setter from writing back.
