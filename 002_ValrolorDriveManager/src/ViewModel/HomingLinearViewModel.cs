@@ -148,7 +148,7 @@ namespace Valrolor.DriveManager.ViewModel
                     ControlLocal &= 0xFFEF;
                 }
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -158,8 +158,8 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 controlLocal = value;
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), controlLocal);
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), controlLocal);
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -170,7 +170,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 homingLinearSpeed = value;
 
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), value);
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), value);
 
                 this.OnPropertyChanged("HomingLinearSpeed");
             }
@@ -183,9 +183,9 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 homingCurrentLimit = value;
 
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), value);
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), value);
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -199,7 +199,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 encoderIncs = value;
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -209,7 +209,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 feed = value;
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -232,7 +232,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 strokeLength = System.Math.Round(encoderRev * FactorGroup.PositionIncs2User_itf, 4);
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -243,9 +243,9 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 homingStrokeRatio = value;
 
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), value);
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), value);
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -273,7 +273,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // Raw increments go to the drive, and only LeftLimit is notified, as the view
                 // shows the converted value.
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), value);
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), value);
 
                 this.OnPropertyChanged("LeftLimit");
             }
@@ -317,7 +317,7 @@ namespace Valrolor.DriveManager.ViewModel
                     rightLimit = System.Math.Round(encoderRev * FactorGroup.PositionIncs2User_itf, 4);
                 }
 
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), value);
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), value);
 
                 this.OnPropertyChanged("RightLimit");
             }
@@ -344,7 +344,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // Round-trips through UInt16, so only the low 16 bits of the assigned value
                 // survive.
                 positionStatus = (StrokePositionStatusEnum)(UInt16)value;
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -367,7 +367,7 @@ namespace Valrolor.DriveManager.ViewModel
                     this.Locmod = (sbyte)((this.locmod & VOLTAGE_ENABLE_MASK) + (int)workingMode);
                 }
 
-                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3));
+                this.OnPropertyChanged(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4));
             }
         }
 
@@ -381,7 +381,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 locmod = value;
 
-                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(3), value);
+                this.UpdateObjectDictionary(System.Reflection.MethodInfo.GetCurrentMethod().Name.Substring(4), value);
 
                 // Setting the field rather than the property keeps this from calling back into the
                 // WorkingMode setter and writing again. The mode always matches the low four bits
