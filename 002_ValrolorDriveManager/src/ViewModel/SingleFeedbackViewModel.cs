@@ -628,7 +628,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
         	if (!this.startAutophasingWorker.CancellationPending)
         	{
-	         	if (e.ProgressPercentage == 0)//inMoto
+	         	if (e.ProgressPercentage == 0 && stopWatch.ElapsedMilliseconds <= 15000)//inMoto
 	           	{
 	           		AutophasingError = false;
 	           		AutophasingInProgress = false;
@@ -736,7 +736,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
         	if (!this.startAutophasing17Worker.CancellationPending)
         	{
-        		if (e.ProgressPercentage == 0)//in moto
+        		if (e.ProgressPercentage == 0 && stopWatch.ElapsedMilliseconds <= 15000)//in moto
             	{
             		AutophasingError17 = false;
             		AutophasingInProgress17 = false;
@@ -782,7 +782,7 @@ namespace Valrolor.DriveManager.ViewModel
             
             UpdateSync("ActualPosition");
             UpdateSync("MotorPoles");
-            double phasingThetaMat = (this.ActualPosition * this.MotorPoles) / 2;//[dpsi]
+            double phasingThetaMat = (double)this.ActualPosition * this.MotorPoles / 2;//[dpsi]
 			phasingThetaMat /= FactorGroup.PositionDeg2Incs_itf;//[deg]
 			while (phasingThetaMat < 0.0)
 				phasingThetaMat += 360.0;
@@ -850,7 +850,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
         	if (!this.startAutophasing13Worker.CancellationPending)
         	{
-	        	if (e.ProgressPercentage == 0)
+	        	if (e.ProgressPercentage == 0 && stopWatch.ElapsedMilliseconds <= 15000)
 	           	{
 	           		AutophasingError = false;
 	           		AutophasingDone = false;
@@ -947,7 +947,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
         	if (!this.startAutophasing14Worker.CancellationPending)
         	{
-		        if (e.ProgressPercentage == 0)
+		        if (e.ProgressPercentage == 0 && stopWatch.ElapsedMilliseconds <= 15000)
 		        {
 		        	AutophasingError = false;
 		        	AutophasingDone = false;
