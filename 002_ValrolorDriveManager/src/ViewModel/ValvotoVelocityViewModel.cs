@@ -481,7 +481,9 @@ namespace Valrolor.DriveManager.ViewModel
                     // Reverses the formula: 10.0 Nm with RatedCurrent 4000 mA gives 10.0 / 4.0 ×
                     // 1000 = 2500. That is stored through the MaximumTorqueCiA402 setter, so the
                     // shown torque is rebuilt from the rounded word.
-                    MaximumTorqueCiA402 = (UInt16)(Math.Round((value / (RatedCurrent / 1000f)) * 1000));
+                    double perMille = Math.Round((value / (RatedCurrent / 1000f)) * 1000);
+                    if (RatedCurrent > 0 && perMille <= UInt16.MaxValue)
+                        MaximumTorqueCiA402 = (UInt16)perMille;
                 }
             }
         }
