@@ -482,7 +482,9 @@ namespace Valrolor.DriveManager.ViewModel
                     // Inverts the formula above. 7.5 Nm with RatedCurrent 5000 mA gives 7.5 / 5.0
                     // × 1000 = 1500. That goes through the MaximumTorqueCiA402 setter, so
                     // BrakingTorque is recomputed from the rounded word rather than kept as typed.
-                    MaximumTorqueCiA402 = (UInt16)(Math.Round((value / (RatedCurrent / 1000f)) * 1000));
+                    double perMille = Math.Round((value / (RatedCurrent / 1000f)) * 1000);
+                    if (RatedCurrent > 0 && perMille <= UInt16.MaxValue)
+                        MaximumTorqueCiA402 = (UInt16)perMille;
                 }
             }
         }
