@@ -563,23 +563,28 @@ namespace Valrolor.DriveManager.ViewModel
             // the file header is written from.
             ReloadChannels();
 
-            // Download file
-            byte[] data = this.dataLogger.DownloadFile();
-            // A null download writes no file, but the logger is still stopped below.
-            if (data != null)
+            try
             {
-                // The file name comes from SaveFile() on the logger and is placed in the chosen
-                // folder with a .ucx extension.
-                string pathFile = this.path + "\\" + this.dataLogger.SaveFile() + ".ucx";
-                UcxParser ucxParser = new UcxParser();
-                // The recording size, the SamplingFrequency enum cast to ushort, and the mask are
-                // passed along with the per-channel objects, so the same mask that chose the
-                // channels also describes the data.
-                ucxParser.CreateUcxFile(data, this.dataLogger.RecordingSize, 0.0000625f, (ushort)this.SamplingFrequency, this.DataLoggerMask, this.selectedObjects, pathFile);
+                // Download file
+                byte[] data = this.dataLogger.DownloadFile();
+                // A null download writes no file, but the logger is still stopped below.
+                if (data != null)
+                {
+                    // The file name comes from SaveFile() on the logger and is placed in the chosen
+                    // folder with a .ucx extension.
+                    string pathFile = this.path + "\\" + this.dataLogger.SaveFile() + ".ucx";
+                    UcxParser ucxParser = new UcxParser();
+                    // The recording size, the SamplingFrequency enum cast to ushort, and the mask are
+                    // passed along with the per-channel objects, so the same mask that chose the
+                    // channels also describes the data.
+                    ucxParser.CreateUcxFile(data, this.dataLogger.RecordingSize, 0.0000625f, (ushort)this.SamplingFrequency, this.DataLoggerMask, this.selectedObjects, pathFile);
+                }
             }
-
-            // Reached whether or not the download returned data.
-            this.dataLogger.StopRecording();
+            finally
+            {
+                // Reached whether the download returned data, returned null or failed.
+                this.dataLogger.StopRecording();
+            }
         }
 
         private void idWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
