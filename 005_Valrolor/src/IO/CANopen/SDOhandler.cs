@@ -460,22 +460,24 @@ namespace Valrolor.IO.CANopen
                 else if (SDOState.entry.getDataType() == ODSubEntry.OD_UNSIGNED16)
                 {
                     byte[] rawData = new byte[2];
-                    for (int i = 1; i < dataSize; i += 2)
+                    for (int i = 1; i <= dataSize; i++)
                     {
-                        rawData[0] = rxdata[i];
-                        rawData[1] = rxdata[i + 1];
-                        ((UInt16[])SDOState.segmentedTempValue)[SDOState.uploadedSize / 2 + i / 2] = BitConverter.ToUInt16(rawData, 0);
+                        uint pos = SDOState.uploadedSize + (uint)i - 1;
+                        rawData = BitConverter.GetBytes(((UInt16[])SDOState.segmentedTempValue)[pos / 2]);
+                        rawData[pos % 2] = rxdata[i];
+                        ((UInt16[])SDOState.segmentedTempValue)[pos / 2] = BitConverter.ToUInt16(rawData, 0);
 
                     }
                 }
                 else if (SDOState.entry.getDataType() == ODSubEntry.OD_INTEGER16)
                 {
                     byte[] rawData = new byte[2];
-                    for (int i = 1; i < dataSize; i += 2)
+                    for (int i = 1; i <= dataSize; i++)
                     {
-                        rawData[0] = rxdata[i];
-                        rawData[1] = rxdata[i + 1];
-                        ((Int16[])SDOState.segmentedTempValue)[SDOState.uploadedSize / 2 + i / 2] = BitConverter.ToInt16(rawData, 0);
+                        uint pos = SDOState.uploadedSize + (uint)i - 1;
+                        rawData = BitConverter.GetBytes(((Int16[])SDOState.segmentedTempValue)[pos / 2]);
+                        rawData[pos % 2] = rxdata[i];
+                        ((Int16[])SDOState.segmentedTempValue)[pos / 2] = BitConverter.ToInt16(rawData, 0);
                     }
                 }
                 SDOState.state = State.SDO_STATE_SEG_CONFIRMED;
@@ -507,22 +509,24 @@ namespace Valrolor.IO.CANopen
                 else if (SDOState.entry.getDataType() == ODSubEntry.OD_UNSIGNED16)
                 {
                     byte[] rawData = new byte[2];
-                    for (int i = 1; i < dataSize; i += 2)
+                    for (int i = 1; i <= dataSize; i++)
                     {
-                        rawData[0] = rxdata[i];
-                        rawData[1] = rxdata[i + 1];
-                        ((UInt16[])SDOState.segmentedTempValue)[SDOState.uploadedSize / 2 + i / 2] = BitConverter.ToUInt16(rawData, 0);
+                        uint pos = SDOState.uploadedSize + (uint)i - 1;
+                        rawData = BitConverter.GetBytes(((UInt16[])SDOState.segmentedTempValue)[pos / 2]);
+                        rawData[pos % 2] = rxdata[i];
+                        ((UInt16[])SDOState.segmentedTempValue)[pos / 2] = BitConverter.ToUInt16(rawData, 0);
 
                     }
                 }
                 else if (SDOState.entry.getDataType() == ODSubEntry.OD_INTEGER16)
                 {
                     byte[] rawData = new byte[2];
-                    for (int i = 1; i < dataSize; i += 2)
+                    for (int i = 1; i <= dataSize; i++)
                     {
-                        rawData[0] = rxdata[i];
-                        rawData[1] = rxdata[i + 1];
-                        ((Int16[])SDOState.segmentedTempValue)[SDOState.uploadedSize / 2 + i / 2] = BitConverter.ToInt16(rawData, 0);
+                        uint pos = SDOState.uploadedSize + (uint)i - 1;
+                        rawData = BitConverter.GetBytes(((Int16[])SDOState.segmentedTempValue)[pos / 2]);
+                        rawData[pos % 2] = rxdata[i];
+                        ((Int16[])SDOState.segmentedTempValue)[pos / 2] = BitConverter.ToInt16(rawData, 0);
                     }
                 }
                 SDOState.uploadedSize += dataSize;
@@ -603,6 +607,7 @@ namespace Valrolor.IO.CANopen
                             Connection.TimeoutError++;
                             TimeoutError++;
                             result = SDO_TIMEOUT;
+                            SDOReset();
                             goto then;
                         }
                         else
@@ -660,6 +665,7 @@ namespace Valrolor.IO.CANopen
                                     Connection.TimeoutError++;
                                     TimeoutError++;
                                     result = SDO_TIMEOUT;
+                                    break;
                                 }
                                 else
                                 {
@@ -829,6 +835,7 @@ namespace Valrolor.IO.CANopen
                             Connection.TimeoutError++;
                             TimeoutError++;
                             result = SDO_TIMEOUT;
+                            SDOReset();
                             goto then;
                         }
                         else
@@ -897,6 +904,7 @@ namespace Valrolor.IO.CANopen
                                     Connection.TimeoutError++;
                                     TimeoutError++;
                                     result = SDO_TIMEOUT;
+                                    break;
                                 }
                                 else
                                 {
