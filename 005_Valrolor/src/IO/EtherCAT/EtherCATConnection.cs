@@ -426,7 +426,7 @@ namespace Valrolor.IO.EtherCAT
             }
             catch (SEHException)
             {
-                ecatBridgeWrapper = null;
+                ecatBridgeWrapper = new EcatBridgeWrapper();
             }
             ec_slaveCount = 0;
             isOffLine = true;
@@ -771,7 +771,7 @@ namespace Valrolor.IO.EtherCAT
                 {
                     etherCATConnection.HasHardwareError = true;
                 }
-                return true;
+                return false;
             }
         }
 
