@@ -149,7 +149,7 @@ namespace Valrolor.IO.Ethernet
       {
         return;
       }
-      if (this.client.Available!=0)
+      while (this.client.Available!=0)
 	      {
           try
           {
@@ -157,6 +157,7 @@ namespace Valrolor.IO.Ethernet
           }
           catch (SocketException)
           {
+            break;
           }
       }
     }
