@@ -218,7 +218,7 @@ namespace Valrolor.IO.Ethernet
 
             if (bytesToUpload > 119)
             {
-                numBytes = 118;
+                numBytes = 119;
             }
             else
             {
@@ -360,7 +360,7 @@ namespace Valrolor.IO.Ethernet
                         }
 
                         index1 += 7;
-                        if ((size - index1) < 7)
+                        if ((size - index1) <= 7)
                         {
                             length = (byte)(size - index1);
                             last = 1;
