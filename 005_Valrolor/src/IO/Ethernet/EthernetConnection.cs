@@ -222,16 +222,18 @@ namespace Valrolor.IO.Ethernet
         public static bool PingHost(string nameOrAddress, int TimeOut)
         {
             bool retValue = false;
-            Ping pingSender = new Ping();
-            try
+            using (Ping pingSender = new Ping())
             {
-                PingReply reply = pingSender.Send(nameOrAddress, TimeOut);
+                try
+                {
+                    PingReply reply = pingSender.Send(nameOrAddress, TimeOut);
 
-                retValue = reply.Status == IPStatus.Success;
-            }
-            catch (PingException)
-            {
-                // Discard PingExceptions and return false;
+                    retValue = reply.Status == IPStatus.Success;
+                }
+                catch (PingException)
+                {
+                    // Discard PingExceptions and return false;
+                }
             }
             return retValue;
         }
@@ -428,7 +430,7 @@ namespace Valrolor.IO.Ethernet
         {
             string ret = Encoding.ASCII.GetString(bytes, 0, size);
             int idx = ret.IndexOf("\0");
-            if(idx>0 && idx<ret.Length)
+            if(idx>=0 && idx<ret.Length)
             {
                 return ret.Substring(0, idx);
             }
@@ -439,7 +441,7 @@ namespace Valrolor.IO.Ethernet
             string hexVal = string.Empty;
             foreach (char c in str.ToCharArray())
             {
-                hexVal += ((ushort)c).ToString("X2");
+                hexVal += ((byte)c).ToString("X2");
             }
             return hexVal;
         }
@@ -576,7 +578,7 @@ namespace Valrolor.IO.Ethernet
                     {
                         Kill();
                         dataLength = 0;
-                        return true;
+                        return false;
                     }
                     StringBuilder textTrim;
                     if (retLength != dataLength)
@@ -736,6 +738,7 @@ namespace Valrolor.IO.Ethernet
                 catch (IOException)
                 {
                     EthernetConnection.ethernetConnection.HasHardwareError = true;
+                    return false;
                 }
                 return true;
             }
