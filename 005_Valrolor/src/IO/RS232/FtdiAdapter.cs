@@ -126,11 +126,15 @@ namespace Valrolor.IO.RS232
         public string[] GetAvailableBaudRates()
         {
             string[] baudRates = { "115200"};
-            return null;
+            return baudRates;
         }
         public void Dispose()
         {
             rx_terminate = true;
+            if (!isOffLine)
+            {
+                Disconnect();
+            }
             GC.SuppressFinalize(this);
         }
         public virtual IChannel OpenChannel(uint nodeID, uint mask, IChannelDirection direction)
@@ -185,7 +189,7 @@ namespace Valrolor.IO.RS232
 
                 if (ftStatus == FTDI.FT_STATUS.FT_OK)
                 {
-                    ftdi.SetBaudRate((uint)this.baudrate);
+                    ftStatus = ftdi.SetBaudRate((uint)this.baudrate);
                 }
                 if (ftStatus == FTDI.FT_STATUS.FT_OK)
                 {
@@ -268,7 +272,10 @@ namespace Valrolor.IO.RS232
         {
             uint ftdiDeviceCount = 0;
             uint numPorts = 0;
-            ftdi = new FTDI();
+            if (ftdi == null)
+            {
+                ftdi = new FTDI();
+            }
             ftdi.GetNumberOfDevices(ref ftdiDeviceCount);
 
             if (ftdiDeviceCount <= 0)
@@ -393,7 +400,11 @@ namespace Valrolor.IO.RS232
                                 {
                                     message[i] = buffer[i];
                                 }
-                                channel.Receive(message);
+                                RS232Channel rxChannel = channel;
+                                if (rxChannel != null)
+                                {
+                                    rxChannel.Receive(message);
+                                }
                             }
                         }
                         else if (channel == null && nBytesAvailable !=0)
@@ -404,7 +415,7 @@ namespace Valrolor.IO.RS232
                 }
                 catch (Exception ex)
                 {
-                    throw new Exception(ex.Message);
+                    System.Diagnostics.Debug.WriteLine(ex.Message);
                 }
             }
         }
