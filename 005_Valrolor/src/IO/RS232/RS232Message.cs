@@ -149,6 +149,7 @@ namespace Valrolor.IO.RS232
 
         public override bool SendMessage(byte[] data, byte dataLength, byte node_ID)
         {
+            lock (RS232_Adapter.sp)
             lock (channelList)
             {
                 if (channelList.Count != 0)
