@@ -92,6 +92,12 @@ namespace Valrolor.Parser
             storageType = (StorageType)info.GetValue("_storageType", typeof(StorageType));
             dataSize = info.GetInt32("_dataSize");
             isSlaveObj = info.GetBoolean("_flag");
+            foreach (System.Runtime.Serialization.SerializationEntry entry in info)
+            {
+                if (entry.Name == "_lowLimit") lowLimit = info.GetString("_lowLimit");
+                else if (entry.Name == "_hiLimit") hiLimit = info.GetString("_hiLimit");
+                else if (entry.Name == "_logicBlock") logicBlock = (LogicBlock)info.GetValue("_logicBlock", typeof(LogicBlock));
+            }
         }
 
         // implementing the ISerializable interface via the GetObjectData method
@@ -109,6 +115,9 @@ namespace Valrolor.Parser
             info.AddValue("_storageType", storageType);
             info.AddValue("_dataSize", dataSize);
             info.AddValue("_flag", isSlaveObj);
+            info.AddValue("_lowLimit", lowLimit);
+            info.AddValue("_hiLimit", hiLimit);
+            info.AddValue("_logicBlock", logicBlock);
         }
 
         /// <summary>
@@ -182,10 +191,10 @@ namespace Valrolor.Parser
             if (flag.Equals("4")) isSlaveObj = true;
 
             setElementNumber(el);
+            setDefaultValue(dat);
             setAttributeDataType(att);
             setCANOpenType(getAttributeCANOpenType(att).ToString());
             setAccessType(acc);
-            setDefaultValue(dat);
             setDescription(desc);
             setBlock(blk);
         }
