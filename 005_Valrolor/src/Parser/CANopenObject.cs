@@ -69,7 +69,7 @@ namespace Valrolor.Parser
             {
                 if (attr.Name.Equals("idx"))
                 {
-                    I = Int16.Parse(attr.Value.Replace("0x", ""), System.Globalization.NumberStyles.HexNumber);
+                    I = UInt16.Parse(attr.Value.Replace("0x", ""), System.Globalization.NumberStyles.HexNumber);
                 }
                 else if (attr.Name.Equals("elm"))
                 {
