@@ -38,11 +38,12 @@ namespace Valrolor.Parser
             basicObjectList = new LinkedList<BasicObject>();
             try
             {
-                // Open the specified file; a file that cannot be loaded is ignored
+                // Open the specified file; a file that cannot be loaded is reported to the caller
                 doc.Load(xmlFileName);
             }
             catch (Exception)
             {
+                throw;
             }
 
             foreach (XmlNode obj in doc.GetElementsByTagName("Object"))
