@@ -484,7 +484,7 @@ namespace Valrolor.IO.EtherCAT
             char[] array = str.ToCharArray();
             foreach (char c in array)
             {
-                text += ((ushort)c).ToString("X2");
+                text += ((byte)c).ToString("X2");
             }
             return text;
         }
