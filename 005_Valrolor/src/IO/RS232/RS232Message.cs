@@ -252,7 +252,7 @@ namespace Valrolor.IO.RS232
                 }
                 catch (Exception e)
                 {
-                    throw new Exception(e.Message);
+                    System.Diagnostics.Debug.WriteLine(e.Message);
                 }
             }
         }
