@@ -268,7 +268,11 @@ namespace Valrolor.IO.RS232
                         {
                             message[i] = buffer[i];
                         }
-                        channel.Receive(message);
+                        RS232Channel rxChannel = channel;
+                        if (rxChannel != null)
+                        {
+                            rxChannel.Receive(message);
+                        }
                     }
                     else if (channel == null && sp.BytesToRead != 0)
                     {
