@@ -168,6 +168,10 @@ namespace Valrolor.IO.RS232
         public void Dispose()
         {
             rx_terminate = true;
+            if (!isOffLine)
+            {
+                Disconnect();
+            }
             GC.SuppressFinalize(this);
         }
 
