@@ -67,6 +67,12 @@ namespace Tests
                 Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDOUpload(back));
                 Assert.Equal(block, back.getValue());
 
+                // A 16-bit array over two segments: the seventh byte of a segment starts the next word.
+                drive.Set(0x2101, 0, new byte[] { 1, 0, 2, 0, 3, 0, 4, 0, 5, 0 });
+                var words = new ODEntry(0x2101, ODEntry.DATA_TYPE_U16, 5);
+                Assert.Equal(SDOhandler.SDO_CONFIRMED, sdo.SDOUpload(words));
+                Assert.Equal(new ushort[] { 1, 2, 3, 4, 5 }, words.getValue());
+
                 Assert.Equal(SDOhandler.SDO_ABORTED, sdo.SDOUpload(new ODSubEntry(0x5FFF, 0, ODEntry.DATA_TYPE_U32)));
             }
             finally
@@ -201,6 +207,17 @@ namespace Tests
                     tableBack.setValue(new byte[130]);
                     Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(tableBack));
                     Assert.Equal(table, tableBack.getValue());
+
+                    // 245 bytes: two upload segments, and a last download segment of exactly 7 bytes.
+                    byte[] large = new byte[245];
+                    for (int i = 0; i < large.Length; i++) large[i] = (byte)(i * 3);
+                    slave.Drive.Set(0x2201, 0, new byte[245]);
+                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDODownload(new ODEntry(0x2201, ODEntry.DATA_TYPE_U08, 245), large));
+                    Assert.Equal(large, slave.Drive.Get(0x2201, 0));
+                    var largeBack = new ODEntry(0x2201, ODEntry.DATA_TYPE_U08, 245);
+                    largeBack.setValue(new byte[245]);
+                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(largeBack));
+                    Assert.Equal(large, largeBack.getValue());
                 }
                 finally
                 {
@@ -248,6 +265,9 @@ namespace Tests
                 Assert.Equal(1, sdo.Connection.TimeoutError);
                 Assert.Equal(SDOhandler.SDO_TIMEOUT, sdo.SDODownload(new ODSubEntry(0x6040, 0, ODEntry.DATA_TYPE_U16), (ushort)6));
                 Assert.Equal(2, sdo.Connection.TimeoutError);
+                // A segmented upload that times out leaves the handler ready for the next request.
+                Assert.Equal(SDOhandler.SDO_TIMEOUT, sdo.SDOUpload(new ODEntry(0x2100, ODEntry.DATA_TYPE_U08, 10)));
+                Assert.Equal(SDOhandler.SDO_TIMEOUT, sdo.SDOUpload(new ODSubEntry(0x6041, 0, ODEntry.DATA_TYPE_U16)));
             }
             finally
             {

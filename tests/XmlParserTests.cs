@@ -37,6 +37,9 @@ namespace Tests
             ODEntry axis2 = dictionaries[1].findObject("max_current[0]");
             Assert.Equal(0x2810, axis2.getIndex());
             Assert.Equal(StorageType.CUSTOMER_SETTINGS, axis2.StorageType);
+
+            // A file that cannot be loaded is reported, not read as the document loaded before.
+            Assert.ThrowsAny<System.Exception>(() => parser.parseOD(TestData.File("missing_od.xml")));
         }
 
         // The EDS text of an object: a record lists each of its sub-entries, a variable its access and value.
