@@ -197,27 +197,20 @@ namespace Tests
                     Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(back));
                     Assert.Equal(block, back.getValue());
 
-                    // More than 112 bytes: segmented both ways.
-                    byte[] table = new byte[130];
-                    for (int i = 0; i < table.Length; i++) table[i] = (byte)(i * 7);
-                    slave.Drive.Set(0x2200, 0, new byte[130]);
-                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDODownload(new ODEntry(0x2200, ODEntry.DATA_TYPE_U08, 130), table));
-                    Assert.Equal(table, slave.Drive.Get(0x2200, 0));
-                    var tableBack = new ODEntry(0x2200, ODEntry.DATA_TYPE_U08, 130);
-                    tableBack.setValue(new byte[130]);
-                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(tableBack));
-                    Assert.Equal(table, tableBack.getValue());
-
-                    // 245 bytes: two upload segments, and a last download segment of exactly 7 bytes.
-                    byte[] large = new byte[245];
-                    for (int i = 0; i < large.Length; i++) large[i] = (byte)(i * 3);
-                    slave.Drive.Set(0x2201, 0, new byte[245]);
-                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDODownload(new ODEntry(0x2201, ODEntry.DATA_TYPE_U08, 245), large));
-                    Assert.Equal(large, slave.Drive.Get(0x2201, 0));
-                    var largeBack = new ODEntry(0x2201, ODEntry.DATA_TYPE_U08, 245);
-                    largeBack.setValue(new byte[245]);
-                    Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(largeBack));
-                    Assert.Equal(large, largeBack.getValue());
+                    // More than 112 bytes: segmented both ways. 245 bytes take two upload segments and end the
+                    // download with a segment of exactly 7 bytes.
+                    foreach (int size in new[] { 130, 245 })
+                    {
+                        byte[] table = new byte[size];
+                        for (int i = 0; i < table.Length; i++) table[i] = (byte)(i * 7);
+                        slave.Drive.Set(0x2200, 0, new byte[size]);
+                        Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDODownload(new ODEntry(0x2200, ODEntry.DATA_TYPE_U08, size), table));
+                        Assert.Equal(table, slave.Drive.Get(0x2200, 0));
+                        var tableBack = new ODEntry(0x2200, ODEntry.DATA_TYPE_U08, size);
+                        tableBack.setValue(new byte[size]);
+                        Assert.Equal(SDOhandler.SDO_CONFIRMED, gateway.SDOUpload(tableBack));
+                        Assert.Equal(table, tableBack.getValue());
+                    }
                 }
                 finally
                 {
