@@ -53,6 +53,7 @@ namespace Tests
             try
             {
                 Assert.Null(axis.EEPRom.Read("HardwareRelease"));
+                Assert.Null(axis.EEPRom.Read("OperationgMinutesCounter1"));
             }
             finally
             {
@@ -73,21 +74,6 @@ namespace Tests
 
                 Assert.Equal(Encoding.ASCII.GetBytes("B2"), eeprom.Cells[23..25]);
                 Assert.Equal("DS2020-40A-01B2", axis.EEPRom.Read("DriveCode"));
-            }
-            finally
-            {
-                ConnectionManager.getInstance().Disconnect();
-            }
-        }
-
-        [Fact]
-        public void CounterReadOfADriveWithoutEepromGivesNothing()
-        {
-            var drive = new SimulatedDrive(Node); // answers the EEPROM objects with an abort
-            DriveAxis axis = Connect(drive);
-            try
-            {
-                Assert.Null(axis.EEPRom.Read("OperationgMinutesCounter1"));
             }
             finally
             {
