@@ -3,7 +3,7 @@
  * through propertyMap. RefreshContent, ReloadViewSync, UpdateSync and the per-field upload command
  * read values through IAxisDataService and assign them by reflection, turning drive numbers into
  * enum members where a property is an enum. UpdateObjectDictionary is the write path: it validates
- * and writes, but does nothing while the br flag is cleared by those read loops, so assigning a
+ * and writes, but does nothing while the writeEnabled flag is cleared by those read loops, so assigning a
  * value just read never writes it back. The access level is static and shared by every instance,
  * and changes reach each one through an AccessLevelChanged message.
  */
@@ -50,7 +50,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// Every read, write, object lookup and validation goes through this service. The Axis
         /// setter points it at this view model's axis.
         /// </summary>
-        protected readonly IAxisDataService bq;
+        protected readonly IAxisDataService dataService;
         private string viewModelName;
         private DriveAxis driveAxis;
 
@@ -383,12 +383,12 @@ namespace Valrolor.DriveManager.ViewModel
         /// </summary>
         protected bool ObjectExists(string objectName)
         {
-            return this.bq.GetODEntry(objectName) != null;
+            return this.dataService.GetODEntry(objectName) != null;
         }
 
         public IAxisDataService AxisDataService
         {
-            get { return this.bq; }
+            get { return this.dataService; }
         }
 
         public string ViewModelName
@@ -412,7 +412,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 if (this.driveAxis != value)
                 {
-                    this.bq.Axis = value;
+                    this.dataService.Axis = value;
                 }
                 this.driveAxis = value;
                 OnPropertyChanged("Axis");
@@ -490,7 +490,7 @@ namespace Valrolor.DriveManager.ViewModel
         public AbstractViewModel()
         {
             this.messageBroker = ServiceLocator.Resolve<IMessageBroker>();
-            this.bq = ServiceLocator.Resolve<IAxisDataService>();
+            this.dataService = ServiceLocator.Resolve<IAxisDataService>();
             this.propertyMap = new Dictionary<string, string>();
             this.connectionManager = ConnectionManager.getInstance();
             this.dialogService = ServiceLocator.Resolve<IDialogService>();
@@ -508,7 +508,7 @@ namespace Valrolor.DriveManager.ViewModel
         public AbstractViewModel(DriveAxis axis, bool addToVMList)
         {
             this.messageBroker = ServiceLocator.Resolve<IMessageBroker>();
-            this.bq = ServiceLocator.Resolve<IAxisDataService>();
+            this.dataService = ServiceLocator.Resolve<IAxisDataService>();
             Axis = axis;
             if (addToVMList)
             {
@@ -595,7 +595,7 @@ namespace Valrolor.DriveManager.ViewModel
         private readonly object thisLock1 = new object();
 
         /// <summary>
-        /// Reads every mapped object with ReadUpdated and assigns it by reflection, keeping br
+        /// Reads every mapped object with ReadUpdated and assigns it by reflection, keeping writeEnabled
         /// false meanwhile so UpdateSync and UpdateObjectDictionary do nothing. thisLock1 stops two
         /// reloads of the same instance from overlapping.
         /// </summary>
@@ -603,7 +603,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             lock (thisLock1)
             {
-                br = false;
+                writeEnabled = false;
                 try
                 {
                 for (int i = 0; i < this.propertyMap.Count; i++)
@@ -611,7 +611,7 @@ namespace Valrolor.DriveManager.ViewModel
                     // A Dictionary enumerates Keys and Values in matching order, so index i pairs
                     // a property with its object name. Both lists are rebuilt on every pass.
                     string propertyKey = this.propertyMap.Values.ToList()[i]; // end name
-                    object newValue = this.bq.ReadUpdated(propertyKey);
+                    object newValue = this.dataService.ReadUpdated(propertyKey);
                     string propertyName = this.propertyMap.Keys.ToList()[i];
                     if(null != newValue)
                     {
@@ -634,21 +634,21 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 finally
                 {
-                    br = true;
+                    writeEnabled = true;
                 }
             }
         }
 
         private readonly object thisLock2 = new object();
         /// <summary>
-        /// Re-reads a single mapped property. It returns at once while br is false, that is, while
+        /// Re-reads a single mapped property. It returns at once while writeEnabled is false, that is, while
         /// another read is assigning values. Names missing from propertyMap are logged and skipped.
         /// </summary>
         public virtual void UpdateSync(string propertyName)
         {
             lock (thisLock2)
             {
-                if (!br)
+                if (!writeEnabled)
                 {
                     return;
                 }
@@ -658,11 +658,11 @@ namespace Valrolor.DriveManager.ViewModel
                     return;
                 }
 
-                br = false;
+                writeEnabled = false;
                 try
                 {
                 string propertyKey = this.propertyMap[propertyName]; // end name
-                object newValue = this.bq.ReadUpdated(propertyKey);
+                object newValue = this.dataService.ReadUpdated(propertyKey);
                 if(null != newValue)
                 {
                     Type t = GetType().GetProperty(propertyName).PropertyType;
@@ -677,7 +677,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 finally
                 {
-                    br = true;
+                    writeEnabled = true;
                 }
             }
         }
@@ -708,13 +708,13 @@ namespace Valrolor.DriveManager.ViewModel
                 return;
             }
 
-            br = false;
+            writeEnabled = false;
 
             for (int i = 0; i < this.propertyMap.Count; i++)
             {
                 string propertyKey = this.propertyMap.Values.ToList()[i]; // end name
 
-                object newValue = this.bq.Read(propertyKey);
+                object newValue = this.dataService.Read(propertyKey);
                 string propertyName = this.propertyMap.Keys.ToList()[i];
                 if(null != newValue)
                 {
@@ -740,7 +740,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 GetType().GetProperty(propertyName).SetValue(this, newValue, null);
             }
-            br = true;
+            writeEnabled = true;
         }
         #endregion
 
@@ -790,7 +790,7 @@ namespace Valrolor.DriveManager.ViewModel
                     string activePropObjName = this.propertyMap[activeProperty];
                     if (activePropObjName != null)
                         if (activePropObjName != string.Empty)
-                            if (this.bq.GetODEntry(this.propertyMap[activeProperty]) != null)
+                            if (this.dataService.GetODEntry(this.propertyMap[activeProperty]) != null)
                                 return true;
                     return false; // cannot find
                 }
@@ -818,7 +818,7 @@ namespace Valrolor.DriveManager.ViewModel
             try
             {
                 string activeProperty = textBoxTextBindingExpression.ParentBinding.Path.Path;
-                item = this.bq.GetODEntry(this.propertyMap[activeProperty]);
+                item = this.dataService.GetODEntry(this.propertyMap[activeProperty]);
             }
             catch (Exception)
             {
@@ -874,7 +874,7 @@ namespace Valrolor.DriveManager.ViewModel
                     string activePropObjName = this.propertyMap[activeProperty];
                     if (activePropObjName != null)
                         if (activePropObjName != string.Empty)
-                            if (this.bq.GetODEntry(this.propertyMap[activeProperty]) != null)
+                            if (this.dataService.GetODEntry(this.propertyMap[activeProperty]) != null)
                                 return true;
                     return false; // cannot find
                 }
@@ -884,15 +884,15 @@ namespace Valrolor.DriveManager.ViewModel
 
 
         /// <summary>
-        /// Re-reads one field's object with ReadUpdated and assigns it with br false, so
+        /// Re-reads one field's object with ReadUpdated and assigns it with writeEnabled false, so
         /// UpdateObjectDictionary writes nothing while it is assigned. Enum values go to
-        /// Enum.ToObject, a float first becoming a short. Every exception is caught, and br is restored
+        /// Enum.ToObject, a float first becoming a short. Every exception is caught, and writeEnabled is restored
         /// after the catch.
         /// </summary>
         private void UpLoadExecuted(Control parameter)
         {
             BindingExpression textBoxTextBindingExpression = null;
-            this.br = false;
+            this.writeEnabled = false;
             if (parameter is TextBox)
             {
                 textBoxTextBindingExpression = parameter.GetBindingExpression(TextBox.TextProperty);
@@ -907,7 +907,7 @@ namespace Valrolor.DriveManager.ViewModel
                 if (this.propertyMap.Keys.Contains(activeProperty) == true)
                 {
                     string propertyKey = this.propertyMap[activeProperty]; // end name
-                    object newValue = this.bq.ReadUpdated(propertyKey);
+                    object newValue = this.dataService.ReadUpdated(propertyKey);
                     
                     if(null != newValue)
                     {
@@ -929,7 +929,7 @@ namespace Valrolor.DriveManager.ViewModel
             catch (Exception)
             {
             }
-            this.br = true;
+            this.writeEnabled = true;
         }
 
         #endregion
@@ -973,7 +973,7 @@ namespace Valrolor.DriveManager.ViewModel
                     string activePropObjName = this.propertyMap[activeProperty];
                     if (activePropObjName != null)
                         if (activePropObjName != string.Empty)
-                            if (this.bq.GetODEntry(this.propertyMap[activeProperty]) != null)
+                            if (this.dataService.GetODEntry(this.propertyMap[activeProperty]) != null)
                                 return true;
                     return false; // cannot find
                 }
@@ -984,7 +984,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         /// <summary>
         /// Takes the control's current text or selected value, converts it to the property's type
-        /// and assigns it. br stays true, so a setter that calls UpdateObjectDictionary writes the
+        /// and assigns it. writeEnabled stays true, so a setter that calls UpdateObjectDictionary writes the
         /// value to the drive. Convert.ChangeType parses strings using the current culture. A
         /// failed conversion is caught and the property keeps its previous value.
         /// </summary>
@@ -1040,7 +1040,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// Cleared while values read from the drive are assigned. UpdateSync and
         /// UpdateObjectDictionary do nothing while it is false.
         /// </summary>
-        protected bool br = true;
+        protected bool writeEnabled = true;
         private readonly object thisLock3 = new object();
 
         // funzione che aggiorna l'object dictionary di una entry, 
@@ -1053,7 +1053,7 @@ namespace Valrolor.DriveManager.ViewModel
         }
 
         /// <summary>
-        /// Checks run in this order. A global upload or a false br returns true without writing.
+        /// Checks run in this order. A global upload or a false writeEnabled returns true without writing.
         /// Read-only mode, an unmapped name, a missing object or a value the service rejects each
         /// return false with a log entry. Otherwise the write result is returned, using SilentWrite
         /// when silent is set.
@@ -1067,7 +1067,7 @@ namespace Valrolor.DriveManager.ViewModel
 
             lock (thisLock3)
             {
-                if (!br)
+                if (!writeEnabled)
                 {
                     return true;
                 }
@@ -1081,7 +1081,7 @@ namespace Valrolor.DriveManager.ViewModel
                     string propertyKey = this.propertyMap[propertyName]; // end name
                     // Looked up before any conversion or validation. A mapped name whose object is
                     // missing is logged with the object name, not the property name.
-                    ODEntry item = this.bq.GetODEntry(propertyKey);
+                    ODEntry item = this.dataService.GetODEntry(propertyKey);
                     // prima controlla se item != null
                     if (item == null)
                     {
@@ -1092,18 +1092,18 @@ namespace Valrolor.DriveManager.ViewModel
                     // so the service receives a number rather than an enum member.
                     if (GetType().GetProperty(propertyName).PropertyType.IsEnum)
                     {
-                        Type t = this.bq.GetODEntry(propertyKey).getValueType();
+                        Type t = this.dataService.GetODEntry(propertyKey).getValueType();
                         value = Convert.ChangeType(value, t, null);
                     }
-                    if (!this.bq.IsValidValue(propertyKey, value))
+                    if (!this.dataService.IsValidValue(propertyKey, value))
                     {
                         this.Log.Error(propertyName + ": " + DriveResources.GetDriveAxisInvalidValue);
                         return false;
                     }
                     else if(silent)
-                        return this.bq.SilentWrite(propertyKey, value);
+                        return this.dataService.SilentWrite(propertyKey, value);
                     else
-                        return this.bq.Write(propertyKey, value);
+                        return this.dataService.Write(propertyKey, value);
                 }
                 else
                 {
@@ -1151,11 +1151,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 string error = null;
                 {
-                    if (this.propertyMap.ContainsKey(propertyName) && this.bq != null)
+                    if (this.propertyMap.ContainsKey(propertyName) && this.dataService != null)
                     {
                         string attributeKey = this.propertyMap[propertyName]; // end name
                         var newValue = GetType().GetProperty(propertyName).GetValue(this, null);
-                        this.bq.IsValidValue(attributeKey, newValue, out error);
+                        this.dataService.IsValidValue(attributeKey, newValue, out error);
                     }
                     else if (propertyName.Equals("Smorzamento"))
                     {

@@ -43,7 +43,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return bo.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
         #endregion

@@ -152,7 +152,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// <summary>
         /// conversion factors group for the ds402 params.
         /// </summary>
-        public UnitConversion.FactorGroup FactorGroup { get { return bq.Axis.FactorGroup; } }
+        public UnitConversion.FactorGroup FactorGroup { get { return dataService.Axis.FactorGroup; } }
 
         /// <summary>
         /// Causes the drive to use the quickstop option code (603Fh = code). 

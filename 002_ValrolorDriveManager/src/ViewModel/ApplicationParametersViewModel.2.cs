@@ -507,7 +507,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             // The factor group is read from the axis on every access and not cached. Conversions
             // therefore use the axis's current factors at the time of each set.
-            get { return bo.Axis.FactorGroup; }
+            get { return dataService.Axis.FactorGroup; }
         }
 
         /// <summary>

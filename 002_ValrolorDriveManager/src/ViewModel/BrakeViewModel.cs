@@ -515,7 +515,7 @@ namespace Valrolor.DriveManager.ViewModel
                     {
                         // The key is downloaded only when the upload succeeds (returns 0) and the
                         // read value is not 7; the EEPROM read follows either way.
-                        if (bq.Upload(Axis.Password) == 0 && (uint)Axis.Password.getValue() != 7)
+                        if (dataService.Upload(Axis.Password) == 0 && (uint)Axis.Password.getValue() != 7)
                             Axis.Handler.SDODownload(Axis.Password, passwordKey);
 
                         brakesOption = (String)Axis.EEPRom.Read("DefaultBrake");
@@ -543,7 +543,7 @@ namespace Valrolor.DriveManager.ViewModel
                     {
                         // Characters 8 and 9 of the module code equal to "0" and "3" mean no
                         // brake; anything else means a brake is present.
-                        char[] moduleCode = ((string)bq.ReadUpdated("module_code")).ToCharArray();
+                        char[] moduleCode = ((string)dataService.ReadUpdated("module_code")).ToCharArray();
                         if (moduleCode[8] == '0' && moduleCode[9] == '3')
                         {
                             IsBrakePresent = false;

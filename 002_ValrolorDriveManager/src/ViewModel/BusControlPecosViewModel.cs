@@ -149,8 +149,8 @@ namespace Valrolor.DriveManager.ViewModel
                 this.ratedCurrent = value;
                 // Keeps the current limit in amperes fixed while the rated current changes, by
                 // recomputing the CiA402 value; e.g. a 10 A limit with RatedCurrent 5000 gives 10
-                // / 5 × 1000 = 2000. This runs only when br is true.
-                if (br == true)
+                // / 5 × 1000 = 2000. This runs only when writeEnabled is true.
+                if (writeEnabled == true)
                 {
                     this.MaximumCurrentCiA402 = (UInt16)(((double)this.MaximumCurrent) / (((float)value) / 1000) * 1000);
                 }
@@ -188,10 +188,10 @@ namespace Valrolor.DriveManager.ViewModel
             }
             set
             {
-                // The value in amperes is accepted only when br is true and is converted back into
+                // The value in amperes is accepted only when writeEnabled is true and is converted back into
                 // the CiA402 value. The UInt16 cast truncates: 10.004 A at RatedCurrent 5000 gives
                 // 2000.8, stored as 2000. Otherwise the input is ignored.
-                if (br == true)
+                if (writeEnabled == true)
                 {
                     this.MaximumCurrentCiA402 = (UInt16)(((double)value) / (((float)this.RatedCurrent) / 1000) * 1000);
                 }
@@ -225,10 +225,10 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 this.ratedGridPower = value;
-                if (br == true)
+                if (writeEnabled == true)
                 {
                     // Keeps MaximumPower fixed across a new rated power by recomputing
-                    // MaxGridPower through its setter; this runs only when br is true.
+                    // MaxGridPower through its setter; this runs only when writeEnabled is true.
                     this.MaxGridPower = this.MaximumPower * 1000.0f / value;
                 }
                 this.UpdateObjectDictionary("RatedGridPower", value);
@@ -246,7 +246,7 @@ namespace Valrolor.DriveManager.ViewModel
             }
             set
             {
-                if (br == true)
+                if (writeEnabled == true)
                 {
                     // Inverse of the MaxGridPower formula, passed through MaxGridPower's setter,
                     // which updates maximumPower, writes the drive and raises the notification.

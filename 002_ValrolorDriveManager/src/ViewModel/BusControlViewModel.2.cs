@@ -176,7 +176,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 ratedCurrent = value;
-                if (bp)
+                if (writeEnabled)
                 {
                     MaximumCurrentCiA402 = (UInt16)((MaximumCurrent / ((float)value / 1000)) * 1000);
                 }
@@ -211,7 +211,7 @@ namespace Valrolor.DriveManager.ViewModel
             }
             set
             {
-                if (bp)
+                if (writeEnabled)
                 {
                     MaximumCurrentCiA402 = (ushort)(value / ((float)RatedCurrent / 1000) * 1000);
                 }
@@ -244,7 +244,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 ratedGridPower = value;
-                if (bp)
+                if (writeEnabled)
                 {
                     MaxGridPower = (MaximumPower * 1000) / value;
                 }
@@ -263,7 +263,7 @@ namespace Valrolor.DriveManager.ViewModel
             }
             set
             {
-                if (bp)
+                if (writeEnabled)
                 {
                     MaxGridPower = (value * 1000) / RatedGridPower;
                 }

@@ -2,7 +2,7 @@
  * Shows the DC bus voltage control settings and copies each one into the drive's object
  * dictionary. It converts between the per-mille limit values the device stores and the amps and
  * power shown on screen. The setpoint, current and power setters update each other, some only when
- * br is true, so an edit on one side recomputes the other. Changing FunctionType builds a new view
+ * writeEnabled is true, so an edit on one side recomputes the other. Changing FunctionType builds a new view
  * for the test-signal panel on the UI thread and binds it to one of the child view models created
  * in the constructor. RefreshContent and ReloadViewSync pass through to whichever child is active.
  */
@@ -249,7 +249,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // Keeps the current limit in amps fixed while the rating changes. With
                 // MaximumCurrent 15 and a new rating of 10000, the per-mille value is 15 / 10 *
                 // 1000 = 1500.
-                if( br )
+                if( writeEnabled )
                     MaximumCurrentCiA402 = (ushort)(MaximumCurrent / ( (float)value / 1000 ) * 1000);
                 UpdateObjectDictionary( "RatedCurrent", value );
                 // Only MaximumCurrent is announced here, because the amps figure derives from this
@@ -288,8 +288,8 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 // The amps value is not stored here. It is turned into per-mille of the rating,
                 // truncated to ushort, and the CiA402 setter recomputes maximumCurrent from it.
-                // When br is false the assignment has no effect.
-                if( br )
+                // When writeEnabled is false the assignment has no effect.
+                if( writeEnabled )
                     MaximumCurrentCiA402 = (ushort)( value / ( (float)RatedCurrent / 1000 ) * 1000 );
             }
         }
@@ -321,7 +321,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 ratedGridPower = value;
-                if( br )
+                if( writeEnabled )
                     MaxGridPower = MaximumPower * 1000 / value;
                 UpdateObjectDictionary( "RatedGridPower", value );
                 OnPropertyChanged( "RatedGridPower" );
@@ -338,7 +338,7 @@ namespace Valrolor.DriveManager.ViewModel
             }
             set
             {
-                if( br )
+                if( writeEnabled )
                     MaxGridPower = value * 1000 / RatedGridPower;
             }
         }

@@ -478,10 +478,10 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("SimEncoderResolution", "simEncoderResolution");
             AddProperty("SimulatedEncoderMarker", "simEncoderMarker");
 
-            if (bo.GetODEntry("digitalInputFilter") != null)
+            if (dataService.GetODEntry("digitalInputFilter") != null)
                 AddProperty("DigitalInputFilter", "digitalInputFilter");
 
-            if (bo.GetODEntry("simEncoderPositionMarker") != null)
+            if (dataService.GetODEntry("simEncoderPositionMarker") != null)
             {
                 //Axis has the new feature, show it
                 this.IsMarkerPositionAvailable = true;
@@ -491,7 +491,7 @@ namespace Valrolor.DriveManager.ViewModel
                 this.IsMarkerPositionAvailable = false;
             }
 
-            if (bo.GetODEntry("drive_ok_config") != null)
+            if (dataService.GetODEntry("drive_ok_config") != null)
                 AddProperty("RelOut", "drive_ok_config");
 
             if (Axis.SWVersion.Configuration == SoftwareConfiguration.PUMP_DS)

@@ -597,14 +597,14 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("SimulatedEncoderMarker", "simEncoderMarker");
 
             // Optional entries are checked first, so drives without them get no pairing.
-            if (bq.GetODEntry("digitalInputFilter") != null)
+            if (dataService.GetODEntry("digitalInputFilter") != null)
             {
                 AddProperty("DigitalInputFilter", "digitalInputFilter");
             }
 
             // simEncoderPositionMarker is only checked, never paired with a property; its presence
             // only sets IsMarkerPositionAvailable.
-            if (bq.GetODEntry("simEncoderPositionMarker") != null)
+            if (dataService.GetODEntry("simEncoderPositionMarker") != null)
             {
                 IsMarkerPositionAvailable = true;
             }
@@ -614,7 +614,7 @@ namespace Valrolor.DriveManager.ViewModel
             }
 
             // The relay word is paired only when drive_ok_config exists.
-            if (bq.GetODEntry("drive_ok_config") != null)
+            if (dataService.GetODEntry("drive_ok_config") != null)
             {
                 AddProperty("RelOut", "drive_ok_config");
             }

@@ -218,7 +218,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // When this condition is false only the cached selection changes and nothing
                 // reaches the dictionary.
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     // Keeps only the low nibble and adds the selection shifted into bits 4 to 7;
                     // e.g. word 0x25 with selection 3 gives 0x05 + 0x30 = 0x35. Going through the
@@ -358,7 +358,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     // The characters at indexes 8 and 9 of the code must be '0' and '3' for the
                     // first digital output to be offered; any other pair hides it.
-                    char[] position_Slot = ((string)bq.ReadUpdated("module_code")).ToCharArray();
+                    char[] position_Slot = ((string)dataService.ReadUpdated("module_code")).ToCharArray();
                     if (position_Slot[8] == '0' && position_Slot[9] == '3')
                     {
                         // SBC is selected in Card Configuration. Go with DO1 Digital IO Selection.

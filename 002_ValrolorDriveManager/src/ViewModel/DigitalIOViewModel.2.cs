@@ -400,12 +400,12 @@ namespace Valrolor.DriveManager.ViewModel
       AddProperty("AnalogInput2", "aux2_in_select");
       AddProperty("SimEncoderResolution", "simEncoderResolution");
       AddProperty("SimulatedEncoderMarker", "simEncoderMarker");
-      if (bo.GetODEntry("digitalInputFilter") != null)
+      if (dataService.GetODEntry("digitalInputFilter") != null)
       {
         AddProperty("DigitalInputFilter", "digitalInputFilter");
       }
 
-      if (bo.GetODEntry("simEncoderPositionMarker") != null)
+      if (dataService.GetODEntry("simEncoderPositionMarker") != null)
       {
         IsMarkerPositionAvailable = true;
       }

@@ -637,7 +637,7 @@ namespace Valrolor.DriveManager.ViewModel
 
             // The filter property is registered only when this lookup returns non-null, so a
             // dictionary without the entry leaves it unmapped.
-            var odEntry = bq.GetODEntry("digitalInputFilter");
+            var odEntry = dataService.GetODEntry("digitalInputFilter");
             if(odEntry != null)
             {
                 AddProperty("DigitalInputFilter", "digitalInputFilter");
@@ -645,7 +645,7 @@ namespace Valrolor.DriveManager.ViewModel
 
             // Records whether the simEncoderPositionMarker lookup returned non-null; assigning
             // through the property raises PropertyChanged.
-            var markerPos = bq.GetODEntry("simEncoderPositionMarker");
+            var markerPos = dataService.GetODEntry("simEncoderPositionMarker");
             if (markerPos != null)
             {
                 IsMarkerPositionAvailable = true;

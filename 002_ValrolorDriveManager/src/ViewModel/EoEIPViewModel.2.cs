@@ -145,9 +145,9 @@ namespace Valrolor.DriveManager.ViewModel
 
             //Write only the objects the axis provides
             if(Axis.OD.findObject( "ip_address") != null)
-                    bo.Write("ip_address", ip);
+                    dataService.Write("ip_address", ip);
             if(Axis.OD.findObject("gateway_address") != null)
-                    bo.Write("gateway_address", gtw);
+                    dataService.Write("gateway_address", gtw);
         }
 
         #endregion DOWNLOAD COMMAND
@@ -184,9 +184,9 @@ namespace Valrolor.DriveManager.ViewModel
             uint gtw = 0;
 
             if(Axis.OD.findObject( "ip_address") != null)
-                ip = (uint)bo.ReadUpdated("ip_address");
+                ip = (uint)dataService.ReadUpdated("ip_address");
             if(Axis.OD.findObject("gateway_address") != null)
-                gtw = (uint)bo.ReadUpdated("gateway_address");
+                gtw = (uint)dataService.ReadUpdated("gateway_address");
 
             Ip_msb = (byte)((ip & 0xFF000000) >> 24);
             Ip_umb = (byte)((ip & 0x00FF0000) >> 16);

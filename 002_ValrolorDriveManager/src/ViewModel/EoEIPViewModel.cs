@@ -193,12 +193,12 @@ namespace Valrolor.DriveManager.ViewModel
             // entry is skipped without any message.
             if (Axis.OD.findObject("ip_address") != null)
             {
-                bq.Write("ip_address", ip_w);              
+                dataService.Write("ip_address", ip_w);              
             }
             if (Axis.OD.findObject("gateway_address") != null)
             {
                 
-                bq.Write("gateway_address", gateway);
+                dataService.Write("gateway_address", gateway);
             
             }
 
@@ -227,11 +227,11 @@ namespace Valrolor.DriveManager.ViewModel
 
             if (Axis.OD.findObject("ip_address") != null)
             {
-                ip_w = (UInt32)bq.ReadUpdated("ip_address");             
+                ip_w = (UInt32)dataService.ReadUpdated("ip_address");             
             }
             if (Axis.OD.findObject("gateway_address") != null)
             {
-                gtw_w = (UInt32)bq.ReadUpdated("gateway_address");
+                gtw_w = (UInt32)dataService.ReadUpdated("gateway_address");
          
             }
 

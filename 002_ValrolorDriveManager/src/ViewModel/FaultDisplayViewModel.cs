@@ -390,11 +390,11 @@ namespace Valrolor.DriveManager.ViewModel
             if (isFaustsArray)
             {
 
-                faultsValue = (uint)bq.ReadUpdated("fausts[0]");
+                faultsValue = (uint)dataService.ReadUpdated("fausts[0]");
             }
             else
             {
-                faultsValue = (uint)bq.ReadUpdated("fausts");
+                faultsValue = (uint)dataService.ReadUpdated("fausts");
             }
             foreach (Fault fault in FaultList)
             {
@@ -413,11 +413,11 @@ namespace Valrolor.DriveManager.ViewModel
 // read the correct faults value 
                     if (isFaustsArray)
                     {
-                        faultsValue = (uint)bq.ReadUpdated("fausts[" + fault.fausts_index + "]");
+                        faultsValue = (uint)dataService.ReadUpdated("fausts[" + fault.fausts_index + "]");
                     }
                     else
                     {
-                        faultsValue = (uint)bq.ReadUpdated("fausts");
+                        faultsValue = (uint)dataService.ReadUpdated("fausts");
                     }
                 }
                 // Fault derives its State from the word it is given; only faults reporting
@@ -432,10 +432,10 @@ namespace Valrolor.DriveManager.ViewModel
                         // after "min "; every match overwrites the last one.
                         for (int index = 0; index < 8; index++)
                         {
-                            if ((byte)bq.ReadUpdated("fauval[" + index + "]") == fault.fausts_index * 32 + fault.fausts_offset)
+                            if ((byte)dataService.ReadUpdated("fauval[" + index + "]") == fault.fausts_index * 32 + fault.fausts_offset)
                             {
-                                bq.SilentWrite("fauhis", (byte)index);
-                                string temp = (String)bq.ReadUpdated("faudsc");
+                                dataService.SilentWrite("fauhis", (byte)index);
+                                string temp = (String)dataService.ReadUpdated("faudsc");
                                 int i = temp.IndexOf("min ");
                                 fault.FaultDescription = temp.Substring(i + 4);
                             }
@@ -455,11 +455,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 for (int index = 0; index < 8; index++)
                 {
-                    byte fausts = (byte)bq.ReadUpdated("fauval[" + index + "]");
+                    byte fausts = (byte)dataService.ReadUpdated("fauval[" + index + "]");
                     // A zero slot value marks an empty slot and is left out of the history.
                     if (fausts != 0)
                     {
-                        uint faultTime = (uint)bq.ReadUpdated("fautim[" + index + "]");
+                        uint faultTime = (uint)dataService.ReadUpdated("fautim[" + index + "]");
                         string faultName = "Unknown Fault";
                         // Slot value n names FaultList[n - 1]; a value beyond the list keeps
                         // "Unknown Fault".
@@ -473,8 +473,8 @@ namespace Valrolor.DriveManager.ViewModel
                             {
                                 // Writing the slot index to fauhis selects which entry faudsc
                                 // returns on the following read.
-                                bq.SilentWrite("fauhis", (byte)index);
-                                string temp = (String)bq.ReadUpdated("faudsc");
+                                dataService.SilentWrite("fauhis", (byte)index);
+                                string temp = (String)dataService.ReadUpdated("faudsc");
                                 int i = temp.IndexOf("min ");
                                 faultName = temp.Substring(i + 4);
 
@@ -494,8 +494,8 @@ namespace Valrolor.DriveManager.ViewModel
                 // read, so the write has to come before the read.
                 for (byte stage = 0; stage < 8; stage++)
                 {
-                    bq.SilentWrite("fauhis", stage);
-                    string fullFauDsc = (string)bq.ReadUpdated("faudsc");
+                    dataService.SilentWrite("fauhis", stage);
+                    string fullFauDsc = (string)dataService.ReadUpdated("faudsc");
 
                     string faultNumber = String.Empty;
                     string faultNameShort = String.Empty;
@@ -685,7 +685,7 @@ namespace Valrolor.DriveManager.ViewModel
             if(choice == MessageBoxResult.Yes)
             {
                 // The value 253 is written to fauhis only after the user answers Yes.
-                bq.SilentWrite("fauhis", (byte)253);
+                dataService.SilentWrite("fauhis", (byte)253);
             }
             AxisDataService.Axis.Handler.Timeout = 1500; 
         }

@@ -178,7 +178,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return this.bq.Axis.FactorGroup;
+                return this.dataService.Axis.FactorGroup;
             }
         }
 
@@ -259,7 +259,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.sensor_select = value;
                 this.UpdateObjectDictionary("Sensor_Select", value);
-                if (!this.br)
+                if (!this.writeEnabled)
                 {
                     this.SensorSelect = (SensorSelectEnum)(sensor_select & STD_ITF_MASK);
                     this.SensorlessAlgoActive = (sensor_select & SENSORLESS_MASK) != 0;
@@ -276,7 +276,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 this.sensorSelect = value;
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     ushort text = (ushort)(Sensor_Select & ~STD_ITF_MASK);
                     Sensor_Select = (ushort)(text | (ushort)sensorSelect);
@@ -293,7 +293,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 this.sensorlessAlgoActive = value;
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     Sensor_Select &= ((ushort)(~SENSORLESS_MASK));
                     if (this.sensorlessAlgoActive)
@@ -312,7 +312,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 this.reverseCountingDirection = value;
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     Sensor_Select &= ((ushort)(~REVERSE_COUNTING_DIRECTION_MASK));
                     if (this.reverseCountingDirection)
@@ -1408,7 +1408,7 @@ namespace Valrolor.DriveManager.ViewModel
                 var oldTimeout = Axis.Handler.Timeout;
                 Axis.Handler.Timeout = 5000;
 
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     this.messageBroker.NotifyColleagues("ConfiguringTransducer");
                 }
@@ -1944,14 +1944,14 @@ namespace Valrolor.DriveManager.ViewModel
                                 }
                                 if (uploadOnTrdTypeChange)
                                 {
-                                    ushort synchSelectSensor = (ushort)(this.bq.ReadUpdated("sensor_select"));
+                                    ushort synchSelectSensor = (ushort)(this.dataService.ReadUpdated("sensor_select"));
                                     if (this.Sensor_Select != synchSelectSensor)
                                     {
                                         base.ReloadViewSync();
                                     }
                                     else
                                     {
-                                        ushort synchSelectionCode = (ushort)this.bq.ReadUpdated("sensorSelectionCode");
+                                        ushort synchSelectionCode = (ushort)this.dataService.ReadUpdated("sensorSelectionCode");
                                         if (this.SelectionCode != synchSelectionCode)
                                         {
                                             base.ReloadViewSync();

@@ -289,7 +289,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 isGantryMaster = value;
-                if (br)
+                if (writeEnabled)
                 {
                     byte isMasterValue = (byte)isMaster;
                     isMasterValue &= (byte)0b0010;
@@ -342,7 +342,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 isSyncMaster = value;
-                if (br)
+                if (writeEnabled)
                 {
                     byte isMasterValue = (byte)isMaster;
                     isMasterValue &= (byte)0b0001;

@@ -180,7 +180,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // the new rating. ratedCurrent is stored first because the MaximumCurrentCiA402
                 // setter reads RatedCurrent. For example, MaximumCurrent 10 with a new rating of
                 // 5000 gives 10 / 5 * 1000 = 2000.
-                if (br)
+                if (writeEnabled)
                 {
                     double perMille = (double)(MaximumCurrent / (((float)value) / 1000.0f)) * 1000;
                     if (value > 0 && perMille <= ushort.MaxValue)
@@ -240,7 +240,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // of 3000 gives 2444.43, stored as 2444 and shown back as 7.33. When
                 // IsFeatureDefined is false, or the rating is 0 or the setpoint passes the ushort
                 // range, the entry changes nothing.
-                if (br)
+                if (writeEnabled)
                 {
                     double perMille = (double)(value / (((float)RatedCurrent / 1000.0f))) * 1000;
                     if (RatedCurrent > 0 && perMille <= ushort.MaxValue)

@@ -40,7 +40,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return bo.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
 
@@ -238,7 +238,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 workingMode = value;
-                if (bp)
+                if (writeEnabled)
                 {
                     Locmod = (sbyte)((locmod & VOLTAGE_ENABLE_MASK) + (Int32)workingMode);
                 }

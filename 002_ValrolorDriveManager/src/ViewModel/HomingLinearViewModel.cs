@@ -100,7 +100,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// <summary>
         /// Supplies PositionIncs2User_itf for every increment-to-user conversion below.
         /// </summary>
-        public FactorGroup FactorGroup { get { return this.bq.Axis.FactorGroup; } }
+        public FactorGroup FactorGroup { get { return this.dataService.Axis.FactorGroup; } }
 
         /// <summary>
         /// ViewModel Active Item
@@ -360,7 +360,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // The combined byte is sent only when writes are enabled. Otherwise the mode is
                 // just stored and shown.
-                if (this.br == true)
+                if (this.writeEnabled == true)
                 {
                     // Keeps bit 4 of the current locmod and adds the mode value. For example,
                     // locmod 0x13 with a mode value of 2 gives 0x10 + 2 = 0x12.

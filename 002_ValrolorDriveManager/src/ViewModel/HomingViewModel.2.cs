@@ -197,8 +197,8 @@ namespace Valrolor.DriveManager.ViewModel
             ControlLocal |= (0x01 << 4);
             while (HomingStatus != HomingStatusEnum.HOMING_COMPLETED && HomingStatus != HomingStatusEnum.ERROR)
             {
-                ushort tempHomingStatus=(ushort)bo.ReadUpdated("statusWord");
-                int tempParkPos = (int)bo.ReadUpdated("parkingPosition");
+                ushort tempHomingStatus=(ushort)dataService.ReadUpdated("statusWord");
+                int tempParkPos = (int)dataService.ReadUpdated("parkingPosition");
                 if (tempHomingStatus!=_HomingStatus)
                     _HomingStatus = tempHomingStatus;
                 if(tempParkPos!=ParkingPosition)
@@ -236,7 +236,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 workingMode = value;
-                if (bp)
+                if (writeEnabled)
                 {
                     Locmod = (SByte)((locmod & VOLTAGE_ENABLE_MASK) + (Int32)workingMode);
                 }

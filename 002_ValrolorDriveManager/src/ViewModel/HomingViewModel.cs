@@ -275,7 +275,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // The combined byte is sent only when writes are enabled. Otherwise the mode is
                 // just stored and shown.
-                if (this.br == true)
+                if (this.writeEnabled == true)
                 {
                     // Keeps bit 4 of the current locmod and replaces the mode bits with the new
                     // mode's value.
@@ -398,10 +398,10 @@ namespace Valrolor.DriveManager.ViewModel
             {
 
                 // Read statusWord
-                UInt16 tempStatusWord = (UInt16)this.bq.ReadUpdated("statusWord");
+                UInt16 tempStatusWord = (UInt16)this.dataService.ReadUpdated("statusWord");
 
                 // Read Parking Position
-                int tempParkingPosition = (int)this.bq.ReadUpdated("parkingPosition");
+                int tempParkingPosition = (int)this.dataService.ReadUpdated("parkingPosition");
 
                 // Assigns only on change, so decoding and its notifications run once per new
                 // status word.

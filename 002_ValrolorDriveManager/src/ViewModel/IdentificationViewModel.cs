@@ -135,7 +135,7 @@ namespace Valrolor.DriveManager.ViewModel
                     selectedAxis = value;
                     // Each axis change replaces the data logger, so a recording started on the
                     // previous axis is no longer reachable through this view model.
-                    bq.Axis = selectedAxis;
+                    dataService.Axis = selectedAxis;
                     this.dataLogger = new DataLogger(SelectedAxis);
                     if (selectedAxis != null)
                     {
@@ -1305,10 +1305,10 @@ namespace Valrolor.DriveManager.ViewModel
 
                 // The address must be written before the data is read, because the read returns
                 // the register at the last written address.
-                this.bq.Write("esc_address", i);
+                this.dataService.Write("esc_address", i);
 
                 // A null result leaves that address out of the list, so the list can have gaps.
-                object escData = this.bq.ReadUpdated("esc_data");
+                object escData = this.dataService.ReadUpdated("esc_data");
 
                 if (escData != null)
                 {

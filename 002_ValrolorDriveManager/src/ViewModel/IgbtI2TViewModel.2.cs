@@ -155,7 +155,7 @@ namespace Valrolor.DriveManager.ViewModel
 
             ApplicationSettingsManager sManager = new ApplicationSettingsManager();
 
-            string drvSizeDesc = (string)bo.ReadUpdated("drvsizdsc");
+            string drvSizeDesc = (string)dataService.ReadUpdated("drvsizdsc");
 
             ushort[] currents = new ushort[2];
             currents = getNominalAndPeakCurrent(drvSizeDesc);
@@ -165,8 +165,8 @@ namespace Valrolor.DriveManager.ViewModel
 
             if (axis.OD.findObject("igbtParamIndex") != null)
             {
-                bo.SilentWrite("igbtParamIndex", (ushort)4);
-                this.maxIgbtTemp = (ushort)((float)bo.ReadUpdated("igbtParamValue"));
+                dataService.SilentWrite("igbtParamIndex", (ushort)4);
+                this.maxIgbtTemp = (ushort)((float)dataService.ReadUpdated("igbtParamValue"));
             }
             else
             {

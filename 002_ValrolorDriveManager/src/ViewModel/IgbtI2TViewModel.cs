@@ -258,7 +258,7 @@ namespace Valrolor.DriveManager.ViewModel
             Valrolor.DriveManager.Service.ApplicationSettingsManager _applSetting = new Valrolor.DriveManager.Service.ApplicationSettingsManager();
             // The size description read from the drive selects the entry in the current table
             // below.
-            string drvSize = (string)bq.ReadUpdated("drvsizdsc");
+            string drvSize = (string)dataService.ReadUpdated("drvsizdsc");
             ushort[] nominalPeakValues = new ushort[2];
             nominalPeakValues = getNominalAndPeakCurrent(drvSize);
             this.nominalCurrent = nominalPeakValues[0];
@@ -272,8 +272,8 @@ namespace Valrolor.DriveManager.ViewModel
             // the result, which must therefore be a boxed float or the unbox throws.
             if (axis.OD.findObject("igbtParamIndex") != null)   
             {
-                bq.SilentWrite("igbtParamIndex", (ushort)4);
-                this.maxIgbtTemp = (ushort)(float)bq.ReadUpdated("igbtParamValue");        
+                dataService.SilentWrite("igbtParamIndex", (ushort)4);
+                this.maxIgbtTemp = (ushort)(float)dataService.ReadUpdated("igbtParamValue");        
             }
             else
             {

@@ -328,13 +328,13 @@ namespace Valrolor.DriveManager.ViewModel
                 hexFile = new byte[20000];
             }
              
-            // FlashEnable and AxisName are registered only when bq.GetODEntry returns an entry.
+            // FlashEnable and AxisName are registered only when dataService.GetODEntry returns an entry.
             // The hex save later looks up FlashEnable's entry name through propertyMap, and the
             // AxisName setter checks propertyMap before it writes.
-            if (bq.GetODEntry("flash_enable") != null) {
+            if (dataService.GetODEntry("flash_enable") != null) {
                 AddProperty("FlashEnable", "flash_enable");
             }
-            if (bq.GetODEntry("axisName") != null)
+            if (dataService.GetODEntry("axisName") != null)
             {
                 AddProperty("AxisName", "axisName");
             }
@@ -404,11 +404,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 workingMode = value;
 
-                // locmod is rebuilt only when br is true: bit 4 of the old locmod is kept and the
+                // locmod is rebuilt only when writeEnabled is true: bit 4 of the old locmod is kept and the
                 // mode goes into the low bits, e.g. locmod 0x13 and mode 5 give 0x10 + 5 = 0x15.
-                // When br is false only the cached mode changes and nothing is written to the
+                // When writeEnabled is false only the cached mode changes and nothing is written to the
                 // drive.
-                if (br)
+                if (writeEnabled)
                 {
                     Locmod = (sbyte)((locmod & VOLTAGE_ENABLE_MASK) + (sbyte)workingMode);
                 }
@@ -651,9 +651,9 @@ namespace Valrolor.DriveManager.ViewModel
                 if (!axis.IsDisabled)
                 {
                     axisName = value;
-                    // bq.SetAxisName is called first; the object-dictionary write follows only
+                    // dataService.SetAxisName is called first; the object-dictionary write follows only
                     // when the constructor registered AxisName.
-                    bq.SetAxisName(axisName);
+                    dataService.SetAxisName(axisName);
 
                     if (propertyMap.ContainsKey("AxisName"))
                     {
@@ -793,7 +793,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     storeParams = () =>
                     {
-                        return bq.StoreParams();
+                        return dataService.StoreParams();
                     };
                     storeParamsCommand = new DelegateCommand(StoreParamsExecuted, StoreParamsCanExecute);
                 }
@@ -850,7 +850,7 @@ namespace Valrolor.DriveManager.ViewModel
         void StoreParamsExecuted()
         {
             //Checking if the drive's status permits storing the params.
-            ushort sw = (ushort)bq.ReadUpdated("statusWord");
+            ushort sw = (ushort)dataService.ReadUpdated("statusWord");
             // Bits 4 and 7 and the high byte are masked out, and the rest must equal one of four
             // values; DS2020, DR2020, DI2020 and PUMP_DS skip the status check altogether.
             // Example: status 0x00C0 masks to 0x40 and is accepted here, while the reload, erase
@@ -1213,12 +1213,12 @@ namespace Valrolor.DriveManager.ViewModel
                 //Parsing XML File
                 if (saveDialog.FilterIndex == 1)
                 {
-                    // ConfigurationHandler.SaveConfiguration builds the document from bq; it is
+                    // ConfigurationHandler.SaveConfiguration builds the document from dataService; it is
                     // serialised into memory first so that lines can be reformatted before they
                     // reach the file.
                     storeParamsOnXml = () =>
                     {
-                        XmlDocument doc = ConfigurationHandler.SaveConfiguration(bq);
+                        XmlDocument doc = ConfigurationHandler.SaveConfiguration(dataService);
 
                         XmlWriterSettings settings = new XmlWriterSettings();
                         settings.Encoding = Encoding.UTF8;
@@ -1494,7 +1494,7 @@ namespace Valrolor.DriveManager.ViewModel
                     // realignment used for plain XML.
                     storeParamsOnXmlEsiStyle = () =>
                     {
-                        XmlDocument doc = ConfigurationHandler.SaveConfigurationEsiStyle(bq);
+                        XmlDocument doc = ConfigurationHandler.SaveConfigurationEsiStyle(dataService);
                         doc.Save(saveDialog.FileName);
                         return true;
                     };
@@ -1605,7 +1605,7 @@ namespace Valrolor.DriveManager.ViewModel
                     // ReloadConfigurationExecuted depends on this getter having run before.
                     reloadConfig = () =>
                     {
-                        return bq.ReloadConfiguration();
+                        return dataService.ReloadConfiguration();
                     };
                     reloadConfigurationCommand = new DelegateCommand(ReloadConfigurationExecuted, ReloadConfigurationCanExecute);
                 }
@@ -1636,7 +1636,7 @@ namespace Valrolor.DriveManager.ViewModel
         void ReloadConfigurationExecuted()
         {
             // Checking if the drive's status permits reloading the configuration.
-            ushort sw = (ushort)bq.ReadUpdated("statusWord");
+            ushort sw = (ushort)dataService.ReadUpdated("statusWord");
             // Same four accepted values as the store check, but mask 0xEF keeps bit 7, so a status
             // with bit 7 set is refused; no configuration skips this check.
             if ((sw & 0xEF) == 0x40 || (sw & 0xEF) == 0x21 || (sw & 0xEF) == 0x23 || (sw & 0xEF) == 0x08)
@@ -1679,7 +1679,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                     eraseParams = () =>
                     {
-                        return bq.EraseParams();
+                        return dataService.EraseParams();
                     };
                     eraseParamsCommand = new DelegateCommand(EraseParamsExecuted, EraseParamsCanExecute);
                 }
@@ -1738,7 +1738,7 @@ namespace Valrolor.DriveManager.ViewModel
             // without any further message.
             if (MessageBox.Show(App.Current.MainWindow, Res.GetDlgShowEraseParamsText, Res.GetDlgShowEraseParamsTitle, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
             {
-                ushort sw = (ushort)bq.ReadUpdated("statusWord");
+                ushort sw = (ushort)dataService.ReadUpdated("statusWord");
                 if ((sw & 0xEF) == 0x40 || (sw & 0xEF) == 0x21 || (sw & 0xEF) == 0x23 || (sw & 0xEF) == 0x08)
                 {
                     WaitDialogViewModel wdvm = new WaitDialogViewModel(DialogTypeEnum.EraseParameters);
@@ -1790,7 +1790,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                     resetDevice = () =>
                     {
-                        return bq.ResetDevice();
+                        return dataService.ResetDevice();
                     };
                     resetDeviceCommand = new DelegateCommand(ResetDeviceExecuted, ResetDeviceCanExecute);
                 }
@@ -1820,7 +1820,7 @@ namespace Valrolor.DriveManager.ViewModel
             if (MessageBox.Show(App.Current.MainWindow, Res.GetDlgShowResetDeviceText, Res.GetDlgShowResetDeviceTitle, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
             {
                 //Checking if the drive's status permits resetting the device.
-                ushort sw = (ushort)bq.ReadUpdated("statusWord");
+                ushort sw = (ushort)dataService.ReadUpdated("statusWord");
                 // Same confirmation, status mask and broker sequence as erasing, with resetDevice
                 // as the dialog's method.
                 if ((sw & 0xEF) == 0x40 || (sw & 0xEF) == 0x21 || (sw & 0xEF) == 0x23 || (sw & 0xEF) == 0x08)
@@ -2046,7 +2046,7 @@ namespace Valrolor.DriveManager.ViewModel
             else if (axis.SWVersion.Configuration == SoftwareConfiguration.DR2020 &&
                 axis.SWVersion >= new SoftwareVersion(2, 0, 0))
             {
-                if (((ushort)bq.ReadUpdated("fpgaVersion") & 0x3800) == 0x3000)
+                if (((ushort)dataService.ReadUpdated("fpgaVersion") & 0x3800) == 0x3000)
                 {
                     DI2020EEPRomManagmentViewModel di2020EEPRomManagmentVM = new DI2020EEPRomManagmentViewModel(axis);
                     dialogService.ShowDialog<DI2020EEPRomManagmentView>(this, di2020EEPRomManagmentVM);
@@ -2139,7 +2139,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // The size text is matched exactly, spacing included, so "Size 256 Arms(H20)" and
                 // "Size 352 Arms (H20)" have to arrive in exactly those spellings. Example: "Size
                 // 22 Arms" gives nominal 12 and peak 22; unknown text leaves both at 0.
-                switch ((string)bq.ReadUpdated("drvsizdsc"))
+                switch ((string)dataService.ReadUpdated("drvsizdsc"))
                 {
                     case "Size 4 Arms":
                         nomCurrent = 2;peakCurrent = 4;

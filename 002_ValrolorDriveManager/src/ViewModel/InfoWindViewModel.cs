@@ -2,7 +2,7 @@
  * Backs the basic information page of one drive axis. Identity and rating properties are tied to
  * object dictionary entries, so each setter stores the value locally, writes it through to its
  * mapped entry and raises a change notification. Drive operations (store, reload, erase, reset)
- * read the status word first and run only in the accepted states; each runs its bq call in a wait
+ * read the status word first and run only in the accepted states; each runs its dataService call in a wait
  * dialog, then broadcasts messages so other views can refresh. Loading a file compares its
  * firmware version with the drive's, converts it to a temporary file if they differ, and loads it
  * through a ConfigurationHandler.
@@ -27,7 +27,7 @@ using MessageBox = Xceed.Wpf.Toolkit.MessageBox;
 namespace Valrolor.DriveManager.ViewModel
 {
     /// <summary>
-    /// Relies on members inherited from AbstractViewModel (bq, connectionManager, messageBroker,
+    /// Relies on members inherited from AbstractViewModel (dataService, connectionManager, messageBroker,
     /// dialogService, propertyMap, Log, Axis) and must be built with the axis it shows, which is
     /// passed to the base constructor.
     /// </summary>
@@ -171,7 +171,7 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("DeviceName", "mandevnam");
             // The axis name is mapped only when the drive's dictionary has that entry; the
             // AxisName setter checks propertyMap for the same condition.
-            if (bq.GetODEntry("axisName") != null)
+            if (dataService.GetODEntry("axisName") != null)
                 AddProperty("AxisName", "axisName");
         }
         #endregion
@@ -413,7 +413,7 @@ namespace Valrolor.DriveManager.ViewModel
                 axisName = value;
                 // SetAxisName is called on every set; the object dictionary write below happens
                 // only when the constructor mapped AxisName.
-                bq.SetAxisName(axisName);
+                dataService.SetAxisName(axisName);
                 // if the axis name is mapped, write it in the object dictionary
                 if (propertyMap.ContainsKey("AxisName"))
                     UpdateObjectDictionary("AxisName", value);
@@ -435,7 +435,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // command runs.
                 if (storeParamsCommand == null)
                 {
-                    storeParams = () => bq.StoreParams();
+                    storeParams = () => dataService.StoreParams();
                     storeParamsCommand = new DelegateCommand(StoreParamsExecuted, StoreParamsCanExecute);
                 }
                 return storeParamsCommand;
@@ -458,7 +458,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             // ReadUpdated fetches a current status word instead of a cached one, so the check
             // below reflects the drive's state at the moment of the click.
-            UInt16 statusWord = (UInt16)bq.ReadUpdated("statusWord");
+            UInt16 statusWord = (UInt16)dataService.ReadUpdated("statusWord");
 
 
             // Masking with 0x6F drops bits 0x10 and 0x80 before comparing with the four accepted
@@ -815,9 +815,9 @@ namespace Valrolor.DriveManager.ViewModel
                     Valrolor.DriveManager.Properties.Settings.Default.UpDownDialog = directory;
                     Valrolor.DriveManager.Properties.Settings.Default.Save();
                 }
-                // SaveConfiguration builds the document from the values reachable through bq, and
+                // SaveConfiguration builds the document from the values reachable through dataService, and
                 // the result is written to the chosen path, replacing any existing file.
-                ConfigurationHandler.SaveConfiguration(bq).Save(saveDlg.FileName);
+                ConfigurationHandler.SaveConfiguration(dataService).Save(saveDlg.FileName);
             }
         }
         /// <summary>
@@ -831,7 +831,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     // Same lazy pairing as store: reloadConfig is assigned together with the
                     // command on the first read.
-                    reloadConfig = () => { return bq.ReloadConfiguration(); };
+                    reloadConfig = () => { return dataService.ReloadConfiguration(); };
                     reloadConfigurationCommand = new DelegateCommand(ReloadConfigurationExecuted, ReloadConfigurationCanExecute);
                 }
                 return reloadConfigurationCommand;
@@ -854,7 +854,7 @@ namespace Valrolor.DriveManager.ViewModel
         private void ReloadConfigurationExecuted()
         {
             // Uses the same 0x6F mask and the same four accepted values as store and reset.
-            UInt16 statusWord = (UInt16)bq.ReadUpdated("statusWord");
+            UInt16 statusWord = (UInt16)dataService.ReadUpdated("statusWord");
             if ((statusWord & 0x6F) == 0x40 || (statusWord & 0x6F) == 0x21 || (statusWord & 0x6F) == 0x23 || (statusWord & 0x6F) == 0x08)
             {
                 WaitDialogViewModel dvmStore = new WaitDialogViewModel(DialogTypeEnum.ReloadParameters);
@@ -901,7 +901,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     // Same lazy pairing: eraseParams is assigned when the command is first
                     // requested.
-                    eraseParams = () => { return bq.EraseParams(); };
+                    eraseParams = () => { return dataService.EraseParams(); };
                     eraseParamsCommand = new DelegateCommand(EraseParamsExecuted, EraseParamsCanExecute);
                 }
                 return eraseParamsCommand;
@@ -951,7 +951,7 @@ namespace Valrolor.DriveManager.ViewModel
             if (MessageBox.Show(Application.Current.MainWindow, Res.GetDlgShowEraseParamsText, Res.GetDlgShowEraseParamsTitle,
                 MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
             {
-                UInt16 statusWord = (UInt16)bq.ReadUpdated("statusWord");
+                UInt16 statusWord = (UInt16)dataService.ReadUpdated("statusWord");
                 // This check masks with 0xEF, which keeps bit 0x80, unlike the 0x6F mask used
                 // elsewhere. Example: a status word of 0xC0 gives 0x40 under 0x6F but 0xC0 under
                 // 0xEF, so the same state passes the store check and fails here.
@@ -1003,7 +1003,7 @@ namespace Valrolor.DriveManager.ViewModel
                 {
                     // Same lazy pairing: resetDevice is assigned when the command is first
                     // requested.
-                    resetDevice = () => { return bq.ResetDevice(); };
+                    resetDevice = () => { return dataService.ResetDevice(); };
                     resetDeviceCommand = new DelegateCommand(ResetDeviceExecuted, ResetDeviceCanExecute);
                 }
                 return resetDeviceCommand;
@@ -1024,7 +1024,7 @@ namespace Valrolor.DriveManager.ViewModel
             if (MessageBox.Show(Application.Current.MainWindow, Res.GetDlgShowResetDeviceText, Res.GetDlgShowResetDeviceTitle,
                 MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
             {
-                UInt16 statusWord = (UInt16)bq.ReadUpdated("statusWord");
+                UInt16 statusWord = (UInt16)dataService.ReadUpdated("statusWord");
                 // Uses the same 0x6F mask as store and reload, so bits 0x10 and 0x80 do not affect
                 // which states are accepted.
                 if ((statusWord & 0x6F) == 0x40 || (statusWord & 0x6F) == 0x21 || (statusWord & 0x6F) == 0x23 || (statusWord & 0x6F) == 0x08)

@@ -233,8 +233,8 @@ namespace Valrolor.DriveManager.ViewModel
                     // Position and velocity based tables read their factors from the axis factor
                     // group once, here. The floats are stored as values, so later changes to the
                     // factor group do not reach an existing entry.
-                    FactorUser2Incs = (float)bq.Axis.FactorGroup.VelocityUser2Incs_itf;
-                    FactorIncs2User = (float)bq.Axis.FactorGroup.VelocityIncs2User_itf;
+                    FactorUser2Incs = (float)dataService.Axis.FactorGroup.VelocityUser2Incs_itf;
+                    FactorIncs2User = (float)dataService.Axis.FactorGroup.VelocityIncs2User_itf;
 
                     break;
 
@@ -242,8 +242,8 @@ namespace Valrolor.DriveManager.ViewModel
                     AddProperty("LookupInGS", "VelLookupIn[" + entryIndex.ToString() + "]");
                     AddProperty("LookupOut", "VelLookupOut[" + entryIndex.ToString() + "]");
 
-                    FactorUser2Incs = (float)bq.Axis.FactorGroup.VelocityUser2Incs_trdVel;
-                    FactorIncs2User = (float)bq.Axis.FactorGroup.VelocityIncs2User_trdVel;
+                    FactorUser2Incs = (float)dataService.Axis.FactorGroup.VelocityUser2Incs_trdVel;
+                    FactorIncs2User = (float)dataService.Axis.FactorGroup.VelocityIncs2User_trdVel;
 
                     break;
 
@@ -275,8 +275,8 @@ namespace Valrolor.DriveManager.ViewModel
                     AddProperty("LookupInGS", "LUT_theta_offset_in[" + entryIndex.ToString() + "]");
                     AddProperty("LookupOut", "LUT_theta_offset_out[" + entryIndex.ToString() + "]");
 
-                    FactorUser2Incs = (float)bq.Axis.FactorGroup.VelocityUser2Incs_trdVel;
-                    FactorIncs2User = (float)bq.Axis.FactorGroup.VelocityIncs2User_trdVel;
+                    FactorUser2Incs = (float)dataService.Axis.FactorGroup.VelocityUser2Incs_trdVel;
+                    FactorIncs2User = (float)dataService.Axis.FactorGroup.VelocityIncs2User_trdVel;
 
                     break;
 
@@ -285,8 +285,8 @@ namespace Valrolor.DriveManager.ViewModel
                     AddProperty("LookupOut", "fwLUTOut[" + entryIndex.ToString() + "]");
 
                     // Flux weakening uses the rpm conversion pair rather than the increment pair.
-                    FactorUser2Incs = (float)bq.Axis.FactorGroup.VelocityUser2Rpm_trdVel;
-                    FactorIncs2User = (float)bq.Axis.FactorGroup.VelocityRpm2User_trdVel;
+                    FactorUser2Incs = (float)dataService.Axis.FactorGroup.VelocityUser2Rpm_trdVel;
+                    FactorIncs2User = (float)dataService.Axis.FactorGroup.VelocityRpm2User_trdVel;
 
                     break;
             }

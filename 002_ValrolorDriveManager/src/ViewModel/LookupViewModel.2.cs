@@ -80,7 +80,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                AddProperty("VelCorrectionFactor", "velLUTcorrectionFactor");
 
-               float voltage = (float)bq.ReadUpdated("dCBusVoltage");
+               float voltage = (float)dataService.ReadUpdated("dCBusVoltage");
                correctionFormula = "Velocity Input = Measured velocity + (Vbus - " + voltage.ToString() + ") * input correction";
             }
          }
@@ -185,7 +185,7 @@ namespace Valrolor.DriveManager.ViewModel
          }
          set
          {
-            if ((gainSchedulingActivationOnlyInDeceleration != value) && br && isGsActivationParameterPresent)
+            if ((gainSchedulingActivationOnlyInDeceleration != value) && writeEnabled && isGsActivationParameterPresent)
             {
                UpdateObjectDictionary("GainSchedulingActivationOnlyInDeceleration", value);
             }
@@ -202,7 +202,7 @@ namespace Valrolor.DriveManager.ViewModel
          }
          set
          {
-            if ((gainSchedulingEnable != value) && br && IsGsEnableParameterPresent)
+            if ((gainSchedulingEnable != value) && writeEnabled && IsGsEnableParameterPresent)
             {
                UpdateObjectDictionary("GainSchedulingEnable", value);
             }
@@ -829,13 +829,13 @@ namespace Valrolor.DriveManager.ViewModel
                isGSVelocityLUT = false;
                isThetaLUT = false;
 
-               switch (bq.Axis.FactorGroup.VelocityUnits_itf)
+               switch (dataService.Axis.FactorGroup.VelocityUnits_itf)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = "[incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (bq.Axis.FactorGroup.PositionUnits_itf)
+                     switch (dataService.Axis.FactorGroup.PositionUnits_itf)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = "[incs/s]";
@@ -913,13 +913,13 @@ namespace Valrolor.DriveManager.ViewModel
                isGSPressureLUT = false;
                isGSVelocityLUT = false;
                isThetaLUT = false;
-               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (dataService.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = "[incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (dataService.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = "[incs/s]";
@@ -994,13 +994,13 @@ namespace Valrolor.DriveManager.ViewModel
                   temp = "Velocità";
                }
                TitleLabel = "Look-up Table: " + temp + " - Theta Offset";
-               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (dataService.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = temp + " [incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (dataService.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = temp + " [incs/s]";
@@ -1055,13 +1055,13 @@ namespace Valrolor.DriveManager.ViewModel
                }
                TitleLabel = "Look-up Table: " + temp2 + " - ID";
 
-               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (dataService.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = temp2 + " [incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (dataService.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = temp2 + " [incs/s]";
@@ -1191,13 +1191,13 @@ namespace Valrolor.DriveManager.ViewModel
                IsGantryLUT = false;
                IsWindLUT = false;
                isThetaLUT = false;
-               switch (bq.Axis.FactorGroup.VelocityUnits_itf)
+               switch (dataService.Axis.FactorGroup.VelocityUnits_itf)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = "[incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (bq.Axis.FactorGroup.PositionUnits_itf)
+                     switch (dataService.Axis.FactorGroup.PositionUnits_itf)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = "[incs/s]";
@@ -1273,13 +1273,13 @@ namespace Valrolor.DriveManager.ViewModel
                IsGantryLUT = false;
                IsWindLUT = false;
                isThetaLUT = false;
-               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (dataService.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = "[incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (dataService.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = "[incs/s]";
@@ -1350,13 +1350,13 @@ namespace Valrolor.DriveManager.ViewModel
                   temp = "Velocità";
                }
                TitleLabel = "Look-up Table: " + temp + " - Theta Offset";
-               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (dataService.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = temp + " [incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (dataService.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = temp + " [incs/s]";
@@ -1411,13 +1411,13 @@ namespace Valrolor.DriveManager.ViewModel
                }
                TitleLabel = "Look-up Table: " + temp2 + " - ID";
 
-               switch (bq.Axis.FactorGroup.VelocityUnits_trdVel)
+               switch (dataService.Axis.FactorGroup.VelocityUnits_trdVel)
                {
                   case VelocityUnitsEnum.incs_s:
                      UnitsLabel = temp2 + " [incs/s]";
                      break;
                   case VelocityUnitsEnum.pos_s:
-                     switch (bq.Axis.FactorGroup.PositionUnits_trdVel)
+                     switch (dataService.Axis.FactorGroup.PositionUnits_trdVel)
                      {
                         case PositionUnitsEnum.incs:
                            UnitsLabel = temp2 + " [incs/s]";
@@ -1454,7 +1454,7 @@ namespace Valrolor.DriveManager.ViewModel
                      break;
                }
                OutputUnitsLabel = "Id [Apk]";
-               float voltage = (float)bq.ReadUpdated("dCBusVoltage");
+               float voltage = (float)dataService.ReadUpdated("dCBusVoltage");
                correctionFormula = "Velocity Input = Measured velocity + (Vbus - " + voltage.ToString() + ") * input correction";
                break;
          }

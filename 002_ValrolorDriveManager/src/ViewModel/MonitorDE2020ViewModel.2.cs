@@ -66,7 +66,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return bo.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
 

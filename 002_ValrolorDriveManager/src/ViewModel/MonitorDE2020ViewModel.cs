@@ -65,7 +65,7 @@ namespace Valrolor.DriveManager.ViewModel
         #region Proprieta'
         public FactorGroup FactorGroup
         {
-            get { return this.bq.Axis.FactorGroup; }
+            get { return this.dataService.Axis.FactorGroup; }
         }
         public Cia402State DriveStatus
         {

@@ -87,7 +87,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         public FactorGroup FactorGroup
         {
-            get { return bo.Axis.FactorGroup; }
+            get { return dataService.Axis.FactorGroup; }
         }
 
         public Cia402State DriveStatus

@@ -24,7 +24,7 @@ namespace Valrolor.DriveManager.ViewModel
     /// The factor group is looked up through the axis on every access rather than cached, so each
     /// speed or position update uses the factors the axis holds at that moment.
     /// </summary>
-    public Valrolor.DriveManager.ViewModel.UnitConversion.FactorGroup FactorGroup { get { return bq.Axis.FactorGroup; } }
+    public Valrolor.DriveManager.ViewModel.UnitConversion.FactorGroup FactorGroup { get { return dataService.Axis.FactorGroup; } }
 
     public MonitorElectroMagnetViewModel(Valrolor.DriveManager.Model.DriveAxis axis) : base(axis)
     {

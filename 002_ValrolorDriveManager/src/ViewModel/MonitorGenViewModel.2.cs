@@ -19,7 +19,7 @@ namespace Valrolor.DriveManager.ViewModel
     {
         public FactorGroup FactorGroup
         {
-            get { return bo.Axis.FactorGroup; }
+            get { return dataService.Axis.FactorGroup; }
         }
 
         private const UInt16 FSM_MASK = 0b0000000001101111;

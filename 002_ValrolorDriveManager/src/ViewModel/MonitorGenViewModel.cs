@@ -126,7 +126,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 // Read on every access rather than stored, so the velocity and position setters
                 // scale with whatever factor group the axis holds at that moment.
-                return this.bq.Axis.FactorGroup;
+                return this.dataService.Axis.FactorGroup;
             }
         }
 

@@ -124,10 +124,10 @@ namespace Valrolor.DriveManager.ViewModel
         #region Proprieta'
         public FactorGroup FactorGroup
         {
-            // Read through bq.Axis on every call, so each conversion uses the factors current when
+            // Read through dataService.Axis on every call, so each conversion uses the factors current when
             // the raw value arrives. Values already stored are not rescaled if the factors change
             // later.
-            get { return this.bq.Axis.FactorGroup; }
+            get { return this.dataService.Axis.FactorGroup; }
         }
         public Cia402State DriveStatus
         {

@@ -18,7 +18,7 @@ namespace Valrolor.DriveManager.ViewModel
     {
         public FactorGroup FactorGroup
         {
-            get { return bo.Axis.FactorGroup; }
+            get { return dataService.Axis.FactorGroup; }
         }
 
         PsuStatusEnum psuStatus;

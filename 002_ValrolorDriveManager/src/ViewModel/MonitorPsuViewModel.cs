@@ -49,7 +49,7 @@ namespace Valrolor.DriveManager.ViewModel
             get
             {
                 // Read from the axis on each access rather than stored.
-                return this.bq.Axis.FactorGroup;
+                return this.dataService.Axis.FactorGroup;
             }
         }
 

@@ -11,7 +11,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return bo.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
         #region PrivateVariables

@@ -33,7 +33,7 @@ namespace Valrolor.DriveManager.ViewModel {
         /// </summary>
         public FactorGroup FactorGroup {
             get {
-                return (bq.Axis as DriveAxis).FactorGroup;
+                return (dataService.Axis as DriveAxis).FactorGroup;
             }
         }
 

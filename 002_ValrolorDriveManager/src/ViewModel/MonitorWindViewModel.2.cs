@@ -31,7 +31,7 @@ namespace Valrolor.DriveManager.ViewModel
         private bool iOCIsHigh;
         private UInt16 iOStatus;
 
-        public FactorGroup FactorGroup { get { return bo.Axis.FactorGroup; } }
+        public FactorGroup FactorGroup { get { return dataService.Axis.FactorGroup; } }
 
         public Cia402State DriveStatus
         {

@@ -313,7 +313,7 @@ namespace Valrolor.DriveManager.ViewModel
 
                 //this shouldn't be here, however it cares about being
                 //in voltage enabled mode. It doesn't work for remote mode
-                if (br)
+                if (writeEnabled)
                 {
                     // Keeps the existing bit 4 of locmod and places the working mode in the low
                     // bits, then writes through the Locmod setter, which sends the value and

@@ -20,9 +20,9 @@ namespace Valrolor.DriveManager.ViewModel
 
         public MotorCurveViewModel(DriveAxis axis) : base(axis)
         {
-            ushort maxCurrent = (ushort)bo.ReadUpdated("maxCurrent");   // current that leads to peak current stated in datasheed
-            uint motorRatedCurrent = (uint)bo.ReadUpdated("motorRatedCurrent");
-            nPoles = (ushort)bo.ReadUpdated("motorPoles");
+            ushort maxCurrent = (ushort)dataService.ReadUpdated("maxCurrent");   // current that leads to peak current stated in datasheed
+            uint motorRatedCurrent = (uint)dataService.ReadUpdated("motorRatedCurrent");
+            nPoles = (ushort)dataService.ReadUpdated("motorPoles");
 
             // check if rtt parameters are available
             // if not, use resistance
@@ -30,11 +30,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 AddProperty("Rtt", "motorCurveRtt");
                 updateRtt = true;
-                rtt = (float)bo.ReadUpdated("motorCurveRtt");
+                rtt = (float)dataService.ReadUpdated("motorCurveRtt");
             }
             else
             {
-                rtt = (float)bo.ReadUpdated("motorResistance");
+                rtt = (float)dataService.ReadUpdated("motorResistance");
             }
 
             // check if ltt parameters are available
@@ -43,11 +43,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 AddProperty("Ltt", "motorCurveLtt");
                 updateLtt = true;
-                ltt = (float)bo.ReadUpdated("motorCurveLtt");
+                ltt = (float)dataService.ReadUpdated("motorCurveLtt");
             }
             else
             {
-                ltt = (float)bo.ReadUpdated("motorInductance");
+                ltt = (float)dataService.ReadUpdated("motorInductance");
             }
 
             // check if e1000 parameters are available
@@ -56,11 +56,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 AddProperty("E1000", "motorCurveE1000");
                 updateE1000 = true;
-                e1000 = (float)bo.ReadUpdated("motorCurveE1000");
+                e1000 = (float)dataService.ReadUpdated("motorCurveE1000");
             }
             else
             {
-                e1000 = (float)bo.ReadUpdated("motorKeConstant") * 104.7f;
+                e1000 = (float)dataService.ReadUpdated("motorKeConstant") * 104.7f;
             }
 
             // check if imax parameters are available
@@ -69,7 +69,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 AddProperty("Imax", "motorCurveImax");
                 updateMaxCur = true;
-                imax = (float)bo.ReadUpdated("motorCurveImax");
+                imax = (float)dataService.ReadUpdated("motorCurveImax");
             }
             else
             {
@@ -82,7 +82,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 AddProperty("Vbus", "motorCurveVbus");
                 updateVbus = true;
-                vbus = (ushort)bo.ReadUpdated("motorCurveVbus");
+                vbus = (ushort)dataService.ReadUpdated("motorCurveVbus");
             }
             else
             {
@@ -95,11 +95,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 AddProperty("MaxVel", "motorCurveMaxVel");
                 updateMaxVel = true;
-                maxVel = (ushort)bo.ReadUpdated("motorCurveMaxVel");
+                maxVel = (ushort)dataService.ReadUpdated("motorCurveMaxVel");
             }
             else
             {
-                maxVel = (ushort)(uint)bo.ReadUpdated("maxMotorSpeed");
+                maxVel = (ushort)(uint)dataService.ReadUpdated("maxMotorSpeed");
             }
 
             velStep = 1;
@@ -535,8 +535,8 @@ namespace Valrolor.DriveManager.ViewModel
             // write the red point to fwLUT
             for (int i = 0; i < 8; i++)
             {
-              bo.Write("fwLUTIn[" + i + "]", (object)(float)fVelocityTablePoints[i]);
-              bo.Write("fwLUTOut[" + i + "]", (object)(float)(fCurrentTablePoints[i]*-1.414f)); // sqrt(2) for peak value of sine
+              dataService.Write("fwLUTIn[" + i + "]", (object)(float)fVelocityTablePoints[i]);
+              dataService.Write("fwLUTOut[" + i + "]", (object)(float)(fCurrentTablePoints[i]*-1.414f)); // sqrt(2) for peak value of sine
             }
 
         }

@@ -56,10 +56,10 @@ namespace Valrolor.DriveManager.ViewModel
         {
             // maxCurrent and motorRatedCurrent are used only below, to derive imax when the drive
             // has no motorCurveImax object.
-            ushort IRated_nom = (ushort)bq.ReadUpdated("maxCurrent");
-            var motorRatedCurrent = (uint)bq.ReadUpdated("motorRatedCurrent");
+            ushort IRated_nom = (ushort)dataService.ReadUpdated("maxCurrent");
+            var motorRatedCurrent = (uint)dataService.ReadUpdated("motorRatedCurrent");
 
-            nPoles = (ushort)bq.ReadUpdated("motorPoles");
+            nPoles = (ushort)dataService.ReadUpdated("motorPoles");
 
             // Every parameter follows one pattern: when the dedicated object exists it is
             // registered under the property name and its flag is set, otherwise the value comes
@@ -68,41 +68,41 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.AddProperty("Rtt", "motorCurveRtt");
                 updateRtt = true;
-                rtt = (float)bq.ReadUpdated("motorCurveRtt");
+                rtt = (float)dataService.ReadUpdated("motorCurveRtt");
             }
             else
             {
-                rtt = (float)bq.ReadUpdated("motorResistance");
+                rtt = (float)dataService.ReadUpdated("motorResistance");
             }
 
             if (Axis.OD.findObject("motorCurveLtt") != null)
             {
                 this.AddProperty("Ltt", "motorCurveLtt");
                 updateLtt = true;
-                ltt = (float)bq.ReadUpdated("motorCurveLtt");
+                ltt = (float)dataService.ReadUpdated("motorCurveLtt");
             }
             else
             {
-                ltt = (float)bq.ReadUpdated("motorInductance");
+                ltt = (float)dataService.ReadUpdated("motorInductance");
             }
 
             if (Axis.OD.findObject("motorCurveE1000") != null)
             {
                 this.AddProperty("E1000", "motorCurveE1000");
                 updateE1000 = true;
-                e1000 = (float)bq.ReadUpdated("motorCurveE1000");
+                e1000 = (float)dataService.ReadUpdated("motorCurveE1000");
             }
             else
             {
                 // Emotor = ke(rms V/krpm) * speed rpm * 2*pi/60
-                e1000 = (float)bq.ReadUpdated("motorKeConstant") * 104.7f;
+                e1000 = (float)dataService.ReadUpdated("motorKeConstant") * 104.7f;
             }
 
             if (Axis.OD.findObject("motorCurveImax") != null)
             {
                 this.AddProperty("Imax", "motorCurveImax");
                 updateMaxCur = true;
-                imax = (float)bq.ReadUpdated("motorCurveImax");
+                imax = (float)dataService.ReadUpdated("motorCurveImax");
             }
             else
             {
@@ -115,7 +115,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.AddProperty("Vbus", "motorCurveVbus");
                 updateVbus = true;
-                vbus = (ushort)bq.ReadUpdated("motorCurveVbus");
+                vbus = (ushort)dataService.ReadUpdated("motorCurveVbus");
             }
             else
             {
@@ -127,11 +127,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.AddProperty("MaxVel", "motorCurveMaxVel");
                 updateMaxVel = true;
-                maxVel = (ushort)bq.ReadUpdated("motorCurveMaxVel");
+                maxVel = (ushort)dataService.ReadUpdated("motorCurveMaxVel");
             }
             else
             {
-                maxVel = (ushort)(uint)bq.ReadUpdated("maxMotorSpeed");
+                maxVel = (ushort)(uint)dataService.ReadUpdated("maxMotorSpeed");
             }
             // Speed resolution of the curve: with maxVel 3000, a step of 1 gives 3000 samples and
             // a step of 0.5 gives 6000.
@@ -424,7 +424,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         /// <summary>
         /// Builds eight breakpoints from the charted Id curve, from the speed where Id first
-        /// becomes significant up to maxVel, and writes them through bq to the fwLUTIn and fwLUTOut
+        /// becomes significant up to maxVel, and writes them through dataService to the fwLUTIn and fwLUTOut
         /// entries.
         /// </summary>
         private void ExportToFwLUTCommandExecuted()
@@ -479,10 +479,10 @@ namespace Valrolor.DriveManager.ViewModel
 
             for (int i = 0; i < 8; i++)
             {
-                bq.Write("fwLUTIn[" + i + "]", eLUTInVel[i]);
+                dataService.Write("fwLUTIn[" + i + "]", eLUTInVel[i]);
                 // Speeds are written as charted, while currents are multiplied by −1.414, so the
                 // table holds negated values.
-                bq.Write("fwLUTOut[" + i + "]", eLUTOutCur[i] * -1.414f);
+                dataService.Write("fwLUTOut[" + i + "]", eLUTOutCur[i] * -1.414f);
             }
         }
         #endregion

@@ -247,7 +247,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.fieldWeakeningType = value;
 
-                if (this.br == true)
+                if (this.writeEnabled == true)
                 {
                     if ((ushort)fieldWeakeningType == 0x01)
                     {
@@ -278,7 +278,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.fieldWeakeningSlope = value;
 
-                if (this.br == true)
+                if (this.writeEnabled == true)
                 {
                     FieldWeakening = (ushort)((ushort)fieldWeakeningIDLimit + (ushort)fieldWeakeningSlope + (ushort)fieldWeakeningType);
                 }
@@ -297,7 +297,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.fieldWeakeningIDLimit = value;
 
-                if (this.br == true)
+                if (this.writeEnabled == true)
                 {
                     FieldWeakening = (ushort)((ushort)fieldWeakeningIDLimit + (ushort)fieldWeakeningSlope + (ushort)fieldWeakeningType);
                 }
@@ -398,7 +398,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 this.ratedCurrent = value;
-                if (br == true)
+                if (writeEnabled == true)
                 {
                     double perMille = (MaximumCurrent / (ratedCurrent / 1000f)) * 1000;
                     if (ratedCurrent > 0 && perMille <= ushort.MaxValue)
@@ -448,7 +448,7 @@ namespace Valrolor.DriveManager.ViewModel
                     return;
                 }
 
-                if (br == true)
+                if (writeEnabled == true)
                 {
                     double perMille = (value / (RatedCurrent / 1000f)) * 1000;
                     if (RatedCurrent > 0 && perMille <= ushort.MaxValue)
@@ -1118,14 +1118,14 @@ namespace Valrolor.DriveManager.ViewModel
                     }
 
                     // Force max_current to 1000 (100%)
-                    this.bq.SilentWrite("maxCurrent", (ushort)1000);
+                    this.dataService.SilentWrite("maxCurrent", (ushort)1000);
 
                     // Write the rated current of the motor
                     UpdateObjectDictionary("RatedCurrent", (uint)Math.Round(databaseMotorsViewModel.MotorSelected.RatedCurrent * 1000));
                     this.UpdateSync("RatedCurrent");
 
                     // First READ PEAK Current of Drive
-                    double peakCurrDrive = (float)this.bq.ReadUpdated("driveCurrentPeak");
+                    double peakCurrDrive = (float)this.dataService.ReadUpdated("driveCurrentPeak");
 
                     // Now we divide for sqrt of 2 to convert from peak to sinusoidal rms
                     peakCurrDrive /= Math.Sqrt(2);
@@ -1142,11 +1142,11 @@ namespace Valrolor.DriveManager.ViewModel
                     if (((databaseMotorsViewModel.MotorSelected.MaximumCurrent / (RatedCurrent / 1000f)) * 1000) > peakCurrDrive)
                     {
                         // Processing when SW version is 1.0.6 or greater
-                        if ((this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.DI2020) ||
-                            (this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.DR2020) ||
-                            (this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.DS2020) ||
-                            (this.bq.Axis.SWVersion.Configuration == SoftwareConfiguration.PUMP_DS) ||
-                            (this.bq.Axis.DriveVersion == DriveVersionEnum.STD) && (this.bq.Axis.SWVersion >= v100_6))
+                        if ((this.dataService.Axis.SWVersion.Configuration == SoftwareConfiguration.DI2020) ||
+                            (this.dataService.Axis.SWVersion.Configuration == SoftwareConfiguration.DR2020) ||
+                            (this.dataService.Axis.SWVersion.Configuration == SoftwareConfiguration.DS2020) ||
+                            (this.dataService.Axis.SWVersion.Configuration == SoftwareConfiguration.PUMP_DS) ||
+                            (this.dataService.Axis.DriveVersion == DriveVersionEnum.STD) && (this.dataService.Axis.SWVersion >= v100_6))
                         {
                             Xceed.Wpf.Toolkit.MessageBox.Show(
                                 Application.Current.MainWindow,
@@ -1356,7 +1356,7 @@ namespace Valrolor.DriveManager.ViewModel
         private void ShowThetaOffsetViewExecuted(Control parameter)
         {
             // First reload factor group
-            this.bq.Axis.FactorGroup.ReloadViewSync();
+            this.dataService.Axis.FactorGroup.ReloadViewSync();
 
             this.lookupThetaOffsetViewModel.ReloadViewSync();
             // Show LUTView window
@@ -1425,7 +1425,7 @@ namespace Valrolor.DriveManager.ViewModel
         private void ShowConfigureFWLUTWindowExecuted(Control parameter)
         {
             // First reload factor group
-            this.bq.Axis.FactorGroup.ReloadViewSync();
+            this.dataService.Axis.FactorGroup.ReloadViewSync();
 
             this.lookupFWViewModel.ReloadViewSync();
             // Show LUTView window

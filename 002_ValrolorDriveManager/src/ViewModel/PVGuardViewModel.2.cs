@@ -193,7 +193,7 @@ namespace Valrolor.DriveManager.ViewModel
             }
         }
 
-        public FactorGroup FactorGroup => bo.Axis.FactorGroup;
+        public FactorGroup FactorGroup => dataService.Axis.FactorGroup;
 
         public PVGuardViewModel(DriveAxis axis) : base(axis)
         {

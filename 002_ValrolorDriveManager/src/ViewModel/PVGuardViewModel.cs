@@ -264,7 +264,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return bq.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
 

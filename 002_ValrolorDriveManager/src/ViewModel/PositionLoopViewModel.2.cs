@@ -34,7 +34,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get 
             {
-                return bo.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
 
@@ -434,7 +434,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             if (IsGainSchedulingPresent || IsFreqFilterVelPos)
             {
-                this.bo.Axis.FactorGroup.ReloadViewSync();
+                this.dataService.Axis.FactorGroup.ReloadViewSync();
                 this.lookupGainViewModel.ReloadViewSync();
                 dialogService.ShowDialog<View.LUTView>(this, lookupGainViewModel, parameter);
             }

@@ -42,7 +42,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return this.bq.Axis.FactorGroup;
+                return this.dataService.Axis.FactorGroup;
             }
         }
 
@@ -366,7 +366,7 @@ namespace Valrolor.DriveManager.ViewModel
             if (this.IsGainSchedulingPresent ||
                 IsFreqFilterVelPos)
             {
-                this.bq.Axis.FactorGroup.ReloadViewSync();
+                this.dataService.Axis.FactorGroup.ReloadViewSync();
                 lookupGainViewModel.ReloadViewSync();
                 dialogService.ShowDialog<LUTView>(this, lookupGainViewModel, parameter);
             }

@@ -51,7 +51,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// <summary>
         /// Get access to the Factor Group
         /// </summary>
-        public FactorGroup FactorGroup { get { return this.bq.Axis.FactorGroup; } }
+        public FactorGroup FactorGroup { get { return this.dataService.Axis.FactorGroup; } }
 
         #endregion External properties
 
@@ -396,7 +396,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         private void GainSchedulingPressureCommandExecuted(Control parameter)
         {
-            this.bq.Axis.FactorGroup.ReloadViewSync();
+            this.dataService.Axis.FactorGroup.ReloadViewSync();
             lookupGainPressureViewModel.ReloadViewSync();
             dialogService.ShowDialog<LutSPView>(this, lookupGainPressureViewModel, parameter);
         }
@@ -419,7 +419,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         private void GainSchedulingVelocityCommandExecuted(Control parameter)
         {
-            this.bq.Axis.FactorGroup.ReloadViewSync();
+            this.dataService.Axis.FactorGroup.ReloadViewSync();
             lookupGainVelocityViewModel.ReloadViewSync();
             dialogService.ShowDialog<LutSPView>(this, lookupGainVelocityViewModel, parameter);
         }

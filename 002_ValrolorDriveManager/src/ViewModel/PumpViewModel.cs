@@ -521,7 +521,7 @@ namespace Valrolor.DriveManager.ViewModel
 
         void AreaCalculation()
         {
-            if (br == true)
+            if (writeEnabled == true)
             {
                 Single area1 = (Single)(((Math.PI * (Math.Pow(d, 2) - (Math.Pow(d1, 2)))) / 4));
                 Single area2 = (Single)(((Math.PI * (Math.Pow(d, 2) - (Math.Pow(d2, 2)))) / 4));

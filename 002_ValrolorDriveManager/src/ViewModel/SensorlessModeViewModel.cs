@@ -211,11 +211,11 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.workingMode = value;
 
-                // Only in Configurator mode is the choice turned into a Locmod write; otherwise
+                // Only while writeEnabled is set is the choice turned into a Locmod write; otherwise
                 // only the local field changes and nothing reaches the drive. The sum keeps bit 4
                 // and clears every other bit, not just the low nibble. For example, locmod 0x13
                 // with mode 2 gives 0x10 + 2 = 0x12.
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     // Clean the Lower nibble of the current Locmod
                     // Set the lower nibble with the combobox selection
@@ -247,7 +247,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // comunico che ci sono nuovi valori
                 this.OnPropertyChanged("WorkingMode");
                 // IsLocalMode is announced only from here, so its bindings update whenever Locmod
-                // changes, including through WorkingMode in Configurator mode.
+                // changes, including through WorkingMode while writeEnabled is set.
                 this.OnPropertyChanged("IsLocalMode");
             }
         }

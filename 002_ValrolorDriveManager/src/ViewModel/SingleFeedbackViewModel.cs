@@ -160,7 +160,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             get
             {
-                return this.bq.Axis.FactorGroup;
+                return this.dataService.Axis.FactorGroup;
             }
         }
         
@@ -187,7 +187,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 this.sensor_select = value;
                 UpdateObjectDictionary("Sensor_Select", value);
-                if (!br)
+                if (!writeEnabled)
                 {
 	                this.SensorSelect = (SensorSelectEnum)(this.sensor_select & STD_ITF_MASK);//the first three bits
 	                this.SensorlessAlgoActive = (this.sensor_select & SENSORLESS_MASK) != 0;//the fourth bit
@@ -205,7 +205,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 this.sensorSelect = value;
-                if (br)
+                if (writeEnabled)
                 {
                     ushort newValue = (ushort)(this.Sensor_Select & ~STD_ITF_MASK);
                     this.Sensor_Select = (ushort)(newValue | (ushort)this.sensorSelect);
@@ -223,7 +223,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 this.sensorlessAlgoActive = value;
-                if (br)
+                if (writeEnabled)
                 {
                     this.Sensor_Select &= (ushort)~SENSORLESS_MASK;
                     if (sensorlessAlgoActive)
@@ -1263,7 +1263,7 @@ namespace Valrolor.DriveManager.ViewModel
                 int prevTimeout = this.Axis.Handler.Timeout;
                 this.Axis.Handler.Timeout = 2500;
                 
-                if (br)
+                if (writeEnabled)
                 {
                 	messageBroker.NotifyColleagues("ConfiguringTransducer");
                 }
@@ -1661,14 +1661,14 @@ namespace Valrolor.DriveManager.ViewModel
 			            }
 			            if (writeSuccessful)
 			            {
-			            	ushort sy = (ushort)bq.ReadUpdated("sensor_select"); // Sensor_Select;
+			            	ushort sy = (ushort)dataService.ReadUpdated("sensor_select"); // Sensor_Select;
 			            	if(this.Sensor_Select != sy)
 			            	{
 			            		base.ReloadViewSync();
 			            	}
 			            	else
 			            	{
-			            		ushort command = (ushort)bq.ReadUpdated("sensorSelectionCode"); // SelectionCode;
+			            		ushort command = (ushort)dataService.ReadUpdated("sensorSelectionCode"); // SelectionCode;
 			            		if(this.SelectionCode != command)
 			            		{
         							base.ReloadViewSync();

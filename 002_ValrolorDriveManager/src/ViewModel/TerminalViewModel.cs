@@ -46,7 +46,7 @@ namespace Valrolor.DriveManager.ViewModel
 			get => axisList; 
 		}
 		/// <summary>
-		/// Setting this also assigns bq.Axis, so Execute always works on whichever axis is
+		/// Setting this also assigns dataService.Axis, so Execute always works on whichever axis is
 		/// currently selected.
 		/// </summary>
 		public DriveAxis SelectedAxis 
@@ -55,7 +55,7 @@ namespace Valrolor.DriveManager.ViewModel
 			set
 			{
 				selectedAxis = value;
-				bq.Axis = selectedAxis;
+				dataService.Axis = selectedAxis;
 				OnPropertyChanged("SelectedAxis");
 			}
 		}
@@ -88,20 +88,20 @@ namespace Valrolor.DriveManager.ViewModel
 		/// <summary>
 		/// Before calling this method the user must check if the axis 
 		/// does not have its internal communication disabled 
-		/// use for this bq.Axis.IsDisabled property
+		/// use for this dataService.Axis.IsDisabled property
 		/// </summary>
 		/// <param name="command">request to execute</param>
 		private void Execute(Command command)
 		{
 			
-			if (!bq.Axis.IsDisabled)
+			if (!dataService.Axis.IsDisabled)
 			{
 				if (connectionManager.IsConnected==true)
 				{ 
 					// Starts the command as failed; only a successful write or a non-null read
 					// sets it to true.
 					command.result = false;
-					ODEntry odEntry = bq.GetODEntry(command.name);
+					ODEntry odEntry = dataService.GetODEntry(command.name);
 					// A missing entry records a message but does not return. A write is then
 					// skipped because odEntry is null, while a read still goes ahead.
 					if (odEntry == null)
@@ -136,12 +136,12 @@ namespace Valrolor.DriveManager.ViewModel
 								return;
 							}
 							string errorValidMessage = "";
-							if (!bq.IsValidValue(command.name, newOdEntry.getValue(), out errorValidMessage))
+							if (!dataService.IsValidValue(command.name, newOdEntry.getValue(), out errorValidMessage))
 							{
 								command.errorMessage = "**** " + errorValidMessage;
 								return;
 							}
-							command.result = bq.Write(command.name, newOdEntry.getValue());
+							command.result = dataService.Write(command.name, newOdEntry.getValue());
 							if (!command.result)
 							{
 								string errorMessage = "Cannot set value " + command.arg0 + " for parameter " + command.name;
@@ -154,7 +154,7 @@ namespace Valrolor.DriveManager.ViewModel
 					{
 						// A null read leaves result false. errorMessage is set only if the lookup
 						// also failed.
-						command.readValue = bq.ReadUpdated(command.name);
+						command.readValue = dataService.ReadUpdated(command.name);
 						if (command.readValue != null)
 						{
 							command.result = true;

@@ -19,7 +19,7 @@ using System.Windows.Input;
 namespace Valrolor.DriveManager.ViewModel
 {
 	/// <summary>
-	/// Uses primaryAxis, connectionManager, dialogService, AddProperty and UpdateObjectDictionary
+	/// Uses writeEnabled, connectionManager, dialogService, AddProperty and UpdateObjectDictionary
 	/// from the base class throughout the setters and commands.
 	/// </summary>
 	internal class ValvotoVelocityViewModel : AbstractViewModel
@@ -476,7 +476,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // Values below 0 become 0. On anything but the primary axis the input is
                 // discarded.
                 value = Math.Max(value, 0);
-                if (br)
+                if (writeEnabled)
                 {
                     // Reverses the formula: 10.0 Nm with RatedCurrent 4000 mA gives 10.0 / 4.0 ×
                     // 1000 = 2500. That is stored through the MaximumTorqueCiA402 setter, so the
@@ -552,7 +552,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreeshold; }
             set
             {
-                if (br)
+                if (writeEnabled)
                 {
                     // Scales the typed speed to a raw threshold: 4.0 with a factor of 1.5 stores
                     // and sends 6.0. The display is then set to 4.0, and the display setter stops
@@ -589,7 +589,7 @@ namespace Valrolor.DriveManager.ViewModel
                     voltPerMtPerSec = (float)Math.Round((double)value, 2);
                     OnPropertyChanged("VoltPerMtPerSec");
                     UpdateObjectDictionary("VoltPerMtPerSec", voltPerMtPerSec);
-                    WindSpeedThreeshold = br ? WindSpeedThreesholdDisplay : windSpeedThreeshold;
+                    WindSpeedThreeshold = writeEnabled ? WindSpeedThreesholdDisplay : windSpeedThreeshold;
                 }
             }
         }
@@ -598,7 +598,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreesholdDisplay; }
             set
             {
-                if (br)
+                if (writeEnabled)
                 {
                     if (value != windSpeedThreesholdDisplay)
                     {

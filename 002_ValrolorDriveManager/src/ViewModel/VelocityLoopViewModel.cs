@@ -261,7 +261,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // MaximumCurrent 10 with a new RatedCurrent of 4000 gives 10 / 4 * 1000 = 2500.
                 // ratedCurrent is assigned first because the MaximumCurrentCiA402 setter reads
                 // RatedCurrent.
-                if (br)
+                if (writeEnabled)
                 {
                     MaximumCurrentCiA402 = (ushort)(MaximumCurrent / ((float)value / 1000f) * 1000);
                 }
@@ -293,7 +293,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             set
             {
-                if (br)
+                if (writeEnabled)
                 {
                     // This is the only path that changes MaximumCurrent, and before view data is
                     // valid the setter does nothing. The cast to ushort truncates, so input snaps

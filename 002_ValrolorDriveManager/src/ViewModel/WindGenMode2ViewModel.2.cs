@@ -318,7 +318,7 @@ namespace Valrolor.DriveManager.ViewModel
             set
             {
                 value = Math.Max(value, 0.0);
-                if (bp)
+                if (writeEnabled)
                 {
                     this.MaximumTorqueCiA402 = (UInt16)Math.Round(value / ((float)this.RatedCurrent / 1000.0f) * 1000.0);
                 }
@@ -386,7 +386,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreeshold; }
             set
             {
-                if (bp)
+                if (writeEnabled)
                 {
                     windSpeedThreeshold = (float)Math.Round(value * this.voltPerMtPerSec, 2);
                     OnPropertyChanged("WindSpeedThreeshold");
@@ -425,7 +425,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreesholdDisplay; }
             set
             {
-                if (bp)
+                if (writeEnabled)
                 {
                     if (value != windSpeedThreesholdDisplay)
                     {

@@ -18,7 +18,7 @@ using System.Windows.Input;
 namespace Valrolor.DriveManager.ViewModel
 {
 	/// <summary>
-	/// The setters and commands below use primaryAxis, connectionManager, dialogService,
+	/// The setters and commands below use writeEnabled, connectionManager, dialogService,
 	/// AddProperty and UpdateObjectDictionary, which come from the base class.
 	/// </summary>
 	internal class WindGenMode2ViewModel: AbstractViewModel
@@ -477,7 +477,7 @@ namespace Valrolor.DriveManager.ViewModel
                 // Negative torques are clamped to 0. Unless this is the primary axis, the value is
                 // dropped and nothing is sent.
                 value = Math.Max(value, 0);
-                if (br)
+                if (writeEnabled)
                 {
                     // Inverts the formula above. 7.5 Nm with RatedCurrent 5000 mA gives 7.5 / 5.0
                     // × 1000 = 1500. That goes through the MaximumTorqueCiA402 setter, so
@@ -553,7 +553,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreeshold; }
             set
             {
-                if (br)
+                if (writeEnabled)
                 {
                     // Converts a typed speed to the raw threshold: 3.5 with voltPerMtPerSec 2.0
                     // stores and sends 7.0. The display is then set to 3.5. When the display
@@ -591,7 +591,7 @@ namespace Valrolor.DriveManager.ViewModel
                     voltPerMtPerSec = (float)Math.Round((double)value, 2);
                     OnPropertyChanged("VoltPerMtPerSec");
                     UpdateObjectDictionary("VoltPerMtPerSec", voltPerMtPerSec);
-                    WindSpeedThreeshold = br ? WindSpeedThreesholdDisplay : windSpeedThreeshold;
+                    WindSpeedThreeshold = writeEnabled ? WindSpeedThreesholdDisplay : windSpeedThreeshold;
                 }
             }
         }
@@ -600,7 +600,7 @@ namespace Valrolor.DriveManager.ViewModel
             get { return windSpeedThreesholdDisplay; }
             set
             {
-                if (br)
+                if (writeEnabled)
                 {
                     if (value != windSpeedThreesholdDisplay)
                     {

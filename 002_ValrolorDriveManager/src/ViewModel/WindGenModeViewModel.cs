@@ -443,11 +443,11 @@ namespace Valrolor.DriveManager.ViewModel
                 // A negative torque is raised to 0 before conversion.
                 value = Math.Max(value, 0);
 
-                // Only in Configurator mode is the torque turned back into maxTorque, whose setter
+                // Only while writeEnabled is set is the torque turned back into maxTorque, whose setter
                 // then recomputes and announces BrakingTorque. Otherwise the input is dropped and
                 // the field keeps its value. For example, 6.0 with rated current 12000 gives 6 /
                 // 12 × 1000 = 500, which maps back to 6.0.
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     this.MaximumTorqueCiA402 = (UInt16)(Math.Round(value / ((Single)this.RatedCurrent / 1000) * 1000));
                 }
@@ -539,10 +539,10 @@ namespace Valrolor.DriveManager.ViewModel
 
             set
             {
-                // In Configurator mode, value is the speed the user entered. The drive gets that
+                // While writeEnabled is set, value is the speed the user entered. The drive gets that
                 // speed times VoltPerMtPerSec, rounded to two decimals (3 × 1.25 = 3.75), and the
                 // entered speed becomes the display value.
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     this.windSpeedThreeshold = (Single)Math.Round(value * this.VoltPerMtPerSec, 2);
                     this.OnPropertyChanged("WindSpeedThreeshold");
@@ -579,10 +579,10 @@ namespace Valrolor.DriveManager.ViewModel
                     this.voltPerMtPerSec = (Single)Math.Round(value, 2);
                     this.OnPropertyChanged("VoltPerMtPerSec");
                     this.UpdateObjectDictionary("VoltPerMtPerSec", this.voltPerMtPerSec);
-                    // In Configurator mode, re-applies the displayed speed so the drive threshold
+                    // While writeEnabled is set, re-applies the displayed speed so the drive threshold
                     // follows the new factor: a display of 3 with the factor changed from 1.25 to
                     // 2 writes 6.00. Otherwise the display follows the next vel_minima value.
-                    if (this.br)
+                    if (this.writeEnabled)
                     {
                         this.WindSpeedThreeshold = this.WindSpeedThreesholdDisplay;
                     }
@@ -599,7 +599,7 @@ namespace Valrolor.DriveManager.ViewModel
 
             set
             {
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     // This equality check ends the mutual recursion: WindSpeedThreeshold calls
                     // back into this setter with the same value, which then does nothing. For
@@ -619,7 +619,7 @@ namespace Valrolor.DriveManager.ViewModel
                 }
                 else
                 {
-                    // Outside Configurator mode the incoming value is in drive units and is
+                    // While writeEnabled is clear the incoming value is in drive units and is
                     // divided down to the displayed speed.
                     this.windSpeedThreesholdDisplay = value / this.VoltPerMtPerSec;
                     this.OnPropertyChanged("WindSpeedThreesholdDisplay");

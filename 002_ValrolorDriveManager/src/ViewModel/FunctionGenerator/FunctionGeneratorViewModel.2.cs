@@ -26,7 +26,7 @@ namespace Valrolor.DriveManager.ViewModel.FunctionGenerator
 		public FactorGroup FactorGroup
 		{
 			get {
-				return this.bo.Axis.FactorGroup;
+				return this.dataService.Axis.FactorGroup;
 			}
 		}
 
@@ -75,7 +75,7 @@ namespace Valrolor.DriveManager.ViewModel.FunctionGenerator
 	  {
 	    get
 	    {
-	      return bo.Axis.FactorGroup;
+	      return dataService.Axis.FactorGroup;
 	    }
 	  }
 

@@ -30,7 +30,7 @@ namespace Valrolor.DriveManager.ViewModel.FunctionGenerator
 	  {
 		  get
 		  {
-        return bq.Axis.FactorGroup;
+        return dataService.Axis.FactorGroup;
       }
 	  }
 

@@ -171,13 +171,13 @@ namespace Valrolor.DriveManager.ViewModel.FunctionGenerator
         }
 
         /// <summary>
-        /// Read through bo.Axis on every access; nothing is cached in this view model.
+        /// Read through dataService.Axis on every access; nothing is cached in this view model.
         /// </summary>
         public FactorGroup FactorGroup
         {
             get
             {
-                return bq.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
 

@@ -157,7 +157,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
         {
             get
             {
-                return bq.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
 

@@ -364,7 +364,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
 
         public FactorGroup FactorGroup
         {
-            get { return bo.Axis.FactorGroup; }
+            get { return dataService.Axis.FactorGroup; }
         }
 
         public ProfiDrivePositionModeViewModel(DriveAxis axis)

@@ -19,7 +19,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
 
         public FactorGroup FactorGroup
         {
-            get { return bo.Axis.FactorGroup; }
+            get { return dataService.Axis.FactorGroup; }
         }
 
         public double ProfileAcceleration

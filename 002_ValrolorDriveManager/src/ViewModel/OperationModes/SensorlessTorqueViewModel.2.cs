@@ -186,11 +186,11 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
             AddProperty("TargetVelocity", "targetVelocity");
             AddProperty("Locmod", "locmod");
             AddProperty("DriveStatus", "statusWord");
-            if (bo.GetODEntry("acc_softStart") != null)
+            if (dataService.GetODEntry("acc_softStart") != null)
             {
                 AddProperty("Acceleration", "acc_softStart");
             }
-            if (bo.GetODEntry("ssTargetVelocity") != null)
+            if (dataService.GetODEntry("ssTargetVelocity") != null)
             {
                 AddProperty("Velocity", "ssTargetVelocity");
             }

@@ -229,14 +229,14 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
             AddProperty("Locmod", "locmod");
             AddProperty("DriveStatus", "statusWord");
 
-            // Optional objects are tested through driveAccess.GetODEntry before their properties
+            // Optional objects are tested through dataService.GetODEntry before their properties
             // are registered.
-            if (bq.GetODEntry("acc_softStart") != null)
+            if (dataService.GetODEntry("acc_softStart") != null)
             {
                 AddProperty("Acceleration", "acc_softStart");
             }
 
-            if (this.bq.GetODEntry("ssTargetVelocity") != null)
+            if (this.dataService.GetODEntry("ssTargetVelocity") != null)
             {
                 this.AddProperty("Velocity", "ssTargetVelocity");
             }

@@ -246,7 +246,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             }
             catch (Exception)
             {
-                br = true;
+                writeEnabled = true;
             }
         }
     }

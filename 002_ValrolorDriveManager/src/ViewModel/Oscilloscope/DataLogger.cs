@@ -401,7 +401,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             else
             {
                 // No SD
-                recordingSize = (uint)bq.ReadUpdated("dlgsiz");
+                recordingSize = (uint)dataService.ReadUpdated("dlgsiz");
                 // The size is read from dlgsiz first because uploadMemory copies exactly
                 // recordingSize bytes, checking for cancellation after each chunk.
                 uploadMemory(true, e); //true for checkStop
@@ -427,7 +427,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             }
             if (DLControl == DataLoggerControl.ReadyForDownload)
             {
-                recordingSize = (uint)bq.ReadUpdated("dlgsiz");
+                recordingSize = (uint)dataService.ReadUpdated("dlgsiz");
                 uploadMemory(false, null);
                 RecordingInProgress = false;
                 RecordingDone = true;
@@ -441,7 +441,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         {
             get
             {
-                return this.bq.Axis.FactorGroup;
+                return this.dataService.Axis.FactorGroup;
             }
         }
 

@@ -979,7 +979,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 this.channel1Object = value;
 
                 this.OnPropertyChanged("Channel1Object");
-                if (this.bp)
+                if (this.writeEnabled)
                     this.RecalculateMask();
 
             }
@@ -999,7 +999,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             {
                 this.channel2Object = value;
                 this.OnPropertyChanged("Channel2Object");
-                if (this.bp)
+                if (this.writeEnabled)
                     this.RecalculateMask();
 
             }
@@ -1019,7 +1019,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             {
                 this.channel3Object = value;
                 this.OnPropertyChanged("Channel3Object");
-                if (this.bp)
+                if (this.writeEnabled)
                     this.RecalculateMask();
 
             }
@@ -1040,7 +1040,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 this.channel4Object = value;
                 this.OnPropertyChanged("Channel4Object");
 
-                if (this.bp)
+                if (this.writeEnabled)
                     this.RecalculateMask();
             }
         }
@@ -1098,13 +1098,13 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 if (this.triggerType >= TriggerTypeEnum.TRIGGER_SINGLE)
                 {
                     this.IsTriggerTypeSingle = true;
-                    if (this.bp)
+                    if (this.writeEnabled)
                         this.TriggerTypeObj = 0x02;
                 }
                 else
                 {
                     this.IsTriggerTypeSingle = false;
-                    if (this.bp)
+                    if (this.writeEnabled)
                         this.TriggerTypeObj = 0x00;
                 }
                 this.OnPropertyChanged("TriggerType");
@@ -1268,7 +1268,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             set
             {
                 this.triggerObject = value;
-                if (bp)
+                if (writeEnabled)
                 {
                     if (this.triggerObject == null)
                         this.triggerObject = this.oscopeManager.EmptyItem;

@@ -927,14 +927,14 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         {
             get { return channel1Object; }
             // Each channel setter stores the value and notifies, then rebuilds all pointers and
-            // the mask through RecalculateMask, but only when br is true. With br false, only the
+            // the mask through RecalculateMask, but only when writeEnabled is true. With writeEnabled false, only the
             // selection changes.
             set
             {
                 channel1Object = value;
                 OnPropertyChanged("Channel1Object");
 
-                if (br)
+                if (writeEnabled)
                     RecalculateMask();
             }
         }
@@ -950,7 +950,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 channel2Object = value;
                 OnPropertyChanged("Channel2Object");
 
-                if (br)
+                if (writeEnabled)
                     RecalculateMask();
             }
         }
@@ -966,7 +966,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 channel3Object = value;
                 OnPropertyChanged("Channel3Object");
 
-                if (br)
+                if (writeEnabled)
                     RecalculateMask();
             }
         }
@@ -982,7 +982,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 channel4Object = value;
                 OnPropertyChanged("Channel4Object");
 
-                if (br)
+                if (writeEnabled)
                     RecalculateMask();
             }
         }
@@ -1030,7 +1030,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
         {
             get { return triggerType; }
             // Every enum value ordered above TRIGGER_FREE is written as raw 2, and Free as raw 0,
-            // so the drive only sees those two. With br false, only the GUI flags change. Setting
+            // so the drive only sees those two. With writeEnabled false, only the GUI flags change. Setting
             // TriggerTypeObj re-enters its setter, which then finds the pair already consistent.
             set
             {
@@ -1038,7 +1038,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 if (triggerType > TriggerTypeEnum.TRIGGER_FREE)
                 {
                     IsTriggerTypeSingle = true;
-                    if (br)
+                    if (writeEnabled)
                     {
                         //Only for GUI, in binary we set the correct value to trigger type (the only two enough are free and single)
                         TriggerTypeObj = 2;
@@ -1047,7 +1047,7 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
                 else
                 {
                     IsTriggerTypeSingle = false;
-                    if (br)
+                    if (writeEnabled)
                     {
                         TriggerTypeObj = 0;
                     }
@@ -1192,11 +1192,11 @@ namespace Valrolor.DriveManager.ViewModel.Oscilloscope
             get { return triggerObject; }
             set
             {
-                // The value is stored first. With br false, even null is kept as-is and
+                // The value is stored first. With writeEnabled false, even null is kept as-is and
                 // DataLoggerTrigger is not touched.
                 triggerObject = value;
                 
-                if(br)
+                if(writeEnabled)
                 {
                     if (triggerObject == null)
                         triggerObject = oscopeManager.EmptyItem;

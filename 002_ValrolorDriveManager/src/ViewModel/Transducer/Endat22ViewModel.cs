@@ -399,7 +399,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             }
             set
             {
-                if (polePitchLen != value || br)
+                if (polePitchLen != value || writeEnabled)
                 {
                     strutturona[optionOffset + PITCH_LEN_OFFSET] = (UInt16)(value & 0xFFFF);
                     strutturona[optionOffset + PITCH_LEN_OFFSET + 1] = (UInt16)((value & 0xFFFF0000) >> 16);

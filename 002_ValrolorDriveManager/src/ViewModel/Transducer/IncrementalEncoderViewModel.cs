@@ -103,7 +103,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.codeType != value || br)
+                    if (this.codeType != value || writeEnabled)
                     {
                         this.codeType = value;
                         UpdateObjectDictionary("CodeType", value);
@@ -133,7 +133,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.incrementsPerMotorTurns != value || br)
+                    if (this.incrementsPerMotorTurns != value || writeEnabled)
                     {
                         this.incrementsPerMotorTurns = value;
                         UpdateObjectDictionary("IncrementsPerMotorTurns", value);
@@ -151,7 +151,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.encoderPoles != value || br)
+                    if (this.encoderPoles != value || writeEnabled)
                     {
                         this.encoderPoles = value;
                         UpdateObjectDictionary("EncoderPoles", value);
@@ -169,7 +169,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.thetaEncoder != value || br)
+                    if (this.thetaEncoder != value || writeEnabled)
                     {
                         this.thetaEncoder = value;
                         UpdateObjectDictionary("ThetaEncoder", value);

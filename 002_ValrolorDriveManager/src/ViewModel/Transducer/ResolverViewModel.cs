@@ -81,7 +81,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                     longCableCompChanged = true;
                 }
 
-                if (Axis.SWVersion < new SoftwareVersion(1, 0, 0) || this.sin2cos2limit_changed || longCableCompChanged || br)
+                if (Axis.SWVersion < new SoftwareVersion(1, 0, 0) || this.sin2cos2limit_changed || longCableCompChanged || writeEnabled)
                 {
                     if (Axis.OD.findObject("drvtrdstc[0]") != null)
                         UpdateObjectDictionary("TransducerElement3", strutturona[optionOffset + FLAGS_OFFSET]); // Control Word
@@ -252,7 +252,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.resolverPoles != value || br)
+                    if (this.resolverPoles != value || writeEnabled)
                     {
                         this.resolverPoles = value;
                         UpdateObjectDictionary("ResolverPoles", value);
@@ -284,7 +284,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                 {
                     if (Axis.SWVersion >= new SoftwareVersion(1, 0, 0))
                     {
-                        if (this.thetaAngle != value || br)
+                        if (this.thetaAngle != value || writeEnabled)
                         {
                             this.thetaAngle = value;
                             UpdateObjectDictionary("ThetaAngle", value);
@@ -587,7 +587,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             get { return sin2Cos2Tolerant; }
             set
             {
-                if (this.sin2Cos2Tolerant != value || br)
+                if (this.sin2Cos2Tolerant != value || writeEnabled)
                 {
                     ushort tempFlags = strutturona[optionOffset + FLAGS_OFFSET];
                     if (value)
@@ -611,7 +611,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             get { return longCableCompensation; }
             set
             {
-                if (this.longCableCompensation != value || br)
+                if (this.longCableCompensation != value || writeEnabled)
                 {
                     ushort tempFlags = strutturona[optionOffset + FLAGS_OFFSET];
                     if (value)

@@ -118,7 +118,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             get { return sinesPerMotorTurns; }
             set
             {
-                if (this.sinesPerMotorTurns != value || br)
+                if (this.sinesPerMotorTurns != value || writeEnabled)
                 {
                     this.sinesPerMotorTurns = value;
                     UpdateObjectDictionary("SinesPerMotorTurns", value);
@@ -151,7 +151,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if (this.thetaEncoder != value || br)
+                    if (this.thetaEncoder != value || writeEnabled)
                     {
                         this.thetaEncoder = value;
                         UpdateObjectDictionary("ThetaEncoder", value);

@@ -116,7 +116,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             get { return sinesPerMotorTurns; }
             set
             {
-                if (sinesPerMotorTurns != value || br)
+                if (sinesPerMotorTurns != value || writeEnabled)
                 {
                     sinesPerMotorTurns = value;
                     UpdateObjectDictionary("SinesPerMotorTurns", value);
@@ -146,7 +146,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             {
                 lock (this)
                 {
-                    if ((thetaEncoder != value) || br)
+                    if ((thetaEncoder != value) || writeEnabled)
                     {
                         thetaEncoder = value;
                         UpdateObjectDictionary("ThetaEncoder", value);

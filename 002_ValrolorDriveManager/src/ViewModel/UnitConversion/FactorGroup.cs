@@ -462,10 +462,10 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
         {
             base.RefreshContent();
 
-            //workaround: br is switched off while the factors are reloaded and restored afterwards
-            if (br)
+            //workaround: writeEnabled is switched off while the factors are reloaded and restored afterwards
+            if (writeEnabled)
             {
-                br = false;
+                writeEnabled = false;
                 restore = true;
             }
 
@@ -476,7 +476,7 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             if (restore)
             {
                 restore = false;
-                br = true;
+                writeEnabled = true;
             }
         }
 
@@ -484,10 +484,10 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
         {
             base.ReloadViewSync();
 
-            //workaround: br is switched off while the factors are reloaded and restored afterwards
-            if (br)
+            //workaround: writeEnabled is switched off while the factors are reloaded and restored afterwards
+            if (writeEnabled)
             {
-                br = false;
+                writeEnabled = false;
                 restore = true;
             }
 
@@ -498,7 +498,7 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             if (restore)
             {
                 restore = false;
-                br = true;
+                writeEnabled = true;
             }
         }
 

@@ -24,7 +24,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         private bool waitingForNextConfirm;
 
         public DriveAxis axis;
-        public FactorGroup FactorGroup { get { return bq.Axis.FactorGroup; } }
+        public FactorGroup FactorGroup { get { return dataService.Axis.FactorGroup; } }
         #region Get & Set
         private uint samples;
 
@@ -94,7 +94,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             set
             {
                 oWorkingMode = value;
-                if (br)
+                if (writeEnabled)
                 {
                     OLocmod = (sbyte)((oLocmod & VOLTAGE_ENABLE_MASK) + (int)oWorkingMode);
                 }
@@ -342,7 +342,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             set
             {
                 workingMode = value;
-                if (br)
+                if (writeEnabled)
                 {
                     Locmod = (sbyte)((locmod & VOLTAGE_ENABLE_MASK) + (int)workingMode);
                 }

@@ -64,7 +64,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
         {
             get
             {
-                return bq.Axis.FactorGroup;
+                return dataService.Axis.FactorGroup;
             }
         }
         private bool savingParametersInactiveLed = true;
@@ -664,7 +664,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             set
             {
                 this.workingMode = value;   
-                if (this.br)
+                if (this.writeEnabled)
                 {
                     Locmod = (SByte)((locmod & VOLTAGE_ENABLE_MASK) + (Byte)workingMode);
                 }

@@ -285,10 +285,10 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
                 this.BitSize = (byte)(this.pdoContent & 0xFF);
 
                 // The ID lookup makes the same axis choice as the name lookup: without an axis it
-                // uses bo.GetODEntry, and with one it searches the axis's OD.
+                // uses dataService.GetODEntry, and with one it searches the axis's OD.
                 if (this.odAxis == null)
                 {
-                    usedEntry = bo.GetODEntry(index, this.SubIndex);
+                    usedEntry = dataService.GetODEntry(index, this.SubIndex);
                 }
                 else
                 {
@@ -554,17 +554,17 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
 
         /// <summary>
         /// Refreshes one property from an updated value. propertyName is mapped through propertyMap
-        /// to a variable name, and the value is read with bo.ReadUpdated. The property is then set
+        /// to a variable name, and the value is read with dataService.ReadUpdated. The property is then set
         /// by reflection, so its setter runs with all its side effects; for PDOContent that means
         /// decoding and UpdateObjectDictionary.
         /// </summary>
         public override void UpdateSync(string propertyName)
         {
-            // bp is cleared for the duration of the reflective write and set back to true
+            // writeEnabled is cleared for the duration of the reflective write and set back to true
             // afterwards.
-            this.bp = false;
+            this.writeEnabled = false;
             string variableName = this.propertyMap[propertyName];
-            object value = this.bo.ReadUpdated(variableName);
+            object value = this.dataService.ReadUpdated(variableName);
             if (value != null)
             {
                 Type propertyType = this.GetType().GetProperty(propertyName).PropertyType;
@@ -578,7 +578,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
             }
 
             this.GetType().GetProperty(propertyName).SetValue(this, value, null);
-            this.bp = true;
+            this.writeEnabled = true;
         }
     }
 }

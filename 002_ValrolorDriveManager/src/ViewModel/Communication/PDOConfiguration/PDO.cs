@@ -211,7 +211,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
 
                 //find the id of the index
                 if (odAxis == null)
-                    tempEntry = bq.GetODEntry(parsedIndex, SubIndex);
+                    tempEntry = dataService.GetODEntry(parsedIndex, SubIndex);
                 else
                     tempEntry = odAxis.OD.findObject(parsedIndex, SubIndex);
 
@@ -505,12 +505,12 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
             // Performs the same reflected read-and-assign as PDOMapNumber.UpdateSync. For
             // PDOContent, the assignment runs the setter above, which passes the value to
             // UpdateObjectDictionary and then unpacks it into the other properties.
-            br = false;
+            writeEnabled = false;
 
             //create the object id
             string objectID = propertyMap[propertyName];
 
-            object update = bq.ReadUpdated(objectID);
+            object update = dataService.ReadUpdated(objectID);
 
             if (update != null)
             {
@@ -528,7 +528,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
             // property as well as a key in propertyMap.
             this.GetType().GetProperty(propertyName).SetValue(this, update, null);
 
-            br = true;
+            writeEnabled = true;
         }
     }
 }

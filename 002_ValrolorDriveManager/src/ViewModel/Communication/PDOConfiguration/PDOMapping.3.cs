@@ -462,10 +462,10 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
 
         public override void UpdateSync(string propertyName)
         {
-            this.bp = false;
+            this.writeEnabled = false;
 
             String key = this.propertyMap[propertyName];
-            object value = this.bo.ReadUpdated(key);
+            object value = this.dataService.ReadUpdated(key);
 
             if (value != null)
             {
@@ -477,7 +477,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
             }
             this.GetType().GetProperty(propertyName).SetValue(this, value, null);
 
-            this.bp = true;
+            this.writeEnabled = true;
         }
     }
 

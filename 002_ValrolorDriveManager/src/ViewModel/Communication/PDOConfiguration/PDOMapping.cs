@@ -626,13 +626,13 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
             // Looks up the object ID bound to the property and reads its latest value with
             // DriveAxis.ReadUpdated. It converts the value to the enum type when the property is
             // an enum, then assigns it by reflection so the property's own setter runs. That
-            // setter runs while br is false.
-            br = false;
+            // setter runs while writeEnabled is false.
+            writeEnabled = false;
 
             //create the object id
             string objectID = propertyMap[propertyName];
 
-            object update = bq.ReadUpdated(objectID);
+            object update = dataService.ReadUpdated(objectID);
 
             if (update != null)
             {
@@ -648,7 +648,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication.PDOConfiguration
 
             this.GetType().GetProperty(propertyName).SetValue(this, update, null);
 
-            br = true;
+            writeEnabled = true;
         }
     }
 
