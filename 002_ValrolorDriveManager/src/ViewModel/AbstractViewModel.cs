@@ -592,16 +592,16 @@ namespace Valrolor.DriveManager.ViewModel
 
         BackgroundWorker uploader = new BackgroundWorker();
 
-        private readonly object thisLock1 = new object();
+        private readonly object reloadLock = new object();
 
         /// <summary>
         /// Reads every mapped object with ReadUpdated and assigns it by reflection, keeping writeEnabled
-        /// false meanwhile so UpdateSync and UpdateObjectDictionary do nothing. thisLock1 stops two
+        /// false meanwhile so UpdateSync and UpdateObjectDictionary do nothing. reloadLock stops two
         /// reloads of the same instance from overlapping.
         /// </summary>
         public virtual void ReloadViewSync()
         {
-            lock (thisLock1)
+            lock (reloadLock)
             {
                 writeEnabled = false;
                 try
@@ -639,14 +639,14 @@ namespace Valrolor.DriveManager.ViewModel
             }
         }
 
-        private readonly object thisLock2 = new object();
+        private readonly object updateSyncLock = new object();
         /// <summary>
         /// Re-reads a single mapped property. It returns at once while writeEnabled is false, that is, while
         /// another read is assigning values. Names missing from propertyMap are logged and skipped.
         /// </summary>
         public virtual void UpdateSync(string propertyName)
         {
-            lock (thisLock2)
+            lock (updateSyncLock)
             {
                 if (!writeEnabled)
                 {
@@ -1041,7 +1041,7 @@ namespace Valrolor.DriveManager.ViewModel
         /// UpdateObjectDictionary do nothing while it is false.
         /// </summary>
         protected bool writeEnabled = true;
-        private readonly object thisLock3 = new object();
+        private readonly object writeLock = new object();
 
         // funzione che aggiorna l'object dictionary di una entry, 
         // in silent operation o write
@@ -1065,7 +1065,7 @@ namespace Valrolor.DriveManager.ViewModel
             if (MainWindowViewModel.UploadInProgress)
                 return true;
 
-            lock (thisLock3)
+            lock (writeLock)
             {
                 if (!writeEnabled)
                 {
