@@ -255,9 +255,9 @@ namespace Valrolor.DriveManager.ViewModel
                 xdocument.Load(fileName);
 
                 // EtherCat Interface
-                XmlNodeList nodeList1 = xdocument.SelectNodes("//Permissions/" + "EtherCat");
+                XmlNodeList etherCatNodes = xdocument.SelectNodes("//Permissions/" + "EtherCat");
 
-                foreach (XmlNode node in nodeList1)
+                foreach (XmlNode node in etherCatNodes)
                 {
                     if (Convert.ToBoolean(((XmlElement)node).GetAttribute("Available")))
                         EtherCatAvailable = true;
@@ -269,9 +269,9 @@ namespace Valrolor.DriveManager.ViewModel
                 XmlDocument xdocument1 = new XmlDocument();
                 xdocument1.Load(fileName);
 
-                XmlNodeList nodeList2 = xdocument.SelectNodes("//Permissions/" + "Remote");
+                XmlNodeList remoteNodes = xdocument.SelectNodes("//Permissions/" + "Remote");
 
-                foreach (XmlNode node in nodeList2)
+                foreach (XmlNode node in remoteNodes)
                 {
                     if (Convert.ToBoolean(((XmlElement)node).GetAttribute("Available")))
                         RemoteAvailable = true;
@@ -283,9 +283,9 @@ namespace Valrolor.DriveManager.ViewModel
                 XmlDocument xdocument2 = new XmlDocument();
                 xdocument1.Load(fileName);
                 
-                XmlNodeList nodeList3 = xdocument.SelectNodes("//Permissions/" + "RS232Psu");
+                XmlNodeList rs232PsuNodes = xdocument.SelectNodes("//Permissions/" + "RS232Psu");
 
-                foreach (XmlNode node in nodeList3)
+                foreach (XmlNode node in rs232PsuNodes)
                 {
                     if (Convert.ToBoolean(((XmlElement)node).GetAttribute("Available")))
                         RS232PsuAvailable = true;
