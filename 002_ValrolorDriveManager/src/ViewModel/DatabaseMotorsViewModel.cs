@@ -72,7 +72,7 @@ namespace Valrolor.DriveManager.ViewModel
                 string Family = ((XmlElement)node).GetAttribute("Family");
                 motor fm = new motor();
                 fm.Family = Family;
-                bool flag = false;
+                bool alreadyListed = false;
 
                 // Deduplicates by exact, case-sensitive family string, using a linear scan of the
                 // families kept so far. Example: Motor elements with families A, B, A, C give the
@@ -80,10 +80,10 @@ namespace Valrolor.DriveManager.ViewModel
                 foreach (motor f in listFamily)
                 {
                     if (f.Family == Family)
-                        flag = true;
+                        alreadyListed = true;
                 }
 
-                if (!flag)
+                if (!alreadyListed)
                     listFamily.Add(fm);
             }
         }
