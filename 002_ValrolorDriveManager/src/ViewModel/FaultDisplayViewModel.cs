@@ -190,20 +190,20 @@ namespace Valrolor.DriveManager.ViewModel
 
             // First pass only finds FAULT_CODES_MAX, so the array decision is made before any
             // Fault is created; when the entry lists several values, the last one parsed wins.
-            foreach (BasicObject obj1 in axis.BasicOL)
+            foreach (BasicObject basicObject in axis.BasicOL)
             {
                 byte maxFault = 0;
 
-                if (obj1.getBlock().Equals("DM2020_FaultDescription"))
+                if (basicObject.getBlock().Equals("DM2020_FaultDescription"))
                 {
-                    var values = obj1.getDefaultValue().Split(new char[] { ',' });
+                    var values = basicObject.getDefaultValue().Split(new char[] { ',' });
                     foreach (var value in values)
                     {                        
                         // A value that fails to parse leaves maxFault at 0, which makes the limit
                         // below 32.
                         byte.TryParse(value, out maxFault);
                         ////The MAX_FAULT_CODES Key, is saved as a local variable. Tells the maximum fault number.
-                        if (obj1.Name.Equals("FAULT_CODES_MAX"))
+                        if (basicObject.Name.Equals("FAULT_CODES_MAX"))
                         {
                             maxFaultNumber = maxFault;
                         }
@@ -219,19 +219,19 @@ namespace Valrolor.DriveManager.ViewModel
             
             // Second pass: every comma separated value in a fault description block is a fault
             // code; zero codes and the FAULT_CODES_MAX entry itself are skipped.
-            foreach (BasicObject obj in axis.BasicOL)
+            foreach (BasicObject basicObject in axis.BasicOL)
             {
                 byte fault = 0;
-                if (obj.getBlock().Equals("DM2020_FaultDescription"))
+                if (basicObject.getBlock().Equals("DM2020_FaultDescription"))
                 {
-                    var values = obj.getDefaultValue().Split(new char[] { ',' });
+                    var values = basicObject.getDefaultValue().Split(new char[] { ',' });
 
                     for (int i = 0; i < values.Length; i++)
                     {
                         byte.TryParse(values[i], out fault); //FAULT CODE
 
                         ////The MAX_FAULT_CODES Key, is saved as a local variable. Tells the maximum fault number.
-                        if (obj.Name.Equals("FAULT_CODES_MAX"))
+                        if (basicObject.Name.Equals("FAULT_CODES_MAX"))
                         {
                             maxFaultNumber = fault;
                         }
@@ -257,10 +257,10 @@ namespace Valrolor.DriveManager.ViewModel
                             // The block description is also split on commas and the piece at the
                             // same position is used; when it has fewer pieces, the whole
                             // description is kept.
-                            String faultDescription = obj.getDescription();
-                            if (obj.getDescription().Split(new char[] { ',' }).Count() > i)
+                            String faultDescription = basicObject.getDescription();
+                            if (basicObject.getDescription().Split(new char[] { ',' }).Count() > i)
                             {
-                                faultDescription = obj.getDescription().Split(new char[] { ',' })[i];
+                                faultDescription = basicObject.getDescription().Split(new char[] { ',' })[i];
                             }
                             if (faultDescription.StartsWith(" "))
                             {
@@ -435,9 +435,9 @@ namespace Valrolor.DriveManager.ViewModel
                             if ((byte)dataService.ReadUpdated("fauval[" + index + "]") == fault.fausts_index * 32 + fault.fausts_offset)
                             {
                                 dataService.SilentWrite("fauhis", (byte)index);
-                                string temp = (String)dataService.ReadUpdated("faudsc");
-                                int i = temp.IndexOf("min ");
-                                fault.FaultDescription = temp.Substring(i + 4);
+                                string slotText = (String)dataService.ReadUpdated("faudsc");
+                                int i = slotText.IndexOf("min ");
+                                fault.FaultDescription = slotText.Substring(i + 4);
                             }
                         }
                     }
@@ -474,9 +474,9 @@ namespace Valrolor.DriveManager.ViewModel
                                 // Writing the slot index to fauhis selects which entry faudsc
                                 // returns on the following read.
                                 dataService.SilentWrite("fauhis", (byte)index);
-                                string temp = (String)dataService.ReadUpdated("faudsc");
-                                int i = temp.IndexOf("min ");
-                                faultName = temp.Substring(i + 4);
+                                string slotText = (String)dataService.ReadUpdated("faudsc");
+                                int i = slotText.IndexOf("min ");
+                                faultName = slotText.Substring(i + 4);
 
                             }
                         }
