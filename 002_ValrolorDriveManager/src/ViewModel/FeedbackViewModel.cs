@@ -278,8 +278,8 @@ namespace Valrolor.DriveManager.ViewModel
                 this.sensorSelect = value;
                 if (this.writeEnabled)
                 {
-                    ushort text = (ushort)(Sensor_Select & ~STD_ITF_MASK);
-                    Sensor_Select = (ushort)(text | (ushort)sensorSelect);
+                    ushort otherBits = (ushort)(Sensor_Select & ~STD_ITF_MASK);
+                    Sensor_Select = (ushort)(otherBits | (ushort)sensorSelect);
                 }
                 this.OnPropertyChanged("SensorSelect");
             }
