@@ -251,12 +251,12 @@ namespace Valrolor.DriveManager.ViewModel
         /// </summary>
         private void ApplyCommandExecuted()
         {
-            FilterNotchTypeEnum aux = FilterType;
+            FilterNotchTypeEnum selectedType = FilterType;
 
             FilterType = FilterNotchTypeEnum.Filter_Disabled;
             UpdateObjectDictionary("FilterType", FilterType);
 
-            FilterType = aux;
+            FilterType = selectedType;
 
             ValuesModified = false;
             UpdateObjectDictionary("FilterType", FilterType);

@@ -305,14 +305,14 @@ namespace Valrolor.DriveManager.ViewModel
         /// </summary>
         private void ApplyCommandExecuted()
         {
-            FilterTypeEnum aux = FilterType;
+            FilterTypeEnum selectedType = FilterType;
 
             // Each FilterType set goes through the setter. Once isLoaded is true, this change also
             // sets ValuesModified.
             FilterType = FilterTypeEnum.Filter_Disabled;
             UpdateObjectDictionary("FilterType", FilterType);
 
-            FilterType = aux;
+            FilterType = selectedType;
 
             // This must come after the type is restored. Restoring the type can set ValuesModified
             // again, so clearing it earlier would leave apply enabled.
