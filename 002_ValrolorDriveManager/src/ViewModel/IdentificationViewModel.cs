@@ -1350,15 +1350,15 @@ namespace Valrolor.DriveManager.ViewModel
 
             public string DescriptionItem { get; set; }
 
-            public AddressInfo(UInt32 x, UInt16 escValue)
+            public AddressInfo(UInt32 escAddress, UInt16 escValue)
             {
-                this.EscAddress = x;
+                this.EscAddress = escAddress;
                 this.EscValue = escValue;
 
                 // An address that is not in the table leaves DescriptionItem null.
-                if (ESCDictionary.ContainsKey(x))
+                if (ESCDictionary.ContainsKey(escAddress))
                 {
-                    this.DescriptionItem = ESCDictionary[x];
+                    this.DescriptionItem = ESCDictionary[escAddress];
                 }
             }
 
