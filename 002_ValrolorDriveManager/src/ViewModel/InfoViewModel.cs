@@ -1452,18 +1452,18 @@ namespace Valrolor.DriveManager.ViewModel
                     }
                     try
                     {
-                        // The written file is read back record by record with IntelHex; maj counts
+                        // The written file is read back record by record with IntelHex; readCount counts
                         // the reads, and last keeps the type of the last record parsed, which is
                         // 1, the Intel HEX end-of-file type, for a complete file.
-                        StreamReader str = new StreamReader(saveDialog.FileName);
+                        StreamReader reader = new StreamReader(saveDialog.FileName);
                         IntelHex hex = new IntelHex();
                         IntelHexStructure data;
-                        int maj = 0;
+                        int readCount = 0;
                         int last = 0;
                         do
                         {
-                            maj++;
-                            data = hex.Read(str);
+                            readCount++;
+                            data = hex.Read(reader);
                             if (data != null) last = data.type;
                         } while (hex.Status == 0);
                         //check EndOfFile and if all data were copied
@@ -1473,11 +1473,11 @@ namespace Valrolor.DriveManager.ViewModel
                         }
                         else
                         {
-                            // The failure message ends with maj, the number of reads attempted
+                            // The failure message ends with readCount, the number of reads attempted
                             // before parsing stopped.
-                            MessageBox.Show(App.Current.MainWindow, UIStrings.DlgShowHexCorruptedText + maj + "!", UIStrings.DlgShowHexCorruptedTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(App.Current.MainWindow, UIStrings.DlgShowHexCorruptedText + readCount + "!", UIStrings.DlgShowHexCorruptedTitle, MessageBoxButton.OK, MessageBoxImage.Error);
                         }
-                        str.Close();
+                        reader.Close();
                     }
                     catch (Exception ex)
                     {
@@ -1904,11 +1904,11 @@ namespace Valrolor.DriveManager.ViewModel
             // BeginInit and EndInit surround the UriSource assignment because BitmapImage only
             // accepts it during initialisation; the image comes from the relative
             // Images/StopConn.png path.
-            BitmapImage bi3 = new BitmapImage(); 
-            bi3.BeginInit();
-            bi3.UriSource = new Uri("/Images/StopConn.png", UriKind.Relative);
-            bi3.EndInit();
-            return bi3;
+            BitmapImage image = new BitmapImage(); 
+            image.BeginInit();
+            image.UriSource = new Uri("/Images/StopConn.png", UriKind.Relative);
+            image.EndInit();
+            return image;
         }
 
         /// <summary>
