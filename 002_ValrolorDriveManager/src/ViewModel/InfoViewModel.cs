@@ -954,7 +954,7 @@ namespace Valrolor.DriveManager.ViewModel
             // the Refresh message.
             if (dialogService.ShowOpenFileDialog(this, openFileDialog) == System.Windows.Forms.DialogResult.OK)
             {
-                string temporary = string.Empty;
+                string convertedFilePath = string.Empty;
                 string localPath = System.IO.Path.GetDirectoryName(openFileDialog.FileName);
                 // The chosen file's folder becomes the new remembered folder, and the setting is
                 // saved only when it changed.
@@ -1002,7 +1002,7 @@ namespace Valrolor.DriveManager.ViewModel
                             // The converted document goes to a Dx2020\Gui folder under the
                             // user-level TEMP variable, with a name stamped down to the second, so
                             // the loader below can read it from a file path like an ordinary file.
-                            temporary = Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User) + "\\Dx2020\\Gui\\" + "_Converted_" + DateTime.Now.Year.ToString("0000") + "." + DateTime.Now.Month.ToString("00") + "." + DateTime.Now.Day.ToString("00") + "_" + DateTime.Now.Hour.ToString("00") + "." + DateTime.Now.Minute.ToString("00") + "." + DateTime.Now.Second.ToString("00") + ".xml";
+                            convertedFilePath = Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User) + "\\Dx2020\\Gui\\" + "_Converted_" + DateTime.Now.Year.ToString("0000") + "." + DateTime.Now.Month.ToString("00") + "." + DateTime.Now.Day.ToString("00") + "_" + DateTime.Now.Hour.ToString("00") + "." + DateTime.Now.Minute.ToString("00") + "." + DateTime.Now.Second.ToString("00") + ".xml";
                           
                             dialogService.ShowDialog<WaitDialog>(this, conversionTool);
                             // Conversion counts as successful only when a new document instance
@@ -1011,7 +1011,7 @@ namespace Valrolor.DriveManager.ViewModel
                             if (conversionTool.ConvertedDoc != null && conversionTool.ConvertedDoc != doc)
                             {
                                 doc = conversionTool.ConvertedDoc;
-                                doc.Save(temporary);
+                                doc.Save(convertedFilePath);
                                 converted = true;                                
                             }
                             else  //the conversion was impossible(conversionTool.ConvertedDoc==NULL)
@@ -1028,18 +1028,18 @@ namespace Valrolor.DriveManager.ViewModel
                         // ConfigurationHandler reads the parameters from FilePath, either the
                         // chosen file or the converted copy, and reports its outcome through
                         // Message, MessageTitle and Image.
-                        ConfigurationHandler wdvm = new ConfigurationHandler(axis);
-                        wdvm.Owner = this;
+                        ConfigurationHandler configurationHandler = new ConfigurationHandler(axis);
+                        configurationHandler.Owner = this;
 
                         if (sameVersion)
                         {
-                        wdvm.FilePath = openFileDialog.FileName;
-                        wdvm.BeginAsync();
+                        configurationHandler.FilePath = openFileDialog.FileName;
+                        configurationHandler.BeginAsync();
                         }
                         else if (converted)
                         {                            
-                            wdvm.FilePath = temporary;
-                            wdvm.BeginAsync();                            
+                            configurationHandler.FilePath = convertedFilePath;
+                            configurationHandler.BeginAsync();                            
                         }
                         else
                         {
@@ -1048,19 +1048,19 @@ namespace Valrolor.DriveManager.ViewModel
                         }
 
                         ServiceLocator.Resolve<IDialogService>();
-                        dialogService.ShowDialog<WaitDialog>(this, wdvm);
+                        dialogService.ShowDialog<WaitDialog>(this, configurationHandler);
                         // An empty Message means the handler has nothing to report, so no box is
                         // shown.
-                        if (!string.IsNullOrEmpty(wdvm.Message))
+                        if (!string.IsNullOrEmpty(configurationHandler.Message))
                         {
-                            MessageBox.Show(App.Current.MainWindow, wdvm.Message, wdvm.MessageTitle, MessageBoxButton.OK, wdvm.Image);
+                            MessageBox.Show(App.Current.MainWindow, configurationHandler.Message, configurationHandler.MessageTitle, MessageBoxButton.OK, configurationHandler.Image);
                         }
 
                         // The converted copy is removed once loading is over; if no conversion
-                        // ran, temporary never held a path.
-                        if (File.Exists(temporary))
+                        // ran, convertedFilePath never held a path.
+                        if (File.Exists(convertedFilePath))
                         {
-                            File.Delete(temporary);
+                            File.Delete(convertedFilePath);
                         }
                     }
                     else
