@@ -28,10 +28,10 @@ namespace Valrolor.DriveManager.ViewModel
       /// <summary>
       /// Называет элемент некоторой строкой.
       /// </summary>
-      /// <param name="v">Обозначение элемента.</param>
-      public DisplayStringAttribute(string v)
+      /// <param name="value">Обозначение элемента.</param>
+      public DisplayStringAttribute(string value)
       {
-         this.value = v;
+         this.value = value;
       }
 
       public DisplayStringAttribute()
