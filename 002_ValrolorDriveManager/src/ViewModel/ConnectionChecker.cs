@@ -296,16 +296,16 @@ namespace Valrolor.DriveManager.ViewModel
                                                             // disabled, and a tree view refresh is queued once
                                                             // per axis. The node is marked disabled after its
                                                             // axes, and later passes skip it.
-                                                            foreach (CommunicationNode _cn in mainWindowViewModel.NodeList)
+                                                            foreach (CommunicationNode listedNode in mainWindowViewModel.NodeList)
                                                             {
-                                                                if (_cn.NodeID == node.NodeID)
+                                                                if (listedNode.NodeID == node.NodeID)
                                                                 {
-                                                                    foreach (DriveAxis _da in _cn)
+                                                                    foreach (DriveAxis nodeAxis in listedNode)
                                                                     {
-                                                                        _da.IsDisabled = true;
+                                                                        nodeAxis.IsDisabled = true;
                                                                         _dispatcher.BeginInvoke(new MainWindowViewModel.RefreshTV(mainWindowViewModel.RefreshTreeView), false);
                                                                     }
-                                                                    _cn.IsNodeDisabled = true;
+                                                                    listedNode.IsNodeDisabled = true;
                                                                 }
                                                             }
                                                             // When disconnecting this gateway leaves the manager
