@@ -168,11 +168,11 @@ namespace Valrolor.DriveManager.ViewModel
 
 
                 default:
-                    SpeedFunctionGenerator tmpsfgView = new SpeedFunctionGenerator();
+                    SpeedFunctionGenerator speedFunctionGeneratorView = new SpeedFunctionGenerator();
                     ActiveViewModel = functionGeneratorViewModel;
-                    tmpsfgView.DataContext = ActiveViewModel;
+                    speedFunctionGeneratorView.DataContext = ActiveViewModel;
                     ActiveViewModel.RefreshContent();
-                    ActiveItem = tmpsfgView;
+                    ActiveItem = speedFunctionGeneratorView;
                     break;
             }
         }

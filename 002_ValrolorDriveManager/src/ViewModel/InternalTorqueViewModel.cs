@@ -227,11 +227,11 @@ namespace Valrolor.DriveManager.ViewModel
                     break;
 
                 default:
-                    CurrentFunctionGenerator TmpTFGView = new CurrentFunctionGenerator();
+                    CurrentFunctionGenerator torqueFunctionGeneratorView = new CurrentFunctionGenerator();
                     ActiveViewModel = functionGeneratorViewModel;
-                    TmpTFGView.DataContext = ActiveViewModel;
+                    torqueFunctionGeneratorView.DataContext = ActiveViewModel;
                     ActiveViewModel.RefreshContent();
-                    ActiveItem = TmpTFGView;
+                    ActiveItem = torqueFunctionGeneratorView;
                     break;
             }
         }

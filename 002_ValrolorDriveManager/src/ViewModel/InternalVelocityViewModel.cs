@@ -203,11 +203,11 @@ namespace Valrolor.DriveManager.ViewModel
                     break;
 
                 default:
-                    SpeedFunctionGenerator tmpsfgView = new SpeedFunctionGenerator();
+                    SpeedFunctionGenerator speedFunctionGeneratorView = new SpeedFunctionGenerator();
                     ActiveViewModel = functionGeneratorViewModel;
-                    tmpsfgView.DataContext = ActiveViewModel;
+                    speedFunctionGeneratorView.DataContext = ActiveViewModel;
                     ActiveViewModel.RefreshContent();
-                    ActiveItem = tmpsfgView;
+                    ActiveItem = speedFunctionGeneratorView;
                     break;
             }
         }
