@@ -954,7 +954,7 @@ namespace Valrolor.DriveManager.ViewModel
             // the Refresh message.
             if (dialogService.ShowOpenFileDialog(this, openFileDialog) == System.Windows.Forms.DialogResult.OK)
             {
-                string temporary = string.Empty;
+                string convertedFilePath = string.Empty;
                 string localPath = System.IO.Path.GetDirectoryName(openFileDialog.FileName);
                 // The chosen file's folder becomes the new remembered folder, and the setting is
                 // saved only when it changed.
@@ -1002,7 +1002,7 @@ namespace Valrolor.DriveManager.ViewModel
                             // The converted document goes to a Dx2020\Gui folder under the
                             // user-level TEMP variable, with a name stamped down to the second, so
                             // the loader below can read it from a file path like an ordinary file.
-                            temporary = Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User) + "\\Dx2020\\Gui\\" + "_Converted_" + DateTime.Now.Year.ToString("0000") + "." + DateTime.Now.Month.ToString("00") + "." + DateTime.Now.Day.ToString("00") + "_" + DateTime.Now.Hour.ToString("00") + "." + DateTime.Now.Minute.ToString("00") + "." + DateTime.Now.Second.ToString("00") + ".xml";
+                            convertedFilePath = Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.User) + "\\Dx2020\\Gui\\" + "_Converted_" + DateTime.Now.Year.ToString("0000") + "." + DateTime.Now.Month.ToString("00") + "." + DateTime.Now.Day.ToString("00") + "_" + DateTime.Now.Hour.ToString("00") + "." + DateTime.Now.Minute.ToString("00") + "." + DateTime.Now.Second.ToString("00") + ".xml";
                           
                             dialogService.ShowDialog<WaitDialog>(this, conversionTool);
                             // Conversion counts as successful only when a new document instance
@@ -1011,7 +1011,7 @@ namespace Valrolor.DriveManager.ViewModel
                             if (conversionTool.ConvertedDoc != null && conversionTool.ConvertedDoc != doc)
                             {
                                 doc = conversionTool.ConvertedDoc;
-                                doc.Save(temporary);
+                                doc.Save(convertedFilePath);
                                 converted = true;                                
                             }
                             else  //the conversion was impossible(conversionTool.ConvertedDoc==NULL)
@@ -1028,18 +1028,18 @@ namespace Valrolor.DriveManager.ViewModel
                         // ConfigurationHandler reads the parameters from FilePath, either the
                         // chosen file or the converted copy, and reports its outcome through
                         // Message, MessageTitle and Image.
-                        ConfigurationHandler wdvm = new ConfigurationHandler(axis);
-                        wdvm.Owner = this;
+                        ConfigurationHandler configurationHandler = new ConfigurationHandler(axis);
+                        configurationHandler.Owner = this;
 
                         if (sameVersion)
                         {
-                        wdvm.FilePath = openFileDialog.FileName;
-                        wdvm.BeginAsync();
+                        configurationHandler.FilePath = openFileDialog.FileName;
+                        configurationHandler.BeginAsync();
                         }
                         else if (converted)
                         {                            
-                            wdvm.FilePath = temporary;
-                            wdvm.BeginAsync();                            
+                            configurationHandler.FilePath = convertedFilePath;
+                            configurationHandler.BeginAsync();                            
                         }
                         else
                         {
@@ -1048,19 +1048,19 @@ namespace Valrolor.DriveManager.ViewModel
                         }
 
                         ServiceLocator.Resolve<IDialogService>();
-                        dialogService.ShowDialog<WaitDialog>(this, wdvm);
+                        dialogService.ShowDialog<WaitDialog>(this, configurationHandler);
                         // An empty Message means the handler has nothing to report, so no box is
                         // shown.
-                        if (!string.IsNullOrEmpty(wdvm.Message))
+                        if (!string.IsNullOrEmpty(configurationHandler.Message))
                         {
-                            MessageBox.Show(App.Current.MainWindow, wdvm.Message, wdvm.MessageTitle, MessageBoxButton.OK, wdvm.Image);
+                            MessageBox.Show(App.Current.MainWindow, configurationHandler.Message, configurationHandler.MessageTitle, MessageBoxButton.OK, configurationHandler.Image);
                         }
 
                         // The converted copy is removed once loading is over; if no conversion
-                        // ran, temporary never held a path.
-                        if (File.Exists(temporary))
+                        // ran, convertedFilePath never held a path.
+                        if (File.Exists(convertedFilePath))
                         {
-                            File.Delete(temporary);
+                            File.Delete(convertedFilePath);
                         }
                     }
                     else
@@ -1452,18 +1452,18 @@ namespace Valrolor.DriveManager.ViewModel
                     }
                     try
                     {
-                        // The written file is read back record by record with IntelHex; maj counts
+                        // The written file is read back record by record with IntelHex; readCount counts
                         // the reads, and last keeps the type of the last record parsed, which is
                         // 1, the Intel HEX end-of-file type, for a complete file.
-                        StreamReader str = new StreamReader(saveDialog.FileName);
+                        StreamReader reader = new StreamReader(saveDialog.FileName);
                         IntelHex hex = new IntelHex();
                         IntelHexStructure data;
-                        int maj = 0;
+                        int readCount = 0;
                         int last = 0;
                         do
                         {
-                            maj++;
-                            data = hex.Read(str);
+                            readCount++;
+                            data = hex.Read(reader);
                             if (data != null) last = data.type;
                         } while (hex.Status == 0);
                         //check EndOfFile and if all data were copied
@@ -1473,11 +1473,11 @@ namespace Valrolor.DriveManager.ViewModel
                         }
                         else
                         {
-                            // The failure message ends with maj, the number of reads attempted
+                            // The failure message ends with readCount, the number of reads attempted
                             // before parsing stopped.
-                            MessageBox.Show(App.Current.MainWindow, UIStrings.DlgShowHexCorruptedText + maj + "!", UIStrings.DlgShowHexCorruptedTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(App.Current.MainWindow, UIStrings.DlgShowHexCorruptedText + readCount + "!", UIStrings.DlgShowHexCorruptedTitle, MessageBoxButton.OK, MessageBoxImage.Error);
                         }
-                        str.Close();
+                        reader.Close();
                     }
                     catch (Exception ex)
                     {
@@ -1904,11 +1904,11 @@ namespace Valrolor.DriveManager.ViewModel
             // BeginInit and EndInit surround the UriSource assignment because BitmapImage only
             // accepts it during initialisation; the image comes from the relative
             // Images/StopConn.png path.
-            BitmapImage bi3 = new BitmapImage(); 
-            bi3.BeginInit();
-            bi3.UriSource = new Uri("/Images/StopConn.png", UriKind.Relative);
-            bi3.EndInit();
-            return bi3;
+            BitmapImage image = new BitmapImage(); 
+            image.BeginInit();
+            image.UriSource = new Uri("/Images/StopConn.png", UriKind.Relative);
+            image.EndInit();
+            return image;
         }
 
         /// <summary>
