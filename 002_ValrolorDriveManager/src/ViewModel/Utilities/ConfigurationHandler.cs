@@ -133,12 +133,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     specialLoad = true;
             }
 
-            // errors gathers the IDs whose write failed, for one log pass at the end. tmp holds
-            // the offline drvtrdstc entry and tmp2 the file's maxCurrent; both carry values from
+            // errors gathers the IDs whose write failed, for one log pass at the end. drvtrdstcEntry holds
+            // the offline drvtrdstc entry and fileMaxCurrent the file's maxCurrent; both carry values from
             // one Param to later ones.
             var errors = new List<string>();
-            ODEntry tmp = null;
-            ODEntry tmp2 = null;
+            ODEntry drvtrdstcEntry = null;
+            ODEntry fileMaxCurrent = null;
 
 
             // When the dictionary has cnfmod, it is set to 1 before the first parameter write and
@@ -167,17 +167,17 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 var value = param.GetAttribute("value");
 
                 //compares to the module's od 
-                var tmp3 = axisDataService.GetODEntry(id);
+                var odEntry = axisDataService.GetODEntry(id);
                 // An ID that is absent from this drive's dictionary is logged and skipped, so a
                 // file from a differently equipped drive loads in part instead of failing.
-                if (tmp3 == null)
+                if (odEntry == null)
                 {
                     log.Error("Parameter \"" + id + "\" not found");
                     continue;
                 }
 
                 //clones object
-                var objectToWrite = (ODEntry)tmp3.Clone();
+                var objectToWrite = (ODEntry)odEntry.Clone();
 
                 // These two IDs are never loaded; the export methods also leave them out.
                 if (objectToWrite.ID.Equals("analog_out3_offset") ||
@@ -185,12 +185,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     continue;
 
                 // The drive first receives maxCurrent as 1000, while the file's value waits in
-                // tmp2; the real value is written only after motorRatedCurrent or gridRatedCurrent
+                // fileMaxCurrent; the real value is written only after motorRatedCurrent or gridRatedCurrent
                 // passes the limit check below.
                 if (objectToWrite.ID.Equals("maxCurrent"))
                 {
-                    tmp2 = (ODEntry)tmp3.Clone();
-                    tmp2.setStringValue(value);
+                    fileMaxCurrent = (ODEntry)odEntry.Clone();
+                    fileMaxCurrent.setStringValue(value);
                     value = "1000";
                 }
                 // With specialLoad, names longer than 10 characters are cut: a 14-character
@@ -232,7 +232,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     objectToWrite.setStringValue(value);
                     axisDataService.Axis.OD.findObject("motorSensorType").setValue(sensorType);
                 }
-                // ReadUpdated refreshes tmp3 from the drive first. The file's words are then
+                // ReadUpdated refreshes odEntry from the drive first. The file's words are then
                 // parsed into the clone, and words 100 to 103 are copied back from the refreshed
                 // array, so the file never sets those four words.
                 if (objectToWrite.ID.Equals("drvtrdstc"))
@@ -243,7 +243,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
                     // Both casts require drvtrdstc to be a ushort array, and the indexing needs at
                     // least 104 words.
-                    var currentValue = (ushort[])tmp3.getValue();
+                    var currentValue = (ushort[])odEntry.getValue();
                     var toWrite = (ushort[])objectToWrite.getValue();
                     toWrite[100] = currentValue[100];
                     toWrite[101] = currentValue[101];
@@ -287,21 +287,21 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 // entries, and errors stays empty.
                 if (App.IsOffline)
                 {
-                    // tmp keeps the dictionary's drvtrdstc entry for later Params whose note reads
+                    // drvtrdstcEntry keeps the dictionary's drvtrdstc entry for later Params whose note reads
                     // Set Interface 1 or 2; those patch word 104 or 208, the first word of the
                     // second or third 104-word block.
                     if (objectToWrite.ID.Equals("drvtrdstc"))
-                        tmp = tmp3;
+                        drvtrdstcEntry = odEntry;
                     // The value passes through sbyte and then ushort, so a drvtrdtyp of 5 is
                     // stored as 5 and one of -1 as 65535. The patch needs a drvtrdstc Param
                     // earlier in the file; the exports insert such pairs after the drvtrdstc
                     // Param.
                     if (param.GetAttribute("note").Equals("Set Interface 1"))
-                        ((ushort[])tmp.getValue())[100 + 4] = (ushort)(sbyte)objectToWrite.getValue();
+                        ((ushort[])drvtrdstcEntry.getValue())[100 + 4] = (ushort)(sbyte)objectToWrite.getValue();
                     else if (param.GetAttribute("note").Equals("Set Interface 2"))
-                        ((ushort[])tmp.getValue())[100 + 4 + 104] = (ushort)(sbyte)objectToWrite.getValue();
+                        ((ushort[])drvtrdstcEntry.getValue())[100 + 4 + 104] = (ushort)(sbyte)objectToWrite.getValue();
                     else
-                        tmp3.setValue(objectToWrite.getValue());
+                        odEntry.setValue(objectToWrite.getValue());
                 }
                 else
                 {
@@ -326,25 +326,25 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                             errors.Add(objectToWrite.ID);
                         }
                         else if ((objectToWrite.ID.Equals("motorRatedCurrent") ||
-                            objectToWrite.ID.Equals("gridRatedCurrent")) && tmp2 != null)
+                            objectToWrite.ID.Equals("gridRatedCurrent")) && fileMaxCurrent != null)
                         {
                             // The limit scales the drive peak current by the rated current. With
-                            // driveCurrentPeak 10 and v 5000: 10/√2 = 7.071…, rounded to 7.07,
+                            // driveCurrentPeak 10 and ratedCurrent 5000: 10/√2 = 7.071…, rounded to 7.07,
                             // divided by 5 gives 1.414, times 1000 gives 1414. A file maxCurrent
                             // of 2000 exceeds this; 1200 does not.
-                            var v = (uint)objectToWrite.getValue();
+                            var ratedCurrent = (uint)objectToWrite.getValue();
                             // The result of ReadUpdated is unboxed as float, so driveCurrentPeak
                             // must hold a float value.
                             var driveMax = axisDataService.ReadUpdated("driveCurrentPeak");
                             double max = (float)driveMax;
                             max /= Math.Sqrt(2);
                             max = Math.Round(max, 2);
-                            max /= (v / (double)1000);
+                            max /= (ratedCurrent / (double)1000);
                             max *= 1000;
-                            // tmp2 is the maxCurrent captured earlier, so maxCurrent has to come
+                            // fileMaxCurrent is the maxCurrent captured earlier, so maxCurrent has to come
                             // before the rated-current entries in the file; the unboxing needs a
                             // 16-bit unsigned value.
-                            var motorMax = (ushort)tmp2.getValue();
+                            var motorMax = (ushort)fileMaxCurrent.getValue();
                            
                             var msVer= new SoftwareVersion(1, 0, 6);
                             // Above the limit, the listed configurations and V1_45_ND drives at
@@ -364,7 +364,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                                    Resources.UIStrings.dlgMotorCurrentIsBiggerThanDriveCurrent;
                                     MessageTitle = UIStrings.dlgWarning;
                                     Image = MessageBoxImage.Exclamation;
-                                    axisDataService.Write(tmp2.ID, tmp2.getValue());
+                                    axisDataService.Write(fileMaxCurrent.ID, fileMaxCurrent.getValue());
 
                                 }
                                 else
@@ -379,7 +379,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                             }
                             else
                             {
-                                axisDataService.Write(tmp2.ID, tmp2.getValue());
+                                axisDataService.Write(fileMaxCurrent.ID, fileMaxCurrent.getValue());
                             }
                         }
                     }
