@@ -630,7 +630,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     transducerNode?.ParentNode.InsertBefore(xmlElement, transducerNode);
                 }
 
-                var ith = new List<Transducer>();
+                var selectedList = new List<Transducer>();
                 // An interface of one of the two encoder types tested gets its own
                 // drvtrdnum/drvtrdtyp pair after drvtrdstc. Element 1 goes in first and element 0
                 // then goes directly after the node, so the pair reads num, typ. Later pairs land
@@ -638,28 +638,28 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 if (selectedTransducer.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     selectedTransducer.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith.Add(selectedTransducer);
-                    var interfaces2 = CreateTransducersSequence(xmlDoc, ith);
-                    transducerNode?.ParentNode.InsertAfter(interfaces2[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces2[0], transducerNode);
+                    selectedList.Add(selectedTransducer);
+                    var selectedPair = CreateTransducersSequence(xmlDoc, selectedList);
+                    transducerNode?.ParentNode.InsertAfter(selectedPair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(selectedPair[0], transducerNode);
                 }
-                var ith2 = new List<Transducer>();
+                var itf2List = new List<Transducer>();
                 if (itf_2.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_2.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith2.Add(itf_2);
-                    var interfaces3 = CreateTransducersSequence(xmlDoc, ith2);
-                    transducerNode?.ParentNode.InsertAfter(interfaces3[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces3[0], transducerNode);
+                    itf2List.Add(itf_2);
+                    var itf2Pair = CreateTransducersSequence(xmlDoc, itf2List);
+                    transducerNode?.ParentNode.InsertAfter(itf2Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf2Pair[0], transducerNode);
                 }
-                var ith3 = new List<Transducer>();
+                var itf3List = new List<Transducer>();
                 if (itf_3.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_3.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith3.Add(itf_3);
-                    var interfaces4 = CreateTransducersSequence(xmlDoc, ith3);
-                    transducerNode?.ParentNode.InsertAfter(interfaces4[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces4[0], transducerNode);
+                    itf3List.Add(itf_3);
+                    var itf3Pair = CreateTransducersSequence(xmlDoc, itf3List);
+                    transducerNode?.ParentNode.InsertAfter(itf3Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf3Pair[0], transducerNode);
                 }
             }
             else //drvtrdstc exists
@@ -1067,32 +1067,32 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 // For the two encoder types tested, the pair is inserted directly after the anchor
                 // in the order index 1 then index 0, giving num before typ; later interfaces end
                 // up closer to the anchor.
-                var ith = new List<Transducer>();
+                var itf1List = new List<Transducer>();
                 if (itf_1.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_1.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith.Add(itf_1);
-                    var interfaces2 = CreateTransducersSequenceForEsiStyle(xmlDoc, ith);
-                    transducerNode?.ParentNode.InsertAfter(interfaces2[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces2[0], transducerNode);
+                    itf1List.Add(itf_1);
+                    var itf1Pair = CreateTransducersSequenceForEsiStyle(xmlDoc, itf1List);
+                    transducerNode?.ParentNode.InsertAfter(itf1Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf1Pair[0], transducerNode);
                 }
-                var ith2 = new List<Transducer>();
+                var itf2List = new List<Transducer>();
                 if (itf_2.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_2.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith2.Add(itf_2);
-                    var interfaces3 = CreateTransducersSequenceForEsiStyle(xmlDoc, ith2);
-                    transducerNode?.ParentNode.InsertAfter(interfaces3[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces3[0], transducerNode);
+                    itf2List.Add(itf_2);
+                    var itf2Pair = CreateTransducersSequenceForEsiStyle(xmlDoc, itf2List);
+                    transducerNode?.ParentNode.InsertAfter(itf2Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf2Pair[0], transducerNode);
                 }
-                var ith3 = new List<Transducer>();
+                var itf3List = new List<Transducer>();
                 if (itf_3.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_3.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith3.Add(itf_3);
-                    var interfaces4 = CreateTransducersSequenceForEsiStyle(xmlDoc, ith3);
-                    transducerNode?.ParentNode.InsertAfter(interfaces4[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces4[0], transducerNode);
+                    itf3List.Add(itf_3);
+                    var itf3Pair = CreateTransducersSequenceForEsiStyle(xmlDoc, itf3List);
+                    transducerNode?.ParentNode.InsertAfter(itf3Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf3Pair[0], transducerNode);
                 }
             }
             //Update drvtrdstc
@@ -1510,30 +1510,30 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
             // Encoder pairs are added for itf_2 and then itf_1, each directly after the node, so
             // itf_1's pair ends up first after drvtrdstc.
-            var ith1 = new List<Transducer>();
+            var itf2List = new List<Transducer>();
             if (itf_2.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                 itf_2.Type == TransucerTypeEnum.ENDAT22)
             {
-                ith1.Add(itf_2);
-                var interfaces = CreateTransducersSequence(xmlDoc, ith1);
+                itf2List.Add(itf_2);
+                var itf2Pair = CreateTransducersSequence(xmlDoc, itf2List);
                 if (transducerNode != null)
                 {
-                    transducerNode.ParentNode.InsertAfter(interfaces[1], transducerNode);
-                    transducerNode.ParentNode.InsertAfter(interfaces[0], transducerNode);
+                    transducerNode.ParentNode.InsertAfter(itf2Pair[1], transducerNode);
+                    transducerNode.ParentNode.InsertAfter(itf2Pair[0], transducerNode);
                 }
             }
-            var ith2 = new List<Transducer>();
+            var itf1List = new List<Transducer>();
             if (itf_1.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                 itf_1.Type == TransucerTypeEnum.ENDAT22)
             {
-                ith2.Add(itf_1);
+                itf1List.Add(itf_1);
 
-                var interfaces2 = CreateTransducersSequence(xmlDoc, ith2);
+                var itf1Pair = CreateTransducersSequence(xmlDoc, itf1List);
 
                 if (transducerNode != null)
                 {
-                    transducerNode.ParentNode.InsertAfter(interfaces2[1], transducerNode);
-                    transducerNode.ParentNode.InsertAfter(interfaces2[0], transducerNode);
+                    transducerNode.ParentNode.InsertAfter(itf1Pair[1], transducerNode);
+                    transducerNode.ParentNode.InsertAfter(itf1Pair[0], transducerNode);
                 }
             }
 
