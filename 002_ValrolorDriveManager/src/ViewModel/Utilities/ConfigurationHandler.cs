@@ -669,7 +669,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 var drvtrdstc_temp = new ushort[104];
                 var drvtrdstc = new ushort[312];
 
-                var old_drvtr = new ushort[104];
+                var filteredDrvtrdstc = new ushort[104];
 
                 for (int i = 0; i < 312; i++)
                 {
@@ -685,7 +685,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 Array.Copy(drvtrdstc, 0, subDrvtr, 0, 104);
                 drvtrdstc_temp = generateFileValue(subDrvtr); //Itf 1
 
-                // Whether drvtrdstc[104] and drvtrdstc[208] exist decides whether old_drvtr holds
+                // Whether drvtrdstc[104] and drvtrdstc[208] exist decides whether filteredDrvtrdstc holds
                 // one, two or three filtered blocks, that is 104, 208 or 312 words.
                 if (axisDataService.Axis.OD.findObject("drvtrdstc[104]") != null)
                 {
@@ -699,22 +699,22 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         Array.Copy(drvtrdstc, 208, subDrvtr3, 0, 104);
                         var drvtrdstc_temp3 = generateFileValue(subDrvtr3); //Itf 3
 
-                        old_drvtr = new ushort[312];
-                        drvtrdstc_temp.CopyTo(old_drvtr, 0);
-                        drvtrdstc_temp2.CopyTo(old_drvtr, drvtrdstc_temp.Length);
-                        drvtrdstc_temp3.CopyTo(old_drvtr, drvtrdstc_temp.Length + drvtrdstc_temp2.Length);
+                        filteredDrvtrdstc = new ushort[312];
+                        drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
+                        drvtrdstc_temp2.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length);
+                        drvtrdstc_temp3.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length + drvtrdstc_temp2.Length);
                     }
                     else
                     {
-                        old_drvtr = new ushort[208];
-                        drvtrdstc_temp.CopyTo(old_drvtr, 0);
-                        drvtrdstc_temp2.CopyTo(old_drvtr, drvtrdstc_temp.Length);
+                        filteredDrvtrdstc = new ushort[208];
+                        drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
+                        drvtrdstc_temp2.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length);
                     }
                 }
                 else
                 {
-                    old_drvtr = new ushort[104];
-                    drvtrdstc_temp.CopyTo(old_drvtr, 0);
+                    filteredDrvtrdstc = new ushort[104];
+                    drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
                 }
 
                 foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
@@ -723,22 +723,22 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     {
                         var id = configParam.Attributes.GetNamedItem("ID").Value;
                         // Split on the brackets turns "drvtrdstc[57]" into "drvtrdstc", "57" and
-                        // "", so ind[1] is the word number.
+                        // "", so idParts[1] is the word number.
                         if (id.Contains("drvtrdstc["))
                         {
-                            var ind = id.Split('[', ']');
+                            var idParts = id.Split('[', ']');
                             // Params for the reserved words are removed; any other word takes its
                             // filtered value. For example, word 5 of a RESOLVER block becomes 0,
                             // while words 0 to 3 keep the drive's values.
-                            if (int.Parse(ind[1]) >= 100 && int.Parse(ind[1]) <= 103 ||
-                                int.Parse(ind[1]) >= 204 && int.Parse(ind[1]) <= 207 ||
-                                int.Parse(ind[1]) >= 308 && int.Parse(ind[1]) <= 311)
+                            if (int.Parse(idParts[1]) >= 100 && int.Parse(idParts[1]) <= 103 ||
+                                int.Parse(idParts[1]) >= 204 && int.Parse(idParts[1]) <= 207 ||
+                                int.Parse(idParts[1]) >= 308 && int.Parse(idParts[1]) <= 311)
                             {
                                 configParam.ParentNode.RemoveChild(configParam);
                             }
                             else
                             {
-                                var val = old_drvtr[int.Parse(ind[1])];
+                                var val = filteredDrvtrdstc[int.Parse(idParts[1])];
                                 configParam.Attributes.GetNamedItem("value").Value = val.ToString();
                             }
                         }
@@ -779,7 +779,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // reverse document order, and keeps the last matching anchor. Inserting each one right
             // after the anchor restores document order: A then B gives the list B, A, which yields
             // anchor, B and then anchor, A, B.
-            var list3 = new LinkedList<XmlNode>();
+            var paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -788,7 +788,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     {
                         // sensorSelectionCode moves behind the last drvtrdtyp Param or the last
                         // Param whose ID contains drvtrdstc.
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdtyp") ||
                         configParam.Attributes.GetNamedItem("ID").Value.Contains("drvtrdstc"))
@@ -797,7 +797,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 // Without an anchor, the gathered Params stay where they were.
                 if (insertBefore != null)
@@ -808,7 +808,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -819,7 +819,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     if (configParam.Attributes.GetNamedItem("ID").Value.Equals("aux1_in_select") ||
                         configParam.Attributes.GetNamedItem("ID").Value.Equals("aux2_in_select"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdtyp") ||
                         configParam.Attributes.GetNamedItem("ID").Value.Contains("drvtrdstc"))
@@ -828,7 +828,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 if (insertBefore != null)
                 {
@@ -838,7 +838,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -847,7 +847,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     // last poleDump[6] Param.
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("filterType"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("poleDump[6]"))
                     {
@@ -855,7 +855,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 if (insertBefore != null)
                 {
@@ -865,7 +865,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -875,7 +875,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     // feedB, feedA, followingErrorWindow.
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("feed"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("followingErrorWindow"))
                     {
@@ -883,7 +883,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 if (insertBefore != null)
                 {
@@ -893,7 +893,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -902,7 +902,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("locpdrmapnum") ||
                         configParam.Attributes.GetNamedItem("ID").Value.StartsWith("locpdtmapnum"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("locpdtmap[15]"))
                     {
@@ -910,7 +910,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 xmlNode.ParentNode.RemoveChild(xmlNode);
                 insertBefore.ParentNode.InsertAfter(xmlNode, insertBefore);
@@ -1104,7 +1104,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 var drvtrdstc_temp = new ushort[104];
                 var drvtrdstc = new ushort[312];
 
-                var old_drvtr = new ushort[104];
+                var filteredDrvtrdstc = new ushort[104];
 
                 for (int i = 0; i < 312; i++)
                 {
@@ -1132,22 +1132,22 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         Array.Copy(drvtrdstc, 208, subDrvtr3, 0, 104);
                         var drvtrdstc_temp3 = generateFileValue(subDrvtr3); //Itf 3
 
-                        old_drvtr = new ushort[312];
-                        drvtrdstc_temp.CopyTo(old_drvtr, 0);
-                        drvtrdstc_temp2.CopyTo(old_drvtr, drvtrdstc_temp.Length);
-                        drvtrdstc_temp3.CopyTo(old_drvtr, drvtrdstc_temp.Length + drvtrdstc_temp2.Length);
+                        filteredDrvtrdstc = new ushort[312];
+                        drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
+                        drvtrdstc_temp2.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length);
+                        drvtrdstc_temp3.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length + drvtrdstc_temp2.Length);
                     }
                     else
                     {
-                        old_drvtr = new ushort[208];
-                        drvtrdstc_temp.CopyTo(old_drvtr, 0);
-                        drvtrdstc_temp2.CopyTo(old_drvtr, drvtrdstc_temp.Length);
+                        filteredDrvtrdstc = new ushort[208];
+                        drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
+                        drvtrdstc_temp2.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length);
                     }
                 }
                 else
                 {
-                    old_drvtr = new ushort[104];
-                    drvtrdstc_temp.CopyTo(old_drvtr, 0);
+                    filteredDrvtrdstc = new ushort[104];
+                    drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
                 }
 
                 //Update drvtrdstc[0...311]
@@ -1177,7 +1177,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         {
                             // Data becomes the filtered word in BitConverter byte order; 0x1234 is
                             // written as "3412".
-                            var val = old_drvtr[index];
+                            var val = filteredDrvtrdstc[index];
                             initCmd.SelectSingleNode("Data").InnerText = GetHexString(val);
                         }
                         initCmd.SelectSingleNode("Comment").InnerText = "Set DriveTransducerStructure[" + index + "]";
@@ -1199,7 +1199,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         }
                         else
                         {
-                            var val = old_drvtr[index];
+                            var val = filteredDrvtrdstc[index];
                             initCmd.SelectSingleNode("Data").InnerText = GetHexString(val);
                         }
                         initCmd.SelectSingleNode("Comment").InnerText = "Set DriveTransducerStructure[" + index + "]";
@@ -1539,14 +1539,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // In this pass the anchor has to match drvtrdstc exactly, not by Contains.
             XmlNode insertBefore = null;
-            var list3 = new LinkedList<XmlNode>();
+            var paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
                 {
                     if (configParam.Attributes.GetNamedItem("ID").Value.Equals("sensorSelectionCode"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdtyp") ||
                              configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdstc"))
@@ -1555,7 +1555,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 if (xmlNode != null && insertBefore != null)
                 {
@@ -1565,7 +1565,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -1574,7 +1574,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         configParam.Attributes.GetNamedItem("ID").Value.Equals("aux2_in_select"))
                     {
                         if (configParam != null)
-                            list3.AddFirst(configParam);
+                            paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdtyp") ||
                              configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdstc"))
@@ -1584,7 +1584,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 // Without a drvtrdtyp or drvtrdstc Param the aux select Params stay where they
                 // are.
@@ -1596,7 +1596,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -1605,7 +1605,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     // pass that moves the feed Params.
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("filterType"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("poleDump[6]"))
                     {
@@ -1613,14 +1613,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 xmlNode.ParentNode.RemoveChild(xmlNode);
                 insertBefore.ParentNode.InsertAfter(xmlNode, insertBefore);
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -1630,7 +1630,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("locpdrmapnum") ||
                         configParam.Attributes.GetNamedItem("ID").Value.StartsWith("locpdtmapnum"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("locpdtmap[15]"))
                     {
@@ -1638,7 +1638,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 xmlNode.ParentNode.RemoveChild(xmlNode);
                 insertBefore.ParentNode.InsertAfter(xmlNode, insertBefore);
