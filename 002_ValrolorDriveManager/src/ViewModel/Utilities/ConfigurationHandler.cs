@@ -1691,43 +1691,43 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // document; the caller decides where they go. The order is drvtrdnum, then drvtrdtyp,
             // per interface.
             var resultList = new List<XmlElement>();
-            foreach (var c in config)
+            foreach (var transducer in config)
             {
                 //drvtrdnum
                 var drvtrdnum = xmldoc.CreateElement("Param");
-                var drvtrdnum0 = xmldoc.CreateAttribute("ID");
-                drvtrdnum0.Value = "drvtrdnum";
-                var drvtrdnum1 = xmldoc.CreateAttribute("type");
-                drvtrdnum1.Value = "UINT08";
-                var drvtrdnum2 = xmldoc.CreateAttribute("value");
+                var drvtrdnumId = xmldoc.CreateAttribute("ID");
+                drvtrdnumId.Value = "drvtrdnum";
+                var drvtrdnumType = xmldoc.CreateAttribute("type");
+                drvtrdnumType.Value = "UINT08";
+                var drvtrdnumValue = xmldoc.CreateAttribute("value");
                 // The written number is one above ItfNumber, while the note uses ItfNumber itself:
                 // interface 2 gives value "3" and the note "Select Interface 2".
-                drvtrdnum2.Value = (c.ItfNumber + 1).ToString();
-                var drvtrdnum3 = xmldoc.CreateAttribute("note");
-                drvtrdnum3.Value = "Select Interface " + c.ItfNumber;
-                drvtrdnum.Attributes.Append(drvtrdnum0);
-                drvtrdnum.Attributes.Append(drvtrdnum1);
-                drvtrdnum.Attributes.Append(drvtrdnum2);
-                drvtrdnum.Attributes.Append(drvtrdnum3);
+                drvtrdnumValue.Value = (transducer.ItfNumber + 1).ToString();
+                var drvtrdnumNote = xmldoc.CreateAttribute("note");
+                drvtrdnumNote.Value = "Select Interface " + transducer.ItfNumber;
+                drvtrdnum.Attributes.Append(drvtrdnumId);
+                drvtrdnum.Attributes.Append(drvtrdnumType);
+                drvtrdnum.Attributes.Append(drvtrdnumValue);
+                drvtrdnum.Attributes.Append(drvtrdnumNote);
                 resultList.Add(drvtrdnum);
 
                 //drvtrdtyp
                 var drvtrdtyp = xmldoc.CreateElement("Param");
-                var drvtrdtyp0 = xmldoc.CreateAttribute("ID");
-                drvtrdtyp0.Value = "drvtrdtyp";
-                var drvtrdtyp1 = xmldoc.CreateAttribute("type");
-                drvtrdtyp1.Value = "INT08";
-                var drvtrdtyp2 = xmldoc.CreateAttribute("value");
+                var drvtrdtypId = xmldoc.CreateAttribute("ID");
+                drvtrdtypId.Value = "drvtrdtyp";
+                var drvtrdtypType = xmldoc.CreateAttribute("type");
+                drvtrdtypType.Value = "INT08";
+                var drvtrdtypValue = xmldoc.CreateAttribute("value");
                 // The type is written as the ushort of its enum value; the note says Reset when
                 // that value is 0 and Set otherwise. LoadParameters offline looks for the "Set
                 // Interface 1" and "Set Interface 2" notes.
-                drvtrdtyp2.Value = ((ushort)c.Type).ToString();
-                var drvtrdtyp3 = xmldoc.CreateAttribute("note");
-                drvtrdtyp3.Value = (int)c.Type == 0 ? "Reset Interface " + c.ItfNumber : "Set Interface " + c.ItfNumber;
-                drvtrdtyp.Attributes.Append(drvtrdtyp0);
-                drvtrdtyp.Attributes.Append(drvtrdtyp1);
-                drvtrdtyp.Attributes.Append(drvtrdtyp2);
-                drvtrdtyp.Attributes.Append(drvtrdtyp3);
+                drvtrdtypValue.Value = ((ushort)transducer.Type).ToString();
+                var drvtrdtypNote = xmldoc.CreateAttribute("note");
+                drvtrdtypNote.Value = (int)transducer.Type == 0 ? "Reset Interface " + transducer.ItfNumber : "Set Interface " + transducer.ItfNumber;
+                drvtrdtyp.Attributes.Append(drvtrdtypId);
+                drvtrdtyp.Attributes.Append(drvtrdtypType);
+                drvtrdtyp.Attributes.Append(drvtrdtypValue);
+                drvtrdtyp.Attributes.Append(drvtrdtypNote);
                 resultList.Add(drvtrdtyp);
             }
 
@@ -1745,7 +1745,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // Produces the same two steps as InitCmds: #x6201 with ItfNumber plus one, and #x6202
             // with the type. Each command gets Transition IP and Ccs 1, like the entry commands.
             var result = new List<XmlElement>();
-            foreach (var c in config)
+            foreach (var transducer in config)
             {
                 //drvtrdnum
                 var drvtrdnum = xmldoc.CreateElement("InitCmd");
@@ -1761,7 +1761,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 drvtrdnumSubIndex.InnerText = "#x0";
                 var drvtrdnumData = xmldoc.CreateElement("Data");
                 // The byte is formatted as two hex digits: ItfNumber 2 gives "03".
-                drvtrdnumData.InnerText = GetHexString((byte)(c.ItfNumber + 1));
+                drvtrdnumData.InnerText = GetHexString((byte)(transducer.ItfNumber + 1));
                 var drvtrdnumComment = xmldoc.CreateElement("Comment");
                 drvtrdnumComment.InnerText = "Set drvtrdnum";
                 drvtrdnum.AppendChild(drvtrdnumTransition);
@@ -1789,7 +1789,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 drvtrdtypSubIndex.InnerText = "#x0";
                 var drvtrdtypData = xmldoc.CreateElement("Data");
                 // The sbyte cast writes a negative type in two's complement: -1 becomes "FF".
-                drvtrdtypData.InnerText = GetHexString((sbyte)c.Type);
+                drvtrdtypData.InnerText = GetHexString((sbyte)transducer.Type);
                 var drvtrdtypComment = xmldoc.CreateElement("Comment");
                 drvtrdtypComment.InnerText = "Set drvtrdtyp";
                 drvtrdtyp.AppendChild(drvtrdtypTransition);
