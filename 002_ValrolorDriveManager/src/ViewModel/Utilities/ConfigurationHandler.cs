@@ -1723,7 +1723,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 // Interface 1" and "Set Interface 2" notes.
                 drvtrdtypValue.Value = ((ushort)transducer.Type).ToString();
                 var drvtrdtypNote = xmldoc.CreateAttribute("note");
-                drvtrdtypNote.Value = (int)transducer.Type == 0 ? "Reset Interface " + transducer.ItfNumber : "Set Interface " + transducer.ItfNumber;
+                drvtrdtypNote.Value = transducer.Type == TransucerTypeEnum.NO_TRANSDUCER ? "Reset Interface " + transducer.ItfNumber : "Set Interface " + transducer.ItfNumber;
                 drvtrdtyp.Attributes.Append(drvtrdtypId);
                 drvtrdtyp.Attributes.Append(drvtrdtypType);
                 drvtrdtyp.Attributes.Append(drvtrdtypValue);
