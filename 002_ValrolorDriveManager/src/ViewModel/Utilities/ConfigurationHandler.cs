@@ -2046,36 +2046,36 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(sbyte obj)
+        private static string GetHexString(sbyte value)
         {
             // Negative values come out in two's complement: -1 gives "FF" and 10 gives "0A".
-            return obj.ToString("X2");
+            return value.ToString("X2");
         }
 
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(byte obj)
+        private static string GetHexString(byte value)
         {
             // 200 gives "C8".
-            return obj.ToString("X2");
+            return value.ToString("X2");
         }
 
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(uint obj)
+        private static string GetHexString(uint value)
         {
             // Bytes follow BitConverter order, least significant first on a little-endian machine:
             // 0x12345678 gives "78563412".
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2086,14 +2086,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(int obj)
+        private static string GetHexString(int value)
         {
             // Two's complement bytes, least significant first on a little-endian machine: -2 gives
             // "FEFFFFFF".
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2104,14 +2104,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(ushort obj)
+        private static string GetHexString(ushort value)
         {
             // 0x1234 gives "3412" on a little-endian machine; the per-word drvtrdstc Data uses
             // this form.
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2122,16 +2122,16 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(byte[] obj)
+        private static string GetHexString(byte[] value)
         {
             // Bytes are concatenated in array order: {0x01, 0xAB} gives "01AB".
             var strHex = string.Empty;
-            for (var i = 0; i < obj.Count(); i++)
+            for (var i = 0; i < value.Count(); i++)
             {
 
-                strHex += obj[i].ToString("X2");
+                strHex += value[i].ToString("X2");
 
             }
 
@@ -2140,16 +2140,16 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(ushort[] obj)
+        private static string GetHexString(ushort[] value)
         {
             // Each word adds its own bytes in BitConverter order: {0x0102, 0x0003} gives
             // "02010300" on a little-endian machine.
             var strHex = string.Empty;
-            for (var i = 0; i < obj.Count(); i++)
+            for (var i = 0; i < value.Count(); i++)
             {
-                foreach (var b in BitConverter.GetBytes(obj[i]))
+                foreach (var b in BitConverter.GetBytes(value[i]))
                 {
                     strHex += ((ushort)b).ToString("X2");
                 }
@@ -2161,13 +2161,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(short obj)
+        private static string GetHexString(short value)
         {
             // -1 gives "FFFF".
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2178,14 +2178,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(float obj)
+        private static string GetHexString(float value)
         {
             // The IEEE single-precision bits are written in BitConverter order: 1.0f, whose bits
             // are 0x3F800000, gives "0000803F" on a little-endian machine.
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
