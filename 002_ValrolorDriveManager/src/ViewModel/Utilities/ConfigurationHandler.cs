@@ -2208,13 +2208,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             var datatype = clone.getDataType();
             // Only a full entry with more than one element takes the array path; a sub-entry, and
             // type 9 at any count, is formatted as a single value.
-            if (!(clone is ODSubEntry) && clone.getElementNumber() > 1 && datatype != 9)
+            if (!(clone is ODSubEntry) && clone.getElementNumber() > 1 && datatype != ODEntry.DATA_TYPE_CHR)
             {
-                if (datatype == 6)
+                if (datatype == ODEntry.DATA_TYPE_U16)
                 {
                     result = GetHexString((ushort[])clone.getValue());
                 }
-                else if (datatype == 5)
+                else if (datatype == ODEntry.DATA_TYPE_U08)
                 {
                     var field = (byte[])clone.getValue();
                     // Byte arrays are formatted from getBytes rather than from the value.
@@ -2227,28 +2227,28 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             {
                 switch (datatype)
                 {
-                    case 2:
+                    case ODEntry.DATA_TYPE_S08:
                         result = GetHexString((sbyte)clone.getValue());
                         break;
-                    case 5:
+                    case ODEntry.DATA_TYPE_U08:
                         result = GetHexString((byte)clone.getValue());
                         break;
-                    case 3:
+                    case ODEntry.DATA_TYPE_S16:
                         result = GetHexString((short)clone.getValue());
                         break;
-                    case 6:
+                    case ODEntry.DATA_TYPE_U16:
                         result = GetHexString((ushort)clone.getValue());
                         break;
-                    case 4:
+                    case ODEntry.DATA_TYPE_S32:
                         result = GetHexString((int)clone.getValue());
                         break;
-                    case 7:
+                    case ODEntry.DATA_TYPE_U32:
                         result = GetHexString((uint)clone.getValue());
                         break;
-                    case 8:
+                    case ODEntry.DATA_TYPE_F32:
                         result = GetHexString((float)clone.getValue());
                         break;
-                    case 9:
+                    case ODEntry.DATA_TYPE_CHR:
                         result = GetHexString((string)clone.getValue());
                         break;
                 }
