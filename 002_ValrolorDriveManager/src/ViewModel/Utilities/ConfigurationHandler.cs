@@ -430,17 +430,17 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // FirmwareVersion
             var firmwareVersion = xmlDoc.CreateElement("FirmwareVersion");
-            var fv = xmlDoc.CreateAttribute("ID");
+            var firmwareVersionId = xmlDoc.CreateAttribute("ID");
             // FirmwareVersion and DriveSize both need mansfwver and drvsizdsc in the dictionary,
             // each holding a string.
-            fv.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
-            firmwareVersion.Attributes.Append(fv);
+            firmwareVersionId.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
+            firmwareVersion.Attributes.Append(firmwareVersionId);
             root.AppendChild(firmwareVersion);
 
             var driveSize = xmlDoc.CreateElement("DriveSize");
-            var ds = xmlDoc.CreateAttribute("ID");
-            ds.Value = (string)axisDataService.Axis.OD.findObject("drvsizdsc").getValue();
-            driveSize.Attributes.Append(ds);
+            var driveSizeId = xmlDoc.CreateAttribute("ID");
+            driveSizeId.Value = (string)axisDataService.Axis.OD.findObject("drvsizdsc").getValue();
+            driveSize.Attributes.Append(driveSizeId);
             root.AppendChild(driveSize);
 
             //Parameters
@@ -499,15 +499,15 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // FirmwareVersion
             var firmwareVersion = xmlDoc.CreateElement("FirmwareVersion");
-            var fv = xmlDoc.CreateAttribute("ID");
-            fv.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
-            firmwareVersion.Attributes.Append(fv);
+            var firmwareVersionId = xmlDoc.CreateAttribute("ID");
+            firmwareVersionId.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
+            firmwareVersion.Attributes.Append(firmwareVersionId);
             root.AppendChild(firmwareVersion);
 
             var driveSize = xmlDoc.CreateElement("DriveSize");
-            var ds = xmlDoc.CreateAttribute("ID");
-            ds.Value = (string)axisDataService.Axis.OD.findObject("drvsizdsc").getValue();
-            driveSize.Attributes.Append(ds);
+            var driveSizeId = xmlDoc.CreateAttribute("ID");
+            driveSizeId.Value = (string)axisDataService.Axis.OD.findObject("drvsizdsc").getValue();
+            driveSize.Attributes.Append(driveSizeId);
             root.AppendChild(driveSize);
 
             //Parameters
@@ -590,12 +590,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
                             var id = configParam.Attributes.GetNamedItem("ID").Value;
                             var value = configParam.Attributes.GetNamedItem("value").Value;
-                            var i = axisDataService.Axis.OD.findObject(id);
-                            var tmp = (ODEntry)i.Clone();
-                            tmp.setStringValue(value);
+                            var drvtrdstcEntry = axisDataService.Axis.OD.findObject(id);
+                            var fileEntry = (ODEntry)drvtrdstcEntry.Clone();
+                            fileEntry.setStringValue(value);
                             // The Transducer objects are built from the dictionary's array, which
                             // UpdateAndAppendEntry refreshed from the drive moments earlier.
-                            var drvtrdstc = (ushort[])i.getValue();
+                            var drvtrdstc = (ushort[])drvtrdstcEntry.getValue();
                             selectedTransducer = new Transducer(drvtrdstc, 0);
                             string transducerValues;
                             // The Param value is replaced by the Transducer texts joined with ",
@@ -1024,10 +1024,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                             {
                                 var value = configParam.SelectSingleNode("Data").InnerText;
                                 transducerNode = configParam;
-                                var i = axisDataService.Axis.OD.findObject(25201, 0);
-                                var tmp = (ODEntry)i.Clone();
-                                tmp.setStringValue(value);
-                                var drvtrdstc = (ushort[])i.getValue();
+                                var drvtrdstcEntry = axisDataService.Axis.OD.findObject(25201, 0);
+                                var fileEntry = (ODEntry)drvtrdstcEntry.Clone();
+                                fileEntry.setStringValue(value);
+                                var drvtrdstc = (ushort[])drvtrdstcEntry.getValue();
                                 itf_1 = new Transducer(drvtrdstc, 0);
                                 string transducerValues;
                                 // As in SaveConfiguration, an array longer than 104 words gives
@@ -1399,9 +1399,9 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // FirmwareVersion
             var firmwareVersion = xmlDoc.CreateElement("FirmwareVersion");
-            var fv = xmlDoc.CreateAttribute("ID");
-            fv.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
-            firmwareVersion.Attributes.Append(fv);
+            var firmwareVersionId = xmlDoc.CreateAttribute("ID");
+            firmwareVersionId.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
+            firmwareVersion.Attributes.Append(firmwareVersionId);
             root.AppendChild(firmwareVersion);
 
             //Parameters
@@ -1457,10 +1457,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     transducerNode = configParam;
                     var id = configParam.Attributes.GetNamedItem("ID").Value;
                     var value = configParam.Attributes.GetNamedItem("value").Value;
-                    var i = axisDataService.Axis.OD.findObject(id);
-                    var tmp = (ODEntry)i.Clone();
-                    tmp.setStringValue(value);
-                    var drvtrdstc = (ushort[])i.getValue();
+                    var drvtrdstcEntry = axisDataService.Axis.OD.findObject(id);
+                    var fileEntry = (ODEntry)drvtrdstcEntry.Clone();
+                    fileEntry.setStringValue(value);
+                    var drvtrdstc = (ushort[])drvtrdstcEntry.getValue();
                     var transValue = string.Empty;
                     // The DS-family configurations trim the array to 104 words and build a single
                     // Transducer for interface 0, kept in itf_3; the value is its text alone.
