@@ -20,15 +20,15 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             set
             {
                 strutturona = value;
-                Byte[] tmp = new Byte[4];
-                uint g = 0;
+                Byte[] bytes = new Byte[4];
+                uint incsPerRev = 0;
                 {
-                    tmp[0] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET] & 255);
-                    tmp[1] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET] >> 8) & 255);
-                    tmp[2] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] & 255);
-                    tmp[3] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] >> 8) & 255);
-                    g = (uint)BitConverter.ToInt32(tmp, 0);
-                    IncrementsPerRevolution = g;
+                    bytes[0] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET] & 255);
+                    bytes[1] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET] >> 8) & 255);
+                    bytes[2] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] & 255);
+                    bytes[3] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] >> 8) & 255);
+                    incsPerRev = (uint)BitConverter.ToInt32(bytes, 0);
+                    IncrementsPerRevolution = incsPerRev;
                 }
             }
         }

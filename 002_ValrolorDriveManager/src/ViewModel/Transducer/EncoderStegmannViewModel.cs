@@ -21,17 +21,17 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             set
             {
                 strutturona = value;
-                Byte[] tmp = new Byte[4];
-                uint g = 0;
+                Byte[] bytes = new Byte[4];
+                uint incsPerRev = 0;
                 {
                     PeriodPerRevolution = strutturona[optionOffset + PERIOD_PER_REV_OFFSET + offsetForNewSwVersion];
                     EncoderTemperature = strutturona[optionOffset + TEMPERATURE_OFFSET + offsetForNewSwVersion];
-                    tmp[0] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET] & 255);
-                    tmp[1] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET] >> 8) & 255);
-                    tmp[2] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] & 255);
-                    tmp[3] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] >> 8) & 255);
-                    g = (uint)BitConverter.ToInt32(tmp, 0);
-                    IncrementsPerRevolution = g;
+                    bytes[0] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET] & 255);
+                    bytes[1] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET] >> 8) & 255);
+                    bytes[2] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] & 255);
+                    bytes[3] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] >> 8) & 255);
+                    incsPerRev = (uint)BitConverter.ToInt32(bytes, 0);
+                    IncrementsPerRevolution = incsPerRev;
                 }
                 {
                     if (Axis.SWVersion.Configuration == SoftwareConfiguration.DI2020 && IsThetaOffsetAvailable && Axis.OD.findObject("theta_offset") != null)
@@ -42,11 +42,11 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                     {
                         if (IsThetaOffsetAvailable)
                         {
-                            tmp[0] = (byte)(strutturona[optionOffset + THETA_OFFSET_OFFSET] & 255);
-                            tmp[1] = (byte)((strutturona[optionOffset + THETA_OFFSET_OFFSET] >> 8) & 255);
-                            tmp[2] = (byte)(strutturona[optionOffset + THETA_OFFSET_OFFSET + 1] & 255);
-                            tmp[3] = (byte)((strutturona[optionOffset + THETA_OFFSET_OFFSET + 1] >> 8) & 255);
-                            EncoderThetaOffset = (float)BitConverter.ToSingle(tmp, 0);
+                            bytes[0] = (byte)(strutturona[optionOffset + THETA_OFFSET_OFFSET] & 255);
+                            bytes[1] = (byte)((strutturona[optionOffset + THETA_OFFSET_OFFSET] >> 8) & 255);
+                            bytes[2] = (byte)(strutturona[optionOffset + THETA_OFFSET_OFFSET + 1] & 255);
+                            bytes[3] = (byte)((strutturona[optionOffset + THETA_OFFSET_OFFSET + 1] >> 8) & 255);
+                            EncoderThetaOffset = (float)BitConverter.ToSingle(bytes, 0);
                         }
                     }
                 }

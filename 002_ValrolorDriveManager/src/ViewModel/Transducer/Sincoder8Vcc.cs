@@ -40,15 +40,15 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                 if (value != null)
                 {
                     strutturona = value;
-                    var x = new byte[4];
-                    UInt32 IPR = 0;
+                    var bytes = new byte[4];
+                    UInt32 incsPerRev = 0;
 
-                    x[0] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET] & 0x00ff);
-                    x[1] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET] >> 8) & 0x00ff);
-                    x[2] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] & 0x00ff);
-                    x[3] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] >> 8) & 0x00ff);
-                    IPR = (UInt32)BitConverter.ToInt32(x, 0);
-                    IncrementsPerRevolution = IPR;
+                    bytes[0] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET] & 0x00ff);
+                    bytes[1] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET] >> 8) & 0x00ff);
+                    bytes[2] = (byte)(strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] & 0x00ff);
+                    bytes[3] = (byte)((strutturona[optionOffset + INCS_PER_REV_OFFSET + 1] >> 8) & 0x00ff);
+                    incsPerRev = (UInt32)BitConverter.ToInt32(bytes, 0);
+                    IncrementsPerRevolution = incsPerRev;
                 }
             }
         }
