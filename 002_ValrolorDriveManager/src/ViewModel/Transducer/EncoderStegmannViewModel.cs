@@ -46,7 +46,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
                             bytes[1] = (byte)((strutturona[optionOffset + THETA_OFFSET_OFFSET] >> 8) & 255);
                             bytes[2] = (byte)(strutturona[optionOffset + THETA_OFFSET_OFFSET + 1] & 255);
                             bytes[3] = (byte)((strutturona[optionOffset + THETA_OFFSET_OFFSET + 1] >> 8) & 255);
-                            EncoderThetaOffset = (float)BitConverter.ToSingle(bytes, 0);
+                            EncoderThetaOffset = BitConverter.ToSingle(bytes, 0);
                         }
                     }
                 }
