@@ -340,32 +340,32 @@ namespace Valrolor.DriveManager.ViewModel.Communication
 
         private void EditPDOCommandExecuted()
         {
-            DriveAxis a;
+            DriveAxis mappingAxis;
             // Index strings containing "01" or "03" (0x1601, 0x1603, 0x1A01, 0x1A03) use the
             // second axis when present; none of the even indexes contains either substring.
             if ((SelectedMapping.Index.Contains("01") || SelectedMapping.Index.Contains("03")) && slaveAxis!=null)
-                a = slaveAxis;
+                mappingAxis = slaveAxis;
             else
-                a = Axis;
+                mappingAxis = Axis;
             // The budget adds back the edited entry's own bits: 6 bytes used with a 16-bit entry
             // gives 64 - 48 + 16 = 32 bits, so the entry can be replaced by one up to that size.
-            PDOViewModel v = new PDOViewModel(a, SelectedMapping.Direction, 
+            PDOViewModel pdoViewModel = new PDOViewModel(mappingAxis, SelectedMapping.Direction, 
                 64 - SelectedMapping.ByteSize * 8 + selectedPDO.BitSize);
             // Preselects the first list object whose PDOContent is == to the current entry's, so
             // the dialog opens on the present signal.
-            foreach (PDO obj in v.ObjectList)
+            foreach (PDO pdo in pdoViewModel.ObjectList)
             {
-                if (obj.PDOContent == selectedPDO.PDOContent)
+                if (pdo.PDOContent == selectedPDO.PDOContent)
                 {
-                    v.SelectedObject = obj;
+                    pdoViewModel.SelectedObject = pdo;
                     break;
                 }
             }
-            if (dialogService.ShowDialog<PDOView>(this, v) == true)
+            if (dialogService.ShowDialog<PDOView>(this, pdoViewModel) == true)
             {
                 // On confirmation the entry keeps its place and only its content changes; the
                 // mapping is then rewritten on the drive.
-                selectedPDO.PDOContent = v.SelectedObject.PDOContent;
+                selectedPDO.PDOContent = pdoViewModel.SelectedObject.PDOContent;
                 SelectedMapping.WriteContent();
             }
         }
@@ -419,14 +419,14 @@ namespace Valrolor.DriveManager.ViewModel.Communication
 
         private void AddPDOCommandExecuted()
         {
-            DriveAxis a;
+            DriveAxis mappingAxis;
             if ((SelectedMapping.Index.Contains("01") || SelectedMapping.Index.Contains("03")) && slaveAxis != null)
-                a = slaveAxis;
+                mappingAxis = slaveAxis;
             else
-                a = Axis;
+                mappingAxis = Axis;
             // Free bits: a mapping using 8 bytes yields 0, and one using 3 bytes yields 40.
-            PDOViewModel v = new PDOViewModel(a, SelectedMapping.Direction, 64 - SelectedMapping.ByteSize * 8);
-            if (dialogService.ShowDialog<PDOView>(this, v) == true)
+            PDOViewModel pdoViewModel = new PDOViewModel(mappingAxis, SelectedMapping.Direction, 64 - SelectedMapping.ByteSize * 8);
+            if (dialogService.ShowDialog<PDOView>(this, pdoViewModel) == true)
             {
                 PDO pdo = null;
                 byte i = 0;
@@ -448,7 +448,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication
                     tx = Int16.Parse(selectedMapping.Index.Replace("0x", ""), System.Globalization.NumberStyles.HexNumber);
                     pdo = new TxPDO(Axis, tx, i);
                 }
-                pdo.PDOContent = v.SelectedObject.PDOContent;
+                pdo.PDOContent = pdoViewModel.SelectedObject.PDOContent;
                 SelectedMapping.Insert(i, pdo);
                 SelectedMapping.WriteContent();
             }

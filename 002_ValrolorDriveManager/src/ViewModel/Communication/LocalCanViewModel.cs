@@ -283,17 +283,17 @@ namespace Valrolor.DriveManager.ViewModel.Communication
 
         private void AddPDOCommandExecuted()
         {
-            DriveAxis a;
+            DriveAxis mappingAxis;
             // Indexes are hex strings; a mapping whose index contains "03" (0x1603 or 0x1A03)
             // takes its signals from the second axis when one exists.
             if (ecatCanSelectedMapping.Index.Contains("03") && slaveAxis!=null)
-                a = slaveAxis;
+                mappingAxis = slaveAxis;
             else
-                a = Axis;
+                mappingAxis = Axis;
             // The last argument is the free bit budget: a mapping that uses 5 bytes leaves 64 - 40
             // = 24 bits for the new signal.
-            PDOViewModel v = new PDOViewModel(a, ecatCanSelectedMapping.Direction, 64 - ecatCanSelectedMapping.ByteSize * 8);
-            if (dialogService.ShowDialog<PDOView>(this, v) == true)
+            PDOViewModel pdoViewModel = new PDOViewModel(mappingAxis, ecatCanSelectedMapping.Direction, 64 - ecatCanSelectedMapping.ByteSize * 8);
+            if (dialogService.ShowDialog<PDOView>(this, pdoViewModel) == true)
             {
                 PDO pdo = null;
                 byte i=0;
@@ -318,7 +318,7 @@ namespace Valrolor.DriveManager.ViewModel.Communication
                 }
                 // Only the chosen object's content is copied from the dialog; the entry is then
                 // inserted at i and the mapping rewritten on the drive.
-                pdo.PDOContent = v.SelectedObject.PDOContent;
+                pdo.PDOContent = pdoViewModel.SelectedObject.PDOContent;
                 EcatCanSelectedMapping.Insert(i, pdo);
                 EcatCanSelectedMapping.WriteContent();
             }
