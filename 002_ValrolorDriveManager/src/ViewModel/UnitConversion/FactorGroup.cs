@@ -1986,8 +1986,8 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             set
             {
                 functionSpeed1 = value;
-                float value2 = (float)(functionSpeed1 * velocityUser2Rpm_trdVel);
-                sdoHandler.SDODownload(functionSpeed1Entry, value2);
+                float driveValue = (float)(functionSpeed1 * velocityUser2Rpm_trdVel);
+                sdoHandler.SDODownload(functionSpeed1Entry, driveValue);
                 this.OnPropertyChanged("FunctionSpeed1");
             }
         }
@@ -2002,8 +2002,8 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             set
             {
                 functionSpeed2 = value;
-                float value2 = (float)(functionSpeed2 * velocityUser2Rpm_trdVel);
-                sdoHandler.SDODownload(functionSpeed2Entry, value2);
+                float driveValue = (float)(functionSpeed2 * velocityUser2Rpm_trdVel);
+                sdoHandler.SDODownload(functionSpeed2Entry, driveValue);
                 this.OnPropertyChanged("FunctionSpeed2");
             }
         }
@@ -2033,11 +2033,11 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             {
                 return;
             }
-            float tempVal1 = (float)functionSpeed1Entry.getValue();
-            float tempVal2 = (float)functionSpeed2Entry.getValue();
-            functionSpeed1 = tempVal1 * velocityRpm2User_trdVel;
+            float driveSpeed1 = (float)functionSpeed1Entry.getValue();
+            float driveSpeed2 = (float)functionSpeed2Entry.getValue();
+            functionSpeed1 = driveSpeed1 * velocityRpm2User_trdVel;
             functionSpeed1 = Math.Round(functionSpeed1, 2);
-            functionSpeed2 = tempVal2 * velocityRpm2User_trdVel;
+            functionSpeed2 = driveSpeed2 * velocityRpm2User_trdVel;
             functionSpeed2 = Math.Round(functionSpeed2, 2);
             this.OnPropertyChanged("FunctionSpeed1");
             this.OnPropertyChanged("FunctionSpeed2");
@@ -2053,8 +2053,8 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             set
             {
                 functionAcceleration = value;
-                float value2 = (float)(functionAcceleration * accelerationUser2Rpm_trdVel);
-                sdoHandler.SDODownload(functionAccelerationEntry, value2);
+                float driveValue = (float)(functionAcceleration * accelerationUser2Rpm_trdVel);
+                sdoHandler.SDODownload(functionAccelerationEntry, driveValue);
                 this.OnPropertyChanged("FunctionAcceleration");
             }
         }
@@ -2069,8 +2069,8 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             set
             {
                 functionDeceleration = value;
-                float value2 = (float)(functionDeceleration * accelerationUser2Rpm_trdVel);
-                sdoHandler.SDODownload(functionDecelerationEntry, value2);
+                float driveValue = (float)(functionDeceleration * accelerationUser2Rpm_trdVel);
+                sdoHandler.SDODownload(functionDecelerationEntry, driveValue);
                 this.OnPropertyChanged("FunctionDeceleration");
             }
         }
@@ -2100,11 +2100,11 @@ namespace Valrolor.DriveManager.ViewModel.UnitConversion
             {
                 return;
             }
-            float tempVal1 = (float)functionAccelerationEntry.getValue();
-            float tempVal2 = (float)functionDecelerationEntry.getValue();
-            functionAcceleration = tempVal1 * accelerationRpm2User_trdVel;
+            float driveAcceleration = (float)functionAccelerationEntry.getValue();
+            float driveDeceleration = (float)functionDecelerationEntry.getValue();
+            functionAcceleration = driveAcceleration * accelerationRpm2User_trdVel;
             functionAcceleration = Math.Round(functionAcceleration, 2);
-            functionDeceleration = tempVal2 * accelerationRpm2User_trdVel;
+            functionDeceleration = driveDeceleration * accelerationRpm2User_trdVel;
             functionDeceleration = Math.Round(functionDeceleration, 2);
             this.OnPropertyChanged("FunctionAcceleration");
             this.OnPropertyChanged("FunctionDeceleration");
