@@ -31,11 +31,11 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // A top-level entry is given subindex "0x00". For a sub-entry, the subindex is cast to
             // byte, so only its low 8 bits are shown.
-            byte tmp = 0;
+            byte subindexByte = 0;
             if (entry is ODSubEntry)
-                tmp = (byte)((ODSubEntry)entry).getSubindex();
+                subindexByte = (byte)((ODSubEntry)entry).getSubindex();
 
-            this.subindex = "0x" + tmp.ToString("X2");
+            this.subindex = "0x" + subindexByte.ToString("X2");
 
             // Only a top-level entry with more than one element is sized as a whole array. For
             // example, 4 elements of size 8 give "32". A sub-entry, or an entry with a single

@@ -64,14 +64,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // Splits words 2 and 3 into bytes, low byte first, and reads them as one 32-bit value.
             // With BitConverter on a little-endian machine, word 2 is the low half: word 2 =
             // 0x0000 and word 3 = 0x0001 give 65536.
-            byte[] tmp = new byte[4];
+            byte[] resolutionBytes = new byte[4];
             for (int i = 0; i < 2; i++)
             {
-                tmp[i * 2] = (byte)(memory[2 + i] & 0xFF);
-                tmp[i * 2 + 1] = (byte)((memory[2 + i] >> 8) & 0xFF);
+                resolutionBytes[i * 2] = (byte)(memory[2 + i] & 0xFF);
+                resolutionBytes[i * 2 + 1] = (byte)((memory[2 + i] >> 8) & 0xFF);
             }
 
-            this.resolution = BitConverter.ToInt32(tmp, 0);
+            this.resolution = BitConverter.ToInt32(resolutionBytes, 0);
 
             // Words 5 to 100 (96 words) are the type-specific data. Word 4 and words 101 to 103 go
             // into neither field.
@@ -134,10 +134,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             {
                 // The mask used on word 38 depends on the drive version. For example, a stored
                 // 0xFFFF becomes 0x20C1 with the default mask, or 0x60C1 with the WIND_GEN mask.
-                ushort to_and = 0x20C1;
+                ushort word38Mask = 0x20C1;
                 if (driveVersion == DriveVersionEnum.WIND_GEN)
                 {
-                    to_and = 0x60C1;
+                    word38Mask = 0x60C1;
                 }
 
                 for (int i = 0; i < 104; i++)
@@ -152,7 +152,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                     else if (i == 38)
                     {
-                        memory[i] = (ushort)(memory[i] & to_and);
+                        memory[i] = (ushort)(memory[i] & word38Mask);
                     }
                     else if (i == 40)
                     {

@@ -447,7 +447,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                                   List<ODEntry> selection, 
                                   String fileName)
         {
-            int cntO = 0;
+            int selectionIndex = 0;
             UInt32 recOffset = 0;
             List<uint> IDs = new List<uint>();
 
@@ -475,10 +475,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 {
                     if ((i & objectMask) != 0)
                     {
-                        ODEntry entry = (ODEntry)selection[cntO];
+                        ODEntry entry = (ODEntry)selection[selectionIndex];
                         IDs.Add((UInt32)(Math.Log(i, 2)));
                         recOffset += (UInt32)entry.size();
-                        cntO++;
+                        selectionIndex++;
                     }
                 }
 
