@@ -475,7 +475,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 {
                     if ((i & objectMask) != 0)
                     {
-                        ODEntry entry = (ODEntry)selection[selectionIndex];
+                        ODEntry entry = selection[selectionIndex];
                         IDs.Add((UInt32)(Math.Log(i, 2)));
                         recOffset += (UInt32)entry.size();
                         selectionIndex++;
