@@ -156,7 +156,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             {
                 if ((i & objectMask) != 0)
                 {
-                    ODEntry entry = (ODEntry)selection[cnt];
+                    ODEntry entry = selection[cnt];
                     OTrace trace = new OTrace();
                     trace.traceID = (uint)(Math.Log(i, 2));
                     trace.traceColor = trace_colors[trace.traceID];
@@ -186,7 +186,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         // Reverses each entry's bytes before decoding: bytes 0x01 0x02 become
                         // {0x02, 0x01}, which BitConverter on a little-endian machine reads as
                         // 0x0102 = 258.
-                        record[i] = (byte)rawData[rawDataCounter + length - (i + 1)];
+                        record[i] = rawData[rawDataCounter + length - (i + 1)];
                     }
                     rawDataCounter += length;
                     ParseRawRecord(record, t, time);
@@ -392,14 +392,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             for (int i = 0; i < selection.Count; i++)
             {
-                ODEntry entry = (ODEntry)selection[i];
+                ODEntry entry = selection[i];
                 int entryLength = entry.size();
                 byte[] entryRecord = new byte[entryLength];
                 for (int cnt = 0; cnt < entryLength; cnt++)
                 {
                     // Byte order is reversed as in ParseRawData before BitConverter decodes the
                     // entry.
-                    entryRecord[cnt] = (byte)rawData[recordOffset + offset + entryLength - (cnt + 1)];
+                    entryRecord[cnt] = rawData[recordOffset + offset + entryLength - (cnt + 1)];
                 }
 
                 float val = 0.0f;
