@@ -133,12 +133,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     specialLoad = true;
             }
 
-            // errors gathers the IDs whose write failed, for one log pass at the end. tmp holds
-            // the offline drvtrdstc entry and tmp2 the file's maxCurrent; both carry values from
+            // errors gathers the IDs whose write failed, for one log pass at the end. drvtrdstcEntry holds
+            // the offline drvtrdstc entry and fileMaxCurrent the file's maxCurrent; both carry values from
             // one Param to later ones.
             var errors = new List<string>();
-            ODEntry tmp = null;
-            ODEntry tmp2 = null;
+            ODEntry drvtrdstcEntry = null;
+            ODEntry fileMaxCurrent = null;
 
 
             // When the dictionary has cnfmod, it is set to 1 before the first parameter write and
@@ -167,17 +167,17 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 var value = param.GetAttribute("value");
 
                 //compares to the module's od 
-                var tmp3 = axisDataService.GetODEntry(id);
+                var odEntry = axisDataService.GetODEntry(id);
                 // An ID that is absent from this drive's dictionary is logged and skipped, so a
                 // file from a differently equipped drive loads in part instead of failing.
-                if (tmp3 == null)
+                if (odEntry == null)
                 {
                     log.Error("Parameter \"" + id + "\" not found");
                     continue;
                 }
 
                 //clones object
-                var objectToWrite = (ODEntry)tmp3.Clone();
+                var objectToWrite = (ODEntry)odEntry.Clone();
 
                 // These two IDs are never loaded; the export methods also leave them out.
                 if (objectToWrite.ID.Equals("analog_out3_offset") ||
@@ -185,12 +185,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     continue;
 
                 // The drive first receives maxCurrent as 1000, while the file's value waits in
-                // tmp2; the real value is written only after motorRatedCurrent or gridRatedCurrent
+                // fileMaxCurrent; the real value is written only after motorRatedCurrent or gridRatedCurrent
                 // passes the limit check below.
                 if (objectToWrite.ID.Equals("maxCurrent"))
                 {
-                    tmp2 = (ODEntry)tmp3.Clone();
-                    tmp2.setStringValue(value);
+                    fileMaxCurrent = (ODEntry)odEntry.Clone();
+                    fileMaxCurrent.setStringValue(value);
                     value = "1000";
                 }
                 // With specialLoad, names longer than 10 characters are cut: a 14-character
@@ -232,7 +232,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     objectToWrite.setStringValue(value);
                     axisDataService.Axis.OD.findObject("motorSensorType").setValue(sensorType);
                 }
-                // ReadUpdated refreshes tmp3 from the drive first. The file's words are then
+                // ReadUpdated refreshes odEntry from the drive first. The file's words are then
                 // parsed into the clone, and words 100 to 103 are copied back from the refreshed
                 // array, so the file never sets those four words.
                 if (objectToWrite.ID.Equals("drvtrdstc"))
@@ -243,7 +243,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
                     // Both casts require drvtrdstc to be a ushort array, and the indexing needs at
                     // least 104 words.
-                    var currentValue = (ushort[])tmp3.getValue();
+                    var currentValue = (ushort[])odEntry.getValue();
                     var toWrite = (ushort[])objectToWrite.getValue();
                     toWrite[100] = currentValue[100];
                     toWrite[101] = currentValue[101];
@@ -287,21 +287,21 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 // entries, and errors stays empty.
                 if (App.IsOffline)
                 {
-                    // tmp keeps the dictionary's drvtrdstc entry for later Params whose note reads
+                    // drvtrdstcEntry keeps the dictionary's drvtrdstc entry for later Params whose note reads
                     // Set Interface 1 or 2; those patch word 104 or 208, the first word of the
                     // second or third 104-word block.
                     if (objectToWrite.ID.Equals("drvtrdstc"))
-                        tmp = tmp3;
+                        drvtrdstcEntry = odEntry;
                     // The value passes through sbyte and then ushort, so a drvtrdtyp of 5 is
                     // stored as 5 and one of -1 as 65535. The patch needs a drvtrdstc Param
                     // earlier in the file; the exports insert such pairs after the drvtrdstc
                     // Param.
                     if (param.GetAttribute("note").Equals("Set Interface 1"))
-                        ((ushort[])tmp.getValue())[100 + 4] = (ushort)(sbyte)objectToWrite.getValue();
+                        ((ushort[])drvtrdstcEntry.getValue())[100 + 4] = (ushort)(sbyte)objectToWrite.getValue();
                     else if (param.GetAttribute("note").Equals("Set Interface 2"))
-                        ((ushort[])tmp.getValue())[100 + 4 + 104] = (ushort)(sbyte)objectToWrite.getValue();
+                        ((ushort[])drvtrdstcEntry.getValue())[100 + 4 + 104] = (ushort)(sbyte)objectToWrite.getValue();
                     else
-                        tmp3.setValue(objectToWrite.getValue());
+                        odEntry.setValue(objectToWrite.getValue());
                 }
                 else
                 {
@@ -326,25 +326,25 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                             errors.Add(objectToWrite.ID);
                         }
                         else if ((objectToWrite.ID.Equals("motorRatedCurrent") ||
-                            objectToWrite.ID.Equals("gridRatedCurrent")) && tmp2 != null)
+                            objectToWrite.ID.Equals("gridRatedCurrent")) && fileMaxCurrent != null)
                         {
                             // The limit scales the drive peak current by the rated current. With
-                            // driveCurrentPeak 10 and v 5000: 10/√2 = 7.071…, rounded to 7.07,
+                            // driveCurrentPeak 10 and ratedCurrent 5000: 10/√2 = 7.071…, rounded to 7.07,
                             // divided by 5 gives 1.414, times 1000 gives 1414. A file maxCurrent
                             // of 2000 exceeds this; 1200 does not.
-                            var v = (uint)objectToWrite.getValue();
+                            var ratedCurrent = (uint)objectToWrite.getValue();
                             // The result of ReadUpdated is unboxed as float, so driveCurrentPeak
                             // must hold a float value.
                             var driveMax = axisDataService.ReadUpdated("driveCurrentPeak");
                             double max = (float)driveMax;
                             max /= Math.Sqrt(2);
                             max = Math.Round(max, 2);
-                            max /= (v / (double)1000);
+                            max /= (ratedCurrent / (double)1000);
                             max *= 1000;
-                            // tmp2 is the maxCurrent captured earlier, so maxCurrent has to come
+                            // fileMaxCurrent is the maxCurrent captured earlier, so maxCurrent has to come
                             // before the rated-current entries in the file; the unboxing needs a
                             // 16-bit unsigned value.
-                            var motorMax = (ushort)tmp2.getValue();
+                            var motorMax = (ushort)fileMaxCurrent.getValue();
                            
                             var msVer= new SoftwareVersion(1, 0, 6);
                             // Above the limit, the listed configurations and V1_45_ND drives at
@@ -364,7 +364,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                                    Resources.UIStrings.dlgMotorCurrentIsBiggerThanDriveCurrent;
                                     MessageTitle = UIStrings.dlgWarning;
                                     Image = MessageBoxImage.Exclamation;
-                                    axisDataService.Write(tmp2.ID, tmp2.getValue());
+                                    axisDataService.Write(fileMaxCurrent.ID, fileMaxCurrent.getValue());
 
                                 }
                                 else
@@ -379,7 +379,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                             }
                             else
                             {
-                                axisDataService.Write(tmp2.ID, tmp2.getValue());
+                                axisDataService.Write(fileMaxCurrent.ID, fileMaxCurrent.getValue());
                             }
                         }
                     }
@@ -430,17 +430,17 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // FirmwareVersion
             var firmwareVersion = xmlDoc.CreateElement("FirmwareVersion");
-            var fv = xmlDoc.CreateAttribute("ID");
+            var firmwareVersionId = xmlDoc.CreateAttribute("ID");
             // FirmwareVersion and DriveSize both need mansfwver and drvsizdsc in the dictionary,
             // each holding a string.
-            fv.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
-            firmwareVersion.Attributes.Append(fv);
+            firmwareVersionId.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
+            firmwareVersion.Attributes.Append(firmwareVersionId);
             root.AppendChild(firmwareVersion);
 
             var driveSize = xmlDoc.CreateElement("DriveSize");
-            var ds = xmlDoc.CreateAttribute("ID");
-            ds.Value = (string)axisDataService.Axis.OD.findObject("drvsizdsc").getValue();
-            driveSize.Attributes.Append(ds);
+            var driveSizeId = xmlDoc.CreateAttribute("ID");
+            driveSizeId.Value = (string)axisDataService.Axis.OD.findObject("drvsizdsc").getValue();
+            driveSize.Attributes.Append(driveSizeId);
             root.AppendChild(driveSize);
 
             //Parameters
@@ -499,15 +499,15 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // FirmwareVersion
             var firmwareVersion = xmlDoc.CreateElement("FirmwareVersion");
-            var fv = xmlDoc.CreateAttribute("ID");
-            fv.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
-            firmwareVersion.Attributes.Append(fv);
+            var firmwareVersionId = xmlDoc.CreateAttribute("ID");
+            firmwareVersionId.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
+            firmwareVersion.Attributes.Append(firmwareVersionId);
             root.AppendChild(firmwareVersion);
 
             var driveSize = xmlDoc.CreateElement("DriveSize");
-            var ds = xmlDoc.CreateAttribute("ID");
-            ds.Value = (string)axisDataService.Axis.OD.findObject("drvsizdsc").getValue();
-            driveSize.Attributes.Append(ds);
+            var driveSizeId = xmlDoc.CreateAttribute("ID");
+            driveSizeId.Value = (string)axisDataService.Axis.OD.findObject("drvsizdsc").getValue();
+            driveSize.Attributes.Append(driveSizeId);
             root.AppendChild(driveSize);
 
             //Parameters
@@ -590,12 +590,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
                             var id = configParam.Attributes.GetNamedItem("ID").Value;
                             var value = configParam.Attributes.GetNamedItem("value").Value;
-                            var i = axisDataService.Axis.OD.findObject(id);
-                            var tmp = (ODEntry)i.Clone();
-                            tmp.setStringValue(value);
+                            var drvtrdstcEntry = axisDataService.Axis.OD.findObject(id);
+                            var fileEntry = (ODEntry)drvtrdstcEntry.Clone();
+                            fileEntry.setStringValue(value);
                             // The Transducer objects are built from the dictionary's array, which
                             // UpdateAndAppendEntry refreshed from the drive moments earlier.
-                            var drvtrdstc = (ushort[])i.getValue();
+                            var drvtrdstc = (ushort[])drvtrdstcEntry.getValue();
                             selectedTransducer = new Transducer(drvtrdstc, 0);
                             string transducerValues;
                             // The Param value is replaced by the Transducer texts joined with ",
@@ -630,7 +630,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     transducerNode?.ParentNode.InsertBefore(xmlElement, transducerNode);
                 }
 
-                var ith = new List<Transducer>();
+                var selectedList = new List<Transducer>();
                 // An interface of one of the two encoder types tested gets its own
                 // drvtrdnum/drvtrdtyp pair after drvtrdstc. Element 1 goes in first and element 0
                 // then goes directly after the node, so the pair reads num, typ. Later pairs land
@@ -638,28 +638,28 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 if (selectedTransducer.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     selectedTransducer.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith.Add(selectedTransducer);
-                    var interfaces2 = CreateTransducersSequence(xmlDoc, ith);
-                    transducerNode?.ParentNode.InsertAfter(interfaces2[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces2[0], transducerNode);
+                    selectedList.Add(selectedTransducer);
+                    var selectedPair = CreateTransducersSequence(xmlDoc, selectedList);
+                    transducerNode?.ParentNode.InsertAfter(selectedPair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(selectedPair[0], transducerNode);
                 }
-                var ith2 = new List<Transducer>();
+                var itf2List = new List<Transducer>();
                 if (itf_2.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_2.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith2.Add(itf_2);
-                    var interfaces3 = CreateTransducersSequence(xmlDoc, ith2);
-                    transducerNode?.ParentNode.InsertAfter(interfaces3[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces3[0], transducerNode);
+                    itf2List.Add(itf_2);
+                    var itf2Pair = CreateTransducersSequence(xmlDoc, itf2List);
+                    transducerNode?.ParentNode.InsertAfter(itf2Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf2Pair[0], transducerNode);
                 }
-                var ith3 = new List<Transducer>();
+                var itf3List = new List<Transducer>();
                 if (itf_3.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_3.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith3.Add(itf_3);
-                    var interfaces4 = CreateTransducersSequence(xmlDoc, ith3);
-                    transducerNode?.ParentNode.InsertAfter(interfaces4[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces4[0], transducerNode);
+                    itf3List.Add(itf_3);
+                    var itf3Pair = CreateTransducersSequence(xmlDoc, itf3List);
+                    transducerNode?.ParentNode.InsertAfter(itf3Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf3Pair[0], transducerNode);
                 }
             }
             else //drvtrdstc exists
@@ -669,7 +669,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 var drvtrdstc_temp = new ushort[104];
                 var drvtrdstc = new ushort[312];
 
-                var old_drvtr = new ushort[104];
+                var filteredDrvtrdstc = new ushort[104];
 
                 for (int i = 0; i < 312; i++)
                 {
@@ -685,7 +685,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 Array.Copy(drvtrdstc, 0, subDrvtr, 0, 104);
                 drvtrdstc_temp = generateFileValue(subDrvtr); //Itf 1
 
-                // Whether drvtrdstc[104] and drvtrdstc[208] exist decides whether old_drvtr holds
+                // Whether drvtrdstc[104] and drvtrdstc[208] exist decides whether filteredDrvtrdstc holds
                 // one, two or three filtered blocks, that is 104, 208 or 312 words.
                 if (axisDataService.Axis.OD.findObject("drvtrdstc[104]") != null)
                 {
@@ -699,22 +699,22 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         Array.Copy(drvtrdstc, 208, subDrvtr3, 0, 104);
                         var drvtrdstc_temp3 = generateFileValue(subDrvtr3); //Itf 3
 
-                        old_drvtr = new ushort[312];
-                        drvtrdstc_temp.CopyTo(old_drvtr, 0);
-                        drvtrdstc_temp2.CopyTo(old_drvtr, drvtrdstc_temp.Length);
-                        drvtrdstc_temp3.CopyTo(old_drvtr, drvtrdstc_temp.Length + drvtrdstc_temp2.Length);
+                        filteredDrvtrdstc = new ushort[312];
+                        drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
+                        drvtrdstc_temp2.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length);
+                        drvtrdstc_temp3.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length + drvtrdstc_temp2.Length);
                     }
                     else
                     {
-                        old_drvtr = new ushort[208];
-                        drvtrdstc_temp.CopyTo(old_drvtr, 0);
-                        drvtrdstc_temp2.CopyTo(old_drvtr, drvtrdstc_temp.Length);
+                        filteredDrvtrdstc = new ushort[208];
+                        drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
+                        drvtrdstc_temp2.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length);
                     }
                 }
                 else
                 {
-                    old_drvtr = new ushort[104];
-                    drvtrdstc_temp.CopyTo(old_drvtr, 0);
+                    filteredDrvtrdstc = new ushort[104];
+                    drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
                 }
 
                 foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
@@ -723,22 +723,22 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     {
                         var id = configParam.Attributes.GetNamedItem("ID").Value;
                         // Split on the brackets turns "drvtrdstc[57]" into "drvtrdstc", "57" and
-                        // "", so ind[1] is the word number.
+                        // "", so idParts[1] is the word number.
                         if (id.Contains("drvtrdstc["))
                         {
-                            var ind = id.Split('[', ']');
+                            var idParts = id.Split('[', ']');
                             // Params for the reserved words are removed; any other word takes its
                             // filtered value. For example, word 5 of a RESOLVER block becomes 0,
                             // while words 0 to 3 keep the drive's values.
-                            if (int.Parse(ind[1]) >= 100 && int.Parse(ind[1]) <= 103 ||
-                                int.Parse(ind[1]) >= 204 && int.Parse(ind[1]) <= 207 ||
-                                int.Parse(ind[1]) >= 308 && int.Parse(ind[1]) <= 311)
+                            if (int.Parse(idParts[1]) >= 100 && int.Parse(idParts[1]) <= 103 ||
+                                int.Parse(idParts[1]) >= 204 && int.Parse(idParts[1]) <= 207 ||
+                                int.Parse(idParts[1]) >= 308 && int.Parse(idParts[1]) <= 311)
                             {
                                 configParam.ParentNode.RemoveChild(configParam);
                             }
                             else
                             {
-                                var val = old_drvtr[int.Parse(ind[1])];
+                                var val = filteredDrvtrdstc[int.Parse(idParts[1])];
                                 configParam.Attributes.GetNamedItem("value").Value = val.ToString();
                             }
                         }
@@ -779,7 +779,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // reverse document order, and keeps the last matching anchor. Inserting each one right
             // after the anchor restores document order: A then B gives the list B, A, which yields
             // anchor, B and then anchor, A, B.
-            var list3 = new LinkedList<XmlNode>();
+            var paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -788,7 +788,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     {
                         // sensorSelectionCode moves behind the last drvtrdtyp Param or the last
                         // Param whose ID contains drvtrdstc.
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdtyp") ||
                         configParam.Attributes.GetNamedItem("ID").Value.Contains("drvtrdstc"))
@@ -797,7 +797,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 // Without an anchor, the gathered Params stay where they were.
                 if (insertBefore != null)
@@ -808,7 +808,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -819,7 +819,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     if (configParam.Attributes.GetNamedItem("ID").Value.Equals("aux1_in_select") ||
                         configParam.Attributes.GetNamedItem("ID").Value.Equals("aux2_in_select"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdtyp") ||
                         configParam.Attributes.GetNamedItem("ID").Value.Contains("drvtrdstc"))
@@ -828,7 +828,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 if (insertBefore != null)
                 {
@@ -838,7 +838,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -847,7 +847,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     // last poleDump[6] Param.
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("filterType"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("poleDump[6]"))
                     {
@@ -855,7 +855,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 if (insertBefore != null)
                 {
@@ -865,7 +865,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -875,7 +875,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     // feedB, feedA, followingErrorWindow.
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("feed"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("followingErrorWindow"))
                     {
@@ -883,7 +883,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 if (insertBefore != null)
                 {
@@ -893,7 +893,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -902,7 +902,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("locpdrmapnum") ||
                         configParam.Attributes.GetNamedItem("ID").Value.StartsWith("locpdtmapnum"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("locpdtmap[15]"))
                     {
@@ -910,7 +910,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 xmlNode.ParentNode.RemoveChild(xmlNode);
                 insertBefore.ParentNode.InsertAfter(xmlNode, insertBefore);
@@ -1024,10 +1024,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                             {
                                 var value = configParam.SelectSingleNode("Data").InnerText;
                                 transducerNode = configParam;
-                                var i = axisDataService.Axis.OD.findObject(25201, 0);
-                                var tmp = (ODEntry)i.Clone();
-                                tmp.setStringValue(value);
-                                var drvtrdstc = (ushort[])i.getValue();
+                                var drvtrdstcEntry = axisDataService.Axis.OD.findObject(25201, 0);
+                                var fileEntry = (ODEntry)drvtrdstcEntry.Clone();
+                                fileEntry.setStringValue(value);
+                                var drvtrdstc = (ushort[])drvtrdstcEntry.getValue();
                                 itf_1 = new Transducer(drvtrdstc, 0);
                                 string transducerValues;
                                 // As in SaveConfiguration, an array longer than 104 words gives
@@ -1067,32 +1067,32 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 // For the two encoder types tested, the pair is inserted directly after the anchor
                 // in the order index 1 then index 0, giving num before typ; later interfaces end
                 // up closer to the anchor.
-                var ith = new List<Transducer>();
+                var itf1List = new List<Transducer>();
                 if (itf_1.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_1.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith.Add(itf_1);
-                    var interfaces2 = CreateTransducersSequenceForEsiStyle(xmlDoc, ith);
-                    transducerNode?.ParentNode.InsertAfter(interfaces2[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces2[0], transducerNode);
+                    itf1List.Add(itf_1);
+                    var itf1Pair = CreateTransducersSequenceForEsiStyle(xmlDoc, itf1List);
+                    transducerNode?.ParentNode.InsertAfter(itf1Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf1Pair[0], transducerNode);
                 }
-                var ith2 = new List<Transducer>();
+                var itf2List = new List<Transducer>();
                 if (itf_2.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_2.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith2.Add(itf_2);
-                    var interfaces3 = CreateTransducersSequenceForEsiStyle(xmlDoc, ith2);
-                    transducerNode?.ParentNode.InsertAfter(interfaces3[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces3[0], transducerNode);
+                    itf2List.Add(itf_2);
+                    var itf2Pair = CreateTransducersSequenceForEsiStyle(xmlDoc, itf2List);
+                    transducerNode?.ParentNode.InsertAfter(itf2Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf2Pair[0], transducerNode);
                 }
-                var ith3 = new List<Transducer>();
+                var itf3List = new List<Transducer>();
                 if (itf_3.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                     itf_3.Type == TransucerTypeEnum.ENDAT22)
                 {
-                    ith3.Add(itf_3);
-                    var interfaces4 = CreateTransducersSequenceForEsiStyle(xmlDoc, ith3);
-                    transducerNode?.ParentNode.InsertAfter(interfaces4[1], transducerNode);
-                    transducerNode?.ParentNode.InsertAfter(interfaces4[0], transducerNode);
+                    itf3List.Add(itf_3);
+                    var itf3Pair = CreateTransducersSequenceForEsiStyle(xmlDoc, itf3List);
+                    transducerNode?.ParentNode.InsertAfter(itf3Pair[1], transducerNode);
+                    transducerNode?.ParentNode.InsertAfter(itf3Pair[0], transducerNode);
                 }
             }
             //Update drvtrdstc
@@ -1104,7 +1104,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 var drvtrdstc_temp = new ushort[104];
                 var drvtrdstc = new ushort[312];
 
-                var old_drvtr = new ushort[104];
+                var filteredDrvtrdstc = new ushort[104];
 
                 for (int i = 0; i < 312; i++)
                 {
@@ -1132,22 +1132,22 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         Array.Copy(drvtrdstc, 208, subDrvtr3, 0, 104);
                         var drvtrdstc_temp3 = generateFileValue(subDrvtr3); //Itf 3
 
-                        old_drvtr = new ushort[312];
-                        drvtrdstc_temp.CopyTo(old_drvtr, 0);
-                        drvtrdstc_temp2.CopyTo(old_drvtr, drvtrdstc_temp.Length);
-                        drvtrdstc_temp3.CopyTo(old_drvtr, drvtrdstc_temp.Length + drvtrdstc_temp2.Length);
+                        filteredDrvtrdstc = new ushort[312];
+                        drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
+                        drvtrdstc_temp2.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length);
+                        drvtrdstc_temp3.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length + drvtrdstc_temp2.Length);
                     }
                     else
                     {
-                        old_drvtr = new ushort[208];
-                        drvtrdstc_temp.CopyTo(old_drvtr, 0);
-                        drvtrdstc_temp2.CopyTo(old_drvtr, drvtrdstc_temp.Length);
+                        filteredDrvtrdstc = new ushort[208];
+                        drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
+                        drvtrdstc_temp2.CopyTo(filteredDrvtrdstc, drvtrdstc_temp.Length);
                     }
                 }
                 else
                 {
-                    old_drvtr = new ushort[104];
-                    drvtrdstc_temp.CopyTo(old_drvtr, 0);
+                    filteredDrvtrdstc = new ushort[104];
+                    drvtrdstc_temp.CopyTo(filteredDrvtrdstc, 0);
                 }
 
                 //Update drvtrdstc[0...311]
@@ -1177,7 +1177,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         {
                             // Data becomes the filtered word in BitConverter byte order; 0x1234 is
                             // written as "3412".
-                            var val = old_drvtr[index];
+                            var val = filteredDrvtrdstc[index];
                             initCmd.SelectSingleNode("Data").InnerText = GetHexString(val);
                         }
                         initCmd.SelectSingleNode("Comment").InnerText = "Set DriveTransducerStructure[" + index + "]";
@@ -1199,7 +1199,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         }
                         else
                         {
-                            var val = old_drvtr[index];
+                            var val = filteredDrvtrdstc[index];
                             initCmd.SelectSingleNode("Data").InnerText = GetHexString(val);
                         }
                         initCmd.SelectSingleNode("Comment").InnerText = "Set DriveTransducerStructure[" + index + "]";
@@ -1399,9 +1399,9 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
             // FirmwareVersion
             var firmwareVersion = xmlDoc.CreateElement("FirmwareVersion");
-            var fv = xmlDoc.CreateAttribute("ID");
-            fv.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
-            firmwareVersion.Attributes.Append(fv);
+            var firmwareVersionId = xmlDoc.CreateAttribute("ID");
+            firmwareVersionId.Value = (string)axisDataService.Axis.OD.findObject("mansfwver").getValue();
+            firmwareVersion.Attributes.Append(firmwareVersionId);
             root.AppendChild(firmwareVersion);
 
             //Parameters
@@ -1457,10 +1457,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     transducerNode = configParam;
                     var id = configParam.Attributes.GetNamedItem("ID").Value;
                     var value = configParam.Attributes.GetNamedItem("value").Value;
-                    var i = axisDataService.Axis.OD.findObject(id);
-                    var tmp = (ODEntry)i.Clone();
-                    tmp.setStringValue(value);
-                    var drvtrdstc = (ushort[])i.getValue();
+                    var drvtrdstcEntry = axisDataService.Axis.OD.findObject(id);
+                    var fileEntry = (ODEntry)drvtrdstcEntry.Clone();
+                    fileEntry.setStringValue(value);
+                    var drvtrdstc = (ushort[])drvtrdstcEntry.getValue();
                     var transValue = string.Empty;
                     // The DS-family configurations trim the array to 104 words and build a single
                     // Transducer for interface 0, kept in itf_3; the value is its text alone.
@@ -1510,43 +1510,43 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
             // Encoder pairs are added for itf_2 and then itf_1, each directly after the node, so
             // itf_1's pair ends up first after drvtrdstc.
-            var ith1 = new List<Transducer>();
+            var itf2List = new List<Transducer>();
             if (itf_2.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                 itf_2.Type == TransucerTypeEnum.ENDAT22)
             {
-                ith1.Add(itf_2);
-                var interfaces = CreateTransducersSequence(xmlDoc, ith1);
+                itf2List.Add(itf_2);
+                var itf2Pair = CreateTransducersSequence(xmlDoc, itf2List);
                 if (transducerNode != null)
                 {
-                    transducerNode.ParentNode.InsertAfter(interfaces[1], transducerNode);
-                    transducerNode.ParentNode.InsertAfter(interfaces[0], transducerNode);
+                    transducerNode.ParentNode.InsertAfter(itf2Pair[1], transducerNode);
+                    transducerNode.ParentNode.InsertAfter(itf2Pair[0], transducerNode);
                 }
             }
-            var ith2 = new List<Transducer>();
+            var itf1List = new List<Transducer>();
             if (itf_1.Type == TransucerTypeEnum.STEGMANN_ENCODER ||
                 itf_1.Type == TransucerTypeEnum.ENDAT22)
             {
-                ith2.Add(itf_1);
+                itf1List.Add(itf_1);
 
-                var interfaces2 = CreateTransducersSequence(xmlDoc, ith2);
+                var itf1Pair = CreateTransducersSequence(xmlDoc, itf1List);
 
                 if (transducerNode != null)
                 {
-                    transducerNode.ParentNode.InsertAfter(interfaces2[1], transducerNode);
-                    transducerNode.ParentNode.InsertAfter(interfaces2[0], transducerNode);
+                    transducerNode.ParentNode.InsertAfter(itf1Pair[1], transducerNode);
+                    transducerNode.ParentNode.InsertAfter(itf1Pair[0], transducerNode);
                 }
             }
 
             // In this pass the anchor has to match drvtrdstc exactly, not by Contains.
             XmlNode insertBefore = null;
-            var list3 = new LinkedList<XmlNode>();
+            var paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
                 {
                     if (configParam.Attributes.GetNamedItem("ID").Value.Equals("sensorSelectionCode"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdtyp") ||
                              configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdstc"))
@@ -1555,7 +1555,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 if (xmlNode != null && insertBefore != null)
                 {
@@ -1565,7 +1565,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -1574,7 +1574,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         configParam.Attributes.GetNamedItem("ID").Value.Equals("aux2_in_select"))
                     {
                         if (configParam != null)
-                            list3.AddFirst(configParam);
+                            paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdtyp") ||
                              configParam.Attributes.GetNamedItem("ID").Value.Equals("drvtrdstc"))
@@ -1584,7 +1584,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 // Without a drvtrdtyp or drvtrdstc Param the aux select Params stay where they
                 // are.
@@ -1596,7 +1596,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -1605,7 +1605,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     // pass that moves the feed Params.
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("filterType"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("poleDump[6]"))
                     {
@@ -1613,14 +1613,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 xmlNode.ParentNode.RemoveChild(xmlNode);
                 insertBefore.ParentNode.InsertAfter(xmlNode, insertBefore);
             }
 
             insertBefore = null;
-            list3 = new LinkedList<XmlNode>();
+            paramsToMove = new LinkedList<XmlNode>();
             foreach (XmlNode configParam in xmlDoc.GetElementsByTagName("Param"))
             {
                 if (configParam.Attributes != null && configParam.Attributes.Count != 0)
@@ -1630,7 +1630,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     if (configParam.Attributes.GetNamedItem("ID").Value.StartsWith("locpdrmapnum") ||
                         configParam.Attributes.GetNamedItem("ID").Value.StartsWith("locpdtmapnum"))
                     {
-                        list3.AddFirst(configParam);
+                        paramsToMove.AddFirst(configParam);
                     }
                     else if (configParam.Attributes.GetNamedItem("ID").Value.Equals("locpdtmap[15]"))
                     {
@@ -1638,7 +1638,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                     }
                 }
             }
-            foreach (XmlNode xmlNode in list3)
+            foreach (XmlNode xmlNode in paramsToMove)
             {
                 xmlNode.ParentNode.RemoveChild(xmlNode);
                 insertBefore.ParentNode.InsertAfter(xmlNode, insertBefore);
@@ -1691,43 +1691,43 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // document; the caller decides where they go. The order is drvtrdnum, then drvtrdtyp,
             // per interface.
             var resultList = new List<XmlElement>();
-            foreach (var c in config)
+            foreach (var transducer in config)
             {
                 //drvtrdnum
                 var drvtrdnum = xmldoc.CreateElement("Param");
-                var drvtrdnum0 = xmldoc.CreateAttribute("ID");
-                drvtrdnum0.Value = "drvtrdnum";
-                var drvtrdnum1 = xmldoc.CreateAttribute("type");
-                drvtrdnum1.Value = "UINT08";
-                var drvtrdnum2 = xmldoc.CreateAttribute("value");
+                var drvtrdnumId = xmldoc.CreateAttribute("ID");
+                drvtrdnumId.Value = "drvtrdnum";
+                var drvtrdnumType = xmldoc.CreateAttribute("type");
+                drvtrdnumType.Value = "UINT08";
+                var drvtrdnumValue = xmldoc.CreateAttribute("value");
                 // The written number is one above ItfNumber, while the note uses ItfNumber itself:
                 // interface 2 gives value "3" and the note "Select Interface 2".
-                drvtrdnum2.Value = (c.ItfNumber + 1).ToString();
-                var drvtrdnum3 = xmldoc.CreateAttribute("note");
-                drvtrdnum3.Value = "Select Interface " + c.ItfNumber;
-                drvtrdnum.Attributes.Append(drvtrdnum0);
-                drvtrdnum.Attributes.Append(drvtrdnum1);
-                drvtrdnum.Attributes.Append(drvtrdnum2);
-                drvtrdnum.Attributes.Append(drvtrdnum3);
+                drvtrdnumValue.Value = (transducer.ItfNumber + 1).ToString();
+                var drvtrdnumNote = xmldoc.CreateAttribute("note");
+                drvtrdnumNote.Value = "Select Interface " + transducer.ItfNumber;
+                drvtrdnum.Attributes.Append(drvtrdnumId);
+                drvtrdnum.Attributes.Append(drvtrdnumType);
+                drvtrdnum.Attributes.Append(drvtrdnumValue);
+                drvtrdnum.Attributes.Append(drvtrdnumNote);
                 resultList.Add(drvtrdnum);
 
                 //drvtrdtyp
                 var drvtrdtyp = xmldoc.CreateElement("Param");
-                var drvtrdtyp0 = xmldoc.CreateAttribute("ID");
-                drvtrdtyp0.Value = "drvtrdtyp";
-                var drvtrdtyp1 = xmldoc.CreateAttribute("type");
-                drvtrdtyp1.Value = "INT08";
-                var drvtrdtyp2 = xmldoc.CreateAttribute("value");
+                var drvtrdtypId = xmldoc.CreateAttribute("ID");
+                drvtrdtypId.Value = "drvtrdtyp";
+                var drvtrdtypType = xmldoc.CreateAttribute("type");
+                drvtrdtypType.Value = "INT08";
+                var drvtrdtypValue = xmldoc.CreateAttribute("value");
                 // The type is written as the ushort of its enum value; the note says Reset when
                 // that value is 0 and Set otherwise. LoadParameters offline looks for the "Set
                 // Interface 1" and "Set Interface 2" notes.
-                drvtrdtyp2.Value = ((ushort)c.Type).ToString();
-                var drvtrdtyp3 = xmldoc.CreateAttribute("note");
-                drvtrdtyp3.Value = (int)c.Type == 0 ? "Reset Interface " + c.ItfNumber : "Set Interface " + c.ItfNumber;
-                drvtrdtyp.Attributes.Append(drvtrdtyp0);
-                drvtrdtyp.Attributes.Append(drvtrdtyp1);
-                drvtrdtyp.Attributes.Append(drvtrdtyp2);
-                drvtrdtyp.Attributes.Append(drvtrdtyp3);
+                drvtrdtypValue.Value = ((ushort)transducer.Type).ToString();
+                var drvtrdtypNote = xmldoc.CreateAttribute("note");
+                drvtrdtypNote.Value = transducer.Type == TransucerTypeEnum.NO_TRANSDUCER ? "Reset Interface " + transducer.ItfNumber : "Set Interface " + transducer.ItfNumber;
+                drvtrdtyp.Attributes.Append(drvtrdtypId);
+                drvtrdtyp.Attributes.Append(drvtrdtypType);
+                drvtrdtyp.Attributes.Append(drvtrdtypValue);
+                drvtrdtyp.Attributes.Append(drvtrdtypNote);
                 resultList.Add(drvtrdtyp);
             }
 
@@ -1745,7 +1745,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // Produces the same two steps as InitCmds: #x6201 with ItfNumber plus one, and #x6202
             // with the type. Each command gets Transition IP and Ccs 1, like the entry commands.
             var result = new List<XmlElement>();
-            foreach (var c in config)
+            foreach (var transducer in config)
             {
                 //drvtrdnum
                 var drvtrdnum = xmldoc.CreateElement("InitCmd");
@@ -1761,7 +1761,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 drvtrdnumSubIndex.InnerText = "#x0";
                 var drvtrdnumData = xmldoc.CreateElement("Data");
                 // The byte is formatted as two hex digits: ItfNumber 2 gives "03".
-                drvtrdnumData.InnerText = GetHexString((byte)(c.ItfNumber + 1));
+                drvtrdnumData.InnerText = GetHexString((byte)(transducer.ItfNumber + 1));
                 var drvtrdnumComment = xmldoc.CreateElement("Comment");
                 drvtrdnumComment.InnerText = "Set drvtrdnum";
                 drvtrdnum.AppendChild(drvtrdnumTransition);
@@ -1789,7 +1789,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 drvtrdtypSubIndex.InnerText = "#x0";
                 var drvtrdtypData = xmldoc.CreateElement("Data");
                 // The sbyte cast writes a negative type in two's complement: -1 becomes "FF".
-                drvtrdtypData.InnerText = GetHexString((sbyte)c.Type);
+                drvtrdtypData.InnerText = GetHexString((sbyte)transducer.Type);
                 var drvtrdtypComment = xmldoc.CreateElement("Comment");
                 drvtrdtypComment.InnerText = "Set drvtrdtyp";
                 drvtrdtyp.AppendChild(drvtrdtypTransition);
@@ -2046,36 +2046,36 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(sbyte obj)
+        private static string GetHexString(sbyte value)
         {
             // Negative values come out in two's complement: -1 gives "FF" and 10 gives "0A".
-            return obj.ToString("X2");
+            return value.ToString("X2");
         }
 
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(byte obj)
+        private static string GetHexString(byte value)
         {
             // 200 gives "C8".
-            return obj.ToString("X2");
+            return value.ToString("X2");
         }
 
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(uint obj)
+        private static string GetHexString(uint value)
         {
             // Bytes follow BitConverter order, least significant first on a little-endian machine:
             // 0x12345678 gives "78563412".
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2086,14 +2086,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(int obj)
+        private static string GetHexString(int value)
         {
             // Two's complement bytes, least significant first on a little-endian machine: -2 gives
             // "FEFFFFFF".
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2104,14 +2104,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(ushort obj)
+        private static string GetHexString(ushort value)
         {
             // 0x1234 gives "3412" on a little-endian machine; the per-word drvtrdstc Data uses
             // this form.
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2122,16 +2122,16 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(byte[] obj)
+        private static string GetHexString(byte[] value)
         {
             // Bytes are concatenated in array order: {0x01, 0xAB} gives "01AB".
             var strHex = string.Empty;
-            for (var i = 0; i < obj.Count(); i++)
+            for (var i = 0; i < value.Count(); i++)
             {
 
-                strHex += obj[i].ToString("X2");
+                strHex += value[i].ToString("X2");
 
             }
 
@@ -2140,16 +2140,16 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(ushort[] obj)
+        private static string GetHexString(ushort[] value)
         {
             // Each word adds its own bytes in BitConverter order: {0x0102, 0x0003} gives
             // "02010300" on a little-endian machine.
             var strHex = string.Empty;
-            for (var i = 0; i < obj.Count(); i++)
+            for (var i = 0; i < value.Count(); i++)
             {
-                foreach (var b in BitConverter.GetBytes(obj[i]))
+                foreach (var b in BitConverter.GetBytes(value[i]))
                 {
                     strHex += ((ushort)b).ToString("X2");
                 }
@@ -2161,13 +2161,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(short obj)
+        private static string GetHexString(short value)
         {
             // -1 gives "FFFF".
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2178,14 +2178,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
         /// <summary>
         /// Gets the hexadecimal string.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="value">The value.</param>
         /// <returns>System.String.</returns>
-        private static string GetHexString(float obj)
+        private static string GetHexString(float value)
         {
             // The IEEE single-precision bits are written in BitConverter order: 1.0f, whose bits
             // are 0x3F800000, gives "0000803F" on a little-endian machine.
             var strHex = string.Empty;
-            foreach (var b in BitConverter.GetBytes(obj))
+            foreach (var b in BitConverter.GetBytes(value))
             {
                 strHex += ((ushort)b).ToString("X2");
             }
@@ -2208,13 +2208,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             var datatype = clone.getDataType();
             // Only a full entry with more than one element takes the array path; a sub-entry, and
             // type 9 at any count, is formatted as a single value.
-            if (!(clone is ODSubEntry) && clone.getElementNumber() > 1 && datatype != 9)
+            if (!(clone is ODSubEntry) && clone.getElementNumber() > 1 && datatype != ODEntry.DATA_TYPE_CHR)
             {
-                if (datatype == 6)
+                if (datatype == ODEntry.DATA_TYPE_U16)
                 {
                     result = GetHexString((ushort[])clone.getValue());
                 }
-                else if (datatype == 5)
+                else if (datatype == ODEntry.DATA_TYPE_U08)
                 {
                     var field = (byte[])clone.getValue();
                     // Byte arrays are formatted from getBytes rather than from the value.
@@ -2227,28 +2227,28 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             {
                 switch (datatype)
                 {
-                    case 2:
+                    case ODEntry.DATA_TYPE_S08:
                         result = GetHexString((sbyte)clone.getValue());
                         break;
-                    case 5:
+                    case ODEntry.DATA_TYPE_U08:
                         result = GetHexString((byte)clone.getValue());
                         break;
-                    case 3:
+                    case ODEntry.DATA_TYPE_S16:
                         result = GetHexString((short)clone.getValue());
                         break;
-                    case 6:
+                    case ODEntry.DATA_TYPE_U16:
                         result = GetHexString((ushort)clone.getValue());
                         break;
-                    case 4:
+                    case ODEntry.DATA_TYPE_S32:
                         result = GetHexString((int)clone.getValue());
                         break;
-                    case 7:
+                    case ODEntry.DATA_TYPE_U32:
                         result = GetHexString((uint)clone.getValue());
                         break;
-                    case 8:
+                    case ODEntry.DATA_TYPE_F32:
                         result = GetHexString((float)clone.getValue());
                         break;
-                    case 9:
+                    case ODEntry.DATA_TYPE_CHR:
                         result = GetHexString((string)clone.getValue());
                         break;
                 }
