@@ -18,7 +18,7 @@ namespace EcatLib {
         public EcatBridgeWrapper() {
         }
 
-        private void dr() {
+        private void DisconnectNetwork() {
             Module1.ecat_disconnect();
         }
 
