@@ -32,7 +32,7 @@ namespace EcatLib {
         }
 
         public ushort GetState() {
-            return (ushort)Module1.ecat_read_state();
+            return Module1.ecat_read_state();
         }
 
         public ushort SetState(ushort state, ushort slave) {
