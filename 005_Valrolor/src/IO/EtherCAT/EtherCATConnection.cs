@@ -96,12 +96,12 @@ namespace Valrolor.IO.EtherCAT
 
         public int Upload(ushort slave, ushort index, byte sub, ushort siz, StringBuilder result)
         {
-            int num = ecat_upload(slave, index, sub, ref siz, result);
-            if (num == 0)
+            int status = ecat_upload(slave, index, sub, ref siz, result);
+            if (status == 0)
             {
                 return siz;
             }
-            return num;
+            return status;
         }
 
         public int Download(ushort slave, ushort index, byte sub, ushort siz, string data)
@@ -250,33 +250,32 @@ namespace Valrolor.IO.EtherCAT
 
         public string[] GetAvailableBaudRates(string Nic)
         {
-            string[] array = new string[1] { "100Mbps" };
+            string[] baudRates = new string[1] { "100Mbps" };
             NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
             if (allNetworkInterfaces != null && allNetworkInterfaces.Count() > 0)
             {
-                int num = 0;
-                NetworkInterface[] array2 = allNetworkInterfaces;
-                foreach (NetworkInterface networkInterface in array2)
+                int index = 0;
+                foreach (NetworkInterface networkInterface in allNetworkInterfaces)
                 {
                     if (networkInterface.Name.Equals(Nic))
                     {
-                        array[0] = (allNetworkInterfaces[num].Speed / 1000000).ToString() + " Mbps";
+                        baudRates[0] = (allNetworkInterfaces[index].Speed / 1000000).ToString() + " Mbps";
                     }
-                    num++;
+                    index++;
                 }
             }
-            return array;
+            return baudRates;
         }
 
         public string[] GetAvailableBaudRates()
         {
-            string[] array = new string[1] { "100Mbps" };
+            string[] baudRates = new string[1] { "100Mbps" };
             NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
             if (allNetworkInterfaces != null && allNetworkInterfaces.Count() > 0)
             {
-                array[0] = allNetworkInterfaces[0].Speed.ToString();
+                baudRates[0] = allNetworkInterfaces[0].Speed.ToString();
             }
-            return array;
+            return baudRates;
         }
 
         public void Dispose()
@@ -300,36 +299,35 @@ namespace Valrolor.IO.EtherCAT
 
         public bool IsAlive()
         {
-            ushort num = 1;
+            ushort state = 1;
             try
             {
-                num = ecatBridgeWrapper.GetState();
+                state = ecatBridgeWrapper.GetState();
             }
             catch (AccessViolationException)
             {
                 Kill();
             }
-            return num == 2;
+            return state == 2;
         }
 
         private void Connect(string port)
         {
-            string empty = string.Empty;
+            string nicId = string.Empty;
             NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
             if (allNetworkInterfaces != null && allNetworkInterfaces.Count() > 0)
             {
-                int num = 0;
-                NetworkInterface[] array = allNetworkInterfaces;
-                foreach (NetworkInterface networkInterface in array)
+                int index = 0;
+                foreach (NetworkInterface networkInterface in allNetworkInterfaces)
                 {
                     if (networkInterface.Name.Equals(port))
                     {
-                        empty = allNetworkInterfaces[num].Id;
+                        nicId = allNetworkInterfaces[index].Id;
                     }
-                    num++;
+                    index++;
                 }
             }
-            ec_slaveCount = (short)ecatBridgeWrapper.Connect(empty);
+            ec_slaveCount = (short)ecatBridgeWrapper.Connect(nicId);
             if (ec_slaveCount == 1)
             {
                 Console.WriteLine(" 1 slave found!");
@@ -342,12 +340,12 @@ namespace Valrolor.IO.EtherCAT
             if (ec_slaveCount > 0)
             {
                 Console.WriteLine("Requesting PREOP state...");
-                for (ushort num2 = 1; num2 <= ec_slaveCount; num2++)
+                for (ushort slave = 1; slave <= ec_slaveCount; slave++)
                 {
-                    if (ecatBridgeWrapper.SetState(2, num2) != 2)
+                    if (ecatBridgeWrapper.SetState(2, slave) != 2)
                     {
                         Disconnect();
-                        throw new Exception("Invalid state found on slave " + num2 + "!");
+                        throw new Exception("Invalid state found on slave " + slave + "!");
                     }
                 }
                 isOffLine = false;
@@ -382,13 +380,12 @@ namespace Valrolor.IO.EtherCAT
 
         public bool DetectHardware(string nic_id)
         {
-            string[] array = ScanNics();
-            if (array != null)
+            string[] nics = ScanNics();
+            if (nics != null)
             {
-                string[] array2 = array;
-                foreach (string text in array2)
+                foreach (string nic in nics)
                 {
-                    if (nic_id.Equals(text))
+                    if (nic_id.Equals(nic))
                     {
                         return true;
                     }
@@ -401,21 +398,20 @@ namespace Valrolor.IO.EtherCAT
         {
             NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
             List<string> list = new List<string>();
-            int num = 0;
-            NetworkInterface[] array = allNetworkInterfaces;
-            foreach (NetworkInterface networkInterface in array)
+            int index = 0;
+            foreach (NetworkInterface networkInterface in allNetworkInterfaces)
             {
                 if (networkInterface.NetworkInterfaceType == NetworkInterfaceType.Ethernet && !networkInterface.Description.ToLower().Contains("wifi") && !networkInterface.Description.ToLower().Contains("wireless") && !networkInterface.Description.ToLower().Contains("virtual") && !networkInterface.Description.ToLower().Contains("vmware") && !networkInterface.Description.ToLower().Contains("loopback") && !networkInterface.Description.ToLower().Contains("ndis") && !networkInterface.Description.ToLower().Contains("bluetooth"))
                 {
                     list.Add(networkInterface.Name);
                 }
             }
-            string[] array2 = new string[list.Count];
+            string[] nics = new string[list.Count];
             foreach (string item in list)
             {
-                array2[num++] = item;
+                nics[index++] = item;
             }
-            return array2;
+            return nics;
         }
 
         public void Kill()
@@ -436,11 +432,11 @@ namespace Valrolor.IO.EtherCAT
         {
             if (ec_slaveCount > 0)
             {
-                for (ushort num = 1; num <= ec_slaveCount; num++)
+                for (ushort slave = 1; slave <= ec_slaveCount; slave++)
                 {
                     if (ecatBridgeWrapper.GetState() != 1)
                     {
-                        ecatBridgeWrapper.SetState(1, num);
+                        ecatBridgeWrapper.SetState(1, slave);
                     }
                 }
             }
@@ -465,12 +461,12 @@ namespace Valrolor.IO.EtherCAT
 
         private static byte[] GetBytes(string str)
         {
-            byte[] array = new byte[str.Length / 2];
+            byte[] bytes = new byte[str.Length / 2];
             for (int i = 0; i < str.Length; i += 2)
             {
-                array[i / 2] = byte.Parse(str.Substring(i, 2), NumberStyles.HexNumber);
+                bytes[i / 2] = byte.Parse(str.Substring(i, 2), NumberStyles.HexNumber);
             }
-            return array;
+            return bytes;
         }
 
         private static string GetString(byte[] bytes)
@@ -480,103 +476,103 @@ namespace Valrolor.IO.EtherCAT
 
         private static string GetHexString(string str)
         {
-            string text = string.Empty;
-            char[] array = str.ToCharArray();
-            foreach (char c in array)
+            string hex = string.Empty;
+            char[] chars = str.ToCharArray();
+            foreach (char c in chars)
             {
-                text += ((byte)c).ToString("X2");
+                hex += ((byte)c).ToString("X2");
             }
-            return text;
+            return hex;
         }
 
-        private static string GetHexString(sbyte obj)
+        private static string GetHexString(sbyte value)
         {
-            return ((sbyte)obj).ToString("X2");
+            return ((sbyte)value).ToString("X2");
         }
 
-        private static string GetHexString(byte obj)
+        private static string GetHexString(byte value)
         {
-            return obj.ToString("X2");
+            return value.ToString("X2");
         }
 
-        private static string GetHexString(uint obj)
+        private static string GetHexString(uint value)
         {
-            string text = string.Empty;
-            byte[] bytes = BitConverter.GetBytes(obj);
+            string hex = string.Empty;
+            byte[] bytes = BitConverter.GetBytes(value);
             foreach (byte b in bytes)
             {
-                text += ((ushort)b).ToString("X2");
+                hex += ((ushort)b).ToString("X2");
             }
-            return text;
+            return hex;
         }
 
-        private static string GetHexString(int obj)
+        private static string GetHexString(int value)
         {
-            string text = string.Empty;
-            byte[] bytes = BitConverter.GetBytes(obj);
+            string hex = string.Empty;
+            byte[] bytes = BitConverter.GetBytes(value);
             foreach (byte b in bytes)
             {
-                text += ((ushort)b).ToString("X2");
+                hex += ((ushort)b).ToString("X2");
             }
-            return text;
+            return hex;
         }
 
-        private static string GetHexString(ushort obj)
+        private static string GetHexString(ushort value)
         {
-            string text = string.Empty;
-            byte[] bytes = BitConverter.GetBytes(obj);
+            string hex = string.Empty;
+            byte[] bytes = BitConverter.GetBytes(value);
             foreach (byte b in bytes)
             {
-                text += ((ushort)b).ToString("X2");
+                hex += ((ushort)b).ToString("X2");
             }
-            return text;
+            return hex;
         }
 
-        private static string GetHexString(byte[] obj)
+        private static string GetHexString(byte[] value)
         {
-            string text = string.Empty;
-            for (int i = 0; i < obj.Count(); i++)
+            string hex = string.Empty;
+            for (int i = 0; i < value.Count(); i++)
             {
-                ushort num = obj[i];
-                text += num.ToString("X2");
+                ushort byteValue = value[i];
+                hex += byteValue.ToString("X2");
             }
-            return text;
+            return hex;
         }
 
-        private static string GetHexString(ushort[] obj)
+        private static string GetHexString(ushort[] value)
         {
-            string text = string.Empty;
-            for (int i = 0; i < obj.Count(); i++)
+            string hex = string.Empty;
+            for (int i = 0; i < value.Count(); i++)
             {
-                byte[] bytes = BitConverter.GetBytes(obj[i]);
+                byte[] bytes = BitConverter.GetBytes(value[i]);
                 foreach (byte b in bytes)
                 {
-                    text += ((ushort)b).ToString("X2");
+                    hex += ((ushort)b).ToString("X2");
                 }
             }
-            return text;
+            return hex;
         }
 
-        private static string GetHexString(short obj)
+        private static string GetHexString(short value)
         {
-            string text = string.Empty;
-            byte[] bytes = BitConverter.GetBytes(obj);
+            string hex = string.Empty;
+            byte[] bytes = BitConverter.GetBytes(value);
             foreach (byte b in bytes)
             {
-                text += ((ushort)b).ToString("X2");
+                hex += ((ushort)b).ToString("X2");
             }
-            return text;
+            return hex;
         }
 
-        private static string GetHexString(float obj)
+        private static string GetHexString(float value)
         {
-            string text = string.Empty;
-            byte[] bytes = BitConverter.GetBytes(obj);
+            string hex = string.Empty;
+            byte[] bytes = BitConverter.GetBytes(value);
             foreach (byte b in bytes)
             {
-                text += ((ushort)b).ToString("X2");
+                hex += ((ushort)b).ToString("X2");
             }
-            return text;
+            return hex;
         }
 
         internal bool Upload(ushort slave, ODEntry entry)
@@ -589,48 +585,48 @@ namespace Valrolor.IO.EtherCAT
                 }
                 ushort index = (ushort)entry.getIndex();
                 byte sub = 0;
-                int num = 0;
+                int dataLength = 0;
                 if (entry is ODSubEntry)
                 {
-                    num = (ushort)entry.size();
+                    dataLength = (ushort)entry.size();
                     if (entry.getDataType() == 9)
                     {
-                        num = 32;
+                        dataLength = 32;
                     }
                     sub = (byte)(entry as ODSubEntry).getSubindex();
                 }
                 else
                 {
-                    num = (ushort)entry.size();
+                    dataLength = (ushort)entry.size();
                     if (entry.getDataType() == 9)
                     {
                         if (entry.ID.Equals("faudsc"))
                         {
-                            num = 64;
+                            dataLength = 64;
                         }
                         else
                         {
-                            num = 32;
+                            dataLength = 32;
                         }
                     }
                     else if (entry.getElementNumber() != 0)
                     {
-                        num *= (ushort)entry.getElementNumber();
+                        dataLength *= (ushort)entry.getElementNumber();
                     }
                 }
                 try
                 {
-                    StringBuilder stringBuilder = new StringBuilder(num * 2 + 1);
+                    StringBuilder stringBuilder = new StringBuilder(dataLength * 2 + 1);
                     try
                     {
-                        num = ecatBridgeWrapper.Upload(slave, index, sub, (ushort)num, stringBuilder);
+                        dataLength = ecatBridgeWrapper.Upload(slave, index, sub, (ushort)dataLength, stringBuilder);
                     }
                     catch (AccessViolationException)
                     {
                         Kill();
-                        num = 0;
+                        dataLength = 0;
                     }
-                    if (num > 0)
+                    if (dataLength > 0)
                     {
                         int dataType = entry.getDataType();
                         if (!(entry is ODSubEntry) && entry.getElementNumber() > 1 && dataType != 9 && entry.getValueType().IsArray)
@@ -640,12 +636,12 @@ namespace Valrolor.IO.EtherCAT
                                 try
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
-                                    short[] array3 = new short[num / 2];
-                                    for (int j = 0; j < array3.Length; j++)
+                                    short[] values = new short[dataLength / 2];
+                                    for (int j = 0; j < values.Length; j++)
                                     {
-                                        array3[j] = BitConverter.ToInt16(bytes, j * 2);
+                                        values[j] = BitConverter.ToInt16(bytes, j * 2);
                                     }
-                                    entry.setValue(array3);
+                                    entry.setValue(values);
                                     return true;
                                 }
                                 catch (Exception)
@@ -657,13 +653,13 @@ namespace Valrolor.IO.EtherCAT
                             {
                                 try
                                 {
-                                    byte[] bytes2 = GetBytes(stringBuilder.ToString());
-                                    ushort[] array4 = new ushort[num / 2];
-                                    for (int k = 0; k < array4.Length; k++)
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    ushort[] values = new ushort[dataLength / 2];
+                                    for (int k = 0; k < values.Length; k++)
                                     {
-                                        array4[k] = BitConverter.ToUInt16(bytes2, k * 2);
+                                        values[k] = BitConverter.ToUInt16(bytes, k * 2);
                                     }
-                                    entry.setValue(array4);
+                                    entry.setValue(values);
                                     return true;
                                 }
                                 catch (Exception)
@@ -675,13 +671,13 @@ namespace Valrolor.IO.EtherCAT
                             {
                                 try
                                 {
-                                    byte[] bytes3 = GetBytes(stringBuilder.ToString());
-                                    byte[] array5 = new byte[num];
-                                    for (int l = 0; l < array5.Length; l++)
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    byte[] values = new byte[dataLength];
+                                    for (int l = 0; l < values.Length; l++)
                                     {
-                                        array5[l] = bytes3[l];
+                                        values[l] = bytes[l];
                                     }
-                                    entry.setValue(array5);
+                                    entry.setValue(values);
                                     return true;
                                 }
                                 catch (Exception)
@@ -695,69 +691,69 @@ namespace Valrolor.IO.EtherCAT
                         {
                             case 2:
                                 {
-                                    byte[] bytes6 = GetBytes(stringBuilder.ToString());
-                                    sbyte value = (sbyte)bytes6[0];
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    sbyte value = (sbyte)bytes[0];
                                     entry.setValue(value);
                                     break;
                                 }
                             case 5:
                                 {
-                                    byte[] bytes5 = GetBytes(stringBuilder.ToString());
-                                    byte value3 = bytes5[0];
-                                    entry.setValue(value3);
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    byte value = bytes[0];
+                                    entry.setValue(value);
                                     break;
                                 }
                             case 3:
                                 {
-                                    byte[] bytes7 = GetBytes(stringBuilder.ToString());
-                                    short value4 = BitConverter.ToInt16(bytes7, 0);
-                                    entry.setValue(value4);
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    short value = BitConverter.ToInt16(bytes, 0);
+                                    entry.setValue(value);
                                     break;
                                 }
                             case 6:
                                 {
-                                    byte[] bytes2 = GetBytes(stringBuilder.ToString());
-                                    ushort value2 = BitConverter.ToUInt16(bytes2, 0);
-                                    entry.setValue(value2);
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    ushort value = BitConverter.ToUInt16(bytes, 0);
+                                    entry.setValue(value);
                                     break;
                                 }
                             case 4:
                                 {
-                                    byte[] bytes4 = GetBytes(stringBuilder.ToString());
-                                    int value5 = BitConverter.ToInt32(bytes4, 0);
-                                    entry.setValue(value5);
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    int value = BitConverter.ToInt32(bytes, 0);
+                                    entry.setValue(value);
                                     break;
                                 }
                             case 7:
                                 {
-                                    byte[] bytes3 = GetBytes(stringBuilder.ToString());
-                                    uint num2 = 0u;
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    uint value = 0u;
                                     try
                                     {
-                                        num2 = BitConverter.ToUInt32(bytes3, 0);
+                                        value = BitConverter.ToUInt32(bytes, 0);
                                     }
                                     catch
                                     {
                                         if (entry.ID.Equals("errorStackLen"))
                                         {
-                                            num2 = bytes3[0];
+                                            value = bytes[0];
                                         }
                                     }
-                                    entry.setValue(num2);
+                                    entry.setValue(value);
                                     break;
                                 }
                             case 8:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
-                                    float num3 = BitConverter.ToSingle(bytes, 0);
-                                    entry.setValue(num3);
+                                    float value = BitConverter.ToSingle(bytes, 0);
+                                    entry.setValue(value);
                                     break;
                                 }
                             case 9:
                                 {
-                                    byte[] bytes8 = GetBytes(stringBuilder.ToString());
-                                    string value6 = GetString(bytes8);
-                                    entry.setValue(value6);
+                                    byte[] bytes = GetBytes(stringBuilder.ToString());
+                                    string value = GetString(bytes);
+                                    entry.setValue(value);
                                     break;
                                 }
                             default:
@@ -785,44 +781,44 @@ namespace Valrolor.IO.EtherCAT
                 }
                 ushort index = (ushort)clone.getIndex();
                 byte sub = 0;
-                int num = 0;
+                int dataLength = 0;
                 if (clone is ODSubEntry)
                 {
-                    num = (ushort)clone.size();
+                    dataLength = (ushort)clone.size();
                     if (clone.getDataType() == 9)
                     {
-                        num = 32;
+                        dataLength = 32;
                     }
                     sub = (byte)(clone as ODSubEntry).getSubindex();
                 }
                 else
                 {
-                    num = (ushort)clone.size();
+                    dataLength = (ushort)clone.size();
                     if (clone.getDataType() == 9)
                     {
-                        num = ((string)clone.getValue()).Length;
+                        dataLength = ((string)clone.getValue()).Length;
                     }
                     else if (clone.getElementNumber() != 0)
                     {
-                        num *= (ushort)clone.getElementNumber();
+                        dataLength *= (ushort)clone.getElementNumber();
                     }
                 }
                 try
                 {
-                    string text = string.Empty;
+                    string hexData = string.Empty;
                     int dataType = clone.getDataType();
                     if (!(clone is ODSubEntry) && clone.getElementNumber() > 1 && dataType != 9)
                     {
                         if (dataType == 6)
                         {
-                            ushort[] array = (ushort[])clone.getValue();
-                            text = GetHexString(array);
+                            ushort[] values = (ushort[])clone.getValue();
+                            hexData = GetHexString(values);
                         }
                         else if (dataType == 5)
                         {
-                            byte[] array2 = (byte[])clone.getValue();
-                            text = GetHexString(clone.getBytes());
-                            GetHexString(array2);
+                            byte[] bytes = (byte[])clone.getValue();
+                            hexData = GetHexString(clone.getBytes());
+                            GetHexString(bytes);
                         }
                         else
                         {
@@ -835,65 +831,65 @@ namespace Valrolor.IO.EtherCAT
                         {
                             case 2:
                                 {
-                                    sbyte obj = (sbyte)clone.getValue();
-                                    text = GetHexString(obj);
+                                    sbyte value = (sbyte)clone.getValue();
+                                    hexData = GetHexString(value);
                                     break;
                                 }
                             case 5:
                                 {
-                                    byte obj5 = (byte)clone.getValue();
-                                    text = GetHexString(obj5);
+                                    byte value = (byte)clone.getValue();
+                                    hexData = GetHexString(value);
                                     break;
                                 }
                             case 3:
                                 {
-                                    short obj7 = (short)clone.getValue();
-                                    text = GetHexString(obj7);
+                                    short value = (short)clone.getValue();
+                                    hexData = GetHexString(value);
                                     break;
                                 }
                             case 6:
                                 {
-                                    ushort obj4 = (ushort)clone.getValue();
-                                    text = GetHexString(obj4);
+                                    ushort value = (ushort)clone.getValue();
+                                    hexData = GetHexString(value);
                                     break;
                                 }
                             case 4:
                                 {
-                                    int obj3 = (int)clone.getValue();
-                                    text = GetHexString(obj3);
+                                    int value = (int)clone.getValue();
+                                    hexData = GetHexString(value);
                                     break;
                                 }
                             case 7:
                                 {
-                                    uint obj2 = (uint)clone.getValue();
-                                    text = GetHexString(obj2);
+                                    uint value = (uint)clone.getValue();
+                                    hexData = GetHexString(value);
                                     break;
                                 }
                             case 8:
                                 {
-                                    float obj6 = (float)clone.getValue();
-                                    text = GetHexString(obj6);
+                                    float value = (float)clone.getValue();
+                                    hexData = GetHexString(value);
                                     break;
                                 }
                             case 9:
                                 {
-                                    string obj = (string)clone.getValue();
-                                    text = GetHexString(obj);
+                                    string value = (string)clone.getValue();
+                                    hexData = GetHexString(value);
                                     break;
                                 }
                         }
                     }
-                    int num2 = -1;
+                    int result = -1;
                     try
                     {
-                        num2 = ecatBridgeWrapper.Download(slave, index, sub, (ushort)num, text);
+                        result = ecatBridgeWrapper.Download(slave, index, sub, (ushort)dataLength, hexData);
                     }
                     catch (AccessViolationException)
                     {
                         Kill();
                         return false;
                     }
-                    if (num2 == 0)
+                    if (result == 0)
                     {
                         return true;
                     }
