@@ -487,7 +487,7 @@ namespace Valrolor.IO.EtherCAT
 
         private static string GetHexString(sbyte value)
         {
-            return ((sbyte)value).ToString("X2");
+            return value.ToString("X2");
         }
 
         private static string GetHexString(byte value)
