@@ -445,75 +445,75 @@ namespace Valrolor.IO.Ethernet
             }
             return hexVal;
         }
-        private static string GetHexString(sbyte obj)
+        private static string GetHexString(sbyte value)
         {
-            return obj.ToString("X2");
+            return value.ToString("X2");
         }
-        private static string GetHexString(byte obj)
+        private static string GetHexString(byte value)
         {
-            return obj.ToString("X2");
+            return value.ToString("X2");
         }
-        private static string GetHexString(uint obj)
+        private static string GetHexString(uint value)
         {
             string hexVal = string.Empty;
-            foreach (byte b in BitConverter.GetBytes(obj))
+            foreach (byte b in BitConverter.GetBytes(value))
             {
                 hexVal += ((ushort)b).ToString("X2");
             }
             return hexVal;
         }
-        private static string GetHexString(int obj)
+        private static string GetHexString(int value)
         {
             string hexVal = string.Empty;
-            foreach (byte b in BitConverter.GetBytes(obj))
+            foreach (byte b in BitConverter.GetBytes(value))
             {
                 hexVal += ((ushort)b).ToString("X2");
             }
             return hexVal;
         }
-        private static string GetHexString(ushort obj)
+        private static string GetHexString(ushort value)
         {
             string hexVal = string.Empty;
-            foreach (byte b in BitConverter.GetBytes(obj))
+            foreach (byte b in BitConverter.GetBytes(value))
             {
                 hexVal += ((ushort)b).ToString("X2");
             }
             return hexVal;
         }
-        public static string GetHexString(byte[] obj)
+        public static string GetHexString(byte[] value)
         {
             string hexVal = string.Empty;
-            for (int i = 0; i < obj.Count(); i++ )
+            for (int i = 0; i < value.Count(); i++ )
             {
-                hexVal += ((byte)obj[i]).ToString("X2");
+                hexVal += ((byte)value[i]).ToString("X2");
             }
             return hexVal;
         }
-        private static string GetHexString(ushort[] obj)
+        private static string GetHexString(ushort[] value)
         {
             string hexVal = string.Empty;
-            for (int i = 0; i < obj.Count(); i++)
+            for (int i = 0; i < value.Count(); i++)
             {
-                foreach (byte b in BitConverter.GetBytes(obj[i]))
+                foreach (byte b in BitConverter.GetBytes(value[i]))
                 {
                     hexVal += ((ushort)b).ToString("X2");
                 }
             }
             return hexVal;
         }
-        private static string GetHexString(short obj)
+        private static string GetHexString(short value)
         {
             string hexVal = string.Empty;
-            foreach (byte b in BitConverter.GetBytes(obj))
+            foreach (byte b in BitConverter.GetBytes(value))
             {
                 hexVal += ((ushort)b).ToString("X2");
             }
             return hexVal;
         }
-        private static string GetHexString(float obj)
+        private static string GetHexString(float value)
         {
             string hexVal = string.Empty;
-            foreach (byte b in BitConverter.GetBytes(obj))
+            foreach (byte b in BitConverter.GetBytes(value))
             {
                 hexVal += ((ushort)b).ToString("X2");
             }
@@ -564,13 +564,13 @@ namespace Valrolor.IO.Ethernet
                         }
                     }
 
-                    StringBuilder text = new StringBuilder(dataLength * 2 + 1);
+                    StringBuilder hexText = new StringBuilder(dataLength * 2 + 1);
 
                     int retLength = 0;
                     try
                     {
 
-                        retLength = eoEwrapper.EoESDO_Upload(gateway, ODidx, subIndex, (ushort)dataLength, text);
+                        retLength = eoEwrapper.EoESDO_Upload(gateway, ODidx, subIndex, (ushort)dataLength, hexText);
 
                         if (retLength == -1) return false;
                     }
@@ -580,18 +580,18 @@ namespace Valrolor.IO.Ethernet
                         dataLength = 0;
                         return false;
                     }
-                    StringBuilder textTrim;
+                    StringBuilder trimmedHexText;
                     if (retLength != dataLength)
                     {
                         if (entry.getDataType() != (ushort)OD_DataType.OCTET_STRING)
                         {
                             return false;
                         }
-                        textTrim = text.Remove(retLength * 2, (text.Length - (retLength * 2)));
+                        trimmedHexText = hexText.Remove(retLength * 2, (hexText.Length - (retLength * 2)));
                     }
                     else
                     {
-                        textTrim = text;
+                        trimmedHexText = hexText;
                     }
 
 
@@ -606,7 +606,7 @@ namespace Valrolor.IO.Ethernet
                             {
                                 try
                                 {
-                                    byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                    byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                     short[] pos = new short[dataLength / 2];
                                     for (int i = 0; i < pos.Length; ++i)
                                     {
@@ -623,7 +623,7 @@ namespace Valrolor.IO.Ethernet
                             {
                                 try
                                 {
-                                    byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                    byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                     ushort[] pos = new ushort[dataLength / 2];
                                     for (int i = 0; i < pos.Length; ++i)
                                     {
@@ -640,7 +640,7 @@ namespace Valrolor.IO.Ethernet
                             {
                                 try
                                 {
-                                    byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                    byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                     byte[] pos = new byte[dataLength];
                                     for (int i = 0; i < pos.Length; ++i)
                                     {
@@ -664,14 +664,14 @@ namespace Valrolor.IO.Ethernet
                             {
                                 case (ushort)OD_DataType.INTEGER8:
                                     {
-                                        byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                        byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                         sbyte pos = (sbyte)byteArrayTrim[0];
                                         entry.setValue(pos);
                                         break;
                                     }
                                 case (ushort)OD_DataType.UNSIGNED8:
                                     {
-                                        byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                        byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                         byte pos = byteArrayTrim[0];
                                         entry.setValue(pos);
                                         break;
@@ -679,28 +679,28 @@ namespace Valrolor.IO.Ethernet
                                 case (ushort)OD_DataType.INTEGER16:
                                     {
                                         /* Since the output buffer has a fixed length of 16 bytes, this seems to be too long for some values */
-                                        byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                        byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                         short pos = BitConverter.ToInt16(byteArrayTrim, 0);
                                         entry.setValue(pos);
                                         break;
                                     }
                                 case (ushort)OD_DataType.UNSIGNED16:
                                     {
-                                        byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                        byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                         ushort pos = BitConverter.ToUInt16(byteArrayTrim, 0);
                                         entry.setValue(pos);
                                         break;
                                     }
                                 case (ushort)OD_DataType.INTEGER32:
                                     {
-                                        byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                        byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                         Int32 pos = BitConverter.ToInt32(byteArrayTrim, 0);
                                         entry.setValue(pos);
                                         break;
                                     }
                                 case (ushort)OD_DataType.UNSIGNED32:
                                     {
-                                        byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                        byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                         uint pos = 0;
                                         try
                                         {
@@ -718,14 +718,14 @@ namespace Valrolor.IO.Ethernet
                                     }
                                 case (ushort)OD_DataType.REAL32:
                                     {
-                                        byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                        byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                         float pos = BitConverter.ToSingle(byteArrayTrim, 0);
                                         entry.setValue(pos);
                                         break;
                                     }
                                 case (ushort)OD_DataType.OCTET_STRING:
                                     {
-                                        byte[] byteArrayTrim = GetBytes(textTrim.ToString());
+                                        byte[] byteArrayTrim = GetBytes(trimmedHexText.ToString());
                                         entry.setValue(GetString(byteArrayTrim));
                                         break;
                                     }
