@@ -485,7 +485,7 @@ namespace Valrolor.IO.Ethernet
             string hexVal = string.Empty;
             for (int i = 0; i < value.Count(); i++ )
             {
-                hexVal += ((byte)value[i]).ToString("X2");
+                hexVal += value[i].ToString("X2");
             }
             return hexVal;
         }
