@@ -299,7 +299,7 @@ namespace Valrolor.IO.EtherCAT
 
         public bool IsAlive()
         {
-            ushort state = 1;
+            ushort state = ECAT_INIT;
             try
             {
                 state = ecatBridgeWrapper.GetState();
@@ -308,7 +308,7 @@ namespace Valrolor.IO.EtherCAT
             {
                 Kill();
             }
-            return state == 2;
+            return state == ECAT_PREOP;
         }
 
         private void Connect(string port)
@@ -342,7 +342,7 @@ namespace Valrolor.IO.EtherCAT
                 Console.WriteLine("Requesting PREOP state...");
                 for (ushort slave = 1; slave <= ec_slaveCount; slave++)
                 {
-                    if (ecatBridgeWrapper.SetState(2, slave) != 2)
+                    if (ecatBridgeWrapper.SetState(ECAT_PREOP, slave) != ECAT_PREOP)
                     {
                         Disconnect();
                         throw new Exception("Invalid state found on slave " + slave + "!");
@@ -434,9 +434,9 @@ namespace Valrolor.IO.EtherCAT
             {
                 for (ushort slave = 1; slave <= ec_slaveCount; slave++)
                 {
-                    if (ecatBridgeWrapper.GetState() != 1)
+                    if (ecatBridgeWrapper.GetState() != ECAT_INIT)
                     {
-                        ecatBridgeWrapper.SetState(1, slave);
+                        ecatBridgeWrapper.SetState(ECAT_INIT, slave);
                     }
                 }
             }
