@@ -589,7 +589,7 @@ namespace Valrolor.IO.EtherCAT
                 if (entry is ODSubEntry)
                 {
                     dataLength = (ushort)entry.size();
-                    if (entry.getDataType() == 9)
+                    if (entry.getDataType() == ODEntry.DATA_TYPE_CHR)
                     {
                         dataLength = 32;
                     }
@@ -598,7 +598,7 @@ namespace Valrolor.IO.EtherCAT
                 else
                 {
                     dataLength = (ushort)entry.size();
-                    if (entry.getDataType() == 9)
+                    if (entry.getDataType() == ODEntry.DATA_TYPE_CHR)
                     {
                         if (entry.ID.Equals("faudsc"))
                         {
@@ -629,9 +629,9 @@ namespace Valrolor.IO.EtherCAT
                     if (dataLength > 0)
                     {
                         int dataType = entry.getDataType();
-                        if (!(entry is ODSubEntry) && entry.getElementNumber() > 1 && dataType != 9 && entry.getValueType().IsArray)
+                        if (!(entry is ODSubEntry) && entry.getElementNumber() > 1 && dataType != ODEntry.DATA_TYPE_CHR && entry.getValueType().IsArray)
                         {
-                            if (dataType == 3)
+                            if (dataType == ODEntry.DATA_TYPE_S16)
                             {
                                 try
                                 {
@@ -649,7 +649,7 @@ namespace Valrolor.IO.EtherCAT
                                     return false;
                                 }
                             }
-                            if (dataType == 6)
+                            if (dataType == ODEntry.DATA_TYPE_U16)
                             {
                                 try
                                 {
@@ -667,7 +667,7 @@ namespace Valrolor.IO.EtherCAT
                                     return false;
                                 }
                             }
-                            if (dataType == 5)
+                            if (dataType == ODEntry.DATA_TYPE_U08)
                             {
                                 try
                                 {
@@ -689,42 +689,42 @@ namespace Valrolor.IO.EtherCAT
                         }
                         switch (dataType)
                         {
-                            case 2:
+                            case ODEntry.DATA_TYPE_S08:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
                                     sbyte value = (sbyte)bytes[0];
                                     entry.setValue(value);
                                     break;
                                 }
-                            case 5:
+                            case ODEntry.DATA_TYPE_U08:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
                                     byte value = bytes[0];
                                     entry.setValue(value);
                                     break;
                                 }
-                            case 3:
+                            case ODEntry.DATA_TYPE_S16:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
                                     short value = BitConverter.ToInt16(bytes, 0);
                                     entry.setValue(value);
                                     break;
                                 }
-                            case 6:
+                            case ODEntry.DATA_TYPE_U16:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
                                     ushort value = BitConverter.ToUInt16(bytes, 0);
                                     entry.setValue(value);
                                     break;
                                 }
-                            case 4:
+                            case ODEntry.DATA_TYPE_S32:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
                                     int value = BitConverter.ToInt32(bytes, 0);
                                     entry.setValue(value);
                                     break;
                                 }
-                            case 7:
+                            case ODEntry.DATA_TYPE_U32:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
                                     uint value = 0u;
@@ -742,14 +742,14 @@ namespace Valrolor.IO.EtherCAT
                                     entry.setValue(value);
                                     break;
                                 }
-                            case 8:
+                            case ODEntry.DATA_TYPE_F32:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
                                     float value = BitConverter.ToSingle(bytes, 0);
                                     entry.setValue(value);
                                     break;
                                 }
-                            case 9:
+                            case ODEntry.DATA_TYPE_CHR:
                                 {
                                     byte[] bytes = GetBytes(stringBuilder.ToString());
                                     string value = GetString(bytes);
@@ -785,7 +785,7 @@ namespace Valrolor.IO.EtherCAT
                 if (clone is ODSubEntry)
                 {
                     dataLength = (ushort)clone.size();
-                    if (clone.getDataType() == 9)
+                    if (clone.getDataType() == ODEntry.DATA_TYPE_CHR)
                     {
                         dataLength = 32;
                     }
@@ -794,7 +794,7 @@ namespace Valrolor.IO.EtherCAT
                 else
                 {
                     dataLength = (ushort)clone.size();
-                    if (clone.getDataType() == 9)
+                    if (clone.getDataType() == ODEntry.DATA_TYPE_CHR)
                     {
                         dataLength = ((string)clone.getValue()).Length;
                     }
@@ -807,14 +807,14 @@ namespace Valrolor.IO.EtherCAT
                 {
                     string hexData = string.Empty;
                     int dataType = clone.getDataType();
-                    if (!(clone is ODSubEntry) && clone.getElementNumber() > 1 && dataType != 9)
+                    if (!(clone is ODSubEntry) && clone.getElementNumber() > 1 && dataType != ODEntry.DATA_TYPE_CHR)
                     {
-                        if (dataType == 6)
+                        if (dataType == ODEntry.DATA_TYPE_U16)
                         {
                             ushort[] values = (ushort[])clone.getValue();
                             hexData = GetHexString(values);
                         }
-                        else if (dataType == 5)
+                        else if (dataType == ODEntry.DATA_TYPE_U08)
                         {
                             byte[] bytes = (byte[])clone.getValue();
                             hexData = GetHexString(clone.getBytes());
@@ -829,49 +829,49 @@ namespace Valrolor.IO.EtherCAT
                     {
                         switch (dataType)
                         {
-                            case 2:
+                            case ODEntry.DATA_TYPE_S08:
                                 {
                                     sbyte value = (sbyte)clone.getValue();
                                     hexData = GetHexString(value);
                                     break;
                                 }
-                            case 5:
+                            case ODEntry.DATA_TYPE_U08:
                                 {
                                     byte value = (byte)clone.getValue();
                                     hexData = GetHexString(value);
                                     break;
                                 }
-                            case 3:
+                            case ODEntry.DATA_TYPE_S16:
                                 {
                                     short value = (short)clone.getValue();
                                     hexData = GetHexString(value);
                                     break;
                                 }
-                            case 6:
+                            case ODEntry.DATA_TYPE_U16:
                                 {
                                     ushort value = (ushort)clone.getValue();
                                     hexData = GetHexString(value);
                                     break;
                                 }
-                            case 4:
+                            case ODEntry.DATA_TYPE_S32:
                                 {
                                     int value = (int)clone.getValue();
                                     hexData = GetHexString(value);
                                     break;
                                 }
-                            case 7:
+                            case ODEntry.DATA_TYPE_U32:
                                 {
                                     uint value = (uint)clone.getValue();
                                     hexData = GetHexString(value);
                                     break;
                                 }
-                            case 8:
+                            case ODEntry.DATA_TYPE_F32:
                                 {
                                     float value = (float)clone.getValue();
                                     hexData = GetHexString(value);
                                     break;
                                 }
-                            case 9:
+                            case ODEntry.DATA_TYPE_CHR:
                                 {
                                     string value = (string)clone.getValue();
                                     hexData = GetHexString(value);
