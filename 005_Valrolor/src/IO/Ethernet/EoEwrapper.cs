@@ -50,7 +50,7 @@ namespace Valrolor.IO.Ethernet
             send[0] = SDO_UPLOAD_REQUEST;
             send[1] = (byte)(index & 0xFF);
             send[2] = (byte)((index >> 8) & 0xFF);
-            send[3] = (byte)(sub);
+            send[3] = sub;
             for (byte i = 4; i < 8; i++)
                 send[i] = 0;
 
@@ -280,7 +280,7 @@ namespace Valrolor.IO.Ethernet
                 send[0] = 0x21;
                 send[1] = (byte)(index & 0xFF);
                 send[2] = (byte)((index >> 8) & 0xFF);
-                send[3] = (byte)(sub);
+                send[3] = sub;
                 send[4] = (byte)(size & 0xFF);
                 send[5] = (byte)((size >> 8) & 0xFF);
                 send[6] = 0;
@@ -380,7 +380,7 @@ namespace Valrolor.IO.Ethernet
                 send[0] = 0x21;
                 send[1] = (byte)(index & 0xFF);
                 send[2] = (byte)((index >> 8) & 0xFF);
-                send[3] = (byte)(sub);
+                send[3] = sub;
                 send[4] = (byte)(size & 0xFF);
                 send[5] = (byte)((size >> 8) & 0xFF);
                 send[6] = 0;
@@ -429,7 +429,7 @@ namespace Valrolor.IO.Ethernet
                 send[0] |= dataSize;
                 send[1] = (byte)(index & 0xFF);
                 send[2] = (byte)((index >> 8) & 0xFF);
-                send[3] = (byte)(sub);
+                send[3] = sub;
                 byte[] dataStream = EthernetConnection.GetBytes(hexVal);
 
                 for (byte i = 0; i < dataStream.Length; i++)
