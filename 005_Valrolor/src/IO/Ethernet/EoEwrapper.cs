@@ -308,7 +308,7 @@ namespace Valrolor.IO.Ethernet
 
                 if (recv[0] == SDO_EXP_DOWLOAD_CONFIRM && recv[1] == (byte)(index & 0xFF) && recv[2] == (byte)((index >> 8) & 0xFF))
                 {
-                    UInt16 index1 = 0;
+                    UInt16 bytesSent = 0;
                     byte togg = 0x0;
                     byte length = 7;
                     byte last = 0;
@@ -317,7 +317,7 @@ namespace Valrolor.IO.Ethernet
                     byte[] result = EthernetConnection.GetBytes(hexVal);
 
 
-                    while (index1 < size)
+                    while (bytesSent < size)
                     {
                         send[0] = (byte)(togg << 4 | (7 - length) << 1 | last);
                         for (byte toggle = 1; toggle <= length; toggle++)
@@ -359,10 +359,10 @@ namespace Valrolor.IO.Ethernet
                             togg = 0x0;
                         }
 
-                        index1 += 7;
-                        if ((size - index1) <= 7)
+                        bytesSent += 7;
+                        if ((size - bytesSent) <= 7)
                         {
-                            length = (byte)(size - index1);
+                            length = (byte)(size - bytesSent);
                             last = 1;
                         }
                     }
