@@ -273,7 +273,7 @@ namespace Valrolor.IO.Ethernet
         {
             gateway.DiscardPendingData();
 
-            if (size > 112)
+            if (size > SDO_EXTENDED_EOE_SIZE)
             {
                 byte[] send = new byte[8];
                 byte[] recv = new byte[8];
