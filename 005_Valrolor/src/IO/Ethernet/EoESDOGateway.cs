@@ -278,7 +278,7 @@ namespace Valrolor.IO.Ethernet
           return -1;
         }
 
-        int total_size = (int)(((ushort)rxdata[5] << 8) | rxdata[4]);
+        int total_size = ((ushort)rxdata[5] << 8) | rxdata[4];
         ushort segnum = (ushort)(total_size / SDO_TOTAL_EXTENDED_EOE_SIZE);
         if (total_size % SDO_TOTAL_EXTENDED_EOE_SIZE != 0)
         {
