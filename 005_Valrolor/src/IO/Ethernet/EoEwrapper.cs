@@ -50,7 +50,7 @@ namespace Valrolor.IO.Ethernet
             send[0] = SDO_UPLOAD_REQUEST;
             send[1] = (byte)(index & 0xFF);
             send[2] = (byte)((index >> 8) & 0xFF);
-            send[3] = (byte)(sub);
+            send[3] = sub;
             for (byte i = 4; i < 8; i++)
                 send[i] = 0;
 
@@ -273,14 +273,14 @@ namespace Valrolor.IO.Ethernet
         {
             gateway.DiscardPendingData();
 
-            if (size > 112)
+            if (size > SDO_EXTENDED_EOE_SIZE)
             {
                 byte[] send = new byte[8];
                 byte[] recv = new byte[8];
                 send[0] = 0x21;
                 send[1] = (byte)(index & 0xFF);
                 send[2] = (byte)((index >> 8) & 0xFF);
-                send[3] = (byte)(sub);
+                send[3] = sub;
                 send[4] = (byte)(size & 0xFF);
                 send[5] = (byte)((size >> 8) & 0xFF);
                 send[6] = 0;
@@ -308,7 +308,7 @@ namespace Valrolor.IO.Ethernet
 
                 if (recv[0] == SDO_EXP_DOWLOAD_CONFIRM && recv[1] == (byte)(index & 0xFF) && recv[2] == (byte)((index >> 8) & 0xFF))
                 {
-                    UInt16 index1 = 0;
+                    UInt16 bytesSent = 0;
                     byte togg = 0x0;
                     byte length = 7;
                     byte last = 0;
@@ -317,7 +317,7 @@ namespace Valrolor.IO.Ethernet
                     byte[] result = EthernetConnection.GetBytes(hexVal);
 
 
-                    while (index1 < size)
+                    while (bytesSent < size)
                     {
                         send[0] = (byte)(togg << 4 | (7 - length) << 1 | last);
                         for (byte toggle = 1; toggle <= length; toggle++)
@@ -359,10 +359,10 @@ namespace Valrolor.IO.Ethernet
                             togg = 0x0;
                         }
 
-                        index1 += 7;
-                        if ((size - index1) <= 7)
+                        bytesSent += 7;
+                        if ((size - bytesSent) <= 7)
                         {
-                            length = (byte)(size - index1);
+                            length = (byte)(size - bytesSent);
                             last = 1;
                         }
                     }
@@ -380,7 +380,7 @@ namespace Valrolor.IO.Ethernet
                 send[0] = 0x21;
                 send[1] = (byte)(index & 0xFF);
                 send[2] = (byte)((index >> 8) & 0xFF);
-                send[3] = (byte)(sub);
+                send[3] = sub;
                 send[4] = (byte)(size & 0xFF);
                 send[5] = (byte)((size >> 8) & 0xFF);
                 send[6] = 0;
@@ -429,7 +429,7 @@ namespace Valrolor.IO.Ethernet
                 send[0] |= dataSize;
                 send[1] = (byte)(index & 0xFF);
                 send[2] = (byte)((index >> 8) & 0xFF);
-                send[3] = (byte)(sub);
+                send[3] = sub;
                 byte[] dataStream = EthernetConnection.GetBytes(hexVal);
 
                 for (byte i = 0; i < dataStream.Length; i++)
