@@ -277,9 +277,7 @@ namespace BootLoaderEtherCAT.ViewModel
             // the version plus "]".
             get
             {
-                string getAssemblyVersion;
-                getAssemblyVersion = "[V: " + System.Windows.Forms.Application.ProductVersion + "]";
-                return getAssemblyVersion;
+                return "[V: " + System.Windows.Forms.Application.ProductVersion + "]";
             }
             set
             {
