@@ -137,7 +137,7 @@ namespace BootLoaderEtherCAT.ViewModel
         private bool UnZipAllZhmFiles()
         {
             ZipFile zip;
-            string[] slippedPath;
+            string[] pathParts;
 
             //if the complete unzipped directory is available already do not extract the zip
             //at the same time unzip perfoms overwrite by default
@@ -153,12 +153,12 @@ namespace BootLoaderEtherCAT.ViewModel
                     try
                     {
 
-                    slippedPath = file.Split('\\');								   //slipped out file path
+                    pathParts = file.Split('\\');								   //split file path
 
                     // Takes the last path segment and drops its final four characters, the .zhm
                     // extension, so ...\Version\pack.zhm is extracted into ...\Version\pack\,
                     // overwriting files already there.
-                    zipFileName = slippedPath[slippedPath.Count() - 1].Substring(0, slippedPath[slippedPath.Count() - 1].Length - 4);
+                    zipFileName = pathParts[pathParts.Count() - 1].Substring(0, pathParts[pathParts.Count() - 1].Length - 4);
                     zip.ExtractAll(Temp + zipFileName + @"\", ExtractExistingFileAction.OverwriteSilently);
                     }
                     finally
