@@ -276,11 +276,11 @@ namespace BootLoaderEtherCAT.ViewModel
                                    // A DU or SP suffix in any letter case is kept in the entry,
                                    // e.g. "1.0.5_DU". Any other field 3, such as "ecat", adds only
                                    // the bare version.
-                                   if (String.Compare("du", tmpField[3].ToLower().ToString()) == 0)
+                                   if (String.Compare("du", tmpField[3].ToLower()) == 0)
                                     {
                                         tmpFirmwaresAvailable.Add(tmpField[2] + "_" + tmpField[3]);
                                     }
-                                    else if (String.Compare("sp", tmpField[3].ToLower().ToString()) == 0)
+                                    else if (String.Compare("sp", tmpField[3].ToLower()) == 0)
                                     {
                                         tmpFirmwaresAvailable.Add(tmpField[2] + "_" + tmpField[3]);
                                     }
@@ -1207,7 +1207,7 @@ namespace BootLoaderEtherCAT.ViewModel
                         fileXmlName = tmpNode.NodeID.ToString() + "_das.xml";
                     // Records SelectedPath, the stamp and the file name. The load check in the
                     // scan reads only Node IDs and Axis counts, not this attribute.
-                    cfg.Value = Convert.ToString(SelectedPath + @"\" + timestamp + @"\" + fileXmlName);
+                    cfg.Value = SelectedPath + @"\" + timestamp + @"\" + fileXmlName;
                     axis.Attributes.Append(cfg);
                     elem.AppendChild(axis);
                     ConfigurationHandler tmpCH = new ConfigurationHandler(tmpAxisNode);
