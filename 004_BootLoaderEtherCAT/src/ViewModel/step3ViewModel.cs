@@ -385,10 +385,10 @@ namespace BootLoaderEtherCAT.ViewModel
                     {
                         // Entries are created fresh for each slave, because the FPGA entry may be
                         // swapped for another index below depending on the firmware name.
-                        ODEntry objectDict1000 = new ODEntry(0x1000, 0x07, 0x01);
-                        ODEntry objectDictFwName = new ODEntry(0x100A, 0x09, 0x40);
-                        ODEntry objectDictFwName1 = new ODEntry(0x400A, 0x09, 0x40);
-                        ODEntry objectDictFPGAver = new ODEntry(0x6025, 0x06, 0x01);
+                        ODEntry objectDict1000 = new ODEntry(0x1000, ODEntry.DATA_TYPE_U32, 0x01);
+                        ODEntry objectDictFwName = new ODEntry(0x100A, ODEntry.DATA_TYPE_CHR, 0x40);
+                        ODEntry objectDictFwName1 = new ODEntry(0x400A, ODEntry.DATA_TYPE_CHR, 0x40);
+                        ODEntry objectDictFPGAver = new ODEntry(0x6025, ODEntry.DATA_TYPE_U16, 0x01);
 
                         SDOhandler devSdoHandler = new EcatSDOGateway(i);
 
@@ -401,9 +401,9 @@ namespace BootLoaderEtherCAT.ViewModel
 
                             // The device type read is tried twice. The value is taken from the
                             // entry afterwards whether or not a read succeeded.
-                            if (devSdoHandler.SDOUpload(objectDict1000) != 0)
+                            if (devSdoHandler.SDOUpload(objectDict1000) != SDOhandler.SDO_CONFIRMED)
                             {
-                                if (devSdoHandler.SDOUpload(objectDict1000) != 0)
+                                if (devSdoHandler.SDOUpload(objectDict1000) != SDOhandler.SDO_CONFIRMED)
                                 {
                                     devSdoHandler.Dispose(NodeID);
                                 }
@@ -415,7 +415,7 @@ namespace BootLoaderEtherCAT.ViewModel
                             // slave is left out of the node list without a message.
                             if (deviceType == 131474 || deviceType == 5688)
                             {
-                                if (devSdoHandler.SDOUpload(objectDictFwName) != 0)
+                                if (devSdoHandler.SDOUpload(objectDictFwName) != SDOhandler.SDO_CONFIRMED)
                                 {
                                     devSdoHandler.Dispose(NodeID);
                                 }
@@ -440,13 +440,13 @@ namespace BootLoaderEtherCAT.ViewModel
                                             FwAxis1.Contains("1.00.06") ||
                                             FwAxis1.Contains("1.00.06") ||
                                             FwAxis1.Contains("1.00.07"))
-                                            objectDictFPGAver = new ODEntry(0x6027, 0x06, 0x01);
+                                            objectDictFPGAver = new ODEntry(0x6027, ODEntry.DATA_TYPE_U16, 0x01);
                                     }
                                 }
 
                                 // If the FPGA version cannot be read, the slave is skipped with
                                 // continue and gets no node.
-                                if (devSdoHandler.SDOUpload(objectDictFPGAver) != 0)
+                                if (devSdoHandler.SDOUpload(objectDictFPGAver) != SDOhandler.SDO_CONFIRMED)
                                 {
                                     devSdoHandler.Dispose(NodeID);
                                     continue;
@@ -527,7 +527,7 @@ namespace BootLoaderEtherCAT.ViewModel
                                             AxisNode axisNode2 = new AxisNode();
                                             // The second axis takes its name from index 0x400A; if
                                             // that read fails, this code assigns no name.
-                                            if (devSdoHandler.SDOUpload(objectDictFwName1) == 0)
+                                            if (devSdoHandler.SDOUpload(objectDictFwName1) == SDOhandler.SDO_CONFIRMED)
                                                 axisNode2.Name = (string)objectDictFwName1.getValue();
                                             axisNode2.SelectedPath = string.Empty;
                                             axisNode2.ODAxis = objectDictList.Last.Value;
