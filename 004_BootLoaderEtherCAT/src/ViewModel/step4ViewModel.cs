@@ -296,12 +296,12 @@ namespace BootLoaderEtherCAT.ViewModel
 
                 lock (connectionManager.Connection)
                 {
-                    Status = ((EtherCATConnection)connectionManager.Connection).SetState(1, 0);
-                    if (Status == 1)
-                        Status = ((EtherCATConnection)connectionManager.Connection).SetState(3, 0);
+                    Status = ((EtherCATConnection)connectionManager.Connection).SetState(EtherCATConnection.ECAT_INIT, 0);
+                    if (Status == EtherCATConnection.ECAT_INIT)
+                        Status = ((EtherCATConnection)connectionManager.Connection).SetState(EtherCATConnection.ECAT_BOOT, 0);
                 }
 
-                if (Status == 3)
+                if (Status == EtherCATConnection.ECAT_BOOT)
                 {
                     
                     bootLoaderViewModel.CloseProgram = true;    //variabile usata per chiudere le interfacce grafiche delle versioni 10, 13, 16 e 17
@@ -342,12 +342,12 @@ namespace BootLoaderEtherCAT.ViewModel
                 {
 
 
-                    Status = ((EtherCATConnection)connectionManager.Connection).SetState(1, 0); // stato necessario
+                    Status = ((EtherCATConnection)connectionManager.Connection).SetState(EtherCATConnection.ECAT_INIT, 0); // stato necessario
 
-                    if (Status != 1)
+                    if (Status != EtherCATConnection.ECAT_INIT)
                     {
                         System.Threading.Thread.Sleep(150);
-                        Status = ((EtherCATConnection)connectionManager.Connection).SetState(1, 0);
+                        Status = ((EtherCATConnection)connectionManager.Connection).SetState(EtherCATConnection.ECAT_INIT, 0);
                         System.Threading.Thread.Sleep(150);
                     }
                 }
@@ -358,7 +358,7 @@ namespace BootLoaderEtherCAT.ViewModel
                 finally
                 {
 
-                    if (Status == 1)
+                    if (Status == EtherCATConnection.ECAT_INIT)
                     {
                         System.Threading.Thread.Sleep(500);
 
@@ -380,7 +380,7 @@ namespace BootLoaderEtherCAT.ViewModel
 
                         connectionManager.Connect();
 
-                        if (connectionManager.IsConnected && Status == 1)
+                        if (connectionManager.IsConnected && Status == EtherCATConnection.ECAT_INIT)
                         {
                             DateTime date = DateTime.Now;
 
@@ -438,9 +438,9 @@ namespace BootLoaderEtherCAT.ViewModel
                                 }
 
 
-                                Status = ((EtherCATConnection)connectionManager.Connection).SetState(2, 0);
+                                Status = ((EtherCATConnection)connectionManager.Connection).SetState(EtherCATConnection.ECAT_PREOP, 0);
 
-                                if (Status == 2)
+                                if (Status == EtherCATConnection.ECAT_PREOP)
                                 {
                                     foreach (var node in TmpNodeList)
                                     {
