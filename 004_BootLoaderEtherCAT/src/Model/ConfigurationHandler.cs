@@ -37,12 +37,12 @@ namespace BootLoaderEtherCAT.Model {
             int responseCode = axis.SdoHandler.SDODownload(entry, (UInt32)0x65766173);
             axis.SdoHandler.Timeout = 1500;
             switch (responseCode) {
-                case 0: { return true; }
-                case 1: { return false; }
-                case 2: { return false; }
-                case 3: { return false; }
-                case 4: { return true; }
-                case 5: { return false; }
+                case SDOhandler.SDO_CONFIRMED: { return true; }
+                case SDOhandler.SDO_ABORTED: { return false; }
+                case SDOhandler.SDO_TIMEOUT: { return false; }
+                case SDOhandler.SDO_GENERAL_ERROR: { return false; }
+                case SDOhandler.SDO_OFFLINE: { return true; }
+                case SDOhandler.SDO_TRANSMIT_ERROR: { return false; }
                 default: { return false; }
             }
         }
@@ -540,7 +540,7 @@ namespace BootLoaderEtherCAT.Model {
                 value_typ_it.Value = ((ushort)conf.Type).ToString();
 
                 XmlAttribute note_typ_it = xmldoc.CreateAttribute("note");
-                if ((int)conf.Type == 0x00) {
+                if (conf.Type == TransucerTypeEnum.NO_TRANSDUCER) {
                     note_typ_it.Value = "Reset Interface " + conf.ItfNumber.ToString();
                 }
                 else {
@@ -614,12 +614,12 @@ namespace BootLoaderEtherCAT.Model {
             if (entry == null) {
                 return false;}
             switch (axis.SdoHandler.SDODownload(entry, value)) {
-                case 0: { return true; }
-                case 1: { return false; }
-                case 2: { return false; }
-                case 3: { return false; }
-                case 4: { return true; }
-                case 5: { return false; }
+                case SDOhandler.SDO_CONFIRMED: { return true; }
+                case SDOhandler.SDO_ABORTED: { return false; }
+                case SDOhandler.SDO_TIMEOUT: { return false; }
+                case SDOhandler.SDO_GENERAL_ERROR: { return false; }
+                case SDOhandler.SDO_OFFLINE: { return true; }
+                case SDOhandler.SDO_TRANSMIT_ERROR: { return false; }
                 default: { return false; }
             }
         }
@@ -639,7 +639,7 @@ namespace BootLoaderEtherCAT.Model {
             ODEntry entry = axis.ODAxis.findObject(object_ID);
             if (entry == null) {return null;}
             switch (axis.SdoHandler.SDOUpload(entry)) {
-                case 0: { break;}
+                case SDOhandler.SDO_CONFIRMED: { break;}
             }
             return entry.getValue();
         } 
