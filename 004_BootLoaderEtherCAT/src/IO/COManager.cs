@@ -149,11 +149,11 @@ namespace BootLoaderEtherCAT.IO
             cmd.Connect();
             handler.Connection = cmd.Connection;
 
-            ODEntry structObj04002007 = new ODEntry(0x3034, 0x06, (UInt16)0x0001);
+            ODEntry structObj04002007 = new ODEntry(0x3034, ODEntry.DATA_TYPE_U16, (UInt16)0x0001);
             int errorCode = handler.SDODownload(structObj04002007, (UInt16)0x0002);
             cmd.Disconnect();
 
-            if (errorCode == 0x02)
+            if (errorCode == SDOhandler.SDO_TIMEOUT)
             {
                 Thread.Sleep(1000);
                 OpenPort();
@@ -221,7 +221,7 @@ namespace BootLoaderEtherCAT.IO
 
                 handler.Connection = cmd.Connection;
 
-                ODEntry odEntry = new ODEntry(0x100A, 0x09, (UInt16)BAUD_1200);
+                ODEntry odEntry = new ODEntry(0x100A, ODEntry.DATA_TYPE_CHR, 0x40);
                 int errorCode = handler.SDOUpload(odEntry);
                 if (errorCode != 0)
                 {
@@ -233,39 +233,39 @@ namespace BootLoaderEtherCAT.IO
 
                 switch (errorCode)
                 {
-                    case 0:
+                    case SDOhandler.SDO_CONFIRMED:
                         Version = (string)(object)odEntry.getValue();
                         return DriveModeEnum.NORMAL;
 
-                    case 1:
+                    case SDOhandler.SDO_ABORTED:
                         MessageBox.Show(Application.Current.MainWindow,
                                         PairingResource.DlgShowSDOAbortedText,
                                         PairingResource.DlgShowSDOAbortedTitle,
                                         MessageBoxButton.OK, MessageBoxImage.Hand);
                         break;
 
-                    case 2:
+                    case SDOhandler.SDO_TIMEOUT:
                         MessageBox.Show(Application.Current.MainWindow,
                                         PairingResource.DlgShowSDOTimeOutText,
                                         PairingResource.DlgShowSDOTimeOutTitle,
                                         MessageBoxButton.OK, MessageBoxImage.Hand);
                         break;
 
-                    case 3:
+                    case SDOhandler.SDO_GENERAL_ERROR:
                         MessageBox.Show(Application.Current.MainWindow,
                                         PairingResource.DlgShowSDOGeneralErrorText,
                                         PairingResource.DlgShowSDOGeneralErrorTitle,
                                         MessageBoxButton.OK, MessageBoxImage.Hand);
                         break;
 
-                    case 4:
+                    case SDOhandler.SDO_OFFLINE:
                         MessageBox.Show(Application.Current.MainWindow,
                                         PairingResource.DlgShowSDOOfflineText,
                                         PairingResource.DlgShowSDOOfflineTitle,
                                         MessageBoxButton.OK, MessageBoxImage.Hand);
                         break;
 
-                    case 5:
+                    case SDOhandler.SDO_TRANSMIT_ERROR:
                         MessageBox.Show(Application.Current.MainWindow,
                                         PairingResource.DlgShowSDOTransmitErrorText,
                                         PairingResource.DlgShowSDOTransmitErrorTitle,
