@@ -182,7 +182,7 @@ namespace Valrolor.DriveManager
         {
             MwiChild newChild = new MwiChild();
             UserControl newMonitor;
-            Valrolor.DriveManager.ViewModel.AbstractViewModel viewModel1;
+            Valrolor.DriveManager.ViewModel.AbstractViewModel monitorViewModel;
 
             if (axis.IsSPVersion && !axis.IsDM2020)
             {
@@ -191,20 +191,20 @@ namespace Valrolor.DriveManager
                 if ((sbyte)modesOfOperation.getValue() == -55)
                 {
                     newMonitor = new MonitorProfiDrivePositionModeView();
-                    viewModel1 = new MonitorProfiDrivePositionModeViewModel(axis);
+                    monitorViewModel = new MonitorProfiDrivePositionModeViewModel(axis);
                 }
                 else
                 {
                     newMonitor = new MonitorViewPump();
-                    viewModel1 = new MonitorPumpViewModel(axis);
+                    monitorViewModel = new MonitorPumpViewModel(axis);
                 }
                 axis.MonitorView = newMonitor;
-                axis.MonitorViewModel = viewModel1;
+                axis.MonitorViewModel = monitorViewModel;
             }
             else
             {
                 newMonitor = axis.MonitorView;
-                viewModel1 = axis.MonitorViewModel;
+                monitorViewModel = axis.MonitorViewModel;
             }
 
             // Calcola quanto deve essere lungo il diagonale di ogni monitor
@@ -253,9 +253,9 @@ namespace Valrolor.DriveManager
 
             newChild.Width = newMonitor.Width;
             newChild.Height = newMonitor.Height;
-            newMonitor.DataContext = viewModel1;
-            mainWindowViewModel.AddMonitor(viewModel1);
-            newChild.ViewModel = viewModel1;
+            newMonitor.DataContext = monitorViewModel;
+            mainWindowViewModel.AddMonitor(monitorViewModel);
+            newChild.ViewModel = monitorViewModel;
 
             // This will automatically display it since it is bound (See constructor)
             Children.Add(newChild);
@@ -313,16 +313,16 @@ namespace Valrolor.DriveManager
             Children.Remove(child);
             if (child.Content is Grid)
             {
-                var ti = child.Content as Grid;
-                ti.Children.Clear();
+                var grid = child.Content as Grid;
+                grid.Children.Clear();
             }
             if (child.ViewModel != null)
             {
                 if (!(child.ViewModel is Valrolor.DriveManager.ViewModel.TerminalViewModel))
                 {
-                    Valrolor.DriveManager.ViewModel.AbstractViewModel ti = child.ViewModel as Valrolor.DriveManager.ViewModel.AbstractViewModel;
-                    mainWindowViewModel.RemoveMonitor(ti);
-                    CollectionAsseMonitorato.Remove(ti.Axis);
+                    Valrolor.DriveManager.ViewModel.AbstractViewModel childViewModel = child.ViewModel as Valrolor.DriveManager.ViewModel.AbstractViewModel;
+                    mainWindowViewModel.RemoveMonitor(childViewModel);
+                    CollectionAsseMonitorato.Remove(childViewModel.Axis);
                 }
             }
         }
@@ -447,26 +447,26 @@ namespace Valrolor.DriveManager
 
             mainWindowViewModel.StopBackgoundWorker();
 
-            TreeViewManager w = new TreeViewManager(mainWindowViewModel, mainTreeView);
+            TreeViewManager treeViewManager = new TreeViewManager(mainWindowViewModel, mainTreeView);
             for (int i = 1; i <= notFormatedNameSpaceAxes.Count(); i++)
             {
                 if (notFormatedNameSpaceAxes[i - 1] != string.Empty)
                 {
-                    w.SetFileNames(notFormatedNameSpaceAxes[i - 1],isDM2020[i-1]);
+                    treeViewManager.SetFileNames(notFormatedNameSpaceAxes[i - 1],isDM2020[i-1]);
                     if (mainWindowViewModel.SelectedInterface == InterfaceType.Ethernet_Interface)
                     {
-                        w.NodeID = mainWindowViewModel.NodeID = (byte)(mainWindowViewModel.EthNodeList.Count);
+                        treeViewManager.NodeID = mainWindowViewModel.NodeID = (byte)(mainWindowViewModel.EthNodeList.Count);
                     }
                     else
                     {
-                        w.NodeID = (byte)(i);
+                        treeViewManager.NodeID = (byte)(i);
                         if (mainWindowViewModel.IsEnglishSelected)
                             mainWindowViewModel.SelectedNode = "Node " + i;
                         else
                             mainWindowViewModel.SelectedNode = "Nodo " + i;
                     }
-                    w.BeginAsync();
-                    dialogService.ShowDialog<WaitDialog>(mainWindowViewModel, w);
+                    treeViewManager.BeginAsync();
+                    dialogService.ShowDialog<WaitDialog>(mainWindowViewModel, treeViewManager);
                 }
             }
 
@@ -504,20 +504,20 @@ namespace Valrolor.DriveManager
 
                     mainWindowViewModel.StopBackgoundWorker();
 
-                    TreeViewManager w = new TreeViewManager(mainWindowViewModel, mainTreeView);
+                    TreeViewManager treeViewManager = new TreeViewManager(mainWindowViewModel, mainTreeView);
                     for (int i = 1; i <= notFormatedNameSpaceAxes.Count(); i++)
                     {
                         if (notFormatedNameSpaceAxes[i - 1] != string.Empty)
                         {
-                            w.SetFileNames(notFormatedNameSpaceAxes[i - 1], isDx2020RS);
+                            treeViewManager.SetFileNames(notFormatedNameSpaceAxes[i - 1], isDx2020RS);
 
-                            w.NodeID = (byte)(i);
+                            treeViewManager.NodeID = (byte)(i);
                             if (mainWindowViewModel.IsEnglishSelected)
                                 mainWindowViewModel.SelectedNode = "Node " + i;
                             else
                                 mainWindowViewModel.SelectedNode = "Nodo " + i;
-                            w.BeginAsync();
-                            dialogService.ShowDialog<WaitDialog>(mainWindowViewModel, w);
+                            treeViewManager.BeginAsync();
+                            dialogService.ShowDialog<WaitDialog>(mainWindowViewModel, treeViewManager);
                         }
                     }
 
@@ -564,17 +564,17 @@ namespace Valrolor.DriveManager
 
                 mainWindowViewModel.StopBackgoundWorker();
 
-                TreeViewManager w = new TreeViewManager(mainWindowViewModel, mainTreeView);
+                TreeViewManager treeViewManager = new TreeViewManager(mainWindowViewModel, mainTreeView);
                 for (int i = 1; i <= notFormatedNameSpaceAxes.Count(); i++)
                 {
                     if (notFormatedNameSpaceAxes[i - 1] != string.Empty)
                     {
-                        w.SetFileNames(notFormatedNameSpaceAxes[i - 1],isDM2020[i-1]);
+                        treeViewManager.SetFileNames(notFormatedNameSpaceAxes[i - 1],isDM2020[i-1]);
 
-                        w.NodeID = (byte)(i);
+                        treeViewManager.NodeID = (byte)(i);
                         if (mainWindowViewModel.SelectedInterface == InterfaceType.Ethernet_Interface)
                         {
-                            w.NodeID = mainWindowViewModel.NodeID = (byte)(mainWindowViewModel.EthNodeList.Count);
+                            treeViewManager.NodeID = mainWindowViewModel.NodeID = (byte)(mainWindowViewModel.EthNodeList.Count);
                         }
                         else
                         {
@@ -584,8 +584,8 @@ namespace Valrolor.DriveManager
                                 mainWindowViewModel.SelectedNode = "Nodo " + i;
                         }
 
-                        w.BeginAsync();
-                        dialogService.ShowDialog<WaitDialog>(mainWindowViewModel, w);
+                        treeViewManager.BeginAsync();
+                        dialogService.ShowDialog<WaitDialog>(mainWindowViewModel, treeViewManager);
                     }
                 }
 
@@ -613,13 +613,13 @@ namespace Valrolor.DriveManager
                     mainWindowViewModel.SwitchModeExecuted();
                     dialog.InitialDirectory = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName) + "\\Version";
                     dialog.Filter = "Valrolor Files (*.zhm)|*.zhm";
-                    TreeViewManager w = new TreeViewManager(mainWindowViewModel, mainTreeView);
+                    TreeViewManager treeViewManager = new TreeViewManager(mainWindowViewModel, mainTreeView);
                     if (dialog.ShowDialog() == true)
-                        w.SetFileNames(dialog.FileName);
+                        treeViewManager.SetFileNames(dialog.FileName);
                     else
-                        w.SetFileNames(string.Empty);
-                    w.BeginAsync();
-                    dialogService.ShowDialog<WaitDialog>(mainWindowViewModel, w);
+                        treeViewManager.SetFileNames(string.Empty);
+                    treeViewManager.BeginAsync();
+                    dialogService.ShowDialog<WaitDialog>(mainWindowViewModel, treeViewManager);
                 }
             }
         }
@@ -659,11 +659,11 @@ namespace Valrolor.DriveManager
         private BitmapImage createImage(string imagePath)
         {
 
-            BitmapImage b = new BitmapImage();
-            b.BeginInit();
-            b.UriSource = new Uri(imagePath, UriKind.Relative);
-            b.EndInit();
-            return b;
+            BitmapImage image = new BitmapImage();
+            image.BeginInit();
+            image.UriSource = new Uri(imagePath, UriKind.Relative);
+            image.EndInit();
+            return image;
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
