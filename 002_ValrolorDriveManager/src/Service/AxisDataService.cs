@@ -501,15 +501,15 @@ namespace Valrolor.DriveManager.Service
                 errorMsg = UIStrings.AxisDataServiceObjectNotFound;
                 return false;
             }
-            Type tyepObjectOD = entry.getValueType();
-            if (tyepObjectOD != value.GetType())
+            Type entryValueType = entry.getValueType();
+            if (entryValueType != value.GetType())
             {
                 errorMsg = UIStrings.AxisDataServiceInvalidType;
                 return false;
             }
 
             //Compare limits for Single value objects
-            if (tyepObjectOD == typeof(Single))
+            if (entryValueType == typeof(Single))
             {
                 float lowLimitF = (float)entry.LowLimit;
                 float hiLimitF = (float)entry.HiLimit;
@@ -525,7 +525,7 @@ namespace Valrolor.DriveManager.Service
                 }
             }
             //Compare limits for Int32 values
-            else if (tyepObjectOD == typeof(Int32))
+            else if (entryValueType == typeof(Int32))
             {
                 Int32 lowLimit = (Int32)entry.LowLimit;
                 Int32 hiLimit = (Int32)entry.HiLimit;
