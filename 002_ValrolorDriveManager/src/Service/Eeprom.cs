@@ -495,10 +495,10 @@ namespace Valrolor.DriveManager.Service
     /// <returns></returns>
     public bool Write(ushort address, byte Value)
     {
-      int err = (int)this.handler.SDODownload(this.eeprom_address, address);
+      int err = this.handler.SDODownload(this.eeprom_address, address);
       if (err == 0)
       {
-        err = (int)this.handler.SDODownload(this.eeprom_value, Value);
+        err = this.handler.SDODownload(this.eeprom_value, Value);
       }
 
       if (err == 0)
