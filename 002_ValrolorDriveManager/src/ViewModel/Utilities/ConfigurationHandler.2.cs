@@ -1290,6 +1290,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                             }
                             else
                             {
+                                drvTrdcr101 = new Transducer(structure, 0);
                                 drvTrdcr169 = new Transducer(structure, 1);
                                 drvTrdcr237 = new Transducer(structure, 2);
                                 resultValue = drvTrdcr101.generateFileValue(driveVer) +

@@ -37,6 +37,7 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             if (input.Length < 0x2b5L)
             {
                 MessageBox.Show(System.Windows.Application.Current.MainWindow, UIStrings.DlgShowInvalidFileSizeUcxParserText, UIStrings.DlgShowInvalidFileSizeUcxParserTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
+                throw new Exception("Invalid file size!");
             }
             TraceCollection tc = new TraceCollection();
             byte[] buffer = new byte[UCX_HEADER_SIZE];
@@ -259,6 +260,9 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                 switch (selection[i].getDataType())
                 {
                     case 2:
+                        conversionFactor = (sbyte) rawData[recordOffset + offset];
+                        break;
+
                     case 5:
                         conversionFactor = rawData[recordOffset + offset];
                         break;

@@ -345,11 +345,11 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // ucxVersion
             BitConverter.GetBytes(0x00020000).CopyTo(header, 0);
 
-            // Sample time in whole microseconds, truncated: 62.5 microseconds becomes 62, which
+            // Sample time rounded to whole microseconds: 62.5 microseconds becomes 62, which
             // ParseUcxHeader maps back to 62.5. The multiplier written next is decimFactor + 1 cut
             // to one byte and stored as two bytes; the reader's four-byte read at offset 4 sees
             // zeros above them, so decimFactor 3 reads back as 4.
-            UInt32 es1 = (UInt32)(sampleTime * 1000000.0);
+            UInt32 es1 = (UInt32)Math.Round(sampleTime * 1000000.0);
 
             // sampleTimeMult
             BitConverter.GetBytes((short)(byte)(decimFactor + 1)).CopyTo(header, 4);
@@ -424,8 +424,10 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
                         val = (float)(BitConverter.ToUInt16(entryRecord, 0));
                         break;
                     case OD_DataType.INTEGER8:
-                    case OD_DataType.UNSIGNED8:
                         // 8-bit values are taken straight from rawData without the reversed copy.
+                        val = (float)((sbyte)rawData[recordOffset + offset]);
+                        break;
+                    case OD_DataType.UNSIGNED8:
                         val = (float)(rawData[recordOffset + offset]);
                         break;
                 }
