@@ -12,12 +12,16 @@ namespace Tests
     public class DriveManagerRecordingTests
     {
         [Fact]
-        public void RecordingKeepsFiftyMicrosecondsAndSignedBytes()
+        public void RecordingKeepsItsSampleTimeAndSignedBytes()
         {
             var parser = new UcxParser();
             BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
-            var header = (byte[])typeof(UcxParser).GetMethod("CreateUcxHeader", hidden).Invoke(parser, new object[] { 50E-6f, (ushort)0, (ushort)1 });
-            Assert.Equal(50, BitConverter.ToInt32(header, 8));
+            // The reader knows these two codes only.
+            foreach ((float sampleTime, int code) in new[] { (50E-6f, 50), (62.5E-6f, 62) })
+            {
+                var header = (byte[])typeof(UcxParser).GetMethod("CreateUcxHeader", hidden).Invoke(parser, new object[] { sampleTime, (ushort)0, (ushort)1 });
+                Assert.Equal(code, BitConverter.ToInt32(header, 8));
+            }
 
             var selection = new List<ODEntry> { new ODEntry(0x2100, ODEntry.DATA_TYPE_S08, 1) };
             var record = (byte[])typeof(UcxParser).GetMethod("CreateUcxRecord", hidden)

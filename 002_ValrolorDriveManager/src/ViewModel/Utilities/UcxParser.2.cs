@@ -127,6 +127,9 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             switch (trace.entry.getDataType())
             {
                 case 2:
+                    trace.entry.setValue((sbyte) record[0]);
+                    break;
+
                 case 5:
                     trace.entry.setValue(record);
                     break;

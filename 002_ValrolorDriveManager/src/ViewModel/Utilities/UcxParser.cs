@@ -203,11 +203,13 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
 
         private static void ParseRawRecord(byte[] record, OTrace trace, float time)
         {
-            // Stores the decoded sample in the trace's entry; 8-bit types hand over the byte array
+            // Stores the decoded sample in the trace's entry; unsigned 8-bit hands over the byte array
             // itself, and a data type not listed leaves the entry's previous value in place.
             switch ((OD_DataType)trace.entry.getDataType())
             {
                 case OD_DataType.INTEGER8:
+                    trace.entry.setValue((sbyte)record[0]);
+                    break;
                 case OD_DataType.UNSIGNED8:
                     trace.entry.setValue(record);
                     break;
@@ -345,11 +347,12 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
             // ucxVersion
             BitConverter.GetBytes(0x00020000).CopyTo(header, 0);
 
-            // Sample time rounded to whole microseconds: 62.5 microseconds becomes 62, which
+            // Sample time in whole microseconds, truncated after rounding to a tenth takes off the
+            // float's error: 50 microseconds stays 50, and 62.5 microseconds becomes 62, which
             // ParseUcxHeader maps back to 62.5. The multiplier written next is decimFactor + 1 cut
             // to one byte and stored as two bytes; the reader's four-byte read at offset 4 sees
             // zeros above them, so decimFactor 3 reads back as 4.
-            UInt32 es1 = (UInt32)Math.Round(sampleTime * 1000000.0);
+            UInt32 es1 = (UInt32)Math.Round(sampleTime * 1000000.0, 1);
 
             // sampleTimeMult
             BitConverter.GetBytes((short)(byte)(decimFactor + 1)).CopyTo(header, 4);
