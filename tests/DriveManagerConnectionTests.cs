@@ -42,6 +42,12 @@ namespace Tests
             {
                 Assert.Equal(SDOhandler.SDO_CONFIRMED, axis.Handler.SDOUpload(status));
                 Assert.Equal((ushort)0x0637, status.getValue());
+
+                // Listing another interface's baud rates leaves the open link the one that Disconnect closes.
+                IDriveConnection link = manager.Connection;
+                manager.GetAvailableBaudRates(InterfaceType.EtherCAT_Interface);
+                manager.GetAvailableBaudRates(InterfaceType.RS232_Interface, "COM1");
+                Assert.Same(link, manager.Connection);
             }
             finally
             {

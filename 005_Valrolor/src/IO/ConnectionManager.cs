@@ -179,6 +179,7 @@ namespace Valrolor.IO
 
         public string[] GetAvailableBaudRates(InterfaceType interfaceType)
         {
+            IDriveConnection connection; // not the field: that one is the link Connect opened
             switch (interfaceType)
             {
                 case InterfaceType.IXXAT_Interface:
@@ -218,6 +219,7 @@ namespace Valrolor.IO
 
         public string[] GetAvailableBaudRates(InterfaceType interfaceType, string tempPort) 
         {
+            IDriveConnection connection; // not the field: that one is the link Connect opened
             switch (interfaceType)
             {
                 case InterfaceType.IXXAT_Interface:
