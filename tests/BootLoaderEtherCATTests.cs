@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using BootLoaderEtherCAT.HexFile;
+using BootLoaderEtherCAT.Model;
 using BootLoaderEtherCAT.ViewModel;
 using Stubs;
 using Valrolor.IO;
@@ -81,6 +82,24 @@ namespace Tests
             Assert.Equal(File.ReadAllBytes(hex), slave.FoeFile);
             Assert.Equal(3, slave.State);
             Assert.True(vm.CloseProgram);
+            vm.ClosingCommand.Execute(null);
+        }
+
+        // The restore after an update, as step 4's FinalStep calls it for each axis.
+        [Fact]
+        public void LoadingAConfigurationTellsWhetherTheDriveTookEveryParameter()
+        {
+            var slave = WizardConnected(out BootLoaderEcatViewModel vm);
+            var parser = new XmlParser();
+            parser.parseOD(TestData.File("restore_od.xml"));
+            var axis = new AxisNode { ODAxis = parser.getObjectDictionary().First.Value, SdoHandler = new CommunicationNode(1).Handler };
+            var handler = new ConfigurationHandler(axis, TestData.File("restore_configuration.xml"));
+
+            slave.Drive.Set(0x2101, 0, 0, 2);
+            Assert.False(handler.LoadParameters()); // the drive refuses the first parameter and takes the second
+            Assert.Equal(new byte[] { 9, 0 }, slave.Drive.Get(0x2101, 0));
+            slave.Drive.Set(0x2100, 0, 0, 2);
+            Assert.True(handler.LoadParameters());
             vm.ClosingCommand.Execute(null);
         }
 

@@ -91,7 +91,7 @@ namespace BootLoaderEtherCAT.HexFile
         }
 
         /// <summary>
-        /// Checks if a file is signed
+        /// Checks the hex file against the hash in its own package: finds damage, not who made it
         /// </summary>
         public void checkHashFile()
         {

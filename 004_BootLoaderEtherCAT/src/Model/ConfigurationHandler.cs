@@ -47,9 +47,9 @@ namespace BootLoaderEtherCAT.Model {
             }
         }
         /*
-         * Load the parameters from the config file
+         * Load the parameters from the config file; false if the drive did not take one of them
          */
-        public void LoadParameters() {
+        public bool LoadParameters() {
             XmlDocument xDoc = new XmlDocument();
             xDoc.Load(this.FilePath);
             ushort motorSensorType = 0;
@@ -116,10 +116,9 @@ namespace BootLoaderEtherCAT.Model {
 
                         if (!aux.ID.Equals("drvtrdnum") || (!firmware.Contains("ds2020") && !firmware.Contains("dr2020") && !firmware.Contains("di2020"))) {
                             // Try twice
-                            if (!Write(id, aux.getValue())) {
-                                errorItems.Add(aux.ID);}
+                            bool written = Write(id, aux.getValue());
 
-                            if (!Write(id, aux.getValue())) {
+                            if (!Write(id, aux.getValue()) && !written) {
                                 errorItems.Add(aux.ID);}
 
 
@@ -132,6 +131,7 @@ namespace BootLoaderEtherCAT.Model {
             if (cnfModEntry != null) {
                 Write("cnfmod", (byte)0x00);
             }
+            return errorItems.Count == 0;
         }
         /*
          * Creates the configuration XML file

@@ -442,6 +442,7 @@ namespace BootLoaderEtherCAT.ViewModel
 
                                 if (Status == EtherCATConnection.ECAT_PREOP)
                                 {
+                                    bool allLoaded = true;
                                     foreach (var node in TmpNodeList)
                                     {
                                         foreach (var axis in node.AxisList)
@@ -457,9 +458,9 @@ namespace BootLoaderEtherCAT.ViewModel
                                                 if (axis.CHAxis.FilePath != string.Empty)
                                                 {
                                                     LblInfo = UIStrings.DlgShowLoadingParameters;
-                                                    axis.CHAxis.LoadParameters();
-                                                    axis.CHAxis.StoreParams();
-                                                    LblInfo = UIStrings.DlgShowParametersLoadedSuccessfully;
+                                                    allLoaded &= axis.CHAxis.LoadParameters();
+                                                    allLoaded &= axis.CHAxis.StoreParams();
+                                                    LblInfo = allLoaded ? UIStrings.DlgShowParametersLoadedSuccessfully : UIStrings.labelProgrammingError;
                                                 }
                                             }
                                         }
@@ -557,6 +558,9 @@ namespace BootLoaderEtherCAT.ViewModel
             {
                 //unzip file .zip 
                 checkUnzip = UnZipFile(tempFolderName);
+                // the package unpacks into a folder of its own name; its hex image is the one to send
+                if (checkUnzip)
+                    TempFileName = Directory.GetFiles(TempDir + Path.GetFileNameWithoutExtension(tempFolderName), "*.hex").FirstOrDefault() ?? string.Empty;
             }
 
 
