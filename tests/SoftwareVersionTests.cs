@@ -35,6 +35,13 @@ namespace Tests
         }
 
         [Fact]
+        public void SingleAxisPumpNameEndsWithItsProtocol()
+        {
+            Assert.EndsWith("_can", new SoftwareVersion("dm2020_sp_sa_can1.0.2").ToString());
+            Assert.EndsWith("_ecat", new SoftwareVersion("dm2020_sp_sa_ecat1.0.2").ToString());
+        }
+
+        [Fact]
         public void VersionComparedWithNullIsNotEqual()
         {
             var version = new SoftwareVersion(1, 0, 5);

@@ -2,6 +2,7 @@ namespace Valrolor.DriveManager.Converter
 {
     using System;
     using System.Globalization;
+    using System.Windows;
     using System.Windows.Data;
     using System.Windows.Markup;
 
@@ -81,6 +82,10 @@ namespace Valrolor.DriveManager.Converter
                 }
 
                 res = (int)(v * factorGroup.PositionUser2Incs_itf);
+            }
+            else
+            {
+                return DependencyProperty.UnsetValue;
             }
 
             return res;

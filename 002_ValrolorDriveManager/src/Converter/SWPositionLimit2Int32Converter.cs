@@ -7,6 +7,7 @@
  */
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
 using Valrolor.DriveManager.ViewModel;
@@ -68,7 +69,7 @@ namespace Valrolor.DriveManager.Converter
         /// <param name="targetType">The type of the target.</param>
         /// <param name="parameter">Not used</param>
         /// <param name="culture">Not used</param>
-        /// <returns>At error zero will return, otherwise the int32 for model/controller</returns>
+        /// <returns>At error DependencyProperty.UnsetValue will return, otherwise the int32 for model/controller</returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (null == TreeViewManager.ActiveAxis) return null;
@@ -93,7 +94,7 @@ namespace Valrolor.DriveManager.Converter
                 return 0;
             }
 
-            // Unparsable text leaves intValue at 0, which is also the disabled value.
+            // Unparsable text returns DependencyProperty.UnsetValue, so the limit is not written.
             if (double.TryParse(strToConvert,
                 NumberStyles.Float, CultureInfo.InvariantCulture, out dblValue))
             {
@@ -112,6 +113,10 @@ namespace Valrolor.DriveManager.Converter
                 // truncates toward zero. With PositionUser2Incs_itf of 1000, 1.2349 gives 1234 and
                 // 3000000 is cut back to about int.MaxValue.
                 intValue = (int)(dblValue * FactorGroup.PositionUser2Incs_itf);
+            }
+            else
+            {
+                return DependencyProperty.UnsetValue;
             }
 
             return intValue;

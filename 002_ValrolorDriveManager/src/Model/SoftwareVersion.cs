@@ -371,8 +371,10 @@ namespace Valrolor.DriveManager.Model
                 case SoftwareConfiguration.ECAT_SINGLE_AXIS:
                 case SoftwareConfiguration.ECAT_DOUBLE_AXIS_MASTER:
                 case SoftwareConfiguration.ECAT_DOUBLE_AXIS_SLAVE:
-                case SoftwareConfiguration.PUMP_DM_SINGLE:
                     version += "_ecat";
+                    break;
+                case SoftwareConfiguration.PUMP_DM_SINGLE:
+                    version += this.ComConfiguration == ProtocolConfigurationEnum.CAN ? "_can" : "_ecat";
                     break;
                 case SoftwareConfiguration.CAN_SINGLE_AXIS:
                 case SoftwareConfiguration.CAN_DOUBLE_AXIS_MASTER:

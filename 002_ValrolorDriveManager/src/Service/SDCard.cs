@@ -239,7 +239,7 @@ namespace Valrolor.DriveManager.Service
                                     if (physDrive.Equals(physicalPath, StringComparison.InvariantCultureIgnoreCase))
                                     {
                                         //Found a match, save it
-                                        SDCard sd = new SDCard(physicalPath, drive, true);
+                                        SDCard sd = new SDCard(physicalPath, drive, false);
                                         sd.DiskGeo = diskGeo;
                                         listSDCards.Add(sd);
                                     }

@@ -368,9 +368,9 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("BusReference", "Vdc_ref");
 
             // Rated current is bound to gridRatedCurrent only for the wind-grid version at
-            // revision 5 or later, and to motorRatedCurrent otherwise; maxCurrent always backs
-            // MaximumCurrentCiA402.
-            if (IsWindGridVersion && axis.SWVersion.Revision >= 5)
+            // revision 5 or later or with that object in its dictionary, and to motorRatedCurrent
+            // otherwise; maxCurrent always backs MaximumCurrentCiA402.
+            if (IsWindGridVersion && (axis.SWVersion.Revision >= 5 || ObjectExists("gridRatedCurrent")))
             {
                 AddProperty("RatedCurrent", "gridRatedCurrent");
             }

@@ -287,7 +287,7 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("KP", "Vdc_Kp");
             AddProperty("KI", "Vdc_Ki");
             AddProperty("BusReference", "Vdc_ref");
-            if (IsWindGridVersion && axis.SWVersion.Revision >= 5)
+            if (IsWindGridVersion && (axis.SWVersion.Revision >= 5 || ObjectExists("gridRatedCurrent")))
             {
                 AddProperty("RatedCurrent", "gridRatedCurrent");
             }

@@ -387,9 +387,9 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty( "KP", "Vdc_Kp" );
             AddProperty( "KI", "Vdc_Ki" );
             AddProperty( "BusReference", "Vdc_ref" );
-            // Wind-grid software from revision 5 reads the rated current from the grid object, and
-            // all other software reads it from the motor object.
-            if( IsWindGridVersion && axis.SWVersion.Revision >= 5 )
+            // Wind-grid software from revision 5, or with the grid object in its dictionary, reads
+            // the rated current from that object, and all other software from the motor object.
+            if( IsWindGridVersion && (axis.SWVersion.Revision >= 5 || ObjectExists("gridRatedCurrent")) )
                 AddProperty( "RatedCurrent", "gridRatedCurrent" );
             else
                 AddProperty( "RatedCurrent", "motorRatedCurrent" );

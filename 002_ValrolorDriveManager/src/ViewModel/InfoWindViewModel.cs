@@ -157,9 +157,9 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("RatedGridPower", "potenza_nominale");
             AddProperty("RatedGridVoltage", "tensione_nominale");
             // The same LCLInductance property points to a different entry depending on the
-            // firmware. Example: a wind grid version with revision 5 or higher uses
-            // gridFilterInductance, while revision 4 falls back to motorInductance.
-            if (IsWindGridVersion && axis.SWVersion.Revision >= 5)
+            // firmware. Example: a wind grid version with revision 5 or higher, or whose dictionary
+            // has it, uses gridFilterInductance, while any other falls back to motorInductance.
+            if (IsWindGridVersion && (axis.SWVersion.Revision >= 5 || ObjectExists("gridFilterInductance")))
             {
                 AddProperty("LCLInductance", "gridFilterInductance");
             }

@@ -1119,9 +1119,7 @@ namespace Valrolor.DriveManager.ViewModel
                         break;
                     case OperatingModeEnum.WindGenMode2:
                         {
-                            // WindGenMode2 shows windGenMode2View but makes windGenModeViewModel
-                            // the active model, so refreshes and reloads go to that model.
-                            ActiveViewModel = windGenModeViewModel;
+                            ActiveViewModel = windGenMode2ViewModel;
                             ActiveViewModel.RefreshContent();
                             ActiveItem = windGenMode2View;
                         }
@@ -1149,9 +1147,8 @@ namespace Valrolor.DriveManager.ViewModel
                         break;
                     case OperatingModeEnum.Homing:
                         {
-                            // Chooses by homingSpeedZero; without it, the DM pair built from
-                            // parkingPosition is used.
-                            if (Axis.OD.findObject("homingSpeedZero") != null) // DS or AM
+                            // Uses the pair the constructor built: the DS402 one only without parkingPosition.
+                            if (homingViewModelDs402 != null) // DS or AM
                             {
                                 ActiveViewModel = homingViewModelDs402;
                                 ActiveViewModel.RefreshContent();

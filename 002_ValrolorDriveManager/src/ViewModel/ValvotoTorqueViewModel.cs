@@ -627,9 +627,9 @@ namespace Valrolor.DriveManager.ViewModel
             this.AddProperty("OverTime", "OverTime");
             this.AddProperty("NominalTime", "NominalTime");
             
-            // Software revision 5 or later maps the two gains to one pair of keys; earlier
-            // revisions map the same properties to the other pair.
-            if (axis.SWVersion.Revision >= 5)
+            // Software revision 5 or later, or a dictionary with vel_kp_over, maps the two gains to
+            // one pair of keys; other firmware maps the same properties to the other pair.
+            if (axis.SWVersion.Revision >= 5 || ObjectExists("vel_kp_over"))
             {
                 this.AddProperty("KpOverPower", "vel_kp_over");
                 this.AddProperty("TiOverPower", "vel_Ti_over");

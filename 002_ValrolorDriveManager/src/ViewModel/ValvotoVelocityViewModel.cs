@@ -757,9 +757,9 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("OverTime", "OverTime");
             AddProperty("NominalTime", "NominalTime");
             // The drive object names for KpOverPower and TiOverPower depend on the axis software
-            // revision. For example, revision 4 maps to vel_kp and vel_ki, and revision 5 to
-            // vel_kp_over and vel_Ti_over.
-            if(axis.SWVersion.Revision >= 5)
+            // revision. For example, revision 4 maps to vel_kp and vel_ki, and revision 5, or any
+            // firmware whose dictionary has vel_kp_over, to vel_kp_over and vel_Ti_over.
+            if(axis.SWVersion.Revision >= 5 || ObjectExists("vel_kp_over"))
             {
                 AddProperty("KpOverPower", "vel_kp_over");
                 AddProperty("TiOverPower", "vel_Ti_over");

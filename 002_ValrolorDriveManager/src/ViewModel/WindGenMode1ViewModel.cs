@@ -625,9 +625,9 @@ namespace Valrolor.DriveManager.ViewModel
             this.AddProperty("OverTime", "OverTime");
             this.AddProperty("NominalTime", "NominalTime");
             
-            // From software revision 5 the two gains use one pair of keys; lower revisions bind
-            // the same two properties to another pair.
-            if (axis.SWVersion.Revision >= 5)
+            // From software revision 5, or with vel_kp_over in the dictionary, the two gains use
+            // one pair of keys; other firmware binds the same two properties to another pair.
+            if (axis.SWVersion.Revision >= 5 || ObjectExists("vel_kp_over"))
             {
                 this.AddProperty("KpOverPower", "vel_kp_over");
                 this.AddProperty("TiOverPower", "vel_Ti_over");

@@ -551,7 +551,7 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("PowerThreeshold3", "power_thresold3");
             AddProperty("OverTime", "OverTime");
             AddProperty("NominalTime", "NominalTime");
-            if (axis.SWVersion.Revision >= 5)
+            if (axis.SWVersion.Revision >= 5 || ObjectExists("vel_kp_over"))
             {
                 AddProperty("KpOverPower", "vel_kp_over");
                 AddProperty("TiOverPower", "vel_Ti_over");

@@ -762,9 +762,9 @@ namespace Valrolor.DriveManager.ViewModel
             AddProperty("OverTime", "OverTime");
             AddProperty("NominalTime", "NominalTime");
             // KpOverPower and TiOverPower use different drive object names depending on the axis
-            // software revision. Revision 5 or later uses vel_kp_over and vel_Ti_over; revision 4
-            // or lower uses vel_kp and vel_ki.
-            if(axis.SWVersion.Revision >= 5)
+            // software revision. Revision 5 or later, or a dictionary with vel_kp_over, uses
+            // vel_kp_over and vel_Ti_over; other firmware uses vel_kp and vel_ki.
+            if(axis.SWVersion.Revision >= 5 || ObjectExists("vel_kp_over"))
             {
                 AddProperty("KpOverPower", "vel_kp_over");
                 AddProperty("TiOverPower", "vel_Ti_over");

@@ -671,7 +671,7 @@ namespace Valrolor.DriveManager.ViewModel
       AddProperty("OverTime", "OverTime");
       AddProperty("NominalTime", "NominalTime");
 
-      if (axis.SWVersion.Revision >= 5)
+      if (axis.SWVersion.Revision >= 5 || ObjectExists("vel_kp_over"))
       {
         AddProperty("KpOverPower", "vel_kp_over");
         AddProperty("TiOverPower", "vel_Ti_over");

@@ -736,9 +736,9 @@ namespace Valrolor.DriveManager.ViewModel
             this.AddProperty("PowerThreeshold3", "power_thresold3");
             this.AddProperty("OverTime", "OverTime");
             this.AddProperty("NominalTime", "NominalTime");
-            // From firmware revision 5 on, the over-power gains use vel_kp_over and vel_Ti_over;
-            // older firmware uses vel_kp and vel_ki.
-            if (axis.SWVersion.Revision >= 5)
+            // From firmware revision 5 on, or with vel_kp_over in the dictionary, the over-power
+            // gains use vel_kp_over and vel_Ti_over; older firmware uses vel_kp and vel_ki.
+            if (axis.SWVersion.Revision >= 5 || ObjectExists("vel_kp_over"))
             {
                 this.AddProperty("KpOverPower", "vel_kp_over");
                 this.AddProperty("TiOverPower", "vel_Ti_over");

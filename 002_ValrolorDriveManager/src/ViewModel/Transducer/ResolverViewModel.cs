@@ -410,7 +410,7 @@ namespace Valrolor.DriveManager.ViewModel.Transducer
             if (this.IsStandardVersion && axis.SWVersion >= new SoftwareVersion(1, 0, 7))
                 this.Sin2Cos2ToleranceSupported = true;
 
-            if (this.IsWindGenVersion && axis.SWVersion.Revision >= 6)
+            if (this.IsWindGenVersion && (axis.SWVersion.Revision >= 6 || axis.SWVersion >= new SoftwareVersion(1, 0, 6)))
             {
                 this.Sin2Cos2ToleranceSupported = true;
                 this.LongCableCompensationSupported = true;

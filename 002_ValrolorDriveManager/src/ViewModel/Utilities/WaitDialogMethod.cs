@@ -4,18 +4,14 @@ namespace Valrolor.DriveManager.ViewModel.Utilities
     /// Used for WaitDialog, use this delegate when you want the dialog to show
     /// some message while a job is being done.
     /// 
-    /// This delegate will be called when the WaitDialog is shown, the job should
-    /// be started here. It is also recommended to create a separate thread for
-    /// the job so as not to block the GUI thread, and return the calling as soon
-    /// as possible.
-    /// 
-    /// The WaitDialog class (consumer) will check the return value of the job
-    /// until it is finished.
+    /// This delegate will be called when the WaitDialog is shown and does the job
+    /// itself: WaitDialogViewModel runs it on a background worker, so the GUI
+    /// thread is not blocked, and closes the dialog when it returns.
     /// </summary>
     /// <returns>
-    /// Result of the job: 
-    /// true: job has finished
-    /// false: job is pending
+    /// Result of the job, kept in WaitDialogViewModel.Result:
+    /// true: job has succeeded
+    /// false: job has failed
     /// </returns>
     public delegate bool WaitDialogMethod();
 }

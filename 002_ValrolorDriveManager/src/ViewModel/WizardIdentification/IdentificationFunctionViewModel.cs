@@ -1150,7 +1150,7 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
             {
                 if (closingCommand == null)
                 {
-                    closingCommand = new DelegateCommand(ExecuteClosing, CanExecuteClosing);
+                    closingCommand = new DelegateCommand(ClosingAll, CanExecuteClosing);
                 }
                 return closingCommand;
             }
@@ -1195,9 +1195,6 @@ namespace Valrolor.DriveManager.ViewModel.WizardIdentification
 
         private bool CanExecuteClosing()
         {
-            // revert to original values        
-            RecoverParameters();
-
             // Warning message
             if (IsParametersChanged)
             {
