@@ -373,9 +373,6 @@ namespace Valrolor.DriveManager.Model
                 case SoftwareConfiguration.ECAT_DOUBLE_AXIS_SLAVE:
                     version += "_ecat";
                     break;
-                case SoftwareConfiguration.PUMP_DM_SINGLE:
-                    version += this.ComConfiguration == ProtocolConfigurationEnum.CAN ? "_can" : "_ecat";
-                    break;
                 case SoftwareConfiguration.CAN_SINGLE_AXIS:
                 case SoftwareConfiguration.CAN_DOUBLE_AXIS_MASTER:
                 case SoftwareConfiguration.CAN_DOUBLE_AXIS_SLAVE:
@@ -392,6 +389,7 @@ namespace Valrolor.DriveManager.Model
                     break;
                 case SoftwareConfiguration.DS2020:
                 case SoftwareConfiguration.PUMP_DS:
+                case SoftwareConfiguration.PUMP_DM_SINGLE:
                     {
                         switch (this.ComConfiguration)
                         {
