@@ -2,7 +2,7 @@
  * Lets the user set two auxiliary-output positions, optionally by copying the drive's actual
  * position, which a background loop keeps refreshing while connected. The constructor pairs three
  * properties with drive objects through AddProperty, starts a BackgroundWorker if a connection is
- * up, and then calls RefreshContent. The worker calls UpdateSync("ActualPosition") about once a
+ * up, and then calls RefreshContent. The worker reads ActualPosition from the drive about once a
  * second until the connection drops or cancellation is pending. When it finishes, WPF is asked to
  * re-query command states. The copy commands assign ActualPosition to SetPosition0 or
  * SetPosition1, whose setters notify the view and pass the value to UpdateObjectDictionary.
@@ -99,7 +99,7 @@ namespace Valrolor.DriveManager.ViewModel
             {
                 // This runs on the worker thread, once per pass, and is the only source of fresh
                 // ActualPosition values in this class.
-                UpdateSync("ActualPosition");
+                ActualPosition = System.Convert.ToInt32(dataService.ReadUpdated("posActualInternalValue"));
                 //Actual position refresh in Auxout page
                 Thread.Sleep(1000);
             }

@@ -79,7 +79,8 @@ namespace Valrolor.DriveManager.ViewModel
             // just before a disconnect stays as the last one shown.
             while (connectionManager.IsConnected && !PositionValueRefresh.CancellationPending)
             {
-                UpdateSync("ActualPosition");
+                // Not UpdateSync, which drops any position the user sets while it reads.
+                ActualPosition = System.Convert.ToInt32(dataService.ReadUpdated("posActualInternalValue"));
                 // Each pass reads ActualPosition and then sleeps for 1000 ms, so the shown
                 // position can be up to about a second old.
                 System.Threading.Thread.Sleep(1000);

@@ -223,7 +223,7 @@ namespace Valrolor.DriveManager.ViewModel
                     ActiveViewModel.RefreshContent();
                     ActiveItem = profileView;
                     break;
-                case FunctionTypeEnum.FUNCTION_NONE:
+                case FunctionTypeEnum.FUNCTION_ND:
                 case FunctionTypeEnum.FUNCTION_OFF:
                     ActiveViewModel = offViewModel;
                     OffTorqueView offView = new OffTorqueView();

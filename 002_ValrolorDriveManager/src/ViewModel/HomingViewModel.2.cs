@@ -70,7 +70,7 @@ namespace Valrolor.DriveManager.ViewModel
                     else
                     {
                         if (((_homingStatus >> 13) & 0x01) == 1)
-                            HomingStatus = HomingStatusEnum.UNKNOWN;
+                            HomingStatus = HomingStatusEnum.ERROR;
                         else
                             HomingStatus = HomingStatusEnum.DISABLED;
                     }
@@ -225,7 +225,7 @@ namespace Valrolor.DriveManager.ViewModel
         {
             if(workingMode.Equals(WorkingModeEnum.Local) || workingMode.Equals(WorkingModeEnum.Local_SC))
                 if (!bwHoming.IsBusy)
-                    if (HomingMethod != HomingMethodEnum.No_Operation)
+                    if (HomingMethod != HomingMethodEnum.NONE)
                         return true;
             return false;
         }

@@ -135,8 +135,9 @@ namespace Valrolor.DriveManager.ViewModel
                 _homingStatus = value;
 
                 // Decoding uses bits 10, 12 and 13. With bit 10 set: HOMING_COMPLETED when only
-                // bit 12 is also set, DISABLED when neither is, and UNKNOWN whenever bit 13 is
-                // set. With bit 10 clear: UNKNOWN when bit 12 is set, ERROR when only bit 13 is,
+                // bit 12 is also set, ERROR when only bit 13 is, DISABLED when neither is, and
+                // UNKNOWN when both are.
+                // With bit 10 clear: UNKNOWN when bit 12 is set, ERROR when only bit 13 is,
                 // and START_HOMING when neither is. For example, 0x1400 gives HOMING_COMPLETED,
                 // 0x2000 gives ERROR, and 0x0000 gives START_HOMING.
                 if (((_homingStatus >> 10) & 0x1) == 1) /* Homing Status Register 0x0400 */
@@ -157,7 +158,7 @@ namespace Valrolor.DriveManager.ViewModel
                     {
                         if (((_homingStatus >> 13) & 0x1) == 1) /* Homing Status Register 0x2000 */
                         {
-                            HomingStatus = HomingStatusEnum.UNKNOWN;
+                            HomingStatus = HomingStatusEnum.ERROR;
                         }
                         else
                         {

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using Valrolor.DriveManager.Model;
 using Valrolor.DriveManager.Resources;
 using Valrolor.DriveManager.View;
@@ -206,8 +207,11 @@ namespace Valrolor.DriveManager.ViewModel
                     deletePsuFaultsDevice = ()=>
                     {
                         PsuResetFaults = 1;
+                        Stopwatch resetWatch = Stopwatch.StartNew();
                         while (PsuResetFaults != 0)
                         {
+                            if (!connectionManager.IsConnected || resetWatch.ElapsedMilliseconds > 30000)
+                                return false;
                             UpdateSync("PsuResetFaults");
                         }
                         return true;
@@ -246,7 +250,8 @@ namespace Valrolor.DriveManager.ViewModel
 
                     dialogService.ShowDialog<WaitDialog>(this, deletePsuFaultsWaitDialog);
 
-                    Log.Info(Res.GetLabelLogInfoPsuFaultsResetted);
+                    if (deletePsuFaultsWaitDialog.Result)
+                        Log.Info(Res.GetLabelLogInfoPsuFaultsResetted);
 
                     if (deletePsuFaultsWaitDialog.Result)
                         MessageBox.Show(System.Windows.Application.Current.MainWindow, Res.GetDlgShowPsuFaultsResettedText, Res.GetDlgShowPsuFaultsResettedTitle,

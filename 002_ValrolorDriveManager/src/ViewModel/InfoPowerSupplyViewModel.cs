@@ -320,11 +320,9 @@ namespace Valrolor.DriveManager.ViewModel
                     Log.Info(Res.GetLabelLogInfoResettingPsuFaults);
                     viewModel.BeginAsync();
                     this.dialogService.ShowDialog<WaitDialog>(this, viewModel);
-                    // Logged once the dialog closes, whatever the outcome. Result then decides
-                    // which message box follows.
-                    Log.Info(Res.GetLabelLogInfoPsuFaultsResetted);
                     if (viewModel.Result)
                     {
+                        Log.Info(Res.GetLabelLogInfoPsuFaultsResetted);
                         Xceed.Wpf.Toolkit.MessageBox.Show(Application.Current.MainWindow, Res.GetDlgShowPsuFaultsResettedText, Res.GetDlgShowPsuFaultsResettedTitle, MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                     else

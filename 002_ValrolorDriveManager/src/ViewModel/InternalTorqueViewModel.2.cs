@@ -2,6 +2,7 @@ namespace Valrolor.DriveManager.ViewModel
 {
     using Valrolor.DriveManager.Resources;
     using Valrolor.DriveManager.View;
+    using Valrolor.DriveManager.View.FunctionGenerator;
     using Valrolor.DriveManager.ViewModel.FunctionGenerator;
     using System.Windows;
     using System.Windows.Controls;
@@ -118,7 +119,7 @@ namespace Valrolor.DriveManager.ViewModel
             switch (functionType)
             {
                 case FunctionTypeEnum.FUNCTION_ND:
-                case FunctionTypeEnum.FUNCTION_NONE:
+                case FunctionTypeEnum.FUNCTION_OFF:
                     OffTorqueView offView = new OffTorqueView();
                     ActiveViewModel = offViewModel;
                     offView.DataContext = ActiveViewModel;

@@ -1,4 +1,5 @@
 using Valrolor.DriveManager.View;
+using Valrolor.DriveManager.View.FunctionGenerator;
 using Valrolor.DriveManager.ViewModel.FunctionGenerator;
 using System.Windows;
 using System.Windows.Controls;
@@ -93,7 +94,7 @@ namespace Valrolor.DriveManager.ViewModel
             switch (functionType)
             {
                 case FunctionTypeEnum.FUNCTION_ND:
-                case FunctionTypeEnum.FUNCTION_NONE:
+                case FunctionTypeEnum.FUNCTION_OFF:
                     OffVelocityView offView = new OffVelocityView();
                     ActiveViewModel = offViewModel;
                     offView.DataContext = ActiveViewModel;

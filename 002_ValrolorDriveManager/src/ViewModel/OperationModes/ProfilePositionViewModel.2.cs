@@ -135,7 +135,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
             set
             {
                 workingMode = value;
-                if (isConnected)
+                if (connectionManager.IsConnected)
                 {
                     Locmod = (sbyte)((locmod & VOLTAGE_ENABLE_MASK) + (int)workingMode);
                 }

@@ -99,7 +99,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
             set
             {
                 workingMode = value;
-                if (isConnected)
+                if (connectionManager.IsConnected)
                 {
                     Locmod = (sbyte)((locmod & VOLTAGE_ENABLE_MASK) + (int)workingMode);
                 }
@@ -140,7 +140,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
         bool EnableCommandCanExecute()
         {
             return connectionManager.IsConnected && WorkingMode == WorkingModeEnum.Local &&
-                (DriveStatus == DriveStatusEnum.READY || DriveStatus == DriveStatusEnum.ERROR);
+                (DriveStatus == DriveStatusEnum.INIT || DriveStatus == DriveStatusEnum.ERROR);
         }
 
         void EnableCommandExecuted()
@@ -173,6 +173,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
 
         void DisableCommandExecuted()
         {
+            TargetVelocity = 0;
             CommandManager.InvalidateRequerySuggested();
         }
 

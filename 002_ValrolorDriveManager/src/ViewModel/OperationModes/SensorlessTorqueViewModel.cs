@@ -217,6 +217,7 @@ namespace Valrolor.DriveManager.ViewModel.OperationModes
 
         private void DisableCommandExecuted()
         {
+            TargetVelocity = 0;
 
             CommandManager.InvalidateRequerySuggested();
         }
