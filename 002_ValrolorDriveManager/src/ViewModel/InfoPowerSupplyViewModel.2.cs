@@ -251,11 +251,11 @@ namespace Valrolor.DriveManager.ViewModel
                     dialogService.ShowDialog<WaitDialog>(this, deletePsuFaultsWaitDialog);
 
                     if (deletePsuFaultsWaitDialog.Result)
+                    {
                         Log.Info(Res.GetLabelLogInfoPsuFaultsResetted);
-
-                    if (deletePsuFaultsWaitDialog.Result)
                         MessageBox.Show(System.Windows.Application.Current.MainWindow, Res.GetDlgShowPsuFaultsResettedText, Res.GetDlgShowPsuFaultsResettedTitle,
                             System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+                    }
                     else
                         MessageBox.Show(System.Windows.Application.Current.MainWindow, Res.GetDlgShowErrorPsuFaultsResettingText, Res.GetDlgShowErrorPsuFaultsResettingTitle,
                             System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
