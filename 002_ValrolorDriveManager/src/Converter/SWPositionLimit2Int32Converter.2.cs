@@ -8,6 +8,7 @@ namespace Valrolor.DriveManager.Converter
 
     using Valrolor.DriveManager.Resources;
     using Valrolor.DriveManager.ViewModel;
+    using UnitConversion = Valrolor.DriveManager.ViewModel.UnitConversion;
 
     /// <summary>
     /// Converter for position of user to position of feedback.

@@ -5,6 +5,7 @@ namespace Valrolor.DriveManager.Converter
     using System.Windows.Data;
     using System.Windows.Markup;
     using Valrolor.DriveManager.ViewModel;
+    using UnitConversion = Valrolor.DriveManager.ViewModel.UnitConversion;
 
     /// <summary>
     /// Converter for velocity of user to velocity of feedincs.

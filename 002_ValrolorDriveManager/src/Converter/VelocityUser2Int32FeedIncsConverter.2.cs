@@ -5,6 +5,7 @@ namespace Valrolor.DriveManager.Converter
     using System.Windows.Data;
     using System.Windows.Markup;
     using Valrolor.DriveManager.ViewModel;
+    using UnitConversion = Valrolor.DriveManager.ViewModel.UnitConversion;
 
     /// <summary>
     /// Converter for velocity of user to velocity of feedback in feedincs.
@@ -54,7 +55,7 @@ namespace Valrolor.DriveManager.Converter
             UnitConversion.FactorGroup factorGroup = TreeViewManager.ActiveAxis.FactorGroup;
             double res = 0;
 
-            if (int.TryParse(((string)value).Replace(",", "."), NumberStyles.Integer, CultureInfo.InvariantCulture, out int d))
+            if (double.TryParse(((string)value).Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out double d))
             {                
                 res = d * factorGroup.VelocityUser2Incs_trdVel;
             }
